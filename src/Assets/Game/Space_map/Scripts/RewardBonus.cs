@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SpaceMap
+{
+    public class RewardBonus : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SharkMovementBehaviour : MonoBehaviour {
+
+	
+	void Start () {
+	}
+	void Update () {
+
+    }
+}

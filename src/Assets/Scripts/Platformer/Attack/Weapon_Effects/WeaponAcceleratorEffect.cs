@@ -1,0 +1,67 @@
+using Platformer.Enemy;
+using UnityEngine;
+
+namespace Platformer.Attack
+{
+    public class WeaponAcceleratorEffect : MonoBehaviour, IUniqueAttack
+    {
+        [SerializeField()]
+        GameObject attackPrefab;
+        [SerializeField()]
+        GameObject diePrefab;
+
+        AttackType attacktype = AttackType.Accelerator;
+        Color attackColor = new Color32(0xf0, 0xb9, 0xff, 0xff);
+
+        public float DOTDelay => 0;
+
+        public float DOTValue => 0;
+
+        public float DurationEffect => 2;
+
+        public AttackType AttackType => attacktype;
+
+        public Color ColorAmmunition => new Color32(0xcb, 0x67, 0xff, 0xff);
+
+        public float AnimationSpeed => 1f;
+
+        public bool ApplyAttackCounts(int atackCount, EnemyCore targetEntity)
+        {
+            return true;
+        }
+
+        public Color GetColorEntity()
+        {
+            return attackColor;
+        }
+
+        public bool IsPlayDieAnimation()
+        {
+            return false;
+        }
+
+        public GameObject GetDieEffect(Transform spawnPosition)
+        {
+            var prefab = Instantiate(diePrefab, spawnPosition.position, spawnPosition.rotation);
+            prefab.transform.localScale = spawnPosition.localScale;
+
+            Destroy(prefab, 3f);
+            return prefab;
+        }
+
+        public GameObject GetEffectOnAttack(Transform spawnPosition)
+        {
+            var prefab = Instantiate(attackPrefab, spawnPosition);
+
+            prefab.transform.localPosition = Vector3.zero;
+            prefab.transform.localScale = spawnPosition.localScale;
+
+            return prefab;
+        }
+
+        public bool IsEnabledPerAttack()
+        {
+            return false;
+        }
+    }
+}

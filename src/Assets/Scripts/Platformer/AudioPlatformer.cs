@@ -1,0 +1,306 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace Platformer
+{
+
+    [RequireComponent(typeof(AudioListener))]
+    public class AudioPlatformer : MonoBehaviour
+    {
+        public enum AudioGroups
+        {
+            PlayerSounds,
+            Music,
+            Effect,
+            Attack,
+            Important
+        }
+
+        [SerializeField] UnityEngine.Audio.AudioMixer mainMixer;
+        [SerializeField] UnityEngine.Audio.AudioMixerGroup playerGroup;
+        [SerializeField] UnityEngine.Audio.AudioMixerGroup importantGroup;
+        [SerializeField] UnityEngine.Audio.AudioMixerGroup musicGroup;
+        [SerializeField] UnityEngine.Audio.AudioMixerGroup effectGroup;
+        [SerializeField] UnityEngine.Audio.AudioMixerGroup attackGroup;
+
+        public static AudioPlatformer Instance { get; private set; }
+
+        float musicVolumeOnLevel;
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        private void Start()
+        {
+            FenveFen.PauseManager.OnPause += ToggleMute;
+
+            GameSettings.OnMusicEnabled += UpdateEnabledMusic;
+            GameSettings.OnSoundsEnabled += UpdateEnabledSound;
+            UpdateEnabledSound(GameSettings.IsSoundsEnabled());
+        }
+
+        private void OnDestroy()
+        {
+            FenveFen.PauseManager.OnPause -= ToggleMute;
+            GameSettings.OnMusicEnabled -= UpdateEnabledMusic;
+            GameSettings.OnSoundsEnabled -= UpdateEnabledSound;
+
+            mainMixer.SetFloat("musicVolume", 0);
+
+            AudioController.Release(false);
+            Instance = null;
+        }
+
+        public void ToggleMute(bool isMuted)
+        {
+            if (isMuted)
+            {
+                mainMixer.SetFloat("effectsVolume", -80);
+                mainMixer.SetFloat("playerVolume", -80);
+                mainMixer.SetFloat("musicVolume", -80);
+            }
+            else
+            {
+                float volume = -80 + (80 * GameSettings.GetSoundsVol());
+                mainMixer.SetFloat("effectsVolume", volume);
+                mainMixer.SetFloat("playerVolume", volume);
+                mainMixer.SetFloat("musicVolume", -80 + (80 * musicVolumeOnLevel * GameSettings.GetMusicVol()));
+            }
+        }
+
+        /// <summary>
+        /// Music enabled/disable.
+        /// </summary>
+        /// <param name="isEnabled"></param>
+        public void UpdateEnabledMusic(bool isEnabled)
+        {
+            if (isEnabled)
+                mainMixer.SetFloat("musicVolume", -80 + (80 * musicVolumeOnLevel * GameSettings.GetMusicVol()));
+            else
+                mainMixer.SetFloat("musicVolume", -80);
+        }
+
+        /// <summary>
+        /// Sound enabled/disable.
+        /// </summary>
+        /// <param name="isEnabled"></param>
+        public void UpdateEnabledSound(bool isEnabled)
+        {
+            if(!PlatformerUI.Instance.isGamePaused)
+                ToggleMute(!isEnabled);
+        }
+
+        public float PlaySoundShortAtPoint(AudioClip audioClip, AudioGroups group, Vector3 position, float volume = 1)
+        {
+            if (GameSettings.IsSoundsEnabled() && audioClip)
+            {
+                GameObject soundObject = new GameObject(audioClip.name);
+                soundObject.transform.position = position;
+                AudioSource audioTmp = soundObject.AddComponent<AudioSource>();
+                audioTmp.clip = audioClip;
+                audioTmp.maxDistance = 20;
+                audioTmp.volume = volume;
+                audioTmp.loop = false;
+                audioTmp.Play();
+                SetMixerGroupForAudioSource(audioTmp, group);
+
+                float len = audioClip.length;
+                Destroy(soundObject, len);
+                return len;
+            }
+            return 0;
+        }
+
+        public float PlaySoundShortAtPoint(AudioClip audioClip, AudioGroups group,GameObject parent, float volume = 1)
+        {
+            if (GameSettings.IsSoundsEnabled() && audioClip)
+            {
+                AudioSource audioTmp = parent.AddComponent<AudioSource>();
+                audioTmp.clip = audioClip;
+                audioTmp.maxDistance = 20;
+                audioTmp.volume = volume;
+                audioTmp.loop = false;
+                audioTmp.Play();
+                SetMixerGroupForAudioSource(audioTmp, group);
+
+                float len = audioClip.length;
+                Destroy(audioTmp, len);
+                return len;
+            }
+            return 0;
+        }
+
+        public float PlaySoundRepeatAtPoint(AudioClip audioClip, AudioGroups group, GameObject parent, bool loop = false, float volume = 1)
+        {
+            if (GameSettings.IsSoundsEnabled() && audioClip)
+            {
+                var aSource = parent.GetComponent<AudioSource>();
+                if (aSource == null || aSource.clip != audioClip)
+                {
+                    aSource = parent.AddComponent<AudioSource>();
+                    aSource.clip = audioClip;
+                    aSource.maxDistance = 20;
+                    aSource.volume = volume;
+                    aSource.loop = loop;
+                    SetMixerGroupForAudioSource(aSource, group);
+                }
+                aSource.Play();
+
+                return audioClip.length;
+            }
+            return 0;
+        }
+
+        public float PlaySoundShort(AudioClip audioClip, AudioGroups group, float volume = 1, float pitch = 1)
+        {
+            if (GameSettings.IsSoundsEnabled() && audioClip)
+            {
+                AudioSource audioTmp = GetAudioSrc();
+                audioTmp.clip = audioClip;
+                audioTmp.volume = volume;
+                audioTmp.loop = false;
+                SetMixerGroupForAudioSource(audioTmp, group);
+                audioTmp.Play();
+                audioTmp.pitch = pitch;
+
+                float len = audioClip.length;
+                Destroy(audioTmp, len);
+
+                return len;
+            }
+            return 0;
+        }
+
+        public float PlaySoundShortUI(AudioClip audioClip, float volume = 1)
+        {
+            if (GameSettings.IsSoundsEnabled() && audioClip)
+            {
+                return AudioController.PlaySound(audioClip, AudioController.StreamGroup.VOICE, volume, false, 1f);
+            }
+            return 0;
+        }
+
+        public void StopSoundShort(AudioClip audioClip)
+        {
+            var tmpSources = GetComponents<AudioSource>();
+            foreach (var tmpSource in tmpSources)
+            {
+                if (tmpSource.clip == audioClip)
+                {
+                    tmpSource.Stop();
+                    break;
+                }
+            }
+        }
+
+        //To start use AudioSource, create "Output" in Inspector!
+        public AudioSource InitAudioSource(AudioClip audioClip, AudioGroups group, bool loop, float volume = 1)
+        {
+            AudioSource bip = GetAudioSrc();
+            bip.playOnAwake = false;
+            if (audioClip != null)
+            {
+                bip.clip = audioClip;
+            }
+            bip.loop = loop;
+            bip.volume = volume;
+            SetMixerGroupForAudioSource(bip, group);
+
+            return bip;
+        }
+
+        /// <summary>
+        /// Звуки уровня.
+        /// </summary>
+        /// <param name="musicList"></param>
+        /// <param name="effectList"></param>
+        /// <param name="musicVolumePercent"></param>
+        public void SetSoundsOnLevel(AudioClip[] musicList, AudioClip[] effectList, float musicVolumePercent)
+        {
+            musicVolumeOnLevel = musicVolumePercent;
+            UpdateEnabledMusic(GameSettings.IsMusicEnabled());
+
+            AudioController.ReleaseSources(AudioController.StreamGroup.MUSIC);
+            for (int i = 0; i < musicList.Length; i++)
+            {
+                AudioController.PlaySound(musicList[i], out AudioSource tmpSrc, AudioController.StreamGroup.MUSIC, 1f, true, 1f);
+                tmpSrc.outputAudioMixerGroup = musicGroup;
+            }
+
+            for (int i = 0; i < effectList.Length; i++)
+            {
+                AudioController.PlaySound(effectList[i], out AudioSource tmpSrc, AudioController.StreamGroup.FX, 1f, true, 1f);
+                tmpSrc.outputAudioMixerGroup = effectGroup;
+            }
+        }
+
+        /// <summary>
+        /// Инициализация источника звука.
+        /// </summary>
+        /// <param name="source"></param>
+        /// <param name="group"></param>
+        /// <param name="volume"></param>
+        /// <param name="loop"></param>
+        public void RegistrAudioSource(AudioSource source, AudioGroups group, float volume = 1, bool loop = false)
+        {
+            source.loop = loop;
+            source.volume = volume;
+            SetMixerGroupForAudioSource(source, group);
+        }
+
+        public void SetMixerGroupForAudioSource(AudioSource aSource, AudioGroups group)
+        {
+            switch (group)
+            {
+                case AudioGroups.PlayerSounds:
+                    aSource.outputAudioMixerGroup = playerGroup;
+                    break;
+                case AudioGroups.Music:
+                    aSource.outputAudioMixerGroup = musicGroup;
+                    break;
+                case AudioGroups.Effect:
+                    aSource.outputAudioMixerGroup = effectGroup;
+                    break;
+                case AudioGroups.Attack:
+                    aSource.outputAudioMixerGroup = attackGroup;
+                    break;
+                case AudioGroups.Important:
+                    aSource.outputAudioMixerGroup = importantGroup;
+                    break;
+            }
+        }
+
+        protected AudioSource GetAudioSrc() => gameObject.AddComponent<AudioSource>();
+
+        [Obsolete("NotSupported.", true)]
+        protected IEnumerator SmoothChangeVolume(float startVolume, float endVolume)
+        {
+            if (startVolume < endVolume)
+            {
+                float step = Mathf.Abs(endVolume - startVolume) / Time.deltaTime;
+
+                while (Mathf.Abs(endVolume - startVolume) > .5f)
+                {
+                    startVolume += step * Time.deltaTime;
+                    mainMixer.SetFloat("otherSounds", startVolume);
+                    yield return null;
+                }
+            }
+            else
+            {
+                float step = Mathf.Abs(startVolume - endVolume) / Time.deltaTime;
+
+                while (Mathf.Abs(startVolume - endVolume) > .5f)
+                {
+                    startVolume -= step * Time.deltaTime;
+                    mainMixer.SetFloat("otherSounds", startVolume);
+                    yield return null;
+                }
+            }
+            mainMixer.SetFloat("otherSounds", endVolume);
+        }
+    }
+}

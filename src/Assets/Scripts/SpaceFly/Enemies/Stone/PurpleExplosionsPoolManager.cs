@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using DG.Tweening;
+
+using SpaceFly;
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+
+namespace SpaceFly
+{
+	public class PurpleExplosionsPoolManager : MonoBehaviour
+	{
+		private List<Transform> activeExplosions;
+		private List<Transform> inactiveExplosions;
+		public static PurpleExplosionsPoolManager Instance;
+		
+		private void OnDestroy()
+		{
+			Instance = null;
+		}
+		
+		void Awake()
+		{
+			Instance = this;
+		}
+
+		void Start()
+		{
+			activeExplosions = new List<Transform>();
+			inactiveExplosions = new List<Transform>();
+			foreach (Transform exploion in transform)
+			{
+				inactiveExplosions.Add(exploion);
+			}
+		}
+		
+		public void ActivateExplosion(Vector2 asteroidDestroyPoint)
+		{
+			if (inactiveExplosions.Count > 0)
+			{
+				Transform tempTransform = inactiveExplosions[0];
+				activeExplosions.Add(tempTransform);
+				inactiveExplosions.Remove(tempTransform);
+				tempTransform.transform.position = asteroidDestroyPoint;
+				tempTransform.gameObject.SetActive(true);
+				
+				tempTransform.GetComponent<ParticleSystem>().Play();
+				
+				StartCoroutine(WaitAndDeactivateExplosion(tempTransform));
+			}
+		}
+		
+		private IEnumerator WaitAndDeactivateExplosion(Transform explosion)
+		{
+			yield return new WaitForSeconds(2);
+			DeactivateExplosion(explosion);
+		}
+		
+		public void DeactivateExplosion(Transform explosion)
+		{
+			activeExplosions.Remove(explosion);
+			inactiveExplosions.Add(explosion);
+			explosion.gameObject.SetActive(false);
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SpaceFly
+{
+	public class BackgroundScroller : MonoBehaviour
+	{
+		public List<Transform> backgrounds;
+		public SpriteRenderer jumpingImage;
+		public float scrollOffset;
+		public float scrollSpeed;
+		
+		void Update()
+		{
+			for (var i = 0; i < backgrounds.Count; i++)
+			{
+				var background = backgrounds[i];
+				background.transform.position -= new Vector3(scrollSpeed * Time.deltaTime, 0, 0);
+				if (background.transform.position.x <= -scrollOffset) {
+					Transform lastBGransform = backgrounds [backgrounds.Count - 1];
+					background.transform.position =  lastBGransform.transform.position + new Vector3(scrollOffset,0);
+					backgrounds.RemoveAt (0);
+					backgrounds.Add (background);
+				}
+			}
+		}
+		
+	}
+}

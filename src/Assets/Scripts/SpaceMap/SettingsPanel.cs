@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SettingsPanelUI : MonoBehaviour
+{
+	void Start () {
+    }
+
+    void Update () {
+		
+	}
+}

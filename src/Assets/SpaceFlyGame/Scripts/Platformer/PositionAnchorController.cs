@@ -1,0 +1,32 @@
+using UnityEngine;
+
+namespace Platformer
+{
+    public class PositionAnchorController : MonoBehaviour
+    {
+        private Transform cameraTran;
+        private Vector3 orPos;
+        private float defaultOffsetCameraY;
+
+        void Start()
+        {
+            cameraTran = Camera.main.transform;
+            orPos = transform.position;
+            Invoke("SetStartCameraPosition", 0.3f);
+        }
+
+        void LateUpdate()
+        {
+            Vector3 pos = transform.position;
+
+            pos.y = orPos.y - (cameraTran.position.y - defaultOffsetCameraY);
+
+            transform.position = pos;
+        }
+
+        private void SetStartCameraPosition()
+        {
+            defaultOffsetCameraY = cameraTran.position.y;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace Platformer.Stats
+{
+    public class PopupTextGameCanvas : MonoBehaviour
+    {
+        [SerializeField] Transform textPoolParent;
+        [SerializeField] GameObject textPrefab;
+        [SerializeField] float spawnYPosition = -20;
+
+        List<StatsPopupElement> poolElements = new List<StatsPopupElement>();
+
+        public void ActivateOne(string text, Color textColor)
+        {
+            if(poolElements.Count > 0)
+            {
+                foreach(var hit in poolElements)
+                {
+                    if (!hit.IsNowAlive())
+                    {
+                        hit.Activate(text, textColor);
+                        return;
+                    }
+                }
+            }
+
+            InstantiateOne().Activate(text, textColor);
+        }
+        
+        StatsPopupElement InstantiateOne()
+        {
+            var newGO = (GameObject)Instantiate(textPrefab, textPoolParent);
+            newGO.transform.localPosition = Vector2.up * spawnYPosition;
+            var hit = newGO.GetComponent<StatsPopupElement>();
+
+            poolElements.Add(hit);
+
+            return hit;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Prime31
+{
+	public enum SLKColorchannels
+	{
+		None,
+		All,
+		Red,
+		Green,
+		Blue
+	}
+}

@@ -1,0 +1,13 @@
+namespace Prime31
+{
+	public enum SLKWaveFunctions
+	{
+		Sin,
+		Triangle,
+		Square,
+		SawTooth,
+		IntertedSawTooth,
+		Random,
+		PerlinNoise
+	}
+}

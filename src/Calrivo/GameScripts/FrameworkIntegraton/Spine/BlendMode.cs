@@ -1,0 +1,10 @@
+namespace Spine
+{
+	public enum BlendMode
+	{
+		normal, 
+		additive, 
+		multiply, 
+		screen
+	}
+}

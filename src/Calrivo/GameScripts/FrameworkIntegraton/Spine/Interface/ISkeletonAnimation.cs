@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Spine.Unity {
+	public delegate void UpdateBonesDelegate (ISkeletonAnimation animated);
+
+	public interface ISkeletonAnimation {
+		event UpdateBonesDelegate UpdateLocal;
+		event UpdateBonesDelegate UpdateWorld;
+		event UpdateBonesDelegate UpdateComplete;
+
+		void LateUpdate ();
+
+		Skeleton Skeleton { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Spine
+{	
+	public interface IConstraint : IUpdatable
+	{
+		int Order { get; }
+	}
+}

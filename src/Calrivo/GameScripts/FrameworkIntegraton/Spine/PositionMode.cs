@@ -1,0 +1,8 @@
+namespace Spine
+{
+	public enum PositionMode
+	{
+		Fixed, 
+		Percent
+	}
+}

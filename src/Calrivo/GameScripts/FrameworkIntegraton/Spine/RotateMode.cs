@@ -1,0 +1,9 @@
+namespace Spine
+{
+	public enum RotateMode
+	{
+		Tangent,
+		Chain,
+		ChainScale
+	}
+}

@@ -1,0 +1,9 @@
+namespace Spine
+{
+	public enum SpacingMode
+	{
+		Length, 
+		Fixed, 
+		Percent
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Spine
+{
+	public interface TextureLoader
+	{
+		void Load (AtlasPage page, string path);
+		void Unload (object texture);
+	}
+}

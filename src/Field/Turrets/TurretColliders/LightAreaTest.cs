@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace SpaceMap
+{
+    public class LightAreaTest : MonoBehaviour
+    {
+        int counter = 0;
+
+        void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.A))
+            {
+                foreach(Transform i in transform)
+                    i.gameObject.SetActive(false);
+
+                counter++;
+                if (counter > 12)
+                    counter = 0;
+
+                transform.GetChild(counter).gameObject.SetActive(true);
+            }
+        }
+    }
+}

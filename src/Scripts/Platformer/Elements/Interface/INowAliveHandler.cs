@@ -1,0 +1,7 @@
+namespace Platformer
+{
+	public interface INowAliveHandler
+	{
+		bool 		IsNowAlive();
+	}
+}//namespace

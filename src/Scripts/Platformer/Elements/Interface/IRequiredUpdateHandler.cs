@@ -1,0 +1,7 @@
+namespace Platformer
+{
+	public interface IRequiredUpdateHandler
+	{
+		bool IsRequiredUpdate();
+	}
+}//namespace

@@ -1,0 +1,8 @@
+namespace Platformer
+{
+	public interface IVisibleHandler
+	{
+		void BecameInvisible();
+		void BecameVisible();
+	}
+}//namespace

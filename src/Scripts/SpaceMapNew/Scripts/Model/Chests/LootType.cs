@@ -1,0 +1,10 @@
+namespace SpaceMap.Chests
+{
+	public enum LootType
+	{
+		Crystals = 0,
+		Heals,
+		Grenades,
+		Empty
+	}
+}//namespacr

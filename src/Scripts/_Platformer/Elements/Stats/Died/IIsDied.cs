@@ -1,0 +1,7 @@
+namespace Platformer.Stats
+{
+    public interface IIsDied
+    {
+        bool IsDied { get; }
+    }
+}//namespace

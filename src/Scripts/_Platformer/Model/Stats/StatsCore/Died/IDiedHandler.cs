@@ -1,0 +1,7 @@
+namespace Platformer.Stats
+{
+    public interface IDiedHandler : IIsDied
+    {
+        void KillSelf ();
+    }
+}//namespace

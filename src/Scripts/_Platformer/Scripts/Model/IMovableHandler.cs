@@ -1,0 +1,8 @@
+namespace Platformer
+{
+	public interface IMovableHandler
+	{
+		float GetSpeed();
+		float GetSpeedIncrease();
+	}
+}//namespace

@@ -1,0 +1,7 @@
+namespace Platformer
+{
+	public interface IOnSwitchScene
+	{
+		void OnSwitchScene();
+	}
+}//namespace

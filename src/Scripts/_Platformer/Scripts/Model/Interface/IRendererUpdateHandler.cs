@@ -1,0 +1,7 @@
+namespace Platformer
+{
+	public interface IRendererUpdateHandler
+	{
+		void RendererUpdate(); 
+	}
+}//namespace

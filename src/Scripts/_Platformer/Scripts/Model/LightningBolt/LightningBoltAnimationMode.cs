@@ -1,0 +1,10 @@
+namespace Platformer
+{
+    public enum LightningBoltAnimationMode
+    {
+        None,
+        Random,
+        Loop,
+        PingPong
+    }
+}//namespace

@@ -1,0 +1,7 @@
+namespace Platformer.Stats
+{
+	public interface IHealthIndicatorHandler
+	{
+		void UpdateHealthBar(bool isIncreasedHealt, float healthPercent);
+	}
+}//namespace
