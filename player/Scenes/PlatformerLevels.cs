@@ -1,5 +1,6 @@
 // The platformer levels: what their scene files hold, made in code.
 using Platformer.Background;
+using Spine.Unity;
 using UnityEngine;
 
 namespace GamePlayer
@@ -29,6 +30,18 @@ namespace GamePlayer
             SpriteRenderer lamp = Build.Sprite("Lamp", root.transform, 0f, 3f);
             lamp.gameObject.AddComponent<LightBlinking>().Set("delayTime", 3f).elements.Add(
                 new LightBlinking.LightBlinkingElement { renderer = lamp, toggleColor = new Color(1f, 0.8f, 0.3f) });
+            FallingShip(root.transform);
+        }
+
+        /// <summary>A ship that now and then falls on the far side and blows up as the wreck's Spine animation.</summary>
+        static void FallingShip(Transform root)
+        {
+            GameObject fall = Build.Object("ShipFall", root);
+            GameObject wreck = Build.Object("Wreck", fall.transform, 6f, -3f);
+            GameObject ship = Build.Sprite("Ship", fall.transform, -6f, 4f).gameObject;
+            ship.SetActive(false);
+            fall.AddComponent<SpaceShipFallBG>().Set("delayTime", 4f).Set("skeletonAnimation", wreck.AddComponent<SkeletonAnimation>())
+                .Set("startPosition", Build.Object("ShipStart", fall.transform, -6f, 4f).transform).Set("spaceShip", ship.transform);
         }
 
         static BackgroundPlatformer.BackgroundPlatformerParams Layer(GameObject root, string name, float cameraOffset, float scrollSpeed)

@@ -24,5 +24,24 @@ namespace Game.Tests
             }
             Assert.True(grew && shrank, "the scale should turn back at its limits");
         }
+    
+        [Fact]
+        public void TheFallingShipFliesToTheWreckThenHides()
+        {
+            Fixture.Load("JunglePlanet_Forest");
+            Transform ship = Object.FindObjectOfType<SpaceShipFallBG>().transform.Find("Ship");
+            Vector3 start = ship.parent.Find("ShipStart").position, wreck = ship.parent.Find("Wreck").position;
+            bool flew = false;
+            for (int frame = 0; frame < 6 * 60 && !(flew && !ship.gameObject.activeSelf); frame++)
+            {
+                EngineHost.Frame();
+                if (!ship.gameObject.activeSelf) continue;
+                Assert.InRange(ship.position.x, start.x, wreck.x);
+                flew = true;
+            }
+            Assert.True(flew, "the ship should have set off within the blinking delay");
+            Assert.False(ship.gameObject.activeSelf);
+            Assert.Equal(wreck, ship.position);
+        }
     }
 }
