@@ -20,6 +20,7 @@ namespace GamePlayer
 
         public static void RegisterAll()
         {
+            Sounds.Register();
             foreach (var scene in builders) EngineHost.RegisterScene(scene.Key.ToString(), scene.Value, (int)scene.Key);
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for Unity: Animator and the legacy Animation. State holders: parameters, and the state that Play or a trigger set.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -15,10 +16,32 @@ namespace UnityEngine
         public float normalizedTime => Time.time - start;
     }
 
+    /// <summary>
+    /// The states and their clips (Unity's editor builds this as an AnimatorController; the host gives the clips here).
+    /// Each clip is a state of its name; the first is the default state.
+    /// </summary>
+    public class RuntimeAnimatorController : Object
+    {
+        readonly AnimationClip[] clips;
+        public RuntimeAnimatorController(params AnimationClip[] states) => clips = states;
+        public AnimationClip[] animationClips => (AnimationClip[])clips.Clone();
+        internal AnimationClip Find(string state) => Array.Find(clips, c => c != null && c.name == state);
+    }
+
     public class Animator : Behaviour
     {
+        static readonly List<Animator> playing = new List<Animator>();
+        static Animator()
+        {
+            EngineHost.AddFrameHook(() => { foreach (var a in playing.ToArray()) a.Advance(); });
+            EngineHost.ResetHooks += playing.Clear;
+        }
+
         [NonSerialized] readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         [NonSerialized] AnimatorStateInfo current;
+        [NonSerialized] AnimationClip clip;
+        [NonSerialized] float clipTime;
+        public RuntimeAnimatorController runtimeAnimatorController;
         public AnimatorUpdateMode updateMode;
         public float speed = 1f;
 
@@ -46,12 +69,73 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => SetState(stateName);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => current;
 
-        void SetState(string state) => current = new AnimatorStateInfo { name = state, start = Time.time };
+        void SetState(string state)
+        {
+            current = new AnimatorStateInfo { name = state, start = Time.time };
+            clip = runtimeAnimatorController?.Find(state);
+            clipTime = 0f;
+        }
+
+        internal override void OnEngineEnable()
+        {
+            playing.Add(this);
+            AnimationClip first = runtimeAnimatorController?.animationClips.FirstOrDefault();
+            if (current.name == null && first != null) SetState(first.name);
+        }
+        internal override void OnEngineDisable() => playing.Remove(this);
+        internal override void Destroyed() => playing.Remove(this);
+
+        /// <summary>Plays the current state's clip on: its events are sent to the object as their times pass.</summary>
+        void Advance()
+        {
+            if (clip == null || !isActiveAndEnabled) return;
+            float from = clipTime;
+            clipTime += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+            AnimationClip playingClip = clip;
+            foreach (var e in playingClip.events)
+            {
+                if (clip != playingClip || !isActiveAndEnabled) return;
+                if (e.time > from && e.time <= clipTime || from == 0f && e.time == 0f) Send(e);
+            }
+            if (clip == playingClip && playingClip.isLooping && clipTime >= playingClip.length && playingClip.length > 0f)
+                clipTime -= playingClip.length;
+        }
+
+        void Send(AnimationEvent e)
+        {
+            bool received = false;
+            foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
+            {
+                var m = MonoBehaviour.Methods(mb.GetType(), e.functionName).FirstOrDefault();
+                if (m == null) continue;
+                received = true;
+                var ps = m.GetParameters();
+                object arg = ps.Length == 0 ? null : ps[0].ParameterType == typeof(string) ? e.stringParameter
+                    : ps[0].ParameterType == typeof(float) ? e.floatParameter : ps[0].ParameterType == typeof(int) ? (object)e.intParameter
+                    : ps[0].ParameterType == typeof(AnimationEvent) ? e : e.objectReferenceParameter;
+                mb.CallMessage(e.functionName, arg);
+            }
+            if (!received) Debug.LogError($"'{name}' AnimationEvent '{e.functionName}' has no receiver!");
+        }
+    }
+
+    public sealed class AnimationEvent
+    {
+        public string functionName;
+        public float time;
+        public string stringParameter;
+        public float floatParameter;
+        public int intParameter;
+        public Object objectReferenceParameter;
     }
 
     public class AnimationClip : Object
     {
+        [NonSerialized] readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
         public float length = 1f;
+        public bool isLooping;
+        public AnimationEvent[] events => eventList.ToArray();
+        public void AddEvent(AnimationEvent evt) => eventList.Add(evt);
     }
 
     public class AnimationState

@@ -16,6 +16,8 @@ namespace UnityEngine
 
     public enum SystemLanguage { English = 10, Unknown = 42 }
 
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
     public static class Application
     {
         public static string persistentDataPath
@@ -32,8 +34,16 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static string version => "1.0";
         public static string bundleIdentifier => "com.spacedogs.game";
+        /// <summary>The device's network state: none here unless the host says so (nothing goes to the network either way).</summary>
+        public static NetworkReachability internetReachability { get; internal set; }
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
         public static void Quit() => Debug.Log("Application.Quit");
+    }
+
+    public static partial class EngineHost
+    {
+        /// <summary>Sets the device's network state that Application.internetReachability reports.</summary>
+        public static void SetInternetReachability(NetworkReachability state) => Application.internetReachability = state;
     }
 
     public static class PlayerPrefs

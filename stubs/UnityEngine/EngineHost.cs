@@ -286,6 +286,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reset();
+            Application.internetReachability = NetworkReachability.NotReachable;
             ResetHooks?.Invoke();
         }
         internal static event Action ResetHooks;

@@ -7,9 +7,7 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using Platformer;
-using TableOfResults;
-using TimeTravel;
-using UI.Achievement;
+using static TableOfResults;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,0 +1,23 @@
+using DG.Tweening;
+using UnityEngine;
+
+public partial class ClearSavesMenu
+{
+    /// <summary>Slides the confirmation panel in, or back out, over a darkened screen.</summary>
+    public void ShowMenu()
+    {
+        if (isMoving)
+            return;
+        isMoving = true;
+        menuShown = !menuShown;
+        if (menuShown)
+            BackObject.SetActive(true);
+        PanelRaycaster.enabled = menuShown;
+
+        seq = DOTween.Sequence()
+            .Append(QuitMenuPanel.DOLocalMoveY(menuShown ? 0f : MenuShift.y, AnimationDuration))
+            .Join(BackPanel.DOFade(menuShown ? TargetAlpha : 0f, AnimationDuration))
+            .SetUpdate(true)
+            .OnComplete(qw);
+    }
+}
