@@ -23,9 +23,28 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         readonly AnimationClip[] clips;
+        readonly List<(string state, StateMachineBehaviour behaviour)> behaviours = new List<(string, StateMachineBehaviour)>();
         public RuntimeAnimatorController(params AnimationClip[] states) => clips = states;
         public AnimationClip[] animationClips => (AnimationClip[])clips.Clone();
         internal AnimationClip Find(string state) => Array.Find(clips, c => c != null && c.name == state);
+        internal string DefaultState => clips.FirstOrDefault(c => c != null)?.name;
+
+        /// <summary>Puts a state machine behaviour on a state (in Unity, set on the state in the controller asset).</summary>
+        public void AddBehaviour(string state, StateMachineBehaviour behaviour) => behaviours.Add((state, behaviour));
+        internal IEnumerable<StateMachineBehaviour> BehavioursOf(string state) =>
+            behaviours.Where(b => b.state == state).Select(b => b.behaviour).ToArray();
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
+    }
+
+    /// <summary>Told by the Animator when its state is entered or left.</summary>
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animator : Behaviour
@@ -71,9 +90,14 @@ namespace UnityEngine
 
         void SetState(string state)
         {
+            AnimatorStateInfo previous = current;
             current = new AnimatorStateInfo { name = state, start = Time.time };
             clip = runtimeAnimatorController?.Find(state);
             clipTime = 0f;
+            if (runtimeAnimatorController == null) return;
+            if (previous.name != null)
+                foreach (var b in runtimeAnimatorController.BehavioursOf(previous.name)) b.OnStateExit(this, previous, 0);
+            foreach (var b in runtimeAnimatorController.BehavioursOf(state)) b.OnStateEnter(this, current, 0);
         }
 
         internal override void OnEngineEnable()
@@ -97,8 +121,10 @@ namespace UnityEngine
                 if (clip != playingClip || !isActiveAndEnabled) return;
                 if (e.time > from && e.time <= clipTime || from == 0f && e.time == 0f) Send(e);
             }
-            if (clip == playingClip && playingClip.isLooping && clipTime >= playingClip.length && playingClip.length > 0f)
-                clipTime -= playingClip.length;
+            if (clip != playingClip || clipTime < playingClip.length) return;
+            // At its end a clip loops, or its state goes back to the default state (an exit-time transition).
+            if (playingClip.isLooping && playingClip.length > 0f) clipTime -= playingClip.length;
+            else if (current.name != runtimeAnimatorController.DefaultState) SetState(runtimeAnimatorController.DefaultState);
         }
 
         void Send(AnimationEvent e)
