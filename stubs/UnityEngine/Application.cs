@@ -151,3 +151,15 @@ namespace UnityEngine.SceneManagement
         internal static void RaiseSceneLoaded(Scene scene) => sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
     }
 }
+
+namespace UnityEngine.SocialPlatforms
+{
+    /// <summary>A game-service platform; the scripts only import this namespace.</summary>
+    public interface ISocialPlatform { }
+}
+
+namespace UnityEngine.Assertions
+{
+    /// <summary>Unity's assertions; the scripts only import this namespace.</summary>
+    public static class Assert { }
+}
