@@ -6,7 +6,6 @@ using UnityEngine;
 
 using DG.Tweening;
 
-using Enums = SpaceFly.Enums;
 
 namespace SpaceFly.Bonuses
 {

@@ -79,7 +79,7 @@ namespace SpaceMap
         }
         
 
-        public void SetOnPlanetPanel(float panelCameraPosition, float setTime)
+        public void SetOnPlanetPanel(float panelCameraPosition, float setTime = 1f)
         {
             isMoving = true;
             MoveTween = transform.DOMoveX(panelCameraPosition, setTime)

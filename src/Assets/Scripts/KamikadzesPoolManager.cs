@@ -74,7 +74,7 @@ namespace SpaceFly
 
 		public void ActivateKamikadzesOnPath (int pathIndex)
 		{
-			if (pathIndex < 0 || pathIndex >= pathes.transform.childCount - 1)
+			if (pathIndex < 0 || pathIndex >= pathes.transform.childCount)
 				return;
         
 			previousIndex = pathIndex;
@@ -150,15 +150,15 @@ namespace SpaceFly
 			activeKamikadzes.Add (kamikadze);
 			yield return new WaitForSeconds (time);
 			// Move the first kamikadze from the list of inactive, add it to end of the list of activate kamikadzes
-			kamikadze.GetComponent<Kamikadze.KamikadzeAttackBehaviour> ().ActivateAttack (currentPath);
+			kamikadze.GetComponent<SpaceFly.Enemies.Kamikadze.KamikadzeAttackBehaviour> ().ActivateAttack (currentPath);
 		}
 
 		void ResetLastKamikadzeInChunk ()
 		{
 			foreach (Transform kamikadze in transform) {
-				kamikadze.GetComponent<Kamikadze.KamikadzeAttackBehaviour> ().isLastInChunk = false;
+				kamikadze.GetComponent<SpaceFly.Enemies.Kamikadze.KamikadzeAttackBehaviour> ().isLastInChunk = false;
 			}
-			inactiveKamikadzes [numberOfKamikadzesInChunk - 1].GetComponent<Kamikadze.KamikadzeAttackBehaviour> ().isLastInChunk = true;
+			inactiveKamikadzes [numberOfKamikadzesInChunk - 1].GetComponent<SpaceFly.Enemies.Kamikadze.KamikadzeAttackBehaviour> ().isLastInChunk = true;
 		}
 	}
 }

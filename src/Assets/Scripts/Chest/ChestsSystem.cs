@@ -215,7 +215,7 @@ namespace SpaceMap.Chests
 		/// <param name="chestType"></param>
 		public void GetAChest(ChestType chestType)
 		{
-			if (chestType == ChestType.Empty)
+			if (chestType == ChestType.none)
 				return;
 
 			CancelInvoke("DeactivateObject");

@@ -21,14 +21,14 @@ namespace SpaceMap
 
         void Start()
         {
-            if (asteroNumber == "Asteroids1" && GameManager.Instance.State > ProgresStates.Star_1_Asteroids1_Active)
+            if (asteroNumber == "Asteroids1" && GameManager.Instance.State > ProgresStates.Asteroid_1_start)
             {
                 Open();
                 gameObject.SetActive(false);
             }
             else
             {
-                if (asteroNumber == "Asteroids2" && GameManager.Instance.State > ProgresStates.Star_2_Asteroids2_Active)
+                if (asteroNumber == "Asteroids2" && GameManager.Instance.State > ProgresStates.Asteroid_2_start)
                 {
                     Open();
                     gameObject.SetActive(false);

@@ -29,7 +29,7 @@ namespace SpaceMap
             rigidbody2D = GetComponent<Rigidbody2D>();
             model3d.sortingOrder = 6; 
 
-            if (GameManager.Instance.State < ProgresStates.WaterPlanet_returnToStation) {
+            if (GameManager.Instance.State < ProgresStates.StonePlanet) {
                 touchSprite.gameObject.SetActive (true);
             }
         }

@@ -1,4 +1,3 @@
-using TimeTravel;
 using UnityEngine;
 
 namespace SpaceMap

@@ -1,5 +1,4 @@
 using System;
-using TimeTravel;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using SpaceFly.GameController;
-using SpaceFly.GameController.EnemiesModificationController;
+using static SpaceFly.GameController.EnemiesModificationController;
 
 namespace SpaceFly.Enemies.Cathcher
 {

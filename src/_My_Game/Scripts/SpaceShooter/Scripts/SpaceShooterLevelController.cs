@@ -241,7 +241,7 @@ namespace SpaceShooter.GameController
             DOVirtual.DelayedCall(1f, () => {
                 Time.timeScale = 1f;   
                 if(isSuccess) SetDoneLevel();              
-                SceneLoader.Instance.SwitchToScene(isSuccess? Scenes.SpaceMap : Scenes.DefeatedMenu);
+                SceneLoader.Instance.SwitchToScene(Scenes.SpaceMapNew);
             });
             
         }

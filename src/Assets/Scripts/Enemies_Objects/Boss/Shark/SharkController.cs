@@ -1,6 +1,6 @@
 using UnityEngine;
 using SpaceFly.GameController;
-using SpaceFly.GameController.EnemiesModificationController;
+using static SpaceFly.GameController.EnemiesModificationController;
 
 namespace SpaceFly.Enemies.Shark
 {

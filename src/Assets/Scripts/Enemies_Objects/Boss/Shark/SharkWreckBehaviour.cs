@@ -1,7 +1,7 @@
 using SpaceFly.GameController;
 using DG.Tweening;
 using UnityEngine;
-using SpaceFly.GameController.EnemiesModificationController;
+using static SpaceFly.GameController.EnemiesModificationController;
 
 namespace SpaceFly.Enemies.Shark
 {

@@ -1,6 +1,6 @@
 using SpaceFly.GameController;
 using UnityEngine;
-using SpaceFly.GameController.EnemiesModificationController;
+using static SpaceFly.GameController.EnemiesModificationController;
 
 namespace SpaceFly.Enemies.Turret
 {
