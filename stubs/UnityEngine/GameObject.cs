@@ -83,11 +83,18 @@ namespace UnityEngine
 
         // ---- components ----
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        static readonly HashSet<Type> adding = new HashSet<Type>();
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (needed != null && GetComponent(needed) == null && !needed.IsAbstract) AddComponent(needed);
+            adding.Add(type);
+            try
+            {
+                // Two components may require each other, as Unity allows: the one being added counts as there.
+                foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                        if (needed != null && !adding.Contains(needed) && GetComponent(needed) == null && !needed.IsAbstract) AddComponent(needed);
+            }
+            finally { adding.Remove(type); }
             Component c = AddComponentSilently(type);
             if (activeInHierarchy) c.Activate();
             return c;

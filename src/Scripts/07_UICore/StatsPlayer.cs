@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Player;
 using FenveFen;
-using EvriLio.Sound;
-using Scripts._16_Analitics;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -389,7 +386,7 @@ namespace Platformer.Player
             }
         }
 
-        public void SpawnOnPoint(bool restore)
+        public void SpawnOnPoint(bool restore = true)
         {
             var playerController = PlayerController.CurrentPlayer;
             playerController.playerRenderer.SetDie(false);

@@ -154,7 +154,7 @@ namespace Platformer
             return 0;
         }
 
-        public float PlaySoundShort(AudioClip audioClip, AudioGroups group, float volume = 1, float pitch = 1)
+        public float PlaySoundShort(AudioClip audioClip, AudioGroups group = AudioGroups.Effect, float volume = 1, float pitch = 1)
         {
             if (GameSettings.IsSoundsEnabled() && audioClip)
             {
@@ -197,7 +197,7 @@ namespace Platformer
         }
 
         //To start use AudioSource, create "Output" in Inspector!
-        public AudioSource InitAudioSource(AudioClip audioClip, AudioGroups group, bool loop, float volume = 1)
+        public AudioSource InitAudioSource(AudioClip audioClip, AudioGroups group, bool loop = false, float volume = 1)
         {
             AudioSource bip = GetAudioSrc();
             bip.playOnAwake = false;

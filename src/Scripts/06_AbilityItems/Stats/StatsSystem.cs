@@ -2,27 +2,8 @@ using System;
 using UnityEngine;
 using Platformer.Attack;
 
-namespace Platformer.Stats
-{
-    public interface IIsDied
-    {
-        bool IsDied { get; }
-    }
-
-    public interface IDiedHandler
-    {
-        event Action<StatsSystem> OnDied;
-        event Action<StatsSystem> OnPostDied;
-    }
-}
-
 namespace Platformer
 {
-    public interface ITakeDamageHandler
-    {
-        event Action<StatsSystem.DamageEventHandler> OnTakeDamage;
-    }
-
     ///<summary>
     /// StatsSystem: Max Health, Health, Melee damage taken, agressive to player
     /// [DisallowMultipleComponent]

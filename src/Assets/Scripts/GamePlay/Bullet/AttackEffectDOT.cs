@@ -1,4 +1,5 @@
 using Platformer.Enemy;
+using Platformer.Attack;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using Platformer.Enemy;
+using Platformer.Attack;
 using UnityEngine;
 namespace Platformer
 {

@@ -65,7 +65,7 @@ namespace Platformer.Attack
                         }
                     }
 
-                    CancelInvoke("DestroyTimer");
+                    CancelInvoke("DelayDestroy");
                     Deactivate();
                     return;
                 }
@@ -73,7 +73,7 @@ namespace Platformer.Attack
 
             if (!firstColisionDone)
             {
-                Invoke("DestroyTimer", 0.8f);
+                Invoke("DelayDestroy", 0.8f);
                 firstColisionDone = true;
             }
         }

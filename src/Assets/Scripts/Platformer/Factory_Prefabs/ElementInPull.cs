@@ -2,7 +2,6 @@ namespace Platformer
 {
     using System;
     using Enemy;
-    using FenveFen.Prefabs;
     using UnityEngine;
 
     public class ElementInPull : MonoBehaviour, IElementInPool, INowAliveHandler

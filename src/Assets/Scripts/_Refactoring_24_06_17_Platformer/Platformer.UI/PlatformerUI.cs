@@ -455,7 +455,7 @@ namespace Platformer
 			}
 		}
 
-		public void HideUI(bool isHide)
+		public void HideUI(bool isHide = false)
 		{
 			HideControllUI(isHide, 1f);
 		}

@@ -1,0 +1,231 @@
+using UnityEngine;
+
+namespace Platformer.Player
+{
+    /// <summary>
+    /// The player's sounds, on AudioSources of the player routed to the mixer's player group:
+    /// - the footsteps, looped while running (the clip is the level's, set by LevelPlayerInitiate);
+    /// - the heavy breathing, looped while an enemy holds the dog;
+    /// - jump and landing, one-shot;
+    /// - the dog's voice (pain, death, the fall into the abyss, the melee shout, joy, anger, a remark on a killed enemy):
+    ///   one voice at a time, a new voice cuts the playing one only if its priority is higher, so a pain yelp is not cut by
+    ///   a remark, and the remarks of several kills in a row do not stutter.
+    /// </summary>
+    public class PlayerSounds : MonoBehaviour
+    {
+        public enum SoundPriority
+        {
+            Idle,       // remarks: joy, a killed enemy
+            Action,     // the melee shout, anger
+            Pain,       // hurt
+            Death       // dying, falling out of the level
+        }
+
+        [Header("Movement")]
+        [SerializeField] private AudioClip[] startJumpSounds = new AudioClip[0];
+        [SerializeField] private AudioClip[] fallOnGroundSounds = new AudioClip[0];
+        [SerializeField] private AudioClip breathingSound = null;
+        [SerializeField] private float runningVolume = 0.6f;
+        [SerializeField] private float movementVolume = 0.7f;
+
+        [Header("Voice")]
+        [SerializeField] private AudioClip[] takeDamageSounds = new AudioClip[0];
+        [SerializeField] private AudioClip[] dieSounds = new AudioClip[0];
+        [SerializeField] private AudioClip[] outOfGroundSounds = new AudioClip[0];
+        [SerializeField] private AudioClip[] meleeAttackSounds = new AudioClip[0];
+        [SerializeField] private AudioClip[] joyfulSounds = new AudioClip[0];
+        [SerializeField] private AudioClip[] angrySounds = new AudioClip[0];
+        [SerializeField] private AudioClip[] enemyDieSounds = new AudioClip[0];
+        [SerializeField] private float voiceVolume = 1f;
+
+        private AudioSource runningSource;
+        private AudioSource breathingSource;
+        private AudioSource voiceSource;
+        private SoundPriority voicePriority;
+
+        private void Awake()
+        {
+            runningSource = CreateSource(true, runningVolume);
+            breathingSource = CreateSource(true, voiceVolume);
+            breathingSource.clip = breathingSound;
+            voiceSource = CreateSource(false, voiceVolume);
+        }
+
+        private void Start()
+        {
+            if (AudioPlatformer.Instance != null)
+            {
+                AudioPlatformer.Instance.RegistrAudioSource(runningSource, AudioPlatformer.AudioGroups.PlayerSounds, runningVolume, true);
+                AudioPlatformer.Instance.RegistrAudioSource(breathingSource, AudioPlatformer.AudioGroups.PlayerSounds, voiceVolume, true);
+                AudioPlatformer.Instance.RegistrAudioSource(voiceSource, AudioPlatformer.AudioGroups.PlayerSounds, voiceVolume, false);
+            }
+        }
+
+        private AudioSource CreateSource(bool loop, float volume)
+        {
+            AudioSource source = gameObject.AddComponent<AudioSource>();
+            source.playOnAwake = false;
+            source.loop = loop;
+            source.volume = volume;
+            return source;
+        }
+
+        #region Movement
+
+        /// <summary>
+        /// The footsteps of the level's ground.
+        /// </summary>
+        public void SetRunningSound(AudioClip runningSound)
+        {
+            if (runningSource.clip == runningSound)
+            {
+                return;
+            }
+            bool wasPlaying = runningSource.isPlaying;
+            runningSource.Stop();
+            runningSource.clip = runningSound;
+            if (wasPlaying)
+            {
+                PlayRunning();
+            }
+        }
+
+        /// <summary>
+        /// Called every frame the player runs on the ground: starts the footsteps if they are not playing.
+        /// </summary>
+        public void PlayRunning()
+        {
+            if (!runningSource.isPlaying && runningSource.clip != null && GameSettings.IsSoundsEnabled())
+            {
+                runningSource.Play();
+            }
+        }
+
+        public void StopRunning()
+        {
+            if (runningSource.isPlaying)
+            {
+                runningSource.Stop();
+            }
+        }
+
+        public void PlayStartJump()
+        {
+            PlayShort(startJumpSounds, movementVolume);
+        }
+
+        public void PlayFallOnGround()
+        {
+            PlayShort(fallOnGroundSounds, movementVolume);
+        }
+
+        public void PlayBreathing()
+        {
+            if (!breathingSource.isPlaying && breathingSource.clip != null && GameSettings.IsSoundsEnabled())
+            {
+                breathingSource.Play();
+            }
+        }
+
+        public void StopBreathing()
+        {
+            breathingSource.Stop();
+        }
+
+        #endregion
+
+        #region Voice
+
+        public void PlayTakeDamage()
+        {
+            PlayVoice(takeDamageSounds, SoundPriority.Pain);
+        }
+
+        public void PlayDieSound()
+        {
+            StopRunning();
+            StopBreathing();
+            PlayVoice(dieSounds, SoundPriority.Death);
+        }
+
+        public void PlayOutOfGround()
+        {
+            StopRunning();
+            StopBreathing();
+            PlayVoice(outOfGroundSounds, SoundPriority.Death);
+        }
+
+        public void PlayMeleeAttack()
+        {
+            PlayVoice(meleeAttackSounds, SoundPriority.Action);
+        }
+
+        public void PlayAngry()
+        {
+            PlayVoice(angrySounds, SoundPriority.Action);
+        }
+
+        public void PlayJoyful()
+        {
+            PlayVoice(joyfulSounds, SoundPriority.Idle);
+        }
+
+        /// <summary>
+        /// A remark on an enemy the player has killed.
+        /// </summary>
+        public void EnemyDie()
+        {
+            PlayVoice(enemyDieSounds, SoundPriority.Idle);
+        }
+
+        /// <summary>
+        /// Stops the voice playing if its priority is at most the given one.
+        /// </summary>
+        public void StopPlayerSound(SoundPriority priority)
+        {
+            if (voiceSource.isPlaying && voicePriority <= priority)
+            {
+                voiceSource.Stop();
+            }
+        }
+
+        private void PlayVoice(AudioClip[] clips, SoundPriority priority)
+        {
+            if (voiceSource.isPlaying && voicePriority >= priority && priority != SoundPriority.Death)
+            {
+                return;
+            }
+
+            AudioClip clip = GetRandom(clips);
+            if (clip == null || !GameSettings.IsSoundsEnabled())
+            {
+                return;
+            }
+
+            voiceSource.Stop();
+            voiceSource.clip = clip;
+            voicePriority = priority;
+            voiceSource.Play();
+        }
+
+        #endregion
+
+        private void PlayShort(AudioClip[] clips, float volume)
+        {
+            AudioClip clip = GetRandom(clips);
+            if (clip != null && AudioPlatformer.Instance != null)
+            {
+                AudioPlatformer.Instance.PlaySoundShort(clip, AudioPlatformer.AudioGroups.PlayerSounds, volume);
+            }
+        }
+
+        private static AudioClip GetRandom(AudioClip[] clips)
+        {
+            if (clips == null || clips.Length == 0)
+            {
+                return null;
+            }
+            return clips[Random.Range(0, clips.Length)];
+        }
+    }
+}

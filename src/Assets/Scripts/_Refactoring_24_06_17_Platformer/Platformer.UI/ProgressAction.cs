@@ -1,0 +1,80 @@
+namespace Platformer.UI
+{
+	using System;
+	using UnityEngine;
+	using UnityEngine.UI;
+
+	/// <summary>
+	/// The "tap fast to break free" bar of the HUD (PlatformerUI.progressBar, shown with the tap hint while an enemy holds
+	/// the player): each tap on the screen fills it by a step, and it drains while no one taps. Once full it raises OnDone
+	/// (the enemy lets the player go) and forgets its listeners; hiding the bar forgets them too, the hold being over.
+	/// </summary>
+	public class ProgressAction : MonoBehaviour
+	{
+		public event Action OnDone;
+
+		[SerializeField]
+		private Image fillImage;
+
+		[SerializeField]
+		private float stepPerTap = 0.1f;
+
+		[SerializeField]
+		private float drainPerSecond = 0.15f;
+
+		private float value;
+
+		private bool isDone;
+
+		private void OnEnable()
+		{
+			value = 0f;
+			isDone = false;
+			ShowValue();
+		}
+
+		private void OnDisable()
+		{
+			OnDone = null;
+		}
+
+		private void Update()
+		{
+			if (isDone)
+			{
+				return;
+			}
+
+			if (Input.GetMouseButtonDown(0))
+			{
+				value += stepPerTap;
+			}
+			else
+			{
+				value -= drainPerSecond * Time.deltaTime;
+			}
+
+			value = Mathf.Clamp01(value);
+			ShowValue();
+
+			if (value >= 1f)
+			{
+				isDone = true;
+				Action onDone = OnDone;
+				OnDone = null;
+				if (onDone != null)
+				{
+					onDone();
+				}
+			}
+		}
+
+		private void ShowValue()
+		{
+			if (fillImage != null)
+			{
+				fillImage.fillAmount = value;
+			}
+		}
+	}
+}
