@@ -24,6 +24,7 @@ namespace GamePlayer
                 return 2;
             }
             Console.WriteLine($"== {scene}, {seconds} s of game time");
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (loaded, mode) => Console.WriteLine($"== scene {loaded.name}");
             EngineHost.LoadScene(scene);
             int frames = 0, total = (int)Math.Ceiling(seconds / EngineHost.FrameTime);
             void Advance(float s)

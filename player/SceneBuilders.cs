@@ -9,10 +9,21 @@ namespace GamePlayer
 {
     public static class SceneBuilders
     {
-        public const string DefaultScene = nameof(Scenes.JunglePlanet_Forest);
+        public const string DefaultScene = nameof(Scenes.InitScene);
 
         static readonly Dictionary<Scenes, Action> builders = new Dictionary<Scenes, Action>
         {
+            [Scenes.InitScene] = Menus.InitScene,
+            [Scenes.MainMenu] = Menus.MainMenu,
+            [Scenes.ComicStoryPart1_8] = ComicScenes.ComicStoryPart1_8,
+            [Scenes.ComicStoryPart9_15] = ComicScenes.ComicStoryPart9_15,
+            [Scenes.ComicStoryFinal1] = ComicScenes.ComicStoryFinal1,
+            [Scenes.ComicStoryFinal2] = ComicScenes.ComicStoryFinal2,
+            [Scenes.JunglePlanet_FinalComic] = () => ComicScenes.PlanetFinal(Scenes.JunglePlanet_FinalComic),
+            [Scenes.LavaPlanet_FinalComic] = () => ComicScenes.PlanetFinal(Scenes.LavaPlanet_FinalComic),
+            [Scenes.IcePlanet_FinalComic] = () => ComicScenes.PlanetFinal(Scenes.IcePlanet_FinalComic),
+            [Scenes.StonePlanet_FinalComic] = () => ComicScenes.PlanetFinal(Scenes.StonePlanet_FinalComic),
+            [Scenes.WaterPlanet_Final] = () => ComicScenes.PlanetFinal(Scenes.WaterPlanet_Final),
             [Scenes.JunglePlanet_Forest] = PlatformerLevels.JunglePlanetForest,
         };
 

@@ -488,7 +488,7 @@ namespace Platformer.Enemy
             enabled = true;
             isAlive = true;
 
-            if (stateLogic == EnemyStateLogic.NoActivated)
+            if (stateLogic == EnemyStateLogic.Deactivated)
             {
                 SetDieAnimation(false);
                 rendererHandler.OnActiveEntity();
@@ -516,7 +516,7 @@ namespace Platformer.Enemy
         {
             Activate(isAgression);
 
-            statsSystem.Spawn(immortal: true, spawnPosition);
+            statsSystem.Spawn(restore: true, spawnPosition);
         }
 
         public override void Deactivate() => statsSystem.KillSelf();

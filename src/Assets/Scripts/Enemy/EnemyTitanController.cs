@@ -1,5 +1,4 @@
 using Platformer.Attack;
-using Platformer.Systems;
 using System.Collections;
 using UnityEngine;
 

@@ -391,7 +391,7 @@ namespace Platformer.Enemy
             this.animator.SetBool("IsDie", true);
             yield return new WaitForSeconds(1.0f);
             cameraPlatformer.SetTarget(transform);
-            PlatformerUI.Instance.HideUI();
+            PlatformerUI.Instance.HideUI(true);
             yield return new WaitForSeconds(1.0f);
             cameraPlatformer.SetTarget(this.finalRoom.transform);
             yield return new WaitForSeconds(1.0f);

@@ -145,7 +145,7 @@ namespace Platformer
 			boundCoords.yAxis = new ConstraintCoord(yAxis.min + (cameraSize), yAxis.max - (cameraSize));
 		}
 
-		public void SetBorders(float cameraSize, Transform minimumBoundPoint, Transform maximumBoundPoint)
+		public void SetBorders(float cameraSize, Transform minimumBoundPoint, Transform maximumBoundPoint = null)
 		{
 			float width = cameraSize * Screen.width / Screen.height;
 
@@ -428,7 +428,7 @@ namespace Platformer
 			return this;
 		}
 
-		public CameraPlatformer LookAtTarget(Transform target, float durationOnTarget, System.Action OnLookTarget, System.Action OnDone, float delayCall = 0f)
+		public CameraPlatformer LookAtTarget(Transform target, float durationOnTarget, System.Action OnLookTarget, System.Action OnDone = null, float delayCall = 0f)
 		{
 			StartCoroutine(LookAtTargetAction(target, durationOnTarget, OnLookTarget, OnDone, delayCall));
 			return this;

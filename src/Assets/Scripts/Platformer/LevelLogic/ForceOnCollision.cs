@@ -1,6 +1,5 @@
 namespace Platformer.LevelLogic
 {
-    using Platformer.Levels.Elements;
     using UnityEngine;
 
     public class ForceOnCollision : DamageOnCollision

@@ -3,7 +3,6 @@ namespace Platformer.LevelLogic
     using System;
     using DG.Tweening;
     using Platformer.Enemy;
-    using FenveFen.Prefabs;
     using UnityEngine;
 
     public class EmergingCrystal : MonoBehaviour, IElemUpdLogicHandler, IElementInPool, INowAliveHandler
