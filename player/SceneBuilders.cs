@@ -13,6 +13,7 @@ namespace GamePlayer
 
         static readonly Dictionary<Scenes, Action> builders = new Dictionary<Scenes, Action>
         {
+            // the boot, the menu and the comics
             [Scenes.InitScene] = Menus.InitScene,
             [Scenes.MainMenu] = Menus.MainMenu,
             [Scenes.ComicStoryPart1_8] = ComicScenes.ComicStoryPart1_8,
@@ -24,7 +25,17 @@ namespace GamePlayer
             [Scenes.IcePlanet_FinalComic] = () => ComicScenes.PlanetFinal(Scenes.IcePlanet_FinalComic),
             [Scenes.StonePlanet_FinalComic] = () => ComicScenes.PlanetFinal(Scenes.StonePlanet_FinalComic),
             [Scenes.WaterPlanet_Final] = () => ComicScenes.PlanetFinal(Scenes.WaterPlanet_Final),
+            // the space map
+
+            // SpaceFly
+
+            // SpaceShooter
+
+            // the platformer levels
             [Scenes.JunglePlanet_Forest] = PlatformerLevels.JunglePlanetForest,
+
+            // the ad test screens
+
         };
 
         public static IEnumerable<string> Names => builders.Keys.Select(s => s.ToString());

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using GamePlayer;
+using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
@@ -11,12 +12,24 @@ namespace Game.Tests
 {
     public static class Fixture
     {
-        /// <summary>A fresh engine with an empty save folder, and the scene loaded.</summary>
+        /// <summary>The save folder of this test run (the game reads its path once).</summary>
+        public static readonly string Saves = Path.Combine(Path.GetTempPath(), "SpaceDogsTests", Guid.NewGuid().ToString("N"));
+
+        static Fixture() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Saves);
+
+        /// <summary>A fresh engine and an empty save folder (a first start), then the scene loaded.</summary>
         public static void Load(string scene)
         {
-            string saves = Path.Combine(Path.GetTempPath(), "SpaceDogsTests", Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saves);
+            if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+            Restart(scene);
+        }
+
+        /// <summary>A new start of the game on the saves that are there, at that scene.</summary>
+        public static void Restart(string scene)
+        {
             EngineHost.Reset();
+            PlayGamesPlatform.Instance.SignOutForTest();
+            SaveManager.saveData = null;
             SceneBuilders.RegisterAll();
             EngineHost.LoadScene(scene);
         }
