@@ -35,6 +35,7 @@ namespace GamePlayer
             [Scenes.JunglePlanet_Forest] = PlatformerLevels.JunglePlanetForest,
 
             // the ad test screens
+            [Scenes.Sample] = AdScreens.Sample,
 
         };
 

@@ -30,6 +30,9 @@ namespace GamePlayer
             fader.alpha = 0f;
             fader.gameObject.SetActive(false);
             services.AddComponent<SceneLoader>().Set("fader", fader);
+            // the ads: the manager of the networks, and the front the scenes call (with its AdEventsListener)
+            Build.Object("AdsManager").AddComponent<AdsManager>();
+            Build.Object("ManagerGoogle").AddComponent<ManagerGoogle>();
         }
 
         public static void MainMenu()

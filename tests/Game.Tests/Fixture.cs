@@ -21,6 +21,7 @@ namespace Game.Tests
         public static void Load(string scene)
         {
             if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+            Directory.CreateDirectory(Saves); // a device's data folder is there from the first start, empty
             Restart(scene);
         }
 
