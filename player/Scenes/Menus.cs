@@ -30,9 +30,12 @@ namespace GamePlayer
             fader.alpha = 0f;
             fader.gameObject.SetActive(false);
             services.AddComponent<SceneLoader>().Set("fader", fader);
-            // the ads: the manager of the networks, and the front the scenes call (with its AdEventsListener)
+            // the ads: the manager of the networks, and the front the scenes call (with its AdEventsListener); the front's
+            // object carries the lasting EventSystem, for which SpaceShooterLevelController turns its scene's own off
             Build.Object("AdsManager").AddComponent<AdsManager>();
-            Build.Object("ManagerGoogle").AddComponent<ManagerGoogle>();
+            GameObject ads = Build.Object("ManagerGoogle");
+            ads.AddComponent<EventSystem>();
+            ads.AddComponent<ManagerGoogle>();
         }
 
         public static void MainMenu()
