@@ -30,6 +30,7 @@ namespace GamePlayer
             // SpaceFly
 
             // SpaceShooter
+            [Scenes.SpaceShooter] = SpaceShooterLevel.SpaceShooter,
 
             // the platformer levels
             [Scenes.JunglePlanet_Forest] = PlatformerLevels.JunglePlanetForest,

@@ -96,6 +96,7 @@ namespace SpaceShooter
 	    public void AddHealth()
 	    {
 	        cureEffect.Play();
+	        currentHealth = maxHealth;
 	        healthBar.SetHealth(1);
         }
 

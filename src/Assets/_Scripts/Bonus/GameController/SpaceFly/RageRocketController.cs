@@ -78,7 +78,7 @@ namespace SpaceFly
             }
             else if (rocketsAttackType == Enums.RocketsAttackType.LINEAR)
             {
-                transform.Translate(linearDirection * Time.deltaTime * 15);
+                transform.Translate(linearDirection * Time.deltaTime * 15, Space.World);
             }
         }
 
