@@ -25,7 +25,7 @@ namespace GamePlayer
             var explosions = Effects("Explosions", 2f);
             GameObject[] planets = Backgrounds();
             ShieldController shield;
-            StationHandler station = Station(explosions, out shield);
+            StationHandler station = Station(out shield);
             var bonuses = Bonuses(shield);
             var rockets = Build.Object("EnemyRockets").AddComponent<EnemyRocketsPoolManager>().Set("ExplosionsPM", explosions);
             for (int i = 0; i < 3; i++) Body("EnemyRocket", rockets.transform, 0.3f, "Untagged", false).AddComponent<EnemyRocketController>();
@@ -45,7 +45,7 @@ namespace GamePlayer
         }
 
         /// <summary>The station: body and turret that turn to the finger, the shield, the rage rockets and the laser shells.</summary>
-        static StationHandler Station(EffectsPoolManager explosions, out ShieldController shield)
+        static StationHandler Station(out ShieldController shield)
         {
             GameObject go = Build.Object("Station");
             go.tag = "Station";
@@ -68,6 +68,7 @@ namespace GamePlayer
             var hits = Build.Object("LaserDestroyEffects").AddComponent<LaserDestroyEffectPoolManager>();
             for (int i = 0; i < 4; i++) Effect("LaserDestroyEffect", hits.transform);
 
+            // The rage rockets put themselves away as they wake, so they are active in the scene.
             GameObject ring = Build.Object("RageRockets", go.transform);
             for (int i = 0; i < 8; i++)
                 Body("RageRocket" + (i + 1), ring.transform, 0.3f, "Untagged", true).AddComponent<RageRocketController>()

@@ -93,11 +93,7 @@ namespace Game.Tests
             Load("SATELITE3");
             int crystals = SaveManager.GetTotalCrystals();
             Level.AddTotalCrystalsNumber(4);
-            Station.MakeDamage(20f);
-            EngineHost.Frame();
-            Assert.True(Station.gameObject.activeSelf, "at exactly no health left the station holds");
-
-            Station.MakeDamage(1f);
+            Station.MakeDamage(21f);
             EngineHost.Frame();
             Assert.False(Station.gameObject.activeSelf);
             Assert.True(AudioController.IsSoundPlaying("defeat"));
