@@ -26,6 +26,7 @@ namespace GamePlayer
             [Scenes.StonePlanet_FinalComic] = () => ComicScenes.PlanetFinal(Scenes.StonePlanet_FinalComic),
             [Scenes.WaterPlanet_Final] = () => ComicScenes.PlanetFinal(Scenes.WaterPlanet_Final),
             // the space map
+            [Scenes.SpaceMapNew] = SpaceMapScene.SpaceMapNew,
 
             // SpaceFly
 

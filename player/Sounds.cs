@@ -12,7 +12,8 @@ namespace GamePlayer
             "crash", "crystal_appear", "crystal_disappear", "cs_rr", "explosion", "vzriv_1", "vzriv_2", "vistrel_protivnic",
             "vistrel_osnovnogo_korablya", "vilet_raket_1", "ulet_raket_iz_osnovnogo_korablya", "gorenie_raket_iz_osnovnogo_korablya",
             "prilet_korablya_protivnica", "zvuk_proletaushego_korablya_random",
-            "cf-1", "cf-3", "cf-4", "cf-5", "cf-6", "cf-7", "cf-8", "cf-9", "cf-10", "cf-11",
+            "cf-1", "cf-2", "cf-3", "cf-4", "cf-5", "cf-6", "cf-7", "cf-8", "cf-9", "cf-10", "cf-11",
+            "SpaceMap_WidowOpen",
             "сs_gilsa_ground_0", "сs_gilsa_ground_1", "сs_gilsa_ground_2", "сs_gilsa_gilsa_0", "сs_gilsa_gilsa_1", "сs_gilsa_gilsa_2",
         };
 

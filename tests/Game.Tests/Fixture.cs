@@ -21,6 +21,7 @@ namespace Game.Tests
         public static void Load(string scene)
         {
             if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+            Directory.CreateDirectory(Saves);   // the game finds its save folder there, as on a device (it reads the path once)
             Restart(scene);
         }
 

@@ -75,7 +75,7 @@ namespace SpaceMap
             }
             else
             {
-                minutesValue = minutesPerCrysttal - (int) (activedMinutes % minutesPerCrysttal);
+                minutesValue = minutesPerCrysttal - 1 - (int) (activedMinutes % minutesPerCrysttal);
                 secondsValue = 60 - activedTimeSpan.Seconds;
                 if(OnTickTimer != null)
                     OnTickTimer(minutesValue, secondsValue, minutesPerCrysttal);
