@@ -14,7 +14,9 @@ namespace GamePlayer
         public static void ComicStoryPart9_15() => Comic(Scenes.ComicStoryPart9_15, 7, Scenes.SpaceMapNew);
         public static void ComicStoryFinal1() => Comic(Scenes.ComicStoryFinal1, 3, Scenes.ComicStoryFinal2);
         public static void ComicStoryFinal2() => Comic(Scenes.ComicStoryFinal2, 3, Scenes.MainMenu);
-        public static void PlanetFinal(Scenes scene) => Comic(scene, 3, Scenes.SpaceMapNew);
+        /// <summary>A planet's friend saved: back to the map; after the last planet, Stone, the story's end.</summary>
+        public static void PlanetFinal(Scenes scene) =>
+            Comic(scene, 3, scene == Scenes.StonePlanet_FinalComic ? Scenes.ComicStoryFinal1 : Scenes.SpaceMapNew);
 
         /// <summary>
         /// The pages: each plays its voice line as its animation starts; the last one's line ends in the next scene,

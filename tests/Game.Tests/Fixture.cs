@@ -21,14 +21,18 @@ namespace Game.Tests
         public static void Load(string scene)
         {
             if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+            Directory.CreateDirectory(Saves); // the device's data folder is always there
             Restart(scene);
         }
 
-        /// <summary>A new start of the game on the saves that are there, at that scene.</summary>
-        public static void Restart(string scene)
+        /// <summary>A new start of the game on the saves that are there, at that scene; signedIn: the player is signed in to
+        /// Google Play Games before the game starts (the test's own call).</summary>
+        public static void Restart(string scene, bool signedIn = false)
         {
             EngineHost.Reset();
+            UnityEngine.Random.InitState(12345); // the same numbers at each start, whichever tests ran before
             PlayGamesPlatform.Instance.SignOutForTest();
+            if (signedIn) PlayGamesPlatform.Instance.SignInForTest();
             SaveManager.saveData = null;
             SceneBuilders.RegisterAll();
             EngineHost.LoadScene(scene);

@@ -48,7 +48,7 @@ public static class SaveManager
         int totalCrystals = -3;
         if (resetSaveInfo)
         {
-            totalCrystals = GetTotalCrystals();
+            totalCrystals = saveData.totalCrystals;
         }
 
         saveData = new SaveInfo {
@@ -606,10 +606,8 @@ public static class SaveManager
         if (File.Exists(DATA_PATH))
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(absolutePath, FileMode.Open);
-            T objectToFill = (T) bf.Deserialize(file);
-            file.Close();
-            return objectToFill;
+            using (FileStream file = File.Open(absolutePath, FileMode.Open))
+                return (T) bf.Deserialize(file);
         }
         else
         {

@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The game's sound system: plays clips, by name (from Resources "Sounds/") or as given, through AudioSources pooled by stream
 /// group on one object kept across scenes. FX and VOICE follow the sounds switch and volume of GameSettings, MUSIC the music
-/// switch and volume times the volume of the music playing; a switched-off group plays muted, so it is heard again at once
-/// when switched on.
+/// switch and volume times the volume of the music playing, and the sounds switch too; a switched-off group plays muted, so
+/// it is heard again at once when switched on.
 /// </summary>
 public static class AudioController
 {
@@ -132,7 +132,8 @@ public static class AudioController
 	{
 		if (c.group == StreamGroup.MUSIC)
 		{
-			c.source.mute = !GameSettings.IsMusicEnabled();
+			// the sounds switch silences the music too (the menu shows no music switch; the levels' mixer mutes it so)
+			c.source.mute = !GameSettings.IsMusicEnabled() || !GameSettings.IsSoundsEnabled();
 			c.source.volume = c.volume * musicVolume * GameSettings.GetMusicVol();
 		}
 		else
