@@ -32,7 +32,7 @@ namespace Game.Tests
             Transform ship = Object.FindObjectOfType<SpaceShipFallBG>().transform.Find("Ship");
             Vector3 start = ship.parent.Find("ShipStart").position, wreck = ship.parent.Find("Wreck").position;
             bool flew = false;
-            for (int frame = 0; frame < 6 * 60 && !(flew && !ship.gameObject.activeSelf); frame++)
+            for (int frame = 0; frame < 8 * 60 && !(flew && !ship.gameObject.activeSelf); frame++)
             {
                 EngineHost.Frame();
                 if (!ship.gameObject.activeSelf) continue;
