@@ -28,6 +28,8 @@ namespace GamePlayer
             // the space map
 
             // SpaceFly
+            [Scenes.SpaceFly] = SpaceFlyScenes.SpaceFly,
+            [Scenes.SpaceFlyComics] = SpaceFlyScenes.SpaceFlyComics,
 
             // SpaceShooter
 

@@ -11,7 +11,7 @@ namespace GamePlayer
             "PlatformerButtonsClick", "click", "main_theme", "flight_bg_music", "bonusAppear", "bonusDisappear", "chainKill",
             "crash", "crystal_appear", "crystal_disappear", "cs_rr", "explosion", "vzriv_1", "vzriv_2", "vistrel_protivnic",
             "vistrel_osnovnogo_korablya", "vilet_raket_1", "ulet_raket_iz_osnovnogo_korablya", "gorenie_raket_iz_osnovnogo_korablya",
-            "prilet_korablya_protivnica", "zvuk_proletaushego_korablya_random",
+            "prilet_korablya_protivnica", "zvuk_proletaushego_korablya_random", "zvuk_molnii",
             "cf-1", "cf-3", "cf-4", "cf-5", "cf-6", "cf-7", "cf-8", "cf-9", "cf-10", "cf-11",
             "сs_gilsa_ground_0", "сs_gilsa_ground_1", "сs_gilsa_ground_2", "сs_gilsa_gilsa_0", "сs_gilsa_gilsa_1", "сs_gilsa_gilsa_2",
         };

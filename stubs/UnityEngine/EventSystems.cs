@@ -1,6 +1,7 @@
 // Stand-in for Unity's event system (UnityEngine.EventSystems): the pointer handler interfaces, the event data, RaycastResult
-// and EventSystem. There is no input module: the host sends the pointer events through EngineHost (Click, PointerDown,
-// PointerUp, Drag), and they reach the handlers as Unity's ExecuteEvents sends them.
+// and EventSystem. The host sends the pointer events through EngineHost (Click, PointerDown, PointerUp, Drag), and they
+// reach the handlers as Unity's ExecuteEvents sends them; a scene whose EventSystem has a StandaloneInputModule also gets
+// them from the device's touch (Input).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +44,45 @@ namespace UnityEngine.EventSystems
         {
             systems.Remove(this);
             base.OnEngineDisable();
+        }
+    }
+
+    /// <summary>Turns the device's touch (Input, set by the host) into pointer events, as Unity's input module does: the
+    /// topmost graphic under the finger that a GraphicRaycaster finds (a later canvas lies on top) takes the press, a
+    /// moving finger drags it, and lifting the finger releases it over the graphic under it.</summary>
+    public class StandaloneInputModule : UIBehaviour
+    {
+        GameObject pressed;
+
+        void Update()
+        {
+            if (Input.touchCount == 0 || EventSystem.current == null || EventSystem.current.gameObject != gameObject) return;
+            Touch touch = Input.GetTouch(0);
+            if (touch.phase == TouchPhase.Began)
+            {
+                pressed = Raycast(touch.position);
+                if (pressed != null) EngineHost.PointerDown(pressed, touch.position);
+            }
+            else if (pressed == null) return;
+            else if (touch.phase == TouchPhase.Moved) EngineHost.Drag(pressed, touch.position, touch.deltaPosition);
+            else if (touch.phase == TouchPhase.Ended)
+            {
+                EngineHost.PointerUp(Raycast(touch.position), touch.position);
+                pressed = null;
+            }
+        }
+
+        static GameObject Raycast(Vector2 position)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = position };
+            var hits = new List<RaycastResult>();
+            foreach (var raycaster in Object.FindObjectsOfType<UnityEngine.UI.GraphicRaycaster>().Reverse())
+            {
+                if (!raycaster.isActiveAndEnabled) continue;
+                raycaster.Raycast(data, hits);
+                if (hits.Count > 0) return hits[0].gameObject;
+            }
+            return null;
         }
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity: renderers, sprites, materials, cameras, lights and particle systems. They hold state only:
 // nothing is drawn. A renderer is visible while its bounds meet a camera's view (OnBecameVisible/Invisible follow).
+// A particle system whose collision module sends collision messages flies its particles for real (see ParticleSystem).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -150,18 +151,38 @@ namespace UnityEngine
         internal override void Destroyed() => cameras.Remove(this);
     }
 
+    /// <summary>
+    /// Plays and stops. With its collision module enabled and sending collision messages, it emits emissionRate particles
+    /// a second while playing, from its position along its forward axis (the default cone's axis) at startSpeed; each lives
+    /// startLifetime seconds and ends at the first collider on the collidesWith layers that it meets, and
+    /// OnParticleCollision goes to this object (with the one hit) and to the one hit (with this object).
+    /// </summary>
     public class ParticleSystem : Component
     {
+        static readonly List<ParticleSystem> active = new List<ParticleSystem>();
+        static ParticleSystem()
+        {
+            EngineHost.AddFrameHook(() => { foreach (var ps in active.ToArray()) ps.Simulate(Time.deltaTime); });
+            EngineHost.ResetHooks += active.Clear;
+        }
+
         public float duration = 5f;
         public bool loop = true;
         public bool playOnAwake = true;
         public Color startColor = Color.white;
         public float startSpeed = 5f;
+        public float startLifetime = 5f;
+        public float emissionRate = 10f;
+        bool collides, sendsMessages;
+        int collisionMask = -1;
         [NonSerialized] bool playing;
-        [NonSerialized] float startTime;
+        [NonSerialized] float startTime, toEmit;
+        [NonSerialized] readonly List<(Vector3 position, float age)> particles = new List<(Vector3, float)>();
 
         public bool isPlaying => playing && (loop || Time.time - startTime < duration);
         public bool isStopped => !isPlaying;
+        public int particleCount => particles.Count;
+        public CollisionModule collision => new CollisionModule(this);
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {
@@ -180,8 +201,52 @@ namespace UnityEngine
         internal override void Activate()
         {
             base.Activate();
+            active.Add(this);
             if (playOnAwake) Play(false);
         }
-        internal override void Deactivate() => playing = false;
+        internal override void Deactivate()
+        {
+            playing = false;
+            particles.Clear();
+            active.Remove(this);
+        }
+        internal override void Destroyed() => active.Remove(this);
+
+        void Simulate(float dt)
+        {
+            if (!collides || !sendsMessages) return;
+            toEmit = isPlaying ? toEmit + emissionRate * dt : 0f;
+            for (; toEmit >= 1f; toEmit -= 1f) particles.Add((transform.position, 0f));
+            Vector3 step = transform.forward * (startSpeed * dt);
+            var flying = particles.ToArray();
+            particles.Clear();
+            foreach (var p in flying)
+            {
+                RaycastHit2D hit = Physics2D.Linecast(p.position, p.position + step, collisionMask);
+                if (hit.collider != null)
+                {
+                    GameObject other = hit.collider.gameObject;
+                    SendCollision(gameObject, other);
+                    SendCollision(other, gameObject);
+                }
+                else if (p.age + dt < startLifetime && gameObject.activeInHierarchy) particles.Add((p.position + step, p.age + dt));
+            }
+        }
+
+        static void SendCollision(GameObject go, GameObject other)
+        {
+            if (go == null || !go.activeInHierarchy) return;
+            foreach (var mb in go.GetComponents<MonoBehaviour>())
+                if (!mb.destroyed) mb.CallMessage("OnParticleCollision", other);
+        }
+
+        public struct CollisionModule
+        {
+            readonly ParticleSystem system;
+            internal CollisionModule(ParticleSystem system) => this.system = system;
+            public bool enabled { get => system.collides; set => system.collides = value; }
+            public bool sendCollisionMessages { get => system.sendsMessages; set => system.sendsMessages = value; }
+            public LayerMask collidesWith { get => system.collisionMask; set => system.collisionMask = value; }
+        }
     }
 }

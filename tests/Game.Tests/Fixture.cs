@@ -21,6 +21,7 @@ namespace Game.Tests
         public static void Load(string scene)
         {
             if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+            Directory.CreateDirectory(Saves);   // the device's data folder is always there
             Restart(scene);
         }
 

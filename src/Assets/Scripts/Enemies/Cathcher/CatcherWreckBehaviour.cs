@@ -48,7 +48,7 @@ namespace SpaceFly.Enemies.Catcher
 				Deactivate ();
 			} else {
 				_partsAliveCount--;
-				if (_partsAliveCount <= 3) {
+				if (_partsAliveCount <= 3 && _partsAliveCount > 0) {
 					Debug.Log ("dead");
 					AudioController.StopSound ("zvuk_molnii");
 					this.GetComponent<CatcherAttackBehaviour> ().SetAreTwoPartsAliveFalse ();
