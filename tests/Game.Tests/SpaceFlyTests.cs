@@ -264,12 +264,15 @@ namespace Game.Tests
             EngineHost.Touch(corner.x, corner.y);   // the finger moves on, beyond the ship's limits
             EngineHost.Run(1.5f);
             AssertAt(8f, 4.5f, Ship.transform);
-            EngineHost.Release();
-            Vector2 other = ScreenPoint(0f, 0f);
-            EngineHost.Touch(other.x, 1f);   // a finger down elsewhere and then lifted: the ship stays where it was left
-            EngineHost.Release();
+            Vector2 back = ScreenPoint(-8f, -4.5f);
+            EngineHost.Touch(back.x, back.y);
+            EngineHost.Run(0.3f);
+            EngineHost.Release();   // the finger lifted, the ship stops where it is
+            EngineHost.Run(0.1f);
+            Vector2 left = Ship.transform.position;
+            Assert.True(left.x < 6f && left.x > -6f);
             EngineHost.Run(0.5f);
-            AssertAt(8f, 4.5f, Ship.transform);
+            AssertAt(left.x, left.y, Ship.transform);
         }
 
         [Fact]
