@@ -29,6 +29,8 @@ namespace GamePlayer
             [Scenes.SpaceMapNew] = SpaceMapScene.SpaceMapNew,
 
             // SpaceFly
+            [Scenes.SpaceFly] = SpaceFlyScenes.SpaceFly,
+            [Scenes.SpaceFlyComics] = SpaceFlyScenes.SpaceFlyComics,
 
             // SpaceShooter
             [Scenes.SpaceShooter] = SpaceShooterLevel.SpaceShooter,
