@@ -32,7 +32,25 @@ namespace GamePlayer
             // SpaceShooter
 
             // the platformer levels
-            [Scenes.JunglePlanet_Forest] = PlatformerLevels.JunglePlanetForest,
+            // (each is the shared level; a scene's own pieces go in its hook: PlatformerLevels.Level(pieces))
+            [Scenes.JunglePlanet_Forest] = () => PlatformerLevels.Level(PlatformerLevels.JunglePlanetForest),
+            [Scenes.IcePlanet_Start] = () => PlatformerLevels.Level(),
+            [Scenes.IcePlanet_Turret] = () => PlatformerLevels.Level(),
+            [Scenes.IcePlanet_BunkerPart1] = () => PlatformerLevels.Level(),
+            [Scenes.IcePlanet_Part2] = () => PlatformerLevels.Level(),
+            [Scenes.IcePlanet_BunkerBoss] = () => PlatformerLevels.Level(),
+            [Scenes.JunglePlanet_Cave] = () => PlatformerLevels.Level(),
+            [Scenes.JunglePlanet_Tree] = () => PlatformerLevels.Level(),
+            [Scenes.JunglePlanet_BossFight] = () => PlatformerLevels.Level(),
+            [Scenes.LavaPlanet_Start] = () => PlatformerLevels.Level(),
+            [Scenes.LavaPlanet_Part2] = () => PlatformerLevels.Level(),
+            [Scenes.LavaPlanet_Boss] = () => PlatformerLevels.Level(),
+            [Scenes.WaterPlanet_Start] = () => PlatformerLevels.Level(),
+            [Scenes.WaterPlanet_Part2] = () => PlatformerLevels.Level(),
+            [Scenes.WaterPlanet_Boss] = () => PlatformerLevels.Level(),
+            [Scenes.StonePlanet_Outdoors] = () => PlatformerLevels.Level(),
+            [Scenes.StonePlanet_Underground] = () => PlatformerLevels.Level(),
+            [Scenes.StonePlanet_Boss] = () => PlatformerLevels.Level(),
 
             // the ad test screens
 

@@ -95,6 +95,7 @@ namespace UnityEngine
                 Resume(c => c.waiting is WaitForFixedUpdate);
                 Time.inFixedStep = false;
             }
+            ProcessTouch();
             RunLoop(1);
             RunInvokes();
             Resume(c => c.steppedFrame != Time.frameCount && c.waiting switch
@@ -281,6 +282,7 @@ namespace UnityEngine
             gameObjects.Clear(); behaviours.Clear(); pendingStarts.Clear(); coroutines.Clear();
             invokes.Clear(); destroyQueue.Clear();
             pendingScene = null;
+            touchPressed = null;
             fixedAccumulator = 0f;
             ActiveScene = new Scene("", -1, ++CurrentSceneHandle);
             Time.Reset();

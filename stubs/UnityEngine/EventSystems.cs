@@ -1,6 +1,6 @@
 // Stand-in for Unity's event system (UnityEngine.EventSystems): the pointer handler interfaces, the event data, RaycastResult
-// and EventSystem. There is no input module: the host sends the pointer events through EngineHost (Click, PointerDown,
-// PointerUp, Drag), and they reach the handlers as Unity's ExecuteEvents sends them.
+// and EventSystem. The host sends pointer events through EngineHost (Click, PointerDown, PointerUp, Drag), and a plain
+// input module turns the host's finger (EngineHost.Touch/Release) into them; they reach the handlers as Unity's ExecuteEvents sends them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -152,6 +152,42 @@ namespace UnityEngine
             data.position = screenPosition;
             data.delta = delta;
             if (UiEventsOn()) Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+        }
+
+        static GameObject touchPressed;
+
+        /// <summary>The event system's input module, once a frame before Update: the finger on the screen (Input's touch)
+        /// reaches the UI as pointer events. When it touches, pointer down on the topmost raycast target under it (of the
+        /// canvases made last first); while it moves, drag; when it lifts, pointer up over what is under it then (a click
+        /// when that is the object pressed). Only while an EventSystem is enabled, as Unity's module lives on it.</summary>
+        internal static void ProcessTouch()
+        {
+            if (Input.touchCount == 0) return;
+            Touch touch = Input.GetTouch(0);
+            if (touch.phase == TouchPhase.Began)
+            {
+                touchPressed = EventSystem.current != null ? RaycastUI(touch.position) : null;
+                if (touchPressed != null) PointerDown(touchPressed, touch.position);
+            }
+            else if (touchPressed != null && touch.phase == TouchPhase.Moved) Drag(touchPressed, touch.position, touch.deltaPosition);
+            else if (touchPressed != null && touch.phase == TouchPhase.Ended)
+            {
+                touchPressed = null;
+                PointerUp(RaycastUI(touch.position), touch.position);
+            }
+        }
+
+        static GameObject RaycastUI(Vector2 position)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = position };
+            var hits = new List<RaycastResult>();
+            foreach (var raycaster in Object.FindObjectsOfType<UI.GraphicRaycaster>().Reverse())
+            {
+                if (!raycaster.isActiveAndEnabled) continue;
+                raycaster.Raycast(data, hits);
+                if (hits.Count > 0) return hits[0].gameObject;
+            }
+            return null;
         }
 
         /// <summary>The object at a hierarchy path ("Canvas/Panel/PlayButton"): an active one first (GameObject.Find),

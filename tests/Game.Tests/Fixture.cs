@@ -21,6 +21,7 @@ namespace Game.Tests
         public static void Load(string scene)
         {
             if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+            Directory.CreateDirectory(Saves);   // as on a device, the app's data folder is there (SaveManager writes into it)
             Restart(scene);
         }
 
