@@ -1,0 +1,388 @@
+using System.Linq;
+using System.Reflection;
+using Platformer;
+using Platformer.Attack;
+using Platformer.Initiate;
+using Platformer.LevelLogic;
+using Platformer.Player;
+using Platformer.Stats;
+using Platformer.UI;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The platformer levels, played on IcePlanet_Start: the shared level (ground from x -20 to 100, the start
+    /// at (0, 1), checkpoints at x 30 and 60), the player, its HUD and camera.</summary>
+    public class PlatformerTests
+    {
+        const string Level = "IcePlanet_Start";
+        // the joysticks' bases on the screen, and the stick's reach in pixels
+        static readonly Vector2 MoveStick = new Vector2(310f, 140f), AttackStick = new Vector2(1610f, 140f);
+        const float Reach = 100f;
+
+        static PlayerController Player => PlayerController.CurrentPlayer;
+        static PlatformerUI Hud => PlatformerUI.Instance;
+
+        static void StartLevel(string scene = Level)
+        {
+            Fixture.Load(scene);
+            EngineHost.Run(2f);
+        }
+
+        static void Touch(Vector2 stick, float dx, float dy, float seconds)
+        {
+            EngineHost.Touch(stick.x + dx, stick.y + dy);
+            EngineHost.Run(seconds);
+        }
+
+        static void Lift(float seconds = 0.1f)
+        {
+            EngineHost.Release();
+            EngineHost.Run(seconds);
+        }
+
+        static void Click(string path) => EngineHost.Click(EngineHost.FindPath(path));
+
+        /// <summary>An inspector value the scene holds (a private serialised field).</summary>
+        static T Field<T>(object target, string name)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
+                    return (T)f.GetValue(target);
+            throw new System.MissingFieldException(name);
+        }
+
+        static float MusicVolume()
+        {
+            Assert.True(Field<AudioMixer>(AudioPlatformer.Instance, "mainMixer").GetFloat("musicVolume", out float volume));
+            return volume;
+        }
+
+        // ---- 1. level start ----
+
+        [Fact]
+        public void TheLevelStartsWithItsCameraHudAndPlayerOnTheFirstSpawnPointAndItsMusic()
+        {
+            StartLevel();
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            Assert.Equal(0, Player.statsPlayer.GetCurrSpawnID());
+            Assert.True(Hud.playerHasControllButtons);
+            Assert.Equal(7f, Camera.main.orthographicSize, 3);
+            Assert.Equal(6.5f, Camera.main.transform.position.x, 2);   // looks ahead of the player
+            Assert.Null(Object.FindObjectOfType<LevelCameraInitiate>());
+            Assert.Null(GameObject.Find("CameraMin"));
+
+            AudioSource music = Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "IcePlanet_music");
+            Assert.True(music.isPlaying && music.loop);
+            Assert.Equal(-80f + 80f * 0.6f, MusicVolume(), 3);
+        }
+
+        [Fact]
+        public void AContinuationStartsAtTheSavedCheckpointWithTheSavedMusicVolume()
+        {
+            StartLevel();
+            SaveManager.SetSavedPointOnPlanet(Level, "IcePlanet", 2);
+            SaveManager.SaveData();
+            PlayerPrefs.SetFloat("settings_music_vol", 0.5f);
+            PlayerPrefs.Save();
+
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            Assert.Equal(new Vector3(60f, 1f, 0f), Player.transform.position);
+            Assert.Equal(2, Player.statsPlayer.GetCurrSpawnID());
+            Assert.False(GameObject.Find("SavePoint1").GetComponent<BoxCollider2D>().enabled, "a checkpoint passed is spent");
+            Assert.Equal(-80f + 80f * 0.6f * 0.5f, MusicVolume(), 3);
+        }
+
+        // ---- 2. run and jump ----
+
+        [Fact]
+        public void TheMovementJoystickRunsThePlayerBothWaysAndStopsOnRelease()
+        {
+            StartLevel();
+            Touch(MoveStick, Reach, 0f, 1f);
+            Assert.InRange(Player.transform.position.x, 6f, 7.5f);   // 7 units a second
+            Assert.True(Player.IsRightFace);
+            Touch(MoveStick, -Reach, 0f, 0.5f);
+            Assert.False(Player.IsRightFace);
+            Assert.Equal(-7f, Player.rigidbody2D.velocity.x, 3);
+            Lift();
+            Assert.Equal(0f, Player.rigidbody2D.velocity.x);
+        }
+
+        [Fact]
+        public void JumpThenDoubleJumpGoHigherAndThePlayerLands()
+        {
+            StartLevel();
+            float Apex(bool twice)
+            {
+                Click("JumpButton");
+                Assert.False(Player.IsGrounded);
+                float top = 0f;
+                for (int frame = 0; frame < 150; frame++)
+                {
+                    if (twice && frame == 12) Click("JumpButton");
+                    EngineHost.Frame();
+                    top = Mathf.Max(top, Player.transform.position.y);
+                }
+                Assert.True(Player.IsGrounded);
+                Assert.Equal(1f, Player.transform.position.y, 2);
+                return top;
+            }
+            float single = Apex(false), twice = Apex(true);
+            Assert.InRange(single, 2.5f, 4f);
+            Assert.True(twice > single + 1f, $"double jump {twice} over single {single}");
+        }
+
+        // ---- 3. gun, 4. weapons ----
+
+        static Transform Mount => Player.attackSystem.GetComponentInChildren<BoneFollowerUpdatable>().transform;
+        static Image Ammunition => Field<Image>(Hud.attackJoystick, "ammunitionImage");
+        static float AttackSpeed => Player.playerRenderer.GetComponent<Animator>().GetFloat("AttackSpeed");
+
+        /// <summary>Something to shoot at, standing on the ground: an entity on the enemies' layer.</summary>
+        static StatsSystem Target(float x, float health)
+        {
+            var go = new GameObject("Target") { layer = 10, tag = "Enemy" };
+            go.transform.position = new Vector3(x, 1f, 0f);
+            go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            go.AddComponent<Rigidbody2D>();
+            var stats = go.AddComponent<StatsSystem>();
+            stats.destroyOnDie = false;
+            stats.SetMaxHealth(health);
+            return stats;
+        }
+
+        [Fact]
+        public void TheAttackJoystickAimsAndFiresUntilTheAmmunitionRunsOutThenItReloads()
+        {
+            StartLevel();
+            Assert.Equal((Color)new Color32(0xed, 0xb7, 0x19, 0xff), Ammunition.color);   // the machine gun's
+            Touch(AttackStick, 0f, Reach, 1f);
+            Assert.Equal(25f, Mount.localEulerAngles.z, 2);   // aimed up by the half angle
+            ParticleSystem bullets = Mount.GetComponentInChildren<ParticleSystem>();
+            Assert.True(bullets.isPlaying);
+            Assert.InRange(Ammunition.fillAmount, 0.5f, 0.8f);
+            EngineHost.Run(2.5f);
+            Assert.Equal(0f, Ammunition.fillAmount);
+            Assert.False(bullets.isPlaying);
+            Assert.Equal(0f, AttackSpeed);
+            Lift(0.45f);
+            Assert.Equal(0f, Ammunition.fillAmount);   // the reload waits half a second
+            EngineHost.Run(0.6f);
+            Assert.Equal(1f, Ammunition.fillAmount);
+            Assert.Equal(2f, AttackSpeed);
+        }
+
+        [Fact]
+        public void AWeaponIsEquippedFromTheListOrPickedUp()
+        {
+            StartLevel();
+            SaveManager.UnlockWeapon(AttackType.LaserGun);
+            Click("Weapon_MachineGun");   // the list opens
+            EngineHost.Run(1f);
+            Assert.True(GameObject.Find("Weapon_LaserGun") != null);
+            Click("Weapon_LaserGun");
+            EngineHost.Run(1f);
+            Assert.Equal(AttackType.LaserGun, SaveManager.GetCurrWeaponID());
+            Assert.Equal("Weapon_LaserGun(Clone)", Mount.Cast<Transform>().Single().name);
+            Assert.Equal((Color)new Color32(0x22, 0xd1, 0xff, 0xff), Ammunition.color);
+            Assert.Null(GameObject.Find("Weapon_MachineGun"));   // the list closed on the one equipped
+
+            var pickUp = new GameObject("ShotgunPickUp");
+            pickUp.transform.position = new Vector3(3f, 1f, 0f);
+            pickUp.AddComponent<BoxCollider2D>().isTrigger = true;
+            var package = pickUp.AddComponent<DropPackage>();
+            package.dropType = LootController.DropType.Weapon;
+            package.value = (int)AttackType.Shotgun;
+            package.generalObject = new GameObject("Look").transform;
+            Touch(MoveStick, Reach, 0f, 0.5f);
+            Lift();
+            Assert.False(pickUp.activeSelf);
+            Assert.True(SaveManager.IsUnlockWeapon(AttackType.Shotgun));
+            Assert.Equal(AttackType.Shotgun, SaveManager.GetCurrWeaponID());
+            Assert.Equal("Weapon_Shotgun(Clone)", Mount.Cast<Transform>().Single().name);
+        }
+
+        [Fact]
+        public void AFlamethrowerHitBurnsItsTargetForTwoSecondsThenTheBurningEnds()
+        {
+            StartLevel();
+            SaveManager.UnlockWeapon(AttackType.Flamethrower);
+            SaveManager.EquipWeapon(AttackType.Flamethrower);
+            EngineHost.Frame();
+            StatsSystem target = Target(5f, 500f);
+            target.gameObject.AddComponent<AttackEffectDOT>();
+            EngineHost.Frame();
+            Mount.GetChild(0).gameObject.SendMessage("OnParticleCollision", target.gameObject);   // a bullet hits it
+            float afterHit = target.CurrentHealth;
+            Assert.InRange(500f - afterHit, 27f, 66f);   // the weapon's damage 30, +-10 %, or doubled on a critical
+            EngineHost.Run(2.1f);
+            float burnt = afterHit - target.CurrentHealth;
+            Assert.InRange(burnt, 3 * 7.2f, 4 * 17.6f);   // 8 a half second
+            EngineHost.Run(1f);
+            Assert.Equal(afterHit - burnt, target.CurrentHealth);
+        }
+
+        // ---- 5. melee ----
+
+        [Fact]
+        public void AnEntityInReachIsKickedAndPushedWhileThePlayerIsStunnedForTheKick()
+        {
+            StartLevel();
+            StatsSystem near = Target(1.7f, 200f), far = Target(5f, 200f);
+            for (int frame = 0; frame < 120 && near.CurrentHealth == 200f; frame++) EngineHost.Frame();
+            Assert.InRange(200f - near.CurrentHealth, 27f, 63f);   // the kick's 30, +-10 %, or doubled
+            Assert.True(Player.IsStunned);
+            Assert.Equal(200f, far.CurrentHealth);
+            EngineHost.Run(0.3f);
+            Assert.False(Player.IsStunned);
+            Assert.True(near.transform.position.x > 2.5f, "pushed away");
+        }
+
+        // ---- 6. health ----
+
+        static StatsPlayer Stats => Player.statsPlayer;
+
+        [Fact]
+        public void DamageLowersTheBarBelowAThirdTheCriticalFrameBeatsAndAHealBringsItBackOverTime()
+        {
+            SaveManager.saveData = null;
+            StartLevel();
+            SaveManager.SetTotalHeals(1);
+            SaveManager.SaveData();
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            Stats.TakeDamagePercent(0.7f);
+            EngineHost.Run(0.5f);
+            Assert.Equal(0.3f, Hud.healthBarPlatformer.healthBarImage.fillAmount, 3);
+            Assert.Equal("30%", Field<Text>(Hud.healthBarPlatformer, "textAmount").text);
+            Image critical = Field<Image>(Hud.screanSmoothUI, "criticalFrame");
+            Assert.True(critical.color.a > 0.1f, "the critical frame is on");
+
+            Click("HealSlot");   // heals 50 %: 5 % each half second
+            EngineHost.Run(1.1f);
+            Assert.Equal(40f, Stats.CurrentHealth, 3);
+            EngineHost.Run(4f);
+            Assert.Equal(80f, Stats.CurrentHealth, 3);
+            Assert.Equal(0.8f, Hud.healthBarPlatformer.healthBarImage.fillAmount, 3);
+            EngineHost.Run(1f);
+            Assert.True(critical.color.a < 0.05f, "the critical frame is off");
+        }
+
+        [Fact]
+        public void ACriticalHitDoesDoubleDamageAndShowsAYellowNumber()
+        {
+            StartLevel();
+            Random.InitState(7);
+            StatsSystem.DamageEventHandler hit = null;
+            Stats.OnTakeDamage += h => hit = h;
+            for (int i = 0; i < 100 && (hit == null || !hit.isCriticalDamage); i++)
+            {
+                Stats.RestoreHealth();
+                Stats.TakeDamage(10f);
+            }
+            Assert.True(hit.isCriticalDamage);
+            Assert.InRange(hit.damageTaken, 19f, 21f);
+            Text number = Hud.healthBarPlatformer.GetComponentsInChildren<Text>().Last(t => t.GetComponent<StatsPopupElement>() && t.gameObject.activeSelf);
+            Assert.Equal($"- {hit.damageTaken:0}", number.text);
+            Assert.Equal(Color.yellow, number.color);
+        }
+
+        [Fact]
+        public void ThePlayerDiesAndRespawnsOnItsSpawnPointWithFullHealth()
+        {
+            StartLevel();
+            Touch(MoveStick, Reach, 0f, 1f);
+            Stats.TakeDamagePercent(1f);
+            EngineHost.Frame();
+            Assert.True(Stats.IsDied);
+            Assert.False(Hud.playerHasControllButtons);
+            Assert.True(Player.playerRenderer.GetComponent<Animator>().GetBool("IsDie"));
+            Lift(1.5f);
+            Assert.False(Stats.IsDied);
+            Assert.Equal(100f, Stats.CurrentHealth);
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            EngineHost.Run(1f);
+            Assert.True(Hud.playerHasControllButtons);
+        }
+
+        [Fact]
+        public void FallingOutOfTheLevelKillsThePlayerAndItRespawns()
+        {
+            StartLevel();
+            Touch(MoveStick, -Reach, 0f, 5f);
+            Assert.True(Stats.IsDied);
+            Assert.False(Camera.main.GetComponent<CameraPlatformer>().enabled);
+            Lift(0f);
+            for (int frame = 0; frame < 120 && Stats.IsDied; frame++) EngineHost.Frame();
+            Assert.False(Stats.IsDied);
+            Assert.InRange(Player.transform.position.x, -0.2f, 0f);   // put back on the start (moving on as it fell: no friction here)
+            Assert.True(Camera.main.GetComponent<CameraPlatformer>().enabled);
+        }
+
+        // ---- 7. checkpoints ----
+
+        static void WalkTo(float x)
+        {
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            for (int frame = 0; frame < 900 && Player.transform.position.x < x && !Hud.isSaveMessageOpen; frame++) EngineHost.Frame();
+            Lift();
+        }
+
+        static LootInPanelConsumable Crystals => Hud.lootController.GetDropByType(LootController.DropType.Crystal).lootInPanel;
+
+        static void SavedPoint(out string scene, out int point) => SaveManager.GetSavedPointOnPlanet("IcePlanet", out scene, out point);
+
+        [Fact]
+        public void ACheckpointIsRefusedWhenCrystalsAreShortAndNoAdCanBeShownOffline()
+        {
+            StartLevel();
+            WalkTo(40f);
+            Assert.True(Hud.isSaveMessageOpen);
+            Assert.True(Hud.isGamePaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("-30", GameObject.Find("Price").GetComponent<Text>().text);
+            Click("BuyForCrystals");
+            Assert.Equal(3, Crystals.amount);
+            Assert.False(GameObject.Find("BuyForCrystals").GetComponent<Button>().interactable);
+            Click("BuyForAd");
+            Assert.False(GameObject.Find("BuyForAd").GetComponent<Button>().interactable);
+            Click("CloseButton");
+            EngineHost.Run(1.5f);
+            Assert.False(Hud.isGamePaused);
+            Assert.Null(GameObject.Find("SavePointPanel"));
+            SavedPoint(out string scene, out _);
+            Assert.Null(scene);
+        }
+
+        [Fact]
+        public void ACheckpointBoughtWithCrystalsIsWhereThePlayerRespawnsAndContinues()
+        {
+            StartLevel();
+            SaveManager.SetTotalCrystals(50);
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            WalkTo(40f);
+            Click("BuyForCrystals");
+            EngineHost.Run(1.5f);
+            Assert.Equal(20, Crystals.amount);
+            Assert.False(Hud.isGamePaused);
+            SavedPoint(out string scene, out int point);
+            Assert.Equal((Level, 1), (scene, point));
+            Assert.Equal(20, SaveManager.GetTotalCrystals());
+            Assert.False(GameObject.Find("SavePoint1").GetComponent<BoxCollider2D>().enabled);
+
+            Stats.TakeDamagePercent(1f);
+            EngineHost.Run(2f);
+            Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
+            Assert.Equal(20, Crystals.amount);
+        }
+    }
+}
