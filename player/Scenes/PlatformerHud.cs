@@ -32,6 +32,7 @@ namespace GamePlayer
             // the top panel: pause, health, play time, crystals, weapons, the boss bar
             RectTransform top = Build.Rect("TopControls", canvas, 0f, 270f, 1920f, 540f);
             Build.Button("PauseButton", top, 860f, 200f, ui.PauseGame).GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
+            Build.Button("BossButton", top, 700f, 200f, ui.GoToBoss).GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
             var health = hud.GetComponent<HealthBarPlatformer>();
             health.indicateAddHealth = Build.Image("HealthAdd", top, -650f, 200f, 400f, 50f, Color.white);
             health.healthBarImage = Build.Image("HealthBar", top, -650f, 200f, 400f, 50f, Color.red);
@@ -86,7 +87,6 @@ namespace GamePlayer
             RectTransform pause = Build.Rect("PauseMenu", canvas, 0f, 432f, 800f, 500f);
             Build.Button("ReloadButton", pause, 0f, 120f, ui.ReloadPlanet);
             Build.Button("MapButton", pause, 0f, 0f, ui.ReturnToGalaxyMap);
-            Build.Button("BossButton", pause, 0f, -120f, ui.GoToBoss);
             pause.gameObject.SetActive(false);
             ui.Set("pauseMenuContainer", pause);
             ui.Set("savePointMessage", SavePointPanel(ui, canvas));

@@ -88,7 +88,6 @@ namespace GamePlayer
             level.Camera.mainCanvasPrefab = HudPrefab();
             level.Camera.minimalCameraPosition = Build.Object("CameraMin", null, -20f, -10f).transform;
             level.Camera.maximalCameraPosition = Build.Object("CameraMax", null, 100f, 30f).transform;
-            level.Camera.cameraSize = 7f;
             level.Player = initiate.AddComponent<LevelPlayerInitiate>().Set("playerPrefab", PlayerPrefab())
                 .Set("runningSound", Sound(planet + "_steps")).Set("fallParticlePrefab", ParticlePrefab("FallDust"))
                 .Set("trackOnGroundPrefab", ParticlePrefab("GroundTrack")).Set("playerSpawnsArray", level.SpawnPoints);
@@ -106,7 +105,7 @@ namespace GamePlayer
             GameObject go = Build.Object("Main Camera", container.transform);
             go.tag = "MainCamera";
             go.transform.localPosition = new Vector3(0f, 0f, -10f);
-            go.AddComponent<Camera>().orthographicSize = 6f;
+            go.AddComponent<Camera>().orthographicSize = 7f;
             go.AddComponent<CameraPlatformer>();
             var audio = go.AddComponent<AudioPlatformer>().Set("mainMixer", new AudioMixer { name = "PlatformerMixer" });
             foreach (string group in new[] { "playerGroup", "importantGroup", "musicGroup", "effectGroup", "attackGroup" })

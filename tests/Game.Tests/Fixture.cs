@@ -31,6 +31,7 @@ namespace Game.Tests
             EngineHost.Reset();
             PlayGamesPlatform.Instance.SignOutForTest();
             SaveManager.saveData = null;
+            DontDestroyThis.destroyOnNextScene = false;
             SceneBuilders.RegisterAll();
             EngineHost.LoadScene(scene);
         }

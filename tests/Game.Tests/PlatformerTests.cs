@@ -384,5 +384,343 @@ namespace Game.Tests
             Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
             Assert.Equal(20, Crystals.amount);
         }
+
+        // ---- 8. loot ----
+
+        static LootInPanelConsumable Slot(LootController.DropType type) => Hud.lootController.GetDropByType(type).lootInPanel;
+
+        /// <summary>A new start with these consumables saved.</summary>
+        static void StartLevelWith(int heals = 0, int bombs = 0)
+        {
+            StartLevel();
+            SaveManager.SetTotalHeals(heals);
+            SaveManager.SetTotalBombshels(bombs);
+            SaveManager.SaveData();
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+        }
+
+        [Fact]
+        public void ADropIsPickedUpIntoItsSlotAndItsObjectServesTheNextDrop()
+        {
+            StartLevel();
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
+            DropPackage drop = Object.FindObjectOfType<DropPackage>();
+            Assert.Equal(new Vector3(3f, 1f, 0f), drop.transform.position);
+            Touch(MoveStick, Reach, 0f, 0.5f);
+            Lift();
+            Assert.False(drop.gameObject.activeSelf);
+            Assert.InRange(Crystals.amount, 3 + 3, 3 + 7);
+            Assert.Equal(Crystals.amount.ToString(), Crystals.GetComponentInChildren<Text>().text);
+
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(9f, 1f, 0f), 2f);
+            Assert.True(drop.gameObject.activeSelf);
+            Assert.Single(Object.FindObjectsOfType<DropPackage>());
+        }
+
+        [Fact]
+        public void AHealIsUsedOncePerCooldownAndNotAtFullHealth()
+        {
+            StartLevelWith(heals: 3);
+            Click("HealSlot");
+            Assert.Equal(3, Slot(LootController.DropType.Heal).amount);   // full health
+            Stats.TakeDamagePercent(0.6f);
+            Click("HealSlot");
+            Click("HealSlot");
+            Assert.Equal(2, Slot(LootController.DropType.Heal).amount);   // the second within the cooldown
+            EngineHost.Run(2.1f);
+            Click("HealSlot");
+            Assert.Equal(1, Slot(LootController.DropType.Heal).amount);
+            Assert.Equal(string.Empty, Slot(LootController.DropType.Heal).GetComponentInChildren<Text>().text);
+        }
+
+        [Fact]
+        public void AHealPickedUpBelowHalfHealthIsUsedAtOnce()
+        {
+            StartLevel();
+            Stats.TakeDamagePercent(0.6f);
+            Hud.lootController.DropItem(LootController.DropType.Heal, new Vector3(3f, 1f, 0f), 5f);
+            Touch(MoveStick, Reach, 0f, 0.5f);
+            Lift(1f);
+            Assert.Equal(0, Slot(LootController.DropType.Heal).amount);
+            Assert.True(Stats.CurrentHealth > 40f, "healing");
+        }
+
+        /// <summary>A Clesh egg (an enemy that waits to hatch) on the ground: a target for the bombs.</summary>
+        static Platformer.Enemy.CleshEgg Egg(float x)
+        {
+            var go = new GameObject("Egg") { layer = 10, tag = "Enemy" };
+            go.transform.position = new Vector3(x, 1f, 0f);
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(1f, 2f);
+            var egg = go.AddComponent<Platformer.Enemy.CleshEgg>();
+            egg.animator = go.AddComponent<Animator>();
+            egg.entityCollider = box;
+            return egg;
+        }
+
+        [Fact]
+        public void ABombFliesToAnEnemyInSightAndBlowsItUp()
+        {
+            StartLevelWith(bombs: 2);
+            var egg = Egg(8f);
+            EngineHost.Frame();
+            Click("BombSlot");
+            Assert.Equal(1, Slot(LootController.DropType.Bombshell).amount);
+            var rocket = Object.FindObjectsOfType<RocketMovement>().Single(r => r.IsNowAlive());
+            for (int frame = 0; frame < 300 && !egg.IsDied; frame++) EngineHost.Frame();
+            Assert.True(egg.IsDied);
+            EngineHost.Run(0.6f);
+            Assert.False(rocket.IsNowAlive());
+            Assert.False(rocket.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void NoBombIsSpentOnAnEnemyBehindAWall()
+        {
+            StartLevelWith(bombs: 2);
+            var wall = new GameObject("Wall") { layer = 8, tag = "Ground" };
+            wall.transform.position = new Vector3(4f, 2f, 0f);
+            wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 4f);
+            var egg = Egg(8f);
+            EngineHost.Frame();
+            Click("BombSlot");
+            Assert.Equal(2, Slot(LootController.DropType.Bombshell).amount);
+            Assert.DoesNotContain(Object.FindObjectsOfType<RocketMovement>(), r => r.IsNowAlive());
+            Assert.False(egg.IsDied);
+        }
+
+        // ---- 9. HUD ----
+
+        static float TopPanelY => GameObject.Find("TopControls").transform.localPosition.y;
+
+        [Fact]
+        public void PauseHidesTheControlsAndStopsTimeUntilResumed()
+        {
+            StartLevel();
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Assert.True(Hud.isGamePaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(GameObject.Find("PauseMenu").activeSelf);
+            Assert.False(Hud.playerHasControllButtons);
+            Assert.Equal(972f, TopPanelY);   // hidden above the screen
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.Run(1.1f);
+            Assert.False(Hud.isGamePaused);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Null(GameObject.Find("PauseMenu"));
+            Assert.True(Hud.playerHasControllButtons);
+            Assert.Equal(270f, TopPanelY);
+        }
+
+        [Fact]
+        public void TheGamePausesItselfAfterTwentySecondsUntouched()
+        {
+            StartLevel();
+            Touch(new Vector2(960f, 700f), 0f, 0f, 2f);   // a finger on the free area
+            Lift(18f);
+            Assert.False(Hud.isGamePaused);
+            EngineHost.Run(3f);
+            Assert.True(Hud.isGamePaused);
+        }
+
+        [Fact]
+        public void ASwipePromptWaitsForASwipeTheRightWay()
+        {
+            StartLevel();
+            int done = 0;
+            Hud.ShowSwipeArrow(SwipeController.SwipeDirection.Left, () => done++, () => { });
+            EngineHost.Run(1f);
+            Assert.True(GameObject.Find("SwipeHint").activeSelf);
+            Assert.True(GameObject.Find("CancelButton").activeSelf);
+            Assert.False(Hud.playerHasControllButtons);
+            void Swipe(float dx)
+            {
+                EngineHost.Touch(960f, 600f);
+                EngineHost.Frame();
+                Touch(new Vector2(960f + dx, 600f), 0f, 0f, 0.1f);
+                Lift();
+            }
+            Swipe(300f);
+            Assert.Equal(0, done);
+            Swipe(-300f);
+            Assert.Equal(1, done);
+            Assert.Null(GameObject.Find("SwipeHint"));
+        }
+
+        [Fact]
+        public void TheBossBarShowsTheBossHealthAndItsDamageNumbers()
+        {
+            StartLevel();
+            StatsSystem boss = Target(10f, 400f);
+            Hud.bossUIBar.ShowBossUIBar(Color.red, boss);
+            EngineHost.Run(1f);
+            Slider bar = GameObject.Find("BossBar").GetComponent<Slider>();
+            boss.TakeDamagePercent(0.25f);
+            Assert.Equal(0.75f, bar.value, 3);
+            Assert.Contains(GameObject.Find("BossBar").GetComponentsInChildren<Text>(), t => t.text == "- 100");
+            Hud.bossUIBar.HideBossUIBar();
+            EngineHost.Run(1.1f);
+            Assert.Null(GameObject.Find("BossBar"));
+        }
+
+        // ---- 10. camera ----
+
+        static CameraPlatformer Cam => Camera.main.GetComponent<CameraPlatformer>();
+
+        [Fact]
+        public void TheCameraFollowsThePlayerAndStopsAtTheLevelBounds()
+        {
+            StartLevel();
+            Touch(MoveStick, Reach, 0f, 1f);
+            Lift(2f);
+            Assert.Equal(Player.transform.position.x + 6.5f, Camera.main.transform.position.x, 1);
+            Touch(MoveStick, -Reach, 0f, 3f);
+            Lift(2f);
+            Assert.True(Player.transform.position.x < -10f);
+            Assert.InRange(Camera.main.transform.position.x, -20f + 7f * 1920f / 1080f, -7.5f);   // the left bound, plus half a screen
+        }
+
+        [Fact]
+        public void ACameraZoneResizesTheViewWhileThePlayerIsInIt()
+        {
+            StartLevel();
+            var zone = new GameObject("CameraZone");
+            zone.transform.position = new Vector3(8f, 2f, 0f);
+            zone.AddComponent<BoxCollider2D>().isTrigger = true;
+            zone.GetComponent<BoxCollider2D>().size = new Vector2(4f, 6f);
+            var area = zone.AddComponent<PlayerCameraArea>();
+            area.cameraSize = 9f;
+            area.lookedOffset = 3f;
+            Touch(MoveStick, Reach, 0f, 1.2f);
+            Lift(2f);
+            Assert.Equal(9f, Camera.main.orthographicSize, 3);
+            Assert.Equal(3f, Cam.LookedRange);
+            Touch(MoveStick, Reach, 0f, 0.6f);
+            Lift(2f);
+            Assert.Equal(7f, Camera.main.orthographicSize, 3);
+            Assert.Equal(6.5f, Cam.LookedRange);
+        }
+
+        [Fact]
+        public void AnExplosionShakesTheCameraAndItSettlesBack()
+        {
+            StartLevel();
+            int vibrations = Vibration.Count;
+            Cam.ShakeExplosion(Player.transform.position + Vector3.right, 3f);
+            float widest = 0f;
+            for (int frame = 0; frame < 60; frame++)
+            {
+                EngineHost.Frame();
+                widest = Mathf.Max(widest, Camera.main.orthographicSize);
+            }
+            Assert.Equal(vibrations + 1, Vibration.Count);
+            Assert.True(widest > 7.5f, $"zoomed out to {widest}");
+            Assert.Equal(7f, Camera.main.orthographicSize, 3);
+            Assert.Equal(new Vector3(0f, 0f, -10f), Camera.main.transform.localPosition);
+        }
+
+        [Fact]
+        public void LookingAtATargetHidesTheControlsMovesThereAndComesBack()
+        {
+            StartLevel();
+            var target = new GameObject("Sight").transform;
+            target.position = new Vector3(25f, 1f, 0f);
+            bool looked = false, done = false;
+            Cam.LookAtTarget(target, 1f, () => looked = true, () => done = true);
+            for (int frame = 0; frame < 600 && !looked; frame++) EngineHost.Frame();
+            Assert.True(looked);
+            Assert.False(Hud.playerHasControllButtons);
+            Assert.InRange(Camera.main.transform.position.x, 20f, 25.5f);
+            for (int frame = 0; frame < 900 && !done; frame++) EngineHost.Frame();
+            Assert.True(done);
+            EngineHost.Run(1f);
+            Assert.True(Hud.playerHasControllButtons);
+            Assert.InRange(Camera.main.transform.position.x, 5f, 8f);
+        }
+
+        // ---- 11. scene flow ----
+
+        static void Register(string scene) => EngineHost.RegisterScene(scene, () => { });
+
+        [Fact]
+        public void GoingToTheBossKeepsThePlayerAndHudAndSavesTheWayBack()
+        {
+            StartLevel();
+            PlayerController player = Player;
+            PlatformerUI hud = Hud;
+            Click("BossButton");
+            EngineHost.Run(2f);
+            Assert.Equal("IcePlanet_BunkerBoss", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Same(player, Player);
+            Assert.Same(hud, Hud);
+            Assert.Single(Object.FindObjectsOfType<CameraPlatformer>());
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            SavedPoint(out string scene, out int point);
+            Assert.Equal((Level, 20), (scene, point));
+        }
+
+        [Fact]
+        public void BackToTheMapTheLevelsPlayerHudAndCameraAreLeftBehind()
+        {
+            StartLevel();
+            Register("SpaceMapNew");
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Click("MapButton");
+            EngineHost.Run(1f);
+            Assert.Equal("SpaceMapNew", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Null(Player);
+            Assert.Null(Hud);
+            Assert.Null(Object.FindObjectOfType<CameraPlatformer>());
+        }
+
+        [Fact]
+        public void ReloadingGoesBackToTheCheckpointOrRestartsThePlanet()
+        {
+            StartLevel();
+            GameObject level = GameObject.Find("Level");
+            Touch(MoveStick, Reach, 0f, 1f);
+            Lift();
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Click("ReloadButton");
+            EngineHost.Run(2f);
+            Assert.False(level, "the planet's first scene is loaded again");
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            Assert.False(Hud.isGamePaused);
+
+            level = GameObject.Find("Level");
+            SaveManager.SetSavedPointOnPlanet(Level, 1);
+            Player.statsPlayer.SetTempSpawnPoint(1);
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Click("ReloadButton");
+            EngineHost.Run(1f);
+            Assert.True(level, "the same scene goes on");
+            Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
+
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(33f, 1f, 0f), 2f);
+            Assert.True(Object.FindObjectOfType<DropPackage>().gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void FinishingThePlanetMarksItDoneClearsItsCheckpointAndLeavesTheResultsForTheMap()
+        {
+            StartLevel();
+            SaveManager.SetSavedPointOnPlanet(Level, 2);
+            LoadPlatformer.SetFinalPlanet(SpaceMap.ProgresStates.IcePlanet);
+            Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.IcePlanet_Start));
+            SavedPoint(out string scene, out int point);
+            Assert.Equal((Level, 0), (scene, point));
+            Assert.True(TableOfResults.Instance.IsShowTable());
+            Register("IcePlanet_FinalComic");
+            FenveFen.SceneLoader.Instance.SwitchToScene(FenveFen.Scenes.IcePlanet_FinalComic);
+            EngineHost.Run(0.5f);
+            Assert.Null(Player);
+            Assert.Null(Hud);
+        }
     }
 }

@@ -542,7 +542,7 @@ namespace Platformer
 			do
 			{
 				yield return new WaitForEndOfFrame();
-			} while((distanceToTargX > distance && distanceToTargY > distance) && timeBreak > Time.time);
+			} while((distanceToTargX > distance || distanceToTargY > distance) && timeBreak > Time.time);
 		}
 
 		#endregion

@@ -570,6 +570,7 @@ namespace Platformer
 		{
 			pauseMenuContainer.gameObject.SetActive(false);
 			Time.timeScale = 1f;
+			DontDestroyThis.destroyOnNextScene = true;
 			HideCancelButton();
 			PauseManager.Instance.SetPause(false, true);
 			SceneLoader.Instance.SwitchToScene(Scenes.SpaceMapNew, SceneLoader.TransitionMethod.Tween, .5f);

@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Keeps its object from one scene to the next, until a scene is loaded while destroyOnNextScene is set.
+/// Keeps its object from one scene to the next, until a scene is loaded while destroyOnNextScene is set; while it stays,
+/// it tells its parts that keep scene objects (IOnSwitchScene) that the scene has changed.
 /// </summary>
 public class DontDestroyThis : MonoBehaviour
 {
@@ -23,5 +24,8 @@ public class DontDestroyThis : MonoBehaviour
 	{
 		if (destroyOnNextScene)
 			Destroy(gameObject);
+		else
+			foreach (var part in GetComponentsInChildren<Platformer.IOnSwitchScene>(true))
+				part.OnSwitchScene();
 	}
 }
