@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using Platformer;
 using Platformer.Attack;
+using GamePlayer;
 using Platformer.Initiate;
 using Platformer.LevelLogic;
 using Platformer.Player;
@@ -721,6 +722,72 @@ namespace Game.Tests
             EngineHost.Run(0.5f);
             Assert.Null(Player);
             Assert.Null(Hud);
+        }
+
+        // ---- 12. update loops and pools ----
+
+        [Fact]
+        public void AParticlePoolRefusesWhenFullAndReusesAFinishedParticle()
+        {
+            StartLevel();
+            GameObject spark = EngineHost.Prefab("Spark");
+            var particle = spark.AddComponent<ParticleSystem>();
+            particle.loop = false;
+            spark.AddComponent<ParticleInPool>();
+            var pool = new GameObject("Sparks").AddComponent<ParticlePoolManager>();
+            pool.particlePrefab = spark;
+            pool.limitParticleAmount = 2;
+            EngineHost.Frame();
+            bool[] taken = Enumerable.Range(0, 5).Select(i => pool.ActivateOne(new Vector3(i, 0f, 0f))).ToArray();
+            Assert.False(taken[4]);
+            int made = pool.transform.childCount;
+            EngineHost.Run(particle.duration + 0.1f);
+            Assert.True(pool.ActivateOne(new Vector3(9f, 0f, 0f)));
+            Assert.Equal(made, pool.transform.childCount);
+            Assert.Contains(pool.GetComponentsInChildren<ParticleInPool>(), p => p.IsNowAlive() && p.transform.position.x == 9f);
+        }
+
+        [Fact]
+        public void APooledEntityLeavesThePoolRestoredAndGoesBackWhenKilled()
+        {
+            StartLevel();
+            var go = new GameObject("Pooled");
+            var stats = go.AddComponent<StatsSystem>();
+            stats.destroyOnDie = false;
+            var pooled = go.AddComponent<ElementInPull>();
+            EngineHost.Frame();
+            Assert.False(go.activeSelf);
+            pooled.Activate(new Vector3(5f, 2f, 0f));
+            Assert.True(pooled.IsNowAlive());
+            Assert.Equal(new Vector3(5f, 2f, 0f), go.transform.position);
+            stats.TakeDamagePercent(1f);
+            Assert.False(go.activeSelf);
+            pooled.Activate(new Vector3(6f, 2f, 0f));
+            Assert.Equal(100f, stats.CurrentHealth);
+        }
+
+        [Fact]
+        public void AnUpdateManagerDrivesItsChildrenEachFrame()
+        {
+            StartLevel();
+            var manager = new GameObject("Crystals").AddComponent<UpdateLogicManager>();
+            var crystal = new GameObject("Crystal");
+            crystal.transform.SetParent(manager.transform);
+            Transform scale = new GameObject("Scale").transform, pilone = new GameObject("Pilone").transform;
+            scale.SetParent(crystal.transform);
+            pilone.SetParent(scale);
+            var stats = scale.gameObject.AddComponent<StatsSystem>();
+            stats.destroyOnDie = false;
+            crystal.SetActive(false);   // woken once set, as a scene's object is
+            crystal.AddComponent<EmergingCrystal>().Set("scaleTransform", scale).Set("piloneSpriteTran", pilone).Set("distanceY", 2f);
+            crystal.SetActive(true);
+            EngineHost.Frame();
+            stats.TakeDamagePercent(0.5f);   // it sinks to half
+            EngineHost.Run(0.25f);
+            Assert.InRange(scale.localScale.y, 0.7f, 0.8f);   // on its way, a unit a second
+            EngineHost.Run(0.5f);
+            Assert.Equal(0.5f, scale.localScale.y, 3);
+            Assert.Equal(-1f, pilone.localPosition.y, 3);
         }
     }
 }
