@@ -234,6 +234,7 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go:
+                    foreach (var part in go.GetComponentsInChildren<Transform>(true)) part.gameObject.dying = true;
                     if (go.activeInHierarchy) go.Deactivate();
                     DestroyHierarchy(go);
                     go.transform.SetParentSilently(null);

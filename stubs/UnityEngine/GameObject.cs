@@ -16,6 +16,8 @@ namespace UnityEngine
         internal bool constructing;
         internal bool dontDestroyOnLoad;
         internal bool isPrefabAsset;
+        /// <summary>Being destroyed: it gets no more physics messages while it goes (e.g. the exits of its triggers).</summary>
+        internal bool dying;
         internal int sceneHandle;
 
         public GameObject() : this("New Game Object") { }

@@ -529,10 +529,10 @@ namespace UnityEngine
             if (body != null && !ReferenceEquals(body.gameObject, go)) Send(body.gameObject, message, arg);
         }
 
-        // Unity sends these to disabled MonoBehaviours too, but not to inactive objects.
+        // Unity sends these to disabled MonoBehaviours too, but not to inactive objects, nor to objects being destroyed.
         static void Send(GameObject go, string message, object arg)
         {
-            if (go == null || !go.activeInHierarchy) return;
+            if (go == null || !go.activeInHierarchy || go.dying) return;
             foreach (var mb in go.GetComponents<MonoBehaviour>())
                 if (!mb.destroyed) mb.CallMessage(message, arg);
         }

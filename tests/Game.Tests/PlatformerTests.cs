@@ -655,6 +655,7 @@ namespace Game.Tests
             EngineHost.Run(2f);
             Assert.Equal("IcePlanet_BunkerBoss", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Same(player, Player);
+            Assert.False(Stats.IsAlreadyDying(), "the last scene's fall-out zone going is no fall");
             Assert.Same(hud, Hud);
             Assert.Single(Object.FindObjectsOfType<CameraPlatformer>());
             Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
