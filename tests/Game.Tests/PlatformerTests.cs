@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Reflection;
+using GamePlayer;
 using Platformer;
 using Platformer.Attack;
-using GamePlayer;
 using Platformer.Initiate;
 using Platformer.LevelLogic;
 using Platformer.Player;
@@ -27,9 +27,9 @@ namespace Game.Tests
         static PlayerController Player => PlayerController.CurrentPlayer;
         static PlatformerUI Hud => PlatformerUI.Instance;
 
-        static void StartLevel(string scene = Level)
+        static void StartLevel()
         {
-            Fixture.Load(scene);
+            Fixture.Load(Level);
             EngineHost.Run(2f);
         }
 
@@ -251,12 +251,7 @@ namespace Game.Tests
         [Fact]
         public void DamageLowersTheBarBelowAThirdTheCriticalFrameBeatsAndAHealBringsItBackOverTime()
         {
-            SaveManager.saveData = null;
-            StartLevel();
-            SaveManager.SetTotalHeals(1);
-            SaveManager.SaveData();
-            Fixture.Restart(Level);
-            EngineHost.Run(2f);
+            StartLevelWith(heals: 1);
             Stats.TakeDamagePercent(0.7f);
             EngineHost.Run(0.5f);
             Assert.Equal(0.3f, Hud.healthBarPlatformer.healthBarImage.fillAmount, 3);
