@@ -679,7 +679,8 @@ namespace Game.Tests
         {
             StartLevel();
             GameObject level = GameObject.Find("Level");
-            Touch(MoveStick, Reach, 0f, 1f);
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
+            Touch(MoveStick, Reach, 0f, 1f);   // picks it up
             Lift();
             Click("PauseButton");
             EngineHost.Run(1.1f);
@@ -688,6 +689,8 @@ namespace Game.Tests
             Assert.False(level, "the planet's first scene is loaded again");
             Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
             Assert.False(Hud.isGamePaused);
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
+            Assert.NotNull(Object.FindObjectOfType<DropPackage>());   // a new drop: the last scene's went with it
 
             level = GameObject.Find("Level");
             SaveManager.SetSavedPointOnPlanet(Level, 1);
@@ -699,8 +702,6 @@ namespace Game.Tests
             Assert.True(level, "the same scene goes on");
             Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
 
-            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(33f, 1f, 0f), 2f);
-            Assert.True(Object.FindObjectOfType<DropPackage>().gameObject.activeInHierarchy);
         }
 
         [Fact]
