@@ -43,7 +43,6 @@ namespace GamePlayer
             Build.MainCamera(5f);
             GameObject events = Build.Object("EventSystem");
             events.AddComponent<EventSystem>();
-            events.AddComponent<StandaloneInputModule>();
             // The level controller wakes first: the enemies read its stage as they wake.
             GameObject controller = Build.Object("GameController");
 

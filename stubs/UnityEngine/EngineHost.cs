@@ -95,6 +95,7 @@ namespace UnityEngine
                 Resume(c => c.waiting is WaitForFixedUpdate);
                 Time.inFixedStep = false;
             }
+            ProcessTouch();
             RunLoop(1);
             RunInvokes();
             Resume(c => c.steppedFrame != Time.frameCount && c.waiting switch
@@ -233,6 +234,7 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go:
+                    foreach (var part in go.GetComponentsInChildren<Transform>(true)) part.gameObject.dying = true;
                     if (go.activeInHierarchy) go.Deactivate();
                     DestroyHierarchy(go);
                     go.transform.SetParentSilently(null);
@@ -281,6 +283,7 @@ namespace UnityEngine
             gameObjects.Clear(); behaviours.Clear(); pendingStarts.Clear(); coroutines.Clear();
             invokes.Clear(); destroyQueue.Clear();
             pendingScene = null;
+            touchPressed = null;
             fixedAccumulator = 0f;
             ActiveScene = new Scene("", -1, ++CurrentSceneHandle);
             Time.Reset();

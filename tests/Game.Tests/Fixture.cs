@@ -34,6 +34,7 @@ namespace Game.Tests
             PlayGamesPlatform.Instance.SignOutForTest();
             if (signedIn) PlayGamesPlatform.Instance.SignInForTest();
             SaveManager.saveData = null;
+            DontDestroyThis.destroyOnNextScene = false;
             SceneBuilders.RegisterAll();
             EngineHost.LoadScene(scene);
         }

@@ -1,0 +1,790 @@
+using System.Linq;
+using System.Reflection;
+using GamePlayer;
+using Platformer;
+using Platformer.Attack;
+using Platformer.Initiate;
+using Platformer.LevelLogic;
+using Platformer.Player;
+using Platformer.Stats;
+using Platformer.UI;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The platformer levels, played on IcePlanet_Start: the shared level (ground from x -20 to 100, the start
+    /// at (0, 1), checkpoints at x 30 and 60), the player, its HUD and camera.</summary>
+    public class PlatformerTests
+    {
+        const string Level = "IcePlanet_Start";
+        // the joysticks' bases on the screen, and the stick's reach in pixels
+        static readonly Vector2 MoveStick = new Vector2(310f, 140f), AttackStick = new Vector2(1610f, 140f);
+        const float Reach = 100f;
+
+        static PlayerController Player => PlayerController.CurrentPlayer;
+        static PlatformerUI Hud => PlatformerUI.Instance;
+
+        static void StartLevel()
+        {
+            Fixture.Load(Level);
+            EngineHost.Run(2f);
+        }
+
+        static void Touch(Vector2 stick, float dx, float dy, float seconds)
+        {
+            EngineHost.Touch(stick.x + dx, stick.y + dy);
+            EngineHost.Run(seconds);
+        }
+
+        static void Lift(float seconds = 0.1f)
+        {
+            EngineHost.Release();
+            EngineHost.Run(seconds);
+        }
+
+        static void Click(string path) => EngineHost.Click(EngineHost.FindPath(path));
+
+        /// <summary>An inspector value the scene holds (a private serialised field).</summary>
+        static T Field<T>(object target, string name)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
+                    return (T)f.GetValue(target);
+            throw new System.MissingFieldException(name);
+        }
+
+        static float MusicVolume()
+        {
+            Assert.True(Field<AudioMixer>(AudioPlatformer.Instance, "mainMixer").GetFloat("musicVolume", out float volume));
+            return volume;
+        }
+
+        // ---- 1. level start ----
+
+        [Fact]
+        public void TheLevelStartsWithItsCameraHudAndPlayerOnTheFirstSpawnPointAndItsMusic()
+        {
+            StartLevel();
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            Assert.Equal(0, Player.statsPlayer.GetCurrSpawnID());
+            Assert.True(Hud.playerHasControllButtons);
+            Assert.Equal(7f, Camera.main.orthographicSize, 3);
+            Assert.Equal(6.5f, Camera.main.transform.position.x, 2);   // looks ahead of the player
+            Assert.Null(Object.FindObjectOfType<LevelCameraInitiate>());
+            Assert.Null(GameObject.Find("CameraMin"));
+
+            AudioSource music = Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "IcePlanet_music");
+            Assert.True(music.isPlaying && music.loop);
+            Assert.Equal(-80f + 80f * 0.6f, MusicVolume(), 3);
+        }
+
+        [Fact]
+        public void AContinuationStartsAtTheSavedCheckpointWithTheSavedMusicVolume()
+        {
+            StartLevel();
+            SaveManager.SetSavedPointOnPlanet(Level, "IcePlanet", 2);
+            SaveManager.SaveData();
+            PlayerPrefs.SetFloat("settings_music_vol", 0.5f);
+            PlayerPrefs.Save();
+
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            Assert.Equal(new Vector3(60f, 1f, 0f), Player.transform.position);
+            Assert.Equal(2, Player.statsPlayer.GetCurrSpawnID());
+            Assert.False(GameObject.Find("SavePoint1").GetComponent<BoxCollider2D>().enabled, "a checkpoint passed is spent");
+            Assert.Equal(-80f + 80f * 0.6f * 0.5f, MusicVolume(), 3);
+        }
+
+        // ---- 2. run and jump ----
+
+        [Fact]
+        public void TheMovementJoystickRunsThePlayerBothWaysAndStopsOnRelease()
+        {
+            StartLevel();
+            Touch(MoveStick, Reach, 0f, 1f);
+            Assert.InRange(Player.transform.position.x, 6f, 7.5f);   // 7 units a second
+            Assert.True(Player.IsRightFace);
+            Touch(MoveStick, -Reach, 0f, 0.5f);
+            Assert.False(Player.IsRightFace);
+            Assert.Equal(-7f, Player.rigidbody2D.velocity.x, 3);
+            Lift();
+            Assert.Equal(0f, Player.rigidbody2D.velocity.x);
+        }
+
+        [Fact]
+        public void JumpThenDoubleJumpGoHigherAndThePlayerLands()
+        {
+            StartLevel();
+            float Apex(bool twice)
+            {
+                Click("JumpButton");
+                Assert.False(Player.IsGrounded);
+                float top = 0f;
+                for (int frame = 0; frame < 150; frame++)
+                {
+                    if (twice && frame == 12) Click("JumpButton");
+                    EngineHost.Frame();
+                    top = Mathf.Max(top, Player.transform.position.y);
+                }
+                Assert.True(Player.IsGrounded);
+                Assert.Equal(1f, Player.transform.position.y, 2);
+                return top;
+            }
+            float single = Apex(false), twice = Apex(true);
+            Assert.InRange(single, 2.5f, 4f);
+            Assert.True(twice > single + 1f, $"double jump {twice} over single {single}");
+        }
+
+        // ---- 3. gun, 4. weapons ----
+
+        static Transform Mount => Player.attackSystem.GetComponentInChildren<BoneFollowerUpdatable>().transform;
+        static Image Ammunition => Field<Image>(Hud.attackJoystick, "ammunitionImage");
+        static float AttackSpeed => Player.playerRenderer.GetComponent<Animator>().GetFloat("AttackSpeed");
+
+        /// <summary>Something to shoot at, standing on the ground: an entity on the enemies' layer.</summary>
+        static StatsSystem Target(float x, float health)
+        {
+            var go = new GameObject("Target") { layer = 10, tag = "Enemy" };
+            go.transform.position = new Vector3(x, 1f, 0f);
+            go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            go.AddComponent<Rigidbody2D>();
+            var stats = go.AddComponent<StatsSystem>();
+            stats.destroyOnDie = false;
+            stats.SetMaxHealth(health);
+            return stats;
+        }
+
+        [Fact]
+        public void TheAttackJoystickAimsAndFiresUntilTheAmmunitionRunsOutThenItReloads()
+        {
+            StartLevel();
+            Assert.Equal((Color)new Color32(0xed, 0xb7, 0x19, 0xff), Ammunition.color);   // the machine gun's
+            Touch(AttackStick, 0f, Reach, 1f);
+            Assert.Equal(25f, Mount.localEulerAngles.z, 2);   // aimed up by the half angle
+            ParticleSystem bullets = Mount.GetComponentInChildren<ParticleSystem>();
+            Assert.True(bullets.isPlaying);
+            Assert.InRange(Ammunition.fillAmount, 0.5f, 0.8f);
+            EngineHost.Run(2.5f);
+            Assert.Equal(0f, Ammunition.fillAmount);
+            Assert.False(bullets.isPlaying);
+            Assert.Equal(0f, AttackSpeed);
+            Lift(0.45f);
+            Assert.Equal(0f, Ammunition.fillAmount);   // the reload waits half a second
+            EngineHost.Run(0.6f);
+            Assert.Equal(1f, Ammunition.fillAmount);
+            Assert.Equal(2f, AttackSpeed);
+        }
+
+        [Fact]
+        public void AWeaponIsEquippedFromTheListOrPickedUp()
+        {
+            StartLevel();
+            SaveManager.UnlockWeapon(AttackType.LaserGun);
+            Click("Weapon_MachineGun");   // the list opens
+            EngineHost.Run(1f);
+            Assert.True(GameObject.Find("Weapon_LaserGun") != null);
+            Click("Weapon_LaserGun");
+            EngineHost.Run(1f);
+            Assert.Equal(AttackType.LaserGun, SaveManager.GetCurrWeaponID());
+            Assert.Equal("Weapon_LaserGun(Clone)", Mount.Cast<Transform>().Single().name);
+            Assert.Equal((Color)new Color32(0x22, 0xd1, 0xff, 0xff), Ammunition.color);
+            Assert.Null(GameObject.Find("Weapon_MachineGun"));   // the list closed on the one equipped
+
+            var pickUp = new GameObject("ShotgunPickUp");
+            pickUp.transform.position = new Vector3(3f, 1f, 0f);
+            pickUp.AddComponent<BoxCollider2D>().isTrigger = true;
+            var package = pickUp.AddComponent<DropPackage>();
+            package.dropType = LootController.DropType.Weapon;
+            package.value = (int)AttackType.Shotgun;
+            package.generalObject = new GameObject("Look").transform;
+            Touch(MoveStick, Reach, 0f, 0.5f);
+            Lift();
+            Assert.False(pickUp.activeSelf);
+            Assert.True(SaveManager.IsUnlockWeapon(AttackType.Shotgun));
+            Assert.Equal(AttackType.Shotgun, SaveManager.GetCurrWeaponID());
+            Assert.Equal("Weapon_Shotgun(Clone)", Mount.Cast<Transform>().Single().name);
+        }
+
+        [Fact]
+        public void AFlamethrowerHitBurnsItsTargetForTwoSecondsThenTheBurningEnds()
+        {
+            StartLevel();
+            SaveManager.UnlockWeapon(AttackType.Flamethrower);
+            SaveManager.EquipWeapon(AttackType.Flamethrower);
+            EngineHost.Frame();
+            StatsSystem target = Target(5f, 500f);
+            target.gameObject.AddComponent<AttackEffectDOT>();
+            EngineHost.Frame();
+            Mount.GetChild(0).gameObject.SendMessage("OnParticleCollision", target.gameObject);   // a bullet hits it
+            float afterHit = target.CurrentHealth;
+            Assert.InRange(500f - afterHit, 27f, 66f);   // the weapon's damage 30, +-10 %, or doubled on a critical
+            EngineHost.Run(2.1f);
+            float burnt = afterHit - target.CurrentHealth;
+            Assert.InRange(burnt, 3 * 7.2f, 4 * 17.6f);   // 8 a half second
+            EngineHost.Run(1f);
+            Assert.Equal(afterHit - burnt, target.CurrentHealth);
+        }
+
+        // ---- 5. melee ----
+
+        [Fact]
+        public void AnEntityInReachIsKickedAndPushedWhileThePlayerIsStunnedForTheKick()
+        {
+            StartLevel();
+            StatsSystem near = Target(1.7f, 200f), far = Target(5f, 200f);
+            for (int frame = 0; frame < 120 && near.CurrentHealth == 200f; frame++) EngineHost.Frame();
+            Assert.InRange(200f - near.CurrentHealth, 27f, 63f);   // the kick's 30, +-10 %, or doubled
+            Assert.True(Player.IsStunned);
+            Assert.Equal(200f, far.CurrentHealth);
+            EngineHost.Run(0.3f);
+            Assert.False(Player.IsStunned);
+            Assert.True(near.transform.position.x > 2.5f, "pushed away");
+        }
+
+        // ---- 6. health ----
+
+        static StatsPlayer Stats => Player.statsPlayer;
+
+        [Fact]
+        public void DamageLowersTheBarBelowAThirdTheCriticalFrameBeatsAndAHealBringsItBackOverTime()
+        {
+            StartLevelWith(heals: 1);
+            Stats.TakeDamagePercent(0.7f);
+            EngineHost.Run(0.5f);
+            Assert.Equal(0.3f, Hud.healthBarPlatformer.healthBarImage.fillAmount, 3);
+            Assert.Equal("30%", Field<Text>(Hud.healthBarPlatformer, "textAmount").text);
+            Image critical = Field<Image>(Hud.screanSmoothUI, "criticalFrame");
+            Assert.True(critical.color.a > 0.1f, "the critical frame is on");
+
+            Click("HealSlot");   // heals 50 %: 5 % each half second
+            EngineHost.Run(1.1f);
+            Assert.Equal(40f, Stats.CurrentHealth, 3);
+            EngineHost.Run(4f);
+            Assert.Equal(80f, Stats.CurrentHealth, 3);
+            Assert.Equal(0.8f, Hud.healthBarPlatformer.healthBarImage.fillAmount, 3);
+            EngineHost.Run(1f);
+            Assert.True(critical.color.a < 0.05f, "the critical frame is off");
+        }
+
+        [Fact]
+        public void ACriticalHitDoesDoubleDamageAndShowsAYellowNumber()
+        {
+            StartLevel();
+            Random.InitState(7);
+            StatsSystem.DamageEventHandler hit = null;
+            Stats.OnTakeDamage += h => hit = h;
+            for (int i = 0; i < 100 && (hit == null || !hit.isCriticalDamage); i++)
+            {
+                Stats.RestoreHealth();
+                Stats.TakeDamage(10f);
+            }
+            Assert.True(hit.isCriticalDamage);
+            Assert.InRange(hit.damageTaken, 19f, 21f);
+            Text number = Hud.healthBarPlatformer.GetComponentsInChildren<Text>().Last(t => t.GetComponent<StatsPopupElement>() && t.gameObject.activeSelf);
+            Assert.Equal($"- {hit.damageTaken:0}", number.text);
+            Assert.Equal(Color.yellow, number.color);
+        }
+
+        [Fact]
+        public void ThePlayerDiesAndRespawnsOnItsSpawnPointWithFullHealth()
+        {
+            StartLevel();
+            Touch(MoveStick, Reach, 0f, 1f);
+            Stats.TakeDamagePercent(1f);
+            EngineHost.Frame();
+            Assert.True(Stats.IsDied);
+            Assert.False(Hud.playerHasControllButtons);
+            Assert.True(Player.playerRenderer.GetComponent<Animator>().GetBool("IsDie"));
+            Lift(1.5f);
+            Assert.False(Stats.IsDied);
+            Assert.Equal(100f, Stats.CurrentHealth);
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            EngineHost.Run(1f);
+            Assert.True(Hud.playerHasControllButtons);
+        }
+
+        [Fact]
+        public void FallingOutOfTheLevelKillsThePlayerAndItRespawns()
+        {
+            StartLevel();
+            Touch(MoveStick, -Reach, 0f, 5f);
+            Assert.True(Stats.IsDied);
+            Assert.False(Camera.main.GetComponent<CameraPlatformer>().enabled);
+            Lift(0f);
+            for (int frame = 0; frame < 120 && Stats.IsDied; frame++) EngineHost.Frame();
+            Assert.False(Stats.IsDied);
+            Assert.InRange(Player.transform.position.x, -0.2f, 0f);   // put back on the start (moving on as it fell: no friction here)
+            Assert.True(Camera.main.GetComponent<CameraPlatformer>().enabled);
+        }
+
+        // ---- 7. checkpoints ----
+
+        static void WalkTo(float x)
+        {
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            for (int frame = 0; frame < 900 && Player.transform.position.x < x && !Hud.isSaveMessageOpen; frame++) EngineHost.Frame();
+            Lift();
+        }
+
+        static LootInPanelConsumable Crystals => Hud.lootController.GetDropByType(LootController.DropType.Crystal).lootInPanel;
+
+        static void SavedPoint(out string scene, out int point) => SaveManager.GetSavedPointOnPlanet("IcePlanet", out scene, out point);
+
+        [Fact]
+        public void ACheckpointIsRefusedWhenCrystalsAreShortAndNoAdCanBeShownOffline()
+        {
+            StartLevel();
+            WalkTo(40f);
+            Assert.True(Hud.isSaveMessageOpen);
+            Assert.True(Hud.isGamePaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("-30", GameObject.Find("Price").GetComponent<Text>().text);
+            Click("BuyForCrystals");
+            Assert.Equal(3, Crystals.amount);
+            Assert.False(GameObject.Find("BuyForCrystals").GetComponent<Button>().interactable);
+            Click("BuyForAd");
+            Assert.False(GameObject.Find("BuyForAd").GetComponent<Button>().interactable);
+            Click("CloseButton");
+            EngineHost.Run(1.5f);
+            Assert.False(Hud.isGamePaused);
+            Assert.Null(GameObject.Find("SavePointPanel"));
+            SavedPoint(out string scene, out _);
+            Assert.Null(scene);
+        }
+
+        [Fact]
+        public void ACheckpointBoughtWithCrystalsIsWhereThePlayerRespawnsAndContinues()
+        {
+            StartLevel();
+            SaveManager.SetTotalCrystals(50);
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            WalkTo(40f);
+            Click("BuyForCrystals");
+            EngineHost.Run(1.5f);
+            Assert.Equal(20, Crystals.amount);
+            Assert.False(Hud.isGamePaused);
+            SavedPoint(out string scene, out int point);
+            Assert.Equal((Level, 1), (scene, point));
+            Assert.Equal(20, SaveManager.GetTotalCrystals());
+            Assert.False(GameObject.Find("SavePoint1").GetComponent<BoxCollider2D>().enabled);
+
+            Stats.TakeDamagePercent(1f);
+            EngineHost.Run(2f);
+            Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
+            Assert.Equal(20, Crystals.amount);
+        }
+
+        // ---- 8. loot ----
+
+        static LootInPanelConsumable Slot(LootController.DropType type) => Hud.lootController.GetDropByType(type).lootInPanel;
+
+        /// <summary>A new start with these consumables saved.</summary>
+        static void StartLevelWith(int heals = 0, int bombs = 0)
+        {
+            StartLevel();
+            SaveManager.SetTotalHeals(heals);
+            SaveManager.SetTotalBombshels(bombs);
+            SaveManager.SaveData();
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+        }
+
+        [Fact]
+        public void ADropIsPickedUpIntoItsSlotAndItsObjectServesTheNextDrop()
+        {
+            StartLevel();
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
+            DropPackage drop = Object.FindObjectOfType<DropPackage>();
+            Assert.Equal(new Vector3(3f, 1f, 0f), drop.transform.position);
+            Touch(MoveStick, Reach, 0f, 0.5f);
+            Lift();
+            Assert.False(drop.gameObject.activeSelf);
+            Assert.InRange(Crystals.amount, 3 + 3, 3 + 7);
+            Assert.Equal(Crystals.amount.ToString(), Crystals.GetComponentInChildren<Text>().text);
+
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(9f, 1f, 0f), 2f);
+            Assert.True(drop.gameObject.activeSelf);
+            Assert.Single(Object.FindObjectsOfType<DropPackage>());
+        }
+
+        [Fact]
+        public void AHealIsUsedOncePerCooldownAndNotAtFullHealth()
+        {
+            StartLevelWith(heals: 3);
+            Click("HealSlot");
+            Assert.Equal(3, Slot(LootController.DropType.Heal).amount);   // full health
+            Stats.TakeDamagePercent(0.6f);
+            Click("HealSlot");
+            Click("HealSlot");
+            Assert.Equal(2, Slot(LootController.DropType.Heal).amount);   // the second within the cooldown
+            EngineHost.Run(2.1f);
+            Click("HealSlot");
+            Assert.Equal(1, Slot(LootController.DropType.Heal).amount);
+            Assert.Equal(string.Empty, Slot(LootController.DropType.Heal).GetComponentInChildren<Text>().text);
+        }
+
+        [Fact]
+        public void AHealPickedUpBelowHalfHealthIsUsedAtOnce()
+        {
+            StartLevel();
+            Stats.TakeDamagePercent(0.6f);
+            Hud.lootController.DropItem(LootController.DropType.Heal, new Vector3(3f, 1f, 0f), 5f);
+            Touch(MoveStick, Reach, 0f, 0.5f);
+            Lift(1f);
+            Assert.Equal(0, Slot(LootController.DropType.Heal).amount);
+            Assert.True(Stats.CurrentHealth > 40f, "healing");
+        }
+
+        /// <summary>A Clesh egg (an enemy that waits to hatch) on the ground: a target for the bombs.</summary>
+        static Platformer.Enemy.CleshEgg Egg(float x)
+        {
+            var go = new GameObject("Egg") { layer = 10, tag = "Enemy" };
+            go.transform.position = new Vector3(x, 1f, 0f);
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(1f, 2f);
+            var egg = go.AddComponent<Platformer.Enemy.CleshEgg>();
+            egg.animator = go.AddComponent<Animator>();
+            egg.entityCollider = box;
+            return egg;
+        }
+
+        [Fact]
+        public void ABombFliesToAnEnemyInSightAndBlowsItUp()
+        {
+            StartLevelWith(bombs: 2);
+            var egg = Egg(8f);
+            EngineHost.Frame();
+            Click("BombSlot");
+            Assert.Equal(1, Slot(LootController.DropType.Bombshell).amount);
+            var rocket = Object.FindObjectsOfType<RocketMovement>().Single(r => r.IsNowAlive());
+            for (int frame = 0; frame < 300 && !egg.IsDied; frame++) EngineHost.Frame();
+            Assert.True(egg.IsDied);
+            EngineHost.Run(0.6f);
+            Assert.False(rocket.IsNowAlive());
+            Assert.False(rocket.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void NoBombIsSpentOnAnEnemyBehindAWall()
+        {
+            StartLevelWith(bombs: 2);
+            var wall = new GameObject("Wall") { layer = 8, tag = "Ground" };
+            wall.transform.position = new Vector3(4f, 2f, 0f);
+            wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 4f);
+            var egg = Egg(8f);
+            EngineHost.Frame();
+            Click("BombSlot");
+            Assert.Equal(2, Slot(LootController.DropType.Bombshell).amount);
+            Assert.DoesNotContain(Object.FindObjectsOfType<RocketMovement>(), r => r.IsNowAlive());
+            Assert.False(egg.IsDied);
+        }
+
+        // ---- 9. HUD ----
+
+        static float TopPanelY => GameObject.Find("TopControls").transform.localPosition.y;
+
+        [Fact]
+        public void PauseHidesTheControlsAndStopsTimeUntilResumed()
+        {
+            StartLevel();
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Assert.True(Hud.isGamePaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(GameObject.Find("PauseMenu").activeSelf);
+            Assert.False(Hud.playerHasControllButtons);
+            Assert.Equal(972f, TopPanelY);   // hidden above the screen
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.Run(1.1f);
+            Assert.False(Hud.isGamePaused);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Null(GameObject.Find("PauseMenu"));
+            Assert.True(Hud.playerHasControllButtons);
+            Assert.Equal(270f, TopPanelY);
+        }
+
+        [Fact]
+        public void TheGamePausesItselfAfterTwentySecondsUntouched()
+        {
+            StartLevel();
+            Touch(new Vector2(960f, 700f), 0f, 0f, 2f);   // a finger on the free area
+            Lift(18f);
+            Assert.False(Hud.isGamePaused);
+            EngineHost.Run(3f);
+            Assert.True(Hud.isGamePaused);
+        }
+
+        [Fact]
+        public void ASwipePromptWaitsForASwipeTheRightWay()
+        {
+            StartLevel();
+            int done = 0;
+            Hud.ShowSwipeArrow(SwipeController.SwipeDirection.Left, () => done++, () => { });
+            EngineHost.Run(1f);
+            Assert.True(GameObject.Find("SwipeHint").activeSelf);
+            Assert.True(GameObject.Find("CancelButton").activeSelf);
+            Assert.False(Hud.playerHasControllButtons);
+            void Swipe(float dx)
+            {
+                EngineHost.Touch(960f, 600f);
+                EngineHost.Frame();
+                Touch(new Vector2(960f + dx, 600f), 0f, 0f, 0.1f);
+                Lift();
+            }
+            Swipe(300f);
+            Assert.Equal(0, done);
+            Swipe(-300f);
+            Assert.Equal(1, done);
+            Assert.Null(GameObject.Find("SwipeHint"));
+        }
+
+        [Fact]
+        public void TheBossBarShowsTheBossHealthAndItsDamageNumbers()
+        {
+            StartLevel();
+            StatsSystem boss = Target(10f, 400f);
+            Hud.bossUIBar.ShowBossUIBar(Color.red, boss);
+            EngineHost.Run(1f);
+            Slider bar = GameObject.Find("BossBar").GetComponent<Slider>();
+            boss.TakeDamagePercent(0.25f);
+            Assert.Equal(0.75f, bar.value, 3);
+            Assert.Contains(GameObject.Find("BossBar").GetComponentsInChildren<Text>(), t => t.text == "- 100");
+            Hud.bossUIBar.HideBossUIBar();
+            EngineHost.Run(1.1f);
+            Assert.Null(GameObject.Find("BossBar"));
+        }
+
+        // ---- 10. camera ----
+
+        static CameraPlatformer Cam => Camera.main.GetComponent<CameraPlatformer>();
+
+        [Fact]
+        public void TheCameraFollowsThePlayerAndStopsAtTheLevelBounds()
+        {
+            StartLevel();
+            Touch(MoveStick, Reach, 0f, 1f);
+            Lift(2f);
+            Assert.Equal(Player.transform.position.x + 6.5f, Camera.main.transform.position.x, 1);
+            Touch(MoveStick, -Reach, 0f, 3f);
+            Lift(2f);
+            Assert.True(Player.transform.position.x < -10f);
+            Assert.InRange(Camera.main.transform.position.x, -20f + 7f * 1920f / 1080f, -7.5f);   // the left bound, plus half a screen
+        }
+
+        [Fact]
+        public void ACameraZoneResizesTheViewWhileThePlayerIsInIt()
+        {
+            StartLevel();
+            var zone = new GameObject("CameraZone");
+            zone.transform.position = new Vector3(8f, 2f, 0f);
+            zone.AddComponent<BoxCollider2D>().isTrigger = true;
+            zone.GetComponent<BoxCollider2D>().size = new Vector2(4f, 6f);
+            var area = zone.AddComponent<PlayerCameraArea>();
+            area.cameraSize = 9f;
+            area.lookedOffset = 3f;
+            Touch(MoveStick, Reach, 0f, 1.2f);
+            Lift(2f);
+            Assert.Equal(9f, Camera.main.orthographicSize, 3);
+            Assert.Equal(3f, Cam.LookedRange);
+            Touch(MoveStick, Reach, 0f, 0.6f);
+            Lift(2f);
+            Assert.Equal(7f, Camera.main.orthographicSize, 3);
+            Assert.Equal(6.5f, Cam.LookedRange);
+        }
+
+        [Fact]
+        public void AnExplosionShakesTheCameraAndItSettlesBack()
+        {
+            StartLevel();
+            int vibrations = Vibration.Count;
+            Cam.ShakeExplosion(Player.transform.position + Vector3.right, 3f);
+            float widest = 0f;
+            for (int frame = 0; frame < 60; frame++)
+            {
+                EngineHost.Frame();
+                widest = Mathf.Max(widest, Camera.main.orthographicSize);
+            }
+            Assert.Equal(vibrations + 1, Vibration.Count);
+            Assert.True(widest > 7.5f, $"zoomed out to {widest}");
+            Assert.Equal(7f, Camera.main.orthographicSize, 3);
+            Assert.Equal(new Vector3(0f, 0f, -10f), Camera.main.transform.localPosition);
+        }
+
+        [Fact]
+        public void LookingAtATargetHidesTheControlsMovesThereAndComesBack()
+        {
+            StartLevel();
+            var target = new GameObject("Sight").transform;
+            target.position = new Vector3(25f, 1f, 0f);
+            bool looked = false, done = false;
+            Cam.LookAtTarget(target, 1f, () => looked = true, () => done = true);
+            for (int frame = 0; frame < 600 && !looked; frame++) EngineHost.Frame();
+            Assert.True(looked);
+            Assert.False(Hud.playerHasControllButtons);
+            Assert.InRange(Camera.main.transform.position.x, 20f, 25.5f);
+            for (int frame = 0; frame < 900 && !done; frame++) EngineHost.Frame();
+            Assert.True(done);
+            EngineHost.Run(1f);
+            Assert.True(Hud.playerHasControllButtons);
+            Assert.InRange(Camera.main.transform.position.x, 5f, 8f);
+        }
+
+        // ---- 11. scene flow ----
+
+        static void Register(string scene) => EngineHost.RegisterScene(scene, () => { });
+
+        [Fact]
+        public void GoingToTheBossKeepsThePlayerAndHudAndSavesTheWayBack()
+        {
+            StartLevel();
+            PlayerController player = Player;
+            PlatformerUI hud = Hud;
+            Click("BossButton");
+            EngineHost.Run(2f);
+            Assert.Equal("IcePlanet_BunkerBoss", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Same(player, Player);
+            Assert.False(Stats.IsAlreadyDying(), "the last scene's fall-out zone going is no fall");
+            Assert.Same(hud, Hud);
+            Assert.Single(Object.FindObjectsOfType<CameraPlatformer>());
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            SavedPoint(out string scene, out int point);
+            Assert.Equal((Level, 20), (scene, point));
+        }
+
+        [Fact]
+        public void BackToTheMapTheLevelsPlayerHudAndCameraAreLeftBehind()
+        {
+            StartLevel();
+            Register("SpaceMapNew");
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Click("MapButton");
+            EngineHost.Run(1f);
+            Assert.Equal("SpaceMapNew", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Null(Player);
+            Assert.Null(Hud);
+            Assert.Null(Object.FindObjectOfType<CameraPlatformer>());
+        }
+
+        [Fact]
+        public void ReloadingGoesBackToTheCheckpointOrRestartsThePlanet()
+        {
+            StartLevel();
+            GameObject level = GameObject.Find("Level");
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
+            Touch(MoveStick, Reach, 0f, 1f);   // picks it up
+            Lift();
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Click("ReloadButton");
+            EngineHost.Run(2f);
+            Assert.False(level, "the planet's first scene is loaded again");
+            Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
+            Assert.False(Hud.isGamePaused);
+            Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
+            Assert.NotNull(Object.FindObjectOfType<DropPackage>());   // a new drop: the last scene's went with it
+
+            level = GameObject.Find("Level");
+            SaveManager.SetSavedPointOnPlanet(Level, 1);
+            Player.statsPlayer.SetTempSpawnPoint(1);
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            Click("ReloadButton");
+            EngineHost.Run(1f);
+            Assert.True(level, "the same scene goes on");
+            Assert.Equal(new Vector3(30f, 1f, 0f), Player.transform.position);
+
+        }
+
+        [Fact]
+        public void FinishingThePlanetMarksItDoneClearsItsCheckpointAndLeavesTheResultsForTheMap()
+        {
+            StartLevel();
+            SaveManager.SetSavedPointOnPlanet(Level, 2);
+            LoadPlatformer.SetFinalPlanet(SpaceMap.ProgresStates.IcePlanet);
+            Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.IcePlanet_Start));
+            SavedPoint(out string scene, out int point);
+            Assert.Equal((Level, 0), (scene, point));
+            Assert.True(TableOfResults.Instance.IsShowTable());
+            Register("IcePlanet_FinalComic");
+            FenveFen.SceneLoader.Instance.SwitchToScene(FenveFen.Scenes.IcePlanet_FinalComic);
+            EngineHost.Run(0.5f);
+            Assert.Null(Player);
+            Assert.Null(Hud);
+        }
+
+        // ---- 12. update loops and pools ----
+
+        [Fact]
+        public void AParticlePoolRefusesWhenFullAndReusesAFinishedParticle()
+        {
+            StartLevel();
+            GameObject spark = EngineHost.Prefab("Spark");
+            var particle = spark.AddComponent<ParticleSystem>();
+            particle.loop = false;
+            spark.AddComponent<ParticleInPool>();
+            var pool = new GameObject("Sparks").AddComponent<ParticlePoolManager>();
+            pool.particlePrefab = spark;
+            pool.limitParticleAmount = 2;
+            EngineHost.Frame();
+            bool[] taken = Enumerable.Range(0, 5).Select(i => pool.ActivateOne(new Vector3(i, 0f, 0f))).ToArray();
+            Assert.False(taken[4]);
+            int made = pool.transform.childCount;
+            EngineHost.Run(particle.duration + 0.1f);
+            Assert.True(pool.ActivateOne(new Vector3(9f, 0f, 0f)));
+            Assert.Equal(made, pool.transform.childCount);
+            Assert.Contains(pool.GetComponentsInChildren<ParticleInPool>(), p => p.IsNowAlive() && p.transform.position.x == 9f);
+        }
+
+        [Fact]
+        public void APooledEntityLeavesThePoolRestoredAndGoesBackWhenKilled()
+        {
+            StartLevel();
+            var go = new GameObject("Pooled");
+            var stats = go.AddComponent<StatsSystem>();
+            stats.destroyOnDie = false;
+            var pooled = go.AddComponent<ElementInPull>();
+            EngineHost.Frame();
+            Assert.False(go.activeSelf);
+            pooled.Activate(new Vector3(5f, 2f, 0f));
+            Assert.True(pooled.IsNowAlive());
+            Assert.Equal(new Vector3(5f, 2f, 0f), go.transform.position);
+            stats.TakeDamagePercent(1f);
+            Assert.False(go.activeSelf);
+            pooled.Activate(new Vector3(6f, 2f, 0f));
+            Assert.Equal(100f, stats.CurrentHealth);
+        }
+
+        [Fact]
+        public void AnUpdateManagerDrivesItsChildrenEachFrame()
+        {
+            StartLevel();
+            var manager = new GameObject("Crystals").AddComponent<UpdateLogicManager>();
+            var crystal = new GameObject("Crystal");
+            crystal.transform.SetParent(manager.transform);
+            Transform scale = new GameObject("Scale").transform, pilone = new GameObject("Pilone").transform;
+            scale.SetParent(crystal.transform);
+            pilone.SetParent(scale);
+            var stats = scale.gameObject.AddComponent<StatsSystem>();
+            stats.destroyOnDie = false;
+            crystal.SetActive(false);   // woken once set, as a scene's object is
+            crystal.AddComponent<EmergingCrystal>().Set("scaleTransform", scale).Set("piloneSpriteTran", pilone).Set("distanceY", 2f);
+            crystal.SetActive(true);
+            EngineHost.Frame();
+            stats.TakeDamagePercent(0.5f);   // it sinks to half
+            EngineHost.Run(0.25f);
+            Assert.InRange(scale.localScale.y, 0.7f, 0.8f);   // on its way, a unit a second
+            EngineHost.Run(0.5f);
+            Assert.Equal(0.5f, scale.localScale.y, 3);
+            Assert.Equal(-1f, pilone.localPosition.y, 3);
+        }
+    }
+}
