@@ -36,6 +36,7 @@ namespace GamePlayer
             GameObject ads = Build.Object("ManagerGoogle");
             ads.AddComponent<EventSystem>();
             ads.AddComponent<ManagerGoogle>();
+            Build.Object("GoogleAnalytics").AddComponent<GoogleAnalytics>();
         }
 
         public static void MainMenu()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FenveFen;
+using Platformer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -21,6 +22,7 @@ namespace Game.Tests
         public AdsTests()
         {
             AdsManager.OnMessageLogged += log.Add;
+            Debug.Logged += Record;
             AdsInterop.OnInterstitialShown += CountShown;
             AdsInterop.OnInterstitialClosed += CountClosed;
         }
@@ -28,9 +30,14 @@ namespace Game.Tests
         public void Dispose()
         {
             AdsManager.OnMessageLogged -= log.Add;
+            Debug.Logged -= Record;
             AdsInterop.OnInterstitialShown -= CountShown;
             AdsInterop.OnInterstitialClosed -= CountClosed;
+            Assert.Empty(errors);
         }
+
+        readonly List<string> errors = new List<string>();
+        void Record(string text, LogType type) { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); }
 
         void CountShown() => interstitialsShown++;
         void CountClosed() => interstitialsClosed++;
@@ -98,6 +105,87 @@ namespace Game.Tests
 
             Assert.Equal((1, 0), (done, closed));
             Assert.Equal(crystals, SaveManager.GetTotalCrystals());
+        }
+
+        // the map's offer: the crystal shop's rewarded-ad button (GUIManager.ShowReward)
+        [Fact]
+        public void TheMapsRewardedOfferGivesItsCrystalsOnlyForACompletedAdAndOnce()
+        {
+            Fixture.Load("InitScene");
+            SaveManager.SetCurrentAttackObject(string.Empty);
+            SaveManager.SetTotalCrystals(10);
+            SaveManager.SaveData();
+            Fixture.Restart("SpaceMapNew");
+            EngineHost.Run(1.5f);
+            void Offer()
+            {
+                Click("CrystalsShopButton");
+                EngineHost.Run(1.2f);
+                Click("CrystalShop/RewardButton");
+                EngineHost.Run(1.2f);
+            }
+
+            Offer();
+            Assert.Contains("ShowRewarded: use_home_ads False", log);
+            Assert.Equal(10, SaveManager.GetTotalCrystals());
+            Assert.False(EngineHost.FindPath("CrystalShop").activeInHierarchy);
+
+            AdProviderStandIn.LoadAdForTest(AdNetwork.GoogleAds, Kind.Rewarded);
+            Offer();
+            Assert.Equal(30, SaveManager.GetTotalCrystals());
+            Assert.False(RewardetManager.IsRewardedReady());
+            Offer();
+            Assert.Equal(30, SaveManager.GetTotalCrystals());
+        }
+
+        // the level's offer: a checkpoint bought by a rewarded ad (PlatformerUI.BuySavePointByAd), online
+        static void OpenCheckpointOffer()
+        {
+            EngineHost.Touch(410f, 140f); // the movement joystick pushed right
+            for (int frame = 0; frame < 900 && !PlatformerUI.Instance.isSaveMessageOpen; frame++) EngineHost.Frame();
+            EngineHost.Release();
+            EngineHost.Frame();
+        }
+
+        static void SavedPoint(out string scene, out int point) => SaveManager.GetSavedPointOnPlanet("IcePlanet", out scene, out point);
+
+        [Fact]
+        public void ACheckpointIsBoughtByACompletedAdOnlyAndTheOfferShowsTheAdLoading()
+        {
+            Fixture.Load("IcePlanet_Start");
+            EngineHost.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+            EngineHost.Run(2f);
+            OpenCheckpointOffer();
+            var loading = Find<Text>("SavePointPanel/Loading");
+            Assert.True(loading.gameObject.activeSelf, "online with no ad: the offer shows the ad loading");
+            EngineHost.Run(1f);
+            Assert.StartsWith("Loading...", loading.text);
+
+            Assert.Null(GameObject.Find("HelpMessage"));
+            Click("SavePointPanel/BuyForAd");
+            EngineHost.Run(0.5f);
+            Assert.NotNull(GameObject.Find("HelpMessage")); // the "not available" icon over the ad button
+            Assert.True(PlatformerUI.Instance.isSaveMessageOpen);
+            Assert.True(Find<Button>("SavePointPanel/BuyForAd").interactable, "online, the offer stays");
+            SavedPoint(out string scene, out _);
+            Assert.Null(scene);
+
+            AdProviderStandIn.LoadAdForTest(AdNetwork.GoogleAds, Kind.Rewarded);
+            EngineHost.Run(1.1f);
+            Assert.False(loading.gameObject.activeSelf);
+            Click("SavePointPanel/BuyForAd");
+            EngineHost.Run(1.5f);
+            Assert.False(PlatformerUI.Instance.isSaveMessageOpen);
+            Assert.False(PlatformerUI.Instance.isGamePaused);
+            SavedPoint(out scene, out int point);
+            Assert.Equal(("IcePlanet_Start", 1), (scene, point));
+
+            // the next checkpoint's offer has no ad to show: no reward is carried over
+            OpenCheckpointOffer();
+            Click("SavePointPanel/BuyForAd");
+            EngineHost.Run(1f);
+            SavedPoint(out scene, out point);
+            Assert.Equal(1, point);
         }
 
         // ---- 2. interstitials and banners: ManagerGoogle -> AdsInterop -> AdsManager -> the networks ----
@@ -338,6 +426,29 @@ namespace Game.Tests
             Click("Canvas/MediationTest/GoToGameButton");
             EngineHost.Frame();
             Assert.Equal("InitScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        // ---- the analytics of the services: sent through WWW, which fails here ----
+
+        [Fact]
+        public void GoogleAnalyticsLastsThroughTheGameAndLogsThatItsEventCouldNotBeSent()
+        {
+            var warnings = new List<string>();
+            void Warned(string text, LogType type) { if (type == LogType.Warning) warnings.Add(text); }
+            Fixture.Load("InitScene");
+            EngineHost.Run(1f);
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.True(GoogleAnalytics.Instance, "the services hold it, past the boot scene");
+
+            Debug.Logged += Warned;
+            try { GoogleAnalytics.Instance.LogEvent("Map", "Open planet"); EngineHost.Frame(); }
+            finally { Debug.Logged -= Warned; }
+            string url = Assert.Single(warnings, w => w.Contains("google-analytics.com/collect"));
+            Assert.Contains("&tid=UA-XXXXXXXX-X&", url);
+            Assert.Contains("&cid=" + Utils.GetUID() + "&", url);
+            Assert.Contains("&ea=Open%20planet&", url);
+            Assert.Equal("GoogleAnalytics: error sending event - Cannot connect to destination host (no network)", Assert.Single(errors));
+            errors.Clear();
         }
     }
 }
