@@ -37,7 +37,7 @@ namespace GamePlayer
 
             // the platformer levels
             // (each is the shared level; a scene's own pieces go in its hook: PlatformerLevels.Level(pieces))
-            [Scenes.JunglePlanet_Forest] = () => PlatformerLevels.Level(PlatformerLevels.JunglePlanetForest),
+            [Scenes.JunglePlanet_Forest] = () => PlatformerLevels.Level(),
             [Scenes.IcePlanet_Start] = () => PlatformerLevels.Level(),
             [Scenes.IcePlanet_Turret] = () => PlatformerLevels.Level(),
             [Scenes.IcePlanet_BunkerPart1] = () => PlatformerLevels.Level(),

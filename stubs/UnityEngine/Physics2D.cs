@@ -1,7 +1,8 @@
 // Stand-in for Unity's 2D physics (Physics2D, Rigidbody2D, the Collider2D shapes, Collision2D, RaycastHit2D, LayerMask,
 // the effectors). Shapes are axis-aligned boxes in world space (the offset follows the transform, the size only its
 // lossy scale); bodies move in each fixed step; overlaps send the trigger and collision messages and push dynamic
-// bodies out. No joints, friction, bounciness or rotation of shapes.
+// bodies out; a surface effector drives the bodies on its collider along it. No joints, friction, bounciness or rotation
+// of shapes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -163,6 +164,7 @@ namespace UnityEngine
         [NonSerialized] internal Rigidbody2D stepBody;
 
         public bool isTrigger { get; set; }
+        public bool usedByEffector { get; set; }
         public Vector2 offset { get; set; }
 
         /// <summary>The nearest Rigidbody2D on this object or its parents.</summary>
@@ -249,11 +251,14 @@ namespace UnityEngine
         internal override Vector2 WorldSize(Vector2 scale) => PointsSize(pointList, scale);
     }
 
-    // ---- effectors (values only) ----
+    // ---- effectors ----
     public sealed class AreaEffector2D : Behaviour { }
+    /// <summary>Each fixed step, a dynamic body resting on (or under) a collider of this object that is usedByEffector has
+    /// its velocity along the surface (x) moved toward speed by forceScale.</summary>
     public sealed class SurfaceEffector2D : Behaviour
     {
         public float speed { get; set; }
+        public float forceScale { get; set; } = 0.1f;
     }
 
     // ---- results ----
@@ -431,6 +436,9 @@ namespace UnityEngine
                 found[Key(a, b)] = new Contact { a = a, b = b, bodyA = ra, bodyB = rb, trigger = trigger, point = point, normal = normal };
             }
 
+            foreach (var k in found.Values)
+                if (!k.trigger && k.normal.x == 0f) { Drive(k.a, k.bodyB); Drive(k.b, k.bodyA); }
+
             var events = new List<(Contact contact, int phase)>();
             foreach (var p in contacts)
                 if (!found.TryGetValue(p.Key, out var now) || now.trigger != p.Value.trigger) events.Add((p.Value, 2));
@@ -445,6 +453,15 @@ namespace UnityEngine
                 if (phase != 2 && !(contacts.TryGetValue(Key(k.a, k.b), out var current) && ReferenceEquals(current, k))) continue;
                 Notify(k, phase);
             }
+        }
+
+        static void Drive(Collider2D surface, Rigidbody2D body)
+        {
+            if (!surface.usedByEffector || !Dynamic(body)) return;
+            var effector = surface.GetComponent<SurfaceEffector2D>();
+            if (effector == null || !effector.isActiveAndEnabled) return;
+            Vector2 v = body.velocity;
+            body.velocity = new Vector2(v.x + (effector.speed - v.x) * effector.forceScale, v.y);
         }
 
         /// <summary>Pushes dynamic bodies out of the solid colliders they overlap, along the axis of smaller overlap.</summary>
