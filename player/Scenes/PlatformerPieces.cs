@@ -2,9 +2,10 @@
 // breakable walls, the exits (checkpoints that change scene, doors, the elevator, the bunker gate, the friend dog),
 // player areas, the jungle boss's pylon, pools and spawners, moving platforms and the conveyor, hazards and props,
 // backgrounds and decoration. The shared level has the ground from x -20 to 100 (top at y 0) and checkpoints at 30 and
-// 60; the pieces stand between, and the exits at the far end. A planet's background is part of its camera (the camera's
-// prefab, kept through the planet's scenes), its layers moved against the camera's moves. PlatformerLevels.Level places
-// the pieces before the scene's hook, which finds them under Level by name (Pylon, CrystalSpawn, Conveyor, PushPlatform).
+// 60; the pieces stand between, and the exits at the far end. A planet's background is part of its camera (the prefab
+// of the planet's first scene, kept through its scenes), its layers moved against the camera's moves.
+// PlatformerLevels.Level places the pieces before the scene's hook, which finds them under Level by name (Pylon,
+// CrystalSpawn, Conveyor, PushPlatform) or builds its own with the public builders here.
 using System;
 using System.Collections.Generic;
 using FenveFen;
@@ -86,7 +87,7 @@ namespace GamePlayer
         // ---- 3. loot boxes and breakable walls ----
 
         /// <summary>A loot box against a rock, on the enemies' layer (kicked and shot), with the pieces it breaks into.</summary>
-        static BoxController LootBox(SharedLevel level, float x)
+        static void LootBox(SharedLevel level, float x)
         {
             Solid("Rock", level.Root, x + 1.5f, 1.5f, 1f, 3f, "Ground", GroundLayer);
             GameObject box = Solid("LootBox", level.Root, x, 0.5f, 1f, 1f, "Untagged", EnemyLayer);
@@ -96,7 +97,7 @@ namespace GamePlayer
                 piece.AddComponent<Rigidbody2D>().mass = 0.2f;
                 piece.SetActive(false);
             }
-            return box.AddComponent<BoxController>().Set("chanceDrop", 5f).Set("effectOnDie", ParticlePrefab("BoxDust"));
+            box.AddComponent<BoxController>().Set("chanceDrop", 5f).Set("effectOnDie", ParticlePrefab("BoxDust"));
         }
 
         /// <summary>Two rock walls in a chain that only the howitzer breaks, and the collider that blocks the way through them.</summary>
@@ -160,8 +161,9 @@ namespace GamePlayer
         {
             GameObject friend = Solid("FriendDog", level.Root, x, 12f, 1.2f, 1f, "Untagged", 0);
             friend.AddComponent<Rigidbody2D>();
-            Trigger(Build.Object("Paws", friend.transform), 1.2f, 1f);
-            friend.transform.Find("Paws").gameObject.AddComponent<FriendDogController>();
+            GameObject paws = Build.Object("Paws", friend.transform);
+            Trigger(paws, 1.2f, 1f);
+            paws.AddComponent<FriendDogController>();
         }
 
         /// <summary>The start of a scene reached from the last: the checkpoint sold on arrival, at that price.</summary>
@@ -356,13 +358,14 @@ namespace GamePlayer
                 .Set("spritesParent", layer.transform).Set("scaleOffsetCamera", new Vector2(cameraOffset, 0f)).Set("scrollSpeed", scrollSpeed);
         }
 
-        /// <summary>The bunker: its old parallax walls, a monitor that flickers and an alarm lamp.</summary>
+        /// <summary>The bunker (reached with the planet's camera): pipes in front sliding by the old parallax, a monitor that
+        /// flickers and an alarm lamp.</summary>
         static void Bunker(SharedLevel level)
         {
-            GameObject walls = Build.Sprite("BunkerWalls", Background(level), 0f, 3f, 40f, 12f).gameObject;
-            var parallax = walls.AddComponent<BackgroundParallax>();
+            GameObject pipes = Build.Sprite("Pipes", level.Root, 20f, 3f, 40f, 1f).gameObject;
+            var parallax = pipes.AddComponent<BackgroundParallax>();
             parallax.smoothing = 8f;
-            parallax.backgrounds.Add(new BackgroundParallaxParametrs { background = walls.transform, parallaxScaleX = 0.3f });
+            parallax.backgrounds.Add(new BackgroundParallaxParametrs { background = pipes.transform, parallaxScaleX = 0.3f });
             var monitor = Build.Sprite("Monitor", level.Root, 8f, 3f, 1f, 1f).gameObject.AddComponent<EndlessToggleSprite>();
             monitor.toggleSprite = Art("MonitorOff");
             monitor.delayToggle = 0.5f;

@@ -45,8 +45,6 @@ namespace Game.Tests
             EngineHost.Frame();
         }
 
-        static void WalkTo(float x) => Walk(Math.Sign(x - Player.transform.position.x), () => Math.Abs(Player.transform.position.x - x) < 0.2f);
-
         /// <summary>Frames until the condition holds, at most that long; whether it held.</summary>
         static bool Until(Func<bool> condition, float seconds)
         {
@@ -61,7 +59,7 @@ namespace Game.Tests
         // ---- 1. damage zones ----
 
         [Fact]
-        public void ThornsHurtAsThePlayerStepsInOnceAndAgainAfterStepingOutAndBack()
+        public void ThornsHurtAsThePlayerStepsInOnceAndAgainAfterSteppingOutAndBack()
         {
             Start("JunglePlanet_Cave");
             Walk(1f, () => Stats.CurrentHealth < 100f);
@@ -335,6 +333,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APoolWithAllItsStonesOutMakesAnotherAndStopsWhenToldTo()
+        {
+            Start("StonePlanet_Underground");
+            var pool = Piece<PoolManager>();
+            pool.isSpawned = false;   // as the stone boss stops its tube
+            EngineHost.Run(2f);
+            Assert.All(pool.transform.Cast<Transform>(), stone => Assert.False(stone.gameObject.activeSelf));
+            for (int i = 0; i < 3; i++) pool.ActivateOne(pool.transform.position + Vector3.right * i);   // as the jungle boss lays eggs
+            Assert.Equal(3, pool.transform.childCount);
+            Assert.All(pool.transform.Cast<Transform>(), stone => Assert.True(stone.gameObject.activeSelf));
+            EngineHost.Run(2f);
+            Assert.All(pool.transform.Cast<Transform>(), stone => Assert.False(stone.gameObject.activeSelf));
+            EngineHost.Run(6f);
+            Assert.All(pool.transform.Cast<Transform>(), stone => Assert.False(stone.gameObject.activeSelf));
+        }
+
+        [Fact]
         public void CrystalsRiseOnTheGroundAroundThePlayerShrinkAsTheyAreHitAndAllSinkAtTheEnd()
         {
             Start("LavaPlanet_Boss");
@@ -360,7 +375,7 @@ namespace Game.Tests
         [Fact]
         public void TheLiftStartsWhenSteppedOnAndCarriesThePlayerUpAndDownWithinItsLimitsItsPoleStretching()
         {
-            Start("StonePlanet_Outdoors", 0);
+            Start("StonePlanet_Outdoors");
             Transform lift = Find("Level/Lift"), pole = Find("Level/Pole");
             Walk(1f, () => Player.transform.position.x > 23.5f);
             float low = 99f, high = -99f, top = 0f;
@@ -538,12 +553,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheBunkersMonitorFlickersOnlyWhileSeenItsAlarmSparksAndItsWallsGoSlowerThanTheCamera()
+        public void TheBunkersMonitorFlickersOnlyWhileSeenItsAlarmSparksAndItsPipesSlideAgainstTheCamera()
         {
             Start("IcePlanet_BunkerPart1");
             SpriteRenderer monitor = Find("Level/Monitor").GetComponent<SpriteRenderer>();
             var sparks = Find("Level/AlarmLamp/Sparks").GetComponent<ParticleSystem>();
-            Transform walls = Background("BunkerWalls");
+            Transform pipes = Find("Level/Pipes");
             int flickers = 0, sparked = 0;
             Sprite last = monitor.sprite;
             for (int frame = 0; frame < 5 * 60; frame++)
@@ -555,10 +570,10 @@ namespace Game.Tests
             }
             Assert.InRange(flickers, 9, 11);   // every half second
             Assert.True(sparked > 0);
-            float wallsX = walls.position.x, camera = Camera.main.transform.position.x;
+            float pipesX = pipes.position.x;
             Walk(1f, () => Player.transform.position.x > 28f);
             EngineHost.Run(2f);
-            Assert.InRange(walls.position.x - wallsX, 0.1f, Camera.main.transform.position.x - camera - 0.1f);
+            Assert.True(pipes.position.x < pipesX - 0.1f, "back as the camera goes on");
             flickers = 0;
             for (int frame = 0; frame < 2 * 60; frame++)
             {
