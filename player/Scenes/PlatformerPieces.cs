@@ -156,7 +156,8 @@ namespace GamePlayer
             elevator.endPositionY = -6f;
         }
 
-        /// <summary>The friend, falling in from above: it lands, and the player who reaches it saves it.</summary>
+        /// <summary>The friend at the far end of the boss's arena, dropped from above: it lands, and the player who reaches it
+        /// (the boss's death has ended the planet) goes to the final comic.</summary>
         static void FriendDog(SharedLevel level, float x)
         {
             GameObject friend = Solid("FriendDog", level.Root, x, 12f, 1.2f, 1f, "Untagged", 0);

@@ -231,8 +231,10 @@ namespace Game.Tests
             Rigidbody2D friend = Find("Level/FriendDog").GetComponent<Rigidbody2D>();
             Assert.True(friend.isKinematic, "landed");
             Assert.Equal(0.5f, friend.position.y, 2);
+            LoadPlatformer.SetFinalPlanet(SpaceMap.ProgresStates.JunglePlanet);   // as the boss's death does
             Walk(1f, () => Scene != "JunglePlanet_BossFight");
             Assert.Equal("JunglePlanet_FinalComic", Scene);
+            Assert.Null(Player);   // the level left behind
         }
 
         [Fact]
