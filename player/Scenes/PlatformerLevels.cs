@@ -95,6 +95,7 @@ namespace GamePlayer
                 .Set("levelMusic", new[] { Sound(planet + "_music", 60f) }).Set("levelLoopEffects", new[] { Sound(planet + "_ambient", 30f) });
 
             scenePieces?.Invoke(level);
+            PlatformerEnemies.Place(level);
         }
 
         /// <summary>The camera's container (what the camera follows with) with the camera, its sound and its listener.</summary>

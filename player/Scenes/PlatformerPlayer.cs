@@ -69,15 +69,22 @@ namespace GamePlayer
         }
 
         /// <summary>
-        /// A weapon's prefab: its bullets (a looping particle system, one burst per duration), its ammunition and its
+        /// A weapon's prefab: its bullets (a looping particle system, one burst per duration, whose particles fly 15 units
+        /// and hit), its ammunition and its
         /// effect on a hit, with the effect's hit and death prefabs named after the effect's kind (fire, ice, ...).
         /// </summary>
         static PlayerWeaponAccess Weapon(AttackType type, Type effect, float shotDuration, string effectKind)
         {
             GameObject weapon = EngineHost.Prefab("Weapon_" + type);
+            weapon.transform.localEulerAngles = new Vector3(0f, 90f, 0f);   // the particles fly along the mount's x
             var bullets = weapon.AddComponent<ParticleSystem>();
             bullets.playOnAwake = false;
             bullets.duration = shotDuration;
+            bullets.startSpeed = 25f;
+            bullets.startLifetime = 0.6f;
+            var hits = bullets.collision;   // the bullets stop at the ground and hit the enemies
+            hits.enabled = hits.sendCollisionMessages = true;
+            hits.collidesWith = (1 << EnemyLayer) | (1 << GroundLayer);
             var controller = weapon.AddComponent<BulletsParticleControll>()
                 .Set("attackParticles", new List<ParticleSystem> { bullets }).Set("shootSounds", new[] { Sound(type + "_shot", 0.3f) });
             weapon.AddComponent<CalculateAmmunitionWeapon>().Set("emptyAmmunitionSount", Sound("no_ammo")).Set("reloadAmmunitionSount", Sound("reload"));

@@ -1,0 +1,240 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using GamePlayer;
+using Platformer;
+using Platformer.Attack;
+using Platformer.Enemy;
+using UnityEngine;
+using Random = UnityEngine.Random;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The enemies of the platformer levels, played against the player as the levels place them (the ground
+    /// from x -20 to 100, the player starting at (0, 1)).</summary>
+    public class PlatformerEnemiesTests
+    {
+        static readonly Vector2 MoveStick = new Vector2(310f, 140f), AttackStick = new Vector2(1610f, 140f);
+        const float Reach = 100f;
+
+        static PlayerController Player => PlayerController.CurrentPlayer;
+
+        static void StartLevel(string scene)
+        {
+            Fixture.Load(scene);
+            EngineHost.Frame();
+        }
+
+        /// <summary>Holds the movement joystick toward x until the player gets there (or the time is up), then lets go.</summary>
+        static void WalkTo(float x, float seconds = 10f)
+        {
+            float side = Mathf.Sign(x - Player.transform.position.x);
+            EngineHost.Touch(MoveStick.x + side * Reach, MoveStick.y);
+            Until(() => side * (Player.transform.position.x - x) >= 0f, seconds);
+            EngineHost.Release();
+            EngineHost.Frame();
+        }
+
+        /// <summary>Runs frames until the condition holds; false if the time ran out first.</summary>
+        static bool Until(Func<bool> condition, float seconds)
+        {
+            for (int frame = 0; frame < seconds * 60f; frame++)
+            {
+                if (condition()) return true;
+                EngineHost.Frame();
+            }
+            return condition();
+        }
+
+        /// <summary>A scene's value (a private or serialised field).</summary>
+        static T Field<T>(object target, string name)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
+                    return (T)f.GetValue(target);
+            throw new MissingFieldException(name);
+        }
+
+        static EnemyStateLogic State(EnemyCore enemy) => Field<EnemyStateLogic>(enemy, "stateLogic");
+
+        /// <summary>The level's enemy of that kind nearest to x.</summary>
+        static T Enemy<T>(float x) where T : Component =>
+            UnityEngine.Object.FindObjectsOfType<T>().OrderBy(e => Mathf.Abs(e.transform.position.x - x)).First();
+
+        static Animator Look(EnemyCore enemy) => enemy.GetComponentInChildren<Animator>();
+        static BoxCollider2D Zone(EnemyCore enemy) => Field<BoxCollider2D>(enemy, "colliderAngerZone");
+        static Color Skin(EnemyCore enemy) => Look(enemy).GetComponent<RendererGroundHandler>().GetCurrentColor();
+        static float Health => Player.statsPlayer.CurrentHealth;
+
+        // ---- 1. the ground enemies' life (a Clesh of JunglePlanet_Forest, walking within 11 and 21) ----
+
+        [Fact]
+        public void AGroundEnemyPatrolsWithinItsLimitsTurningAtThem()
+        {
+            StartLevel("JunglePlanet_Forest");
+            var clesh = Enemy<CleshController>(16f);
+            Assert.Equal(new ConstraintCoord(11f, 21f), clesh.holdLimits);
+            WalkTo(3f);   // the camera sees all of its way, the player stays out of its zone
+            float least = 100f, most = 0f;
+            int turns = 0;
+            bool right = clesh.rendererHandler.IsRotatedRight;
+            for (int frame = 0; frame < 12 * 60; frame++)
+            {
+                EngineHost.Frame();
+                least = Mathf.Min(least, clesh.transform.position.x);
+                most = Mathf.Max(most, clesh.transform.position.x);
+                if (clesh.rendererHandler.IsRotatedRight != right) turns++;
+                right = clesh.rendererHandler.IsRotatedRight;
+            }
+            Assert.Equal(EnemyStateLogic.SearchTarget, State(clesh));
+            Assert.InRange(least, 10.9f, 11.5f);
+            Assert.InRange(most, 20.5f, 21.1f);
+            Assert.True(turns >= 2, $"{turns} turns");
+            Assert.Equal(right ? 180f : 0f, Look(clesh).transform.localEulerAngles.y, 3);   // the body faces its way
+        }
+
+        [Fact]
+        public void AGroundEnemyJumpsOverAnObstacleInItsWay()
+        {
+            StartLevel("JunglePlanet_Forest");
+            var clesh = Enemy<CleshController>(16f);
+            WalkTo(3f);
+            float side = clesh.rendererHandler.IsRotatedRight ? 1f : -1f, wallX = clesh.transform.position.x + side * 1.6f;
+            var wall = new GameObject("Rock") { tag = "Ground", layer = PlatformerLevels.GroundLayer };
+            wall.transform.position = new Vector3(wallX, 0.75f, 0f);
+            wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1.5f);
+            float highest = 0f;
+            Assert.True(Until(() => (highest = Mathf.Max(highest, clesh.transform.position.y)) > 0f && side * (clesh.transform.position.x - wallX) > 1f, 4f));
+            Assert.True(highest > 3f, $"jumped to {highest}");
+            Assert.True(Until(() => clesh.IsGrounded && clesh.transform.position.y < 1.5f, 3f), "landed");
+        }
+
+        static Material BodyMaterial(EnemyCore enemy) => Look(enemy).GetComponent<MeshRenderer>().material;
+
+        [Fact]
+        public void AShotGroundEnemyFlashesGivesChaseAndDiesLeavingItsBodyThatGoesAfterwards()
+        {
+            StartLevel("JunglePlanet_Forest");
+            var clesh = Enemy<CleshController>(16f);
+            var driver = clesh.GetComponentInParent<UpdateManager>();
+            WalkTo(3f);
+            EngineHost.Touch(AttackStick.x + Reach, AttackStick.y);   // fires to the right
+            Assert.True(Until(() => clesh.statsSystem.CurrentHealth < 80f, 4f));
+            Assert.Equal(Color.gray, BodyMaterial(clesh).GetColor("_Black"));
+            Assert.Equal(EnemyStateLogic.MoveToTarget, State(clesh));
+            int drops = UnityEngine.Object.FindObjectsOfType<DropPackage>().Length;
+            Random.InitState(3);   // from here on, shots whose last one drops loot (its chance is a random draw)
+            Assert.True(Until(() => clesh.IsDied, 3f));
+            EngineHost.Release();
+            EngineHost.Run(0.25f);
+            Assert.Equal(Color.clear, BodyMaterial(clesh).GetColor("_Black"));
+            Assert.False(clesh.enabled);
+            Assert.Equal(EnemyStateLogic.Deactivated, State(clesh));
+            Assert.True(clesh.rigidbody2D.isKinematic);
+            Assert.False(Field<CircleCollider2D>(clesh, "colliderInTheFeet").enabled);
+            Assert.True(Look(clesh).GetBool("IsDie"));
+            Assert.Equal(1, TableOfResults.Instance.GetTotalKills());
+            Assert.StartsWith("dog_remark", Field<AudioSource>(Player.playerSounds, "voiceSource").clip.name);
+            Assert.Equal(drops + 1, UnityEngine.Object.FindObjectsOfType<DropPackage>().Length);
+            Assert.Equal(2, Field<int>(driver, "arrayCount"));
+            EngineHost.Run(2.6f);
+            Assert.False(Look(clesh).GetComponent<MeshRenderer>().enabled, "evaporated");
+            EngineHost.Run(0.5f);
+            Assert.False(clesh);
+            Assert.Equal(1, Field<int>(driver, "arrayCount"));   // the manager drives the living one
+        }
+
+        [Fact]
+        public void AGroundEnemyOutOfSightSleepsAndWakesWhenSeenAgain()
+        {
+            StartLevel("JunglePlanet_Forest");
+            var clesh = Enemy<CleshController>(16f);
+            WalkTo(-8f);   // the camera looks left of the player
+            EngineHost.Run(1.5f);
+            Assert.False(clesh.enabled);
+            Assert.True(clesh.rigidbody2D.isKinematic);
+            Assert.False(Zone(clesh).enabled);
+            float x = clesh.transform.position.x;
+            EngineHost.Run(1f);
+            Assert.Equal(x, clesh.transform.position.x);
+            WalkTo(0f);
+            EngineHost.Run(0.5f);
+            Assert.True(clesh.enabled);
+            Assert.False(clesh.rigidbody2D.isKinematic);
+            Assert.True(Zone(clesh).enabled);
+            Assert.NotEqual(x, clesh.transform.position.x);
+        }
+
+        // ---- 5. the Clesh ----
+
+        [Fact]
+        public void ACleshChasesThePlayerInItsZoneBitesInReachAndChasesAgainWhenItGetsAway()
+        {
+            StartLevel("JunglePlanet_Forest");
+            var clesh = Enemy<CleshController>(16f);
+            Vector2 zone = Zone(clesh).size;
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => State(clesh) != EnemyStateLogic.SearchTarget, 4f));   // the player steps into its zone
+            EngineHost.Release();
+            Assert.Equal(Color.white, Field<SpriteRenderer>(clesh, "attentionLabel").color);
+            Assert.Equal(zone * 1.3f, Zone(clesh).size);
+            Assert.True(Until(() => Look(clesh).GetBool("IsAttack"), 3f));
+            Assert.InRange((clesh.transform.position - Player.transform.position).magnitude, 3.8f, 4f);
+            float health = Health;
+            EngineHost.Run(4f);
+            Assert.InRange(health - Health, 4 * 4.5f, 5 * 11f);   // 5 each 0.8 s, give or take a tenth, or doubled
+            Assert.Equal(EnemyStateLogic.AttackTarget, State(clesh));
+
+            EngineHost.Touch(MoveStick.x - Reach, MoveStick.y);
+            Assert.True(Until(() => State(clesh) == EnemyStateLogic.MoveToTarget, 1f));
+            Assert.False(Look(clesh).GetBool("IsAttack"));
+            Assert.True(Look(clesh).GetBool("IsRunBool"));
+        }
+
+        [Fact]
+        public void AKickStunsAGroundEnemyForASecondAndKnocksItAway()
+        {
+            StartLevel("JunglePlanet_Forest");
+            var clesh = Enemy<CleshController>(16f);
+            GameObject stars = Field<GameObject>(clesh, "stunnedEffect");
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => clesh.IsStunned, 6f));   // the player kicks what is in its reach each second
+            EngineHost.Release();
+            Assert.True(stars.activeSelf);
+            Assert.True(Look(clesh).GetBool("IsStunned"));
+            Assert.InRange(80f - clesh.statsSystem.CurrentHealth, 27f, 66f);   // the kick's 30, +-10 %, or doubled
+            Assert.True(clesh.rigidbody2D.velocity.x > 10f, "knocked away");
+            Assert.False(clesh.IsRequiredUpdate());
+            EngineHost.Run(1.05f);
+            Assert.False(clesh.IsStunned);
+            Assert.False(stars.activeSelf);
+            Assert.False(Look(clesh).GetBool("IsStunned"));
+        }
+
+        // ---- a weapon's hit on an enemy ----
+
+        [Fact]
+        public void AFlamethrowerHitTintsAnEnemyAndSetsItOnFireUntilTheEffectEnds()
+        {
+            StartLevel("IcePlanet_Part2");
+            SaveManager.UnlockWeapon(AttackType.Flamethrower);
+            SaveManager.EquipWeapon(AttackType.Flamethrower);
+            var titan = Enemy<EnemyTitanController>(20f);
+            WalkTo(3f);
+            Transform effects = titan.GetComponent<AttackEffectEntity>().effectPosition;
+            EngineHost.Touch(AttackStick.x + Reach, AttackStick.y);
+            Assert.True(Until(() => titan.statsSystem.CurrentHealth < 400f, 8f));
+            EngineHost.Release();
+            Assert.Equal((Color)new Color32(0xff, 0xb4, 0xb4, 0xff), Skin(titan));
+            Assert.Equal("Flamethrower_Hit(Clone)", effects.GetChild(0).name);
+            float health = titan.statsSystem.CurrentHealth;
+            EngineHost.Run(1f);
+            Assert.True(titan.statsSystem.CurrentHealth < health, "burning");
+            EngineHost.Run(2f);
+            Assert.Equal(Color.white, Skin(titan));
+            EngineHost.Frame();
+            Assert.Equal(0, effects.childCount);
+        }
+    }
+}
