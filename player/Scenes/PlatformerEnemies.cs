@@ -123,11 +123,11 @@ namespace GamePlayer
         // ---- the ground enemies ----
 
         public static GameObject Clesh() =>
-            Ground<CleshController>("Clesh", 80f, 2.5f, 5f, 10f).Set("moveToTargetSpeedMultiplier", 1.8f).Set("delayForDamagingPlayer", 0.8f).gameObject;
+            Ground<CleshController>("Clesh", 150f, 2.5f, 5f, 10f).Set("moveToTargetSpeedMultiplier", 1.8f).Set("delayForDamagingPlayer", 0.8f).gameObject;
 
         public static GameObject Soldier()
         {
-            var soldier = Ground<EnemySoldierController>("Soldier", 120f, 2f, 4f, 12f);
+            var soldier = Ground<EnemySoldierController>("Soldier", 250f, 2f, 4f, 12f);
             Gun(soldier.GetComponent<ShotsController>(), soldier.transform, 0.4f, 1.2f);
             return soldier.Set("runningClip", Sound("Soldier_run", 1f)).Set("attentionAudio", Sound("Soldier_attention"))
                 .Set("allowAttackWhileRunning", true).Set("disableParticleOnDie", Particle("Glow", soldier.transform, true)).gameObject;
@@ -141,11 +141,11 @@ namespace GamePlayer
             walk.isLooping = true;
             var states = new RuntimeAnimatorController(walk, Build.Clip("PushTrig", 1.4f));
             states.AddBehaviour("Run", ScriptableObject.CreateInstance<AnimatorStateHandlerBehaviour>());
-            var titan = Ground<EnemyTitanController>("Titan", 400f, 1.5f, 6f, 14f, states);
+            var titan = Ground<EnemyTitanController>("Titan", 800f, 1.5f, 6f, 14f, states);
             ShotsController Hand(string name, float y)
             {
                 var hand = Build.Object(name, titan.transform, 0f, y).AddComponent<ShotsController>();
-                return Gun(hand, hand.transform, 0f, 1f);
+                return Gun(hand, hand.transform, 0f, 0.3f);
             }
             return titan.Set("spawnHand1", Hand("Hand1", 0.8f)).Set("spawnHand2", Hand("Hand2", 0.2f)).Set("startAttackAudio", Sound("Titan_guns_on"))
                 .Set("stopAttackAudio", Sound("Titan_guns_off")).Set("fireParticle", Particle("Fire", titan.transform, true)).gameObject;
@@ -153,7 +153,7 @@ namespace GamePlayer
 
         public static GameObject Defender()
         {
-            var defender = Ground<EnemyDefenderController>("Defender", 200f, 2.5f, 6f, 14f);
+            var defender = Ground<EnemyDefenderController>("Defender", 350f, 2.5f, 6f, 14f);
             Transform t = defender.transform;
             return defender.Set("grabTargetPosition", Build.Object("GrabPoint", t, 0.8f, 0.6f).transform).Set("grabPlayerSound", Sound("Defender_grab"))
                 .Set("fallOnGround", Sound("Defender_fall")).Set("lightningAttack", Build.Object("Lightning", t).AddComponent<LightningBoltScript>())
@@ -164,7 +164,7 @@ namespace GamePlayer
         /// <summary>The ram wheel: one that patrols, or one that waits hidden for a portal.</summary>
         public static GameObject RamWheel(bool patrol)
         {
-            var wheel = Ground<EnemyRamWheelController>("RamWheel", 150f, 9f, 15f, 16f);
+            var wheel = Ground<EnemyRamWheelController>("RamWheel", 300f, 9f, 15f, 16f);
             Transform t = wheel.transform;
             return wheel.Set("attackSound", Sound("RamWheel_hit")).Set("wheelSprite", Build.Sprite("Wheel", t, 0f, 0f, 1.8f, 1.8f))
                 .Set("gunSprite", Build.Sprite("Gun", t, 0f, 0.9f, 1f, 0.5f)).Set("smokeRun", Particle("Smoke", t, true))
@@ -208,7 +208,7 @@ namespace GamePlayer
         /// <summary>The gun drone: in the scene it waits for the player in its zone; in a pool it bounces in the pool's bounds.</summary>
         public static GameObject GunDrone(bool inPool = false)
         {
-            var drone = Fly<EnemyFlyDroneCasing>("GunDrone", 60f, 4f, 4f, inPool);
+            var drone = Fly<EnemyFlyDroneCasing>("GunDrone", 120f, 4f, 4f, inPool);
             Transform weapon = Build.Object("Weapon", drone.transform).transform;
             Gun(drone.GetComponent<ShotsController>(), weapon, 0f, 0.3f);
             return drone.Set("weaponTran", weapon).Set("safetyOffset", new Vector2(4f, 2.5f)).Set("randomOffset", true)
@@ -218,7 +218,7 @@ namespace GamePlayer
         /// <summary>The lightning drone of the pools: it flies out of its pipe, then zaps a player near it.</summary>
         public static GameObject LightningDrone()
         {
-            var drone = Fly<EnemyFlyLightningCasing>("LightningDrone", 50f, 4f, 5f, true);
+            var drone = Fly<EnemyFlyLightningCasing>("LightningDrone", 100f, 4f, 5f, true);
             Transform t = drone.transform;
             drone.fireRate = 1.2f;
             return drone.Set("weaponTran", Build.Object("Head", t).transform).Set("LightingEnd", Build.Object("BoltEnd", t).transform)

@@ -120,11 +120,11 @@ namespace Game.Tests
             var driver = clesh.GetComponentInParent<UpdateManager>();
             WalkTo(3f);
             EngineHost.Touch(AttackStick.x + Reach, AttackStick.y);   // fires to the right
-            Assert.True(Until(() => clesh.statsSystem.CurrentHealth < 80f, 4f));
+            Assert.True(Until(() => clesh.statsSystem.CurrentHealth < 150f, 4f));
             Assert.Equal(Color.gray, BodyMaterial(clesh).GetColor("_Black"));
             Assert.Equal(EnemyStateLogic.MoveToTarget, State(clesh));
             int drops = UnityEngine.Object.FindObjectsOfType<DropPackage>().Length;
-            Random.InitState(3);   // from here on, shots whose last one drops loot (its chance is a random draw)
+            Random.InitState(1);   // from here on, shots whose last one drops loot (its chance is a random draw)
             Assert.True(Until(() => clesh.IsDied, 3f));
             EngineHost.Release();
             EngineHost.Run(0.25f);
@@ -203,7 +203,7 @@ namespace Game.Tests
             EngineHost.Release();
             Assert.True(stars.activeSelf);
             Assert.True(Look(clesh).GetBool("IsStunned"));
-            Assert.InRange(80f - clesh.statsSystem.CurrentHealth, 27f, 66f);   // the kick's 30, +-10 %, or doubled
+            Assert.InRange(150f - clesh.statsSystem.CurrentHealth, 27f, 66f);   // the kick's 30, +-10 %, or doubled
             Assert.True(clesh.rigidbody2D.velocity.x > 10f, "knocked away");
             Assert.False(clesh.IsRequiredUpdate());
             EngineHost.Run(1.05f);
@@ -224,7 +224,7 @@ namespace Game.Tests
             WalkTo(3f);
             Transform effects = titan.GetComponent<AttackEffectEntity>().effectPosition;
             EngineHost.Touch(AttackStick.x + Reach, AttackStick.y);
-            Assert.True(Until(() => titan.statsSystem.CurrentHealth < 400f, 8f));
+            Assert.True(Until(() => titan.statsSystem.CurrentHealth < 800f, 8f));
             EngineHost.Release();
             Assert.Equal((Color)new Color32(0xff, 0xb4, 0xb4, 0xff), Skin(titan));
             Assert.Equal("Flamethrower_Hit(Clone)", effects.GetChild(0).name);
@@ -235,6 +235,123 @@ namespace Game.Tests
             Assert.Equal(Color.white, Skin(titan));
             EngineHost.Frame();
             Assert.Equal(0, effects.childCount);
+        }
+
+        // ---- 2. the soldier (IcePlanet_BunkerPart1, walking within 14 and 22) ----
+
+        static ParticleSystem Bullets(Component gun) =>
+            gun.GetComponentsInChildren<ParticleSystem>().Single(p => p.GetComponent<BulletsParticleControll>());
+
+        [Fact]
+        public void ASoldierNoticesThePlayerAndAfterTwoSecondsFiresBurstsAtIt()
+        {
+            StartLevel("IcePlanet_BunkerPart1");
+            var soldier = Enemy<EnemySoldierController>(18f);
+            Vector2 zone = Zone(soldier).size;
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => State(soldier) != EnemyStateLogic.SearchTarget, 8f));
+            EngineHost.Release();
+            Assert.Equal(EnemyStateLogic.Stopped, State(soldier));
+            Assert.True(Look(soldier).GetBool("AttentionBool"));
+            Assert.Equal(Color.white, Field<SpriteRenderer>(soldier, "attentionLabel").color);
+            Assert.Equal(zone * 1.3f, Zone(soldier).size);
+            Assert.False(soldier.rendererHandler.IsRotatedRight);   // it faces the player
+            float noticed = Time.time, health = Health;
+            Assert.True(Until(() => State(soldier) == EnemyStateLogic.AttackTarget, 2.5f));
+            Assert.InRange(Time.time - noticed, 1.95f, 2.05f);
+            Assert.True(Look(soldier).GetBool("IsAttack"));
+            EngineHost.Frame();
+            Assert.True(Bullets(soldier).isPlaying);
+            Assert.Equal(100f, Health);
+            EngineHost.Run(2f);
+            Assert.InRange(health - Health, 3 * 3.6f, 9 * 8.8f);   // its bullets hit the player, 4 each
+
+            WalkTo(Player.transform.position.x - 9f);   // out of its zone: it runs after the player
+            Assert.Equal(EnemyStateLogic.MoveToTarget, State(soldier));
+            Assert.True(Look(soldier).GetBool("IsFastRunBool"));
+            Assert.Equal(2f * 2.6f, soldier.movementSpeed, 3);
+            Assert.Equal(zone, Zone(soldier).size);
+        }
+
+        [Fact]
+        public void AShotSoldierRunsAtThePlayerFiringSingleShots()
+        {
+            StartLevel("IcePlanet_BunkerPart1");
+            var soldier = Enemy<EnemySoldierController>(18f);
+            WalkTo(3f);
+            GameObject bullets = Player.attackSystem.GetComponentInChildren<BulletsParticleControll>().gameObject;
+            bullets.SendMessage("OnParticleCollision", soldier.gameObject);   // a bullet from afar
+            Assert.Equal(EnemyStateLogic.MoveToTarget, State(soldier));
+            Assert.True(Look(soldier).GetBool("IsFastRunBool"));
+            Assert.Equal(2f * 2.6f, soldier.movementSpeed, 3);
+            int shots = 0;
+            bool firing = false;
+            for (int frame = 0; frame < 150; frame++)
+            {
+                EngineHost.Frame();
+                if (Bullets(soldier).isPlaying && !firing) shots++;
+                firing = Bullets(soldier).isPlaying;
+                if (frame == 45) Assert.Equal(-2f * 2.6f, soldier.rigidbody2D.velocity.x, 3);   // it runs at the player between shots
+            }
+            Assert.InRange(shots, 2, 3);   // one each 1.5 s
+            Assert.False(Bullets(soldier).loop);
+        }
+
+        // ---- 3. the titan (IcePlanet_Part2, walking within 15 and 25) ----
+
+        [Fact]
+        public void ATitanAtItsLimitFiresItsTwoGunsInTurn()
+        {
+            StartLevel("IcePlanet_Part2");
+            var titan = Enemy<EnemyTitanController>(20f);
+            WalkTo(9f);   // in its zone, beyond its push
+            Assert.True(Until(() => State(titan) == EnemyStateLogic.AttackTarget, 6f));
+            Assert.Equal(15f, titan.transform.position.x, 0);   // it stopped at its limit
+            ParticleSystem[] hands = { Bullets(titan.transform.Find("Hand1")), Bullets(titan.transform.Find("Hand2")) };
+            var shots = new System.Collections.Generic.List<(int hand, float time)>();
+            bool[] firing = new bool[2];
+            for (int frame = 0; frame < 5 * 60; frame++)
+            {
+                EngineHost.Frame();
+                for (int i = 0; i < 2; i++)
+                {
+                    if (hands[i].isPlaying && !firing[i]) shots.Add((i + 1, Time.time));
+                    firing[i] = hands[i].isPlaying;
+                }
+            }
+            Assert.InRange(shots.Count, 6, 7);
+            for (int i = 1; i < shots.Count; i++)
+            {
+                Assert.NotEqual(shots[i - 1].hand, shots[i].hand);
+                Assert.Equal(shots[i - 1].hand == 1 ? 0.6059f : 0.9088f, shots[i].time - shots[i - 1].time, 1);
+            }
+            Assert.True(Health < 100f, "hit by its bullets");
+        }
+
+        [Fact]
+        public void ATitanPushesANearPlayerAwayAndWalksOnAfterThePush()
+        {
+            StartLevel("IcePlanet_Part2");
+            var titan = Enemy<EnemyTitanController>(20f);
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => State(titan) == EnemyStateLogic.Idle, 8f));   // the push begins
+            EngineHost.Release();
+            float push = Time.time;
+            Assert.True((titan.transform.position - Player.transform.position).sqrMagnitude < 4.5f * 4.5f);
+            Assert.True(Look(titan).GetCurrentAnimatorStateInfo(0).IsName("PushTrig"));
+            Assert.True(Until(() => Player.IsStunned, 0.3f));
+            Assert.InRange(Time.time - push, 0.15f, 0.25f);
+            Assert.True(Until(() => Player.rigidbody2D.velocity.x < -10f, 0.5f));
+            Assert.InRange(Time.time - push, 0.45f, 0.55f);
+            Assert.Equal(-15f, Player.rigidbody2D.velocity.x, 1);
+            Assert.InRange(Player.rigidbody2D.velocity.y, 9f, 10f);
+            EngineHost.Run(0.5f);
+            Assert.False(Field<bool>(titan, "isMove"));   // it stands while it pushes
+            Assert.True(Until(() => !Player.IsStunned, 0.5f));
+            Assert.InRange(Time.time - push, 1.3f, 1.4f);
+            Assert.True(Until(() => Field<bool>(titan, "isMove"), 0.2f), "walks on");   // told by its animator's walk
+            Assert.True(Look(titan).GetCurrentAnimatorStateInfo(0).IsName("Run"));
+            Assert.True(Field<AudioSource>(titan, "runningAudioSourc").isPlaying);
         }
     }
 }
