@@ -155,7 +155,8 @@ namespace GamePlayer
         {
             var defender = Ground<EnemyDefenderController>("Defender", 350f, 2.5f, 6f, 14f);
             Transform t = defender.transform;
-            return defender.Set("grabTargetPosition", Build.Object("GrabPoint", t, 0.8f, 0.6f).transform).Set("grabPlayerSound", Sound("Defender_grab"))
+            Transform front = t.Find("Body");   // the look, facing left unturned
+            return defender.Set("grabTargetPosition", Build.Object("GrabPoint", front, -0.8f, 0.6f).transform).Set("grabPlayerSound", Sound("Defender_grab"))
                 .Set("fallOnGround", Sound("Defender_fall")).Set("lightningAttack", Build.Object("Lightning", t).AddComponent<LightningBoltScript>())
                 .Set("jatFire", Particle("JetFire", t, true)).Set("electroAttack", Particle("Electro", t, true))
                 .Set("playerFreeExplosion", Particle("FreeExplosion", t, false)).Set("jetFireExplosion", Particle("JetExplosion", t, false)).gameObject;

@@ -1,7 +1,7 @@
 // Stand-in for Unity's 2D physics (Physics2D, Rigidbody2D, the Collider2D shapes, Collision2D, RaycastHit2D, LayerMask,
 // the effectors). Shapes are axis-aligned boxes in world space (the offset follows the transform, the size only its
 // lossy scale); bodies move in each fixed step; overlaps send the trigger and collision messages and push dynamic
-// bodies out. No joints, friction, bounciness or rotation of shapes.
+// bodies out; a body pressed on a floor is slowed by friction (0.4). No joints, bounciness or rotation of shapes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -491,6 +491,17 @@ namespace UnityEngine
             }
             else if (da) ra.velocity += n * (sb - sa);
             else rb.velocity += n * (sa - sb);
+            if (n.y == 0f) return;
+            // On a floor (or under a ceiling) the pressing slows the sliding: Coulomb friction of Unity's default material.
+            if (da) Rub(ra, Math.Abs(Vector2.Dot(ra.velocity, n) - sa), vb.x);
+            if (db) Rub(rb, Math.Abs(Vector2.Dot(rb.velocity, n) - sb), va.x);
+        }
+
+        const float Friction = 0.4f;
+        static void Rub(Rigidbody2D body, float pressed, float otherX)
+        {
+            float slide = body.velocity.x - otherX, grip = Friction * pressed;
+            body.velocity = new Vector2(Math.Abs(slide) <= grip ? otherX : body.velocity.x - Math.Sign(slide) * grip, body.velocity.y);
         }
 
         /// <summary>The index pairs of boxes that overlap or are within the slop of each other (sweep along x).</summary>

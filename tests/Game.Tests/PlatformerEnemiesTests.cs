@@ -291,7 +291,7 @@ namespace Game.Tests
                 EngineHost.Frame();
                 if (Bullets(soldier).isPlaying && !firing) shots++;
                 firing = Bullets(soldier).isPlaying;
-                if (frame == 45) Assert.Equal(-2f * 2.6f, soldier.rigidbody2D.velocity.x, 3);   // it runs at the player between shots
+                if (frame == 45) Assert.InRange(soldier.rigidbody2D.velocity.x, -2f * 2.6f, -4.9f);   // it runs at the player between shots
             }
             Assert.InRange(shots, 2, 3);   // one each 1.5 s
             Assert.False(Bullets(soldier).loop);
@@ -352,6 +352,85 @@ namespace Game.Tests
             Assert.True(Until(() => Field<bool>(titan, "isMove"), 0.2f), "walks on");   // told by its animator's walk
             Assert.True(Look(titan).GetCurrentAnimatorStateInfo(0).IsName("Run"));
             Assert.True(Field<AudioSource>(titan, "runningAudioSourc").isPlaying);
+        }
+
+        // ---- 4. the defender (WaterPlanet_Start, walking within 13 and 23) ----
+
+        static void Tap()
+        {
+            EngineHost.Touch(960f, 700f);
+            EngineHost.Frame();
+            EngineHost.Release();
+            EngineHost.Frame();
+        }
+
+        [Fact]
+        public void ADefenderZapsThePlayerGrabsItUntilThePlayerTapsFreeThenLiesStunnedAndChasesAgain()
+        {
+            StartLevel("WaterPlanet_Start");
+            var defender = Enemy<EnemyDefenderController>(18f);
+            var bolt = Field<LightningBoltScript>(defender, "lightningAttack");
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => bolt.IsActive, 6f));   // within 6 m, a zap
+            EngineHost.Release();
+            Assert.True(Health < 100f);
+            Assert.Equal(EnemyStateLogic.MoveToTarget, State(defender));
+
+            Transform grab = Field<Transform>(defender, "grabTargetPosition");
+            Assert.True(Until(() => Player.transform.parent == grab, 3f));   // within 4 m, it grabs the player
+            Assert.Equal(EnemyStateLogic.AttackTarget, State(defender));
+            Assert.True(Player.IsStunned);
+            Assert.True(PlatformerUI.Instance.progressBar.gameObject.activeSelf);
+            Assert.Equal(0f, defender.statsSystem.TakeDamage(50f));   // it can't be hurt while it holds the player
+            float health = Health;
+            EngineHost.Run(4 * 0.46f);
+            Assert.InRange(health - Health, 4 * 5.4f, 4 * 13.2f);   // 6 each 0.46 s, give or take a tenth, or doubled
+
+            for (int i = 0; i < 12 && Player.transform.parent == grab; i++) Tap();   // the player breaks free
+            float freed = Time.time;
+            EngineHost.Run(0.3f);
+            Assert.Null(Player.transform.parent);
+            Assert.False(Player.IsStunned);
+            Assert.False(PlatformerUI.Instance.progressBar.gameObject.activeSelf);
+            Assert.Equal(EnemyStateLogic.Stopped, State(defender));
+            Assert.True(Look(defender).GetCurrentAnimatorStateInfo(0).IsName("StunedTrig"));
+            EngineHost.Run(3f);
+            Assert.True(Look(defender).GetCurrentAnimatorStateInfo(0).IsName("WakeUpTrig"));
+            Assert.True(Until(() => State(defender) == EnemyStateLogic.MoveToTarget, 2f));
+            Assert.InRange(Time.time - freed, 4.8f, 5.1f);   // down 3 s, then 1.7 s to get up
+            Assert.True(Field<bool>(defender, "isMove"));
+        }
+
+        // ---- 6. the ram wheel (LavaPlanet_Start, patrolling within 14 and 26) ----
+
+        [Fact]
+        public void ARamWheelChargesFasterAndFasterRamsThePlayerAwayAndBlowsUpWhenItDies()
+        {
+            StartLevel("LavaPlanet_Start");
+            var wheel = Enemy<EnemyRamWheelController>(20f);
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => State(wheel) == EnemyStateLogic.AttackTarget, 6f));
+            EngineHost.Release();
+            float speed = Field<float>(wheel, "currSpeed");
+            EngineHost.Run(0.2f);
+            Assert.Equal(speed + 0.2f * 3f, Field<float>(wheel, "currSpeed"), 1);   // +3 a second
+            Assert.True(wheel.rigidbody2D.velocity.x < -speed, "charging at the player");
+            speed = Field<float>(wheel, "currSpeed");
+            GameObject bullets = Player.attackSystem.GetComponentInChildren<BulletsParticleControll>().gameObject;
+            bullets.SendMessage("OnParticleCollision", wheel.gameObject);
+            Assert.Equal(speed * 0.7f, Field<float>(wheel, "currSpeed"), 3);   // a hit slows it down
+
+            Assert.True(Until(() => State(wheel) == EnemyStateLogic.Stopped, 3f));   // it rams the player
+            Assert.InRange(100f - Health, 13.5f, 33f);
+            Assert.Equal(new Vector2(-15f, 10f), Player.rigidbody2D.velocity);
+            Assert.True(Player.IsStunned);
+            Assert.True(wheel.rigidbody2D.velocity.x > 0f, "it bounces back");
+            float rammed = Health, time = Time.time;
+            wheel.statsSystem.TakeDamagePercent(1f);   // killed right there: it blows up beside the player
+            Assert.InRange(rammed - Health, 13.5f, 33f);
+            Assert.False(Field<SpriteRenderer>(wheel, "wheelSprite").enabled);
+            Assert.True(Until(() => !Player.IsStunned, 1f));
+            Assert.InRange(Time.time - time, 0.75f, 0.85f);
         }
     }
 }
