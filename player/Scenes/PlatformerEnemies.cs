@@ -70,8 +70,8 @@ namespace GamePlayer
                     Walker(driven, RamWheel(true), 75f, 8f);
                     break;
                 case "StonePlanet_Underground":
-                    Walker(driven, Defender(), 25f, 6f);
-                    DronePool(level.Root, LightningDrone(), 55f, 8f, 2, new Vector2(0f, -1f));
+                    DronePool(level.Root, LightningDrone(), 12f, 8f, 2, new Vector2(0f, -1f));
+                    Walker(driven, Defender(), 45f, 6f);
                     Flyer(driven, GunDrone(), 80f, 5f);
                     break;
             }
@@ -222,7 +222,7 @@ namespace GamePlayer
             var drone = Fly<EnemyFlyLightningCasing>("LightningDrone", 100f, 4f, 5f, true);
             Transform t = drone.transform;
             drone.fireRate = 1.2f;
-            return drone.Set("weaponTran", Build.Object("Head", t).transform).Set("LightingEnd", Build.Object("BoltEnd", t).transform)
+            return drone.Set("safetyOffset", new Vector2(1f, 2.5f)).Set("weaponTran", Build.Object("Head", t).transform).Set("LightingEnd", Build.Object("BoltEnd", t).transform)
                 .Set("lightningBolt", Build.Object("Bolt", t).AddComponent<LightningBoltScript>())
                 .Set("attackSound", Audio(Build.Object("Zap", t), "LightningDrone_zap"))
                 .Set("lightningHead", Build.Object("HeadBolt", t).AddComponent<LightningBoltScript>())

@@ -432,5 +432,93 @@ namespace Game.Tests
             Assert.True(Until(() => !Player.IsStunned, 1f));
             Assert.InRange(Time.time - time, 0.75f, 0.85f);
         }
+
+        // ---- 7. the drones: a gun drone of LavaPlanet_Part2 at (15, 5), the lightning drones' pool of StonePlanet_Underground ----
+
+        [Fact]
+        public void AGunDroneFollowsAndShootsThePlayerInItsZoneAndFliesBackWhenThePlayerLeaves()
+        {
+            StartLevel("LavaPlanet_Part2");
+            var drone = Enemy<EnemyFlyDroneCasing>(15f);
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => State(drone) == EnemyStateLogic.AttackTarget, 4f));
+            EngineHost.Release();
+            float seen = Time.time;
+            Assert.True(drone.GetComponent<AudioSource>().isPlaying, "its alarm");
+            Assert.Equal(Color.white, Field<SpriteRenderer>(drone, "attentionLabel").color);
+            EngineHost.Frame();
+            Assert.True(drone.rigidbody2D.velocity.x < 0f && drone.rigidbody2D.velocity.y < 0f, "it flies at the player");
+            ParticleSystem bullets = Bullets(drone);
+            Assert.True(Until(() => bullets.isPlaying, 2f));
+            Assert.InRange(Time.time - seen, 1.45f, 1.55f);   // its first shot
+            Assert.True(Until(() => !bullets.isPlaying, 1f));
+            Assert.True(Until(() => bullets.isPlaying, 1f));
+            Assert.True(Until(() => Health < 100f, 2f), "shot");
+
+            WalkTo(-1f);
+            Assert.Equal(EnemyStateLogic.SearchTarget, State(drone));
+            EngineHost.Run(3f);
+            Assert.True((drone.transform.position - new Vector3(15f, 5f, 0f)).magnitude < 0.3f, "back where it was");
+        }
+
+        [Fact]
+        public void ABombedDroneFallsWhileStunnedAndFliesAgainAfterwards()
+        {
+            StartLevel("LavaPlanet_Part2");
+            SaveManager.SetTotalBombshels(1);
+            SaveManager.SaveData();
+            Fixture.Restart("LavaPlanet_Part2");
+            EngineHost.Run(1f);
+            var drone = Enemy<EnemyFlyDroneCasing>(15f);
+            EngineHost.Click(EngineHost.FindPath("BombSlot"));
+            Assert.True(Until(() => drone.IsStunned, 3f));
+            float stunned = Time.time;
+            Assert.True(drone.statsSystem.CurrentHealth < 120f);
+            Assert.Equal(3f, drone.rigidbody2D.gravityScale);
+            Assert.True(Until(() => drone.transform.position.y < 1f, 2f), "fell to the ground");
+            Assert.True(Until(() => !drone.IsStunned, 3f));
+            Assert.InRange(Time.time - stunned, 2.95f, 3.05f);
+            Assert.Equal(0f, drone.rigidbody2D.gravityScale);
+        }
+
+        static EnemyFlyCore[] Drones(EnemyFlyDronesPoolManager pool) => pool.GetComponentsInChildren<EnemyFlyCore>(true);
+
+        [Fact]
+        public void ADronePoolSendsAWaveOutOfItsPipeReusesDeadDronesAndTellsWhenAllAreDead()
+        {
+            StartLevel("StonePlanet_Underground");
+            var pool = UnityEngine.Object.FindObjectOfType<EnemyFlyDronesPoolManager>();
+            int allDead = 0;
+            pool.OnDieAllDrones += () => allDead++;
+            WalkTo(6f);
+            Assert.Equal(2, Drones(pool).Length);
+            Assert.DoesNotContain(Drones(pool), d => d.IsNowAlive());
+
+            pool.ActivateDrone(3);   // as a turret or a boss calls it
+            EnemyFlyCore first = Drones(pool).Single(d => d.IsNowAlive());
+            Assert.Equal(new Vector3(12f, 8f, 0f), first.transform.position);
+            EngineHost.Run(0.5f);
+            Assert.Equal(12f, first.transform.position.x, 3);   // down its pipe
+            Assert.Equal(8f - 0.5f * 4f, first.transform.position.y, 0);
+            Assert.True(Until(() => Drones(pool).Count(d => d.IsNowAlive()) == 3, 1.5f));
+            Assert.Equal(3, Drones(pool).Length);   // one more made
+
+            Assert.True(Until(() => Health < 100f, 3f), "zapped");
+            Assert.Equal(EnemyStateLogic.AttackTarget, State(first));
+            Assert.True(Field<LightningBoltScript>(first, "lightningBolt").IsActive);
+            Assert.True((first.transform.position - Player.transform.position).magnitude < 4f);
+
+            pool.DeactivateAllDrones();
+            Assert.Equal(1, allDead);
+            EngineHost.Run(1.6f);
+            Assert.DoesNotContain(Drones(pool), d => d.gameObject.activeSelf);
+            Assert.True(UnityEngine.Object.FindObjectOfType<ParticlePoolManager>().GetComponentInChildren<ParticleInPool>());   // their deaths
+
+            pool.ActivateDrone(2);
+            EngineHost.Run(1f);
+            Assert.Equal(2, Drones(pool).Count(d => d.IsNowAlive()));
+            Assert.Equal(3, Drones(pool).Length);   // the dead ones back
+            Assert.Equal(100f, Drones(pool).First(d => d.IsNowAlive()).statsSystem.CurrentHealth);
+        }
     }
 }
