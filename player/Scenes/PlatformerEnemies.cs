@@ -32,8 +32,8 @@ namespace GamePlayer
                     Walker(driven, Clesh(), 70f, 6f);
                     break;
                 case "JunglePlanet_Tree":
-                    Egg(level.Root, 14f, Spawner(level.Root, "EggClesh", Clesh(), 14f, 0f, 2, 1f, false));
-                    Cocoon(level.Root, 24f);
+                    Cocoon(level.Root, 14f);
+                    Egg(level.Root, 24f, Spawner(level.Root, "EggClesh", Clesh(), 24f, 0f, 2, 1f, false));
                     Flyer(driven, GunDrone(), 45f, 5f);
                     Walker(driven, Clesh(), 60f, 6f);
                     break;

@@ -56,6 +56,15 @@ namespace Game.Tests
             throw new MissingFieldException(name);
         }
 
+        /// <summary>A tap on the screen (not on a control).</summary>
+        static void Tap()
+        {
+            EngineHost.Touch(960f, 700f);
+            EngineHost.Frame();
+            EngineHost.Release();
+            EngineHost.Frame();
+        }
+
         static EnemyStateLogic State(EnemyCore enemy) => Field<EnemyStateLogic>(enemy, "stateLogic");
 
         /// <summary>The level's enemy of that kind nearest to x.</summary>
@@ -356,14 +365,6 @@ namespace Game.Tests
 
         // ---- 4. the defender (WaterPlanet_Start, walking within 13 and 23) ----
 
-        static void Tap()
-        {
-            EngineHost.Touch(960f, 700f);
-            EngineHost.Frame();
-            EngineHost.Release();
-            EngineHost.Frame();
-        }
-
         [Fact]
         public void ADefenderZapsThePlayerGrabsItUntilThePlayerTapsFreeThenLiesStunnedAndChasesAgain()
         {
@@ -519,6 +520,112 @@ namespace Game.Tests
             Assert.Equal(2, Drones(pool).Count(d => d.IsNowAlive()));
             Assert.Equal(3, Drones(pool).Length);   // the dead ones back
             Assert.Equal(100f, Drones(pool).First(d => d.IsNowAlive()).statsSystem.CurrentHealth);
+        }
+
+        // ---- 8. the spawner (JunglePlanet_Cave: up to 2 Clesh, one each 3 s, within 14 and 26) ----
+
+        [Fact]
+        public void ASpawnerKeepsItsEnemiesAliveUpToItsMaximumBringingTheDeadOnesBack()
+        {
+            StartLevel("JunglePlanet_Cave");
+            var nest = UnityEngine.Object.FindObjectOfType<EnemySpawner>();
+            Transform enemies = GameObject.Find("CleshNest Enemies").transform;
+            Assert.Equal(1, enemies.childCount);
+            var first = enemies.GetChild(0).GetComponent<CleshController>();
+            Assert.Equal(new ConstraintCoord(14f, 26f), first.holdLimits);
+            Assert.Equal(20f, first.transform.position.x, 1);
+            Assert.True(first.IsStunned);
+            Assert.Equal(EnemyStateLogic.MoveToTarget, State(first));   // out for the player
+            EngineHost.Run(1.05f);
+            Assert.False(first.IsStunned);
+            EngineHost.Run(2f);
+            Assert.Equal(2, enemies.childCount);
+            EngineHost.Run(3f);
+            Assert.Equal(2, enemies.childCount);   // its maximum
+
+            first.statsSystem.TakeDamagePercent(1f);
+            Assert.True(Until(() => !first.IsNowAlive(), 3.1f));   // its body goes after 3 s
+            Assert.False(first.gameObject.activeSelf);
+            Assert.True(Until(() => first.IsNowAlive(), 3f));   // then it is the next one out
+            Assert.Equal(2, enemies.childCount);
+            Assert.True(first.enabled && !first.IsDied);
+            Assert.Equal(150f, first.statsSystem.CurrentHealth);
+            Assert.False(first.rigidbody2D.isKinematic);
+            Assert.True(Field<CircleCollider2D>(first, "colliderInTheFeet").enabled);
+            Assert.True(Zone(first).enabled);
+            Assert.False(Look(first).GetBool("IsDie"));
+            Assert.True(Look(first).GetComponent<MeshRenderer>().enabled);
+            Assert.Equal(EnemyStateLogic.MoveToTarget, State(first));
+            EngineHost.Run(1f);
+            Assert.True(first.IsGrounded && first.transform.position.y > 0.5f, "on the ground");
+
+            Tap();   // a touch now and then: the game pauses itself when left untouched
+            nest.IsSpawned = false;
+            first.statsSystem.TakeDamagePercent(1f);
+            EngineHost.Run(7f);
+            Assert.False(first.IsNowAlive());
+        }
+
+        // ---- 9. the portals ----
+
+        [Fact]
+        public void AOneTimePortalSpawnsItsEnemiesWhenThePlayerEntersAndIsGoneOnceTheyAreDead()
+        {
+            StartLevel("StonePlanet_Outdoors");
+            var portal = Enemy<EnemyPortalSpawn>(15f);
+            var driver = portal.GetComponentInParent<UpdateManager>();
+            EnemyCore[] inside = portal.GetComponentsInChildren<EnemyCore>(true);
+            Assert.Equal(2, inside.Length);
+            Assert.DoesNotContain(inside, e => e.gameObject.activeSelf);
+            int spawns = 0;
+            portal.OnSpawn += () => spawns++;
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => spawns == 1, 4f));
+            EngineHost.Release();
+            Assert.Null(portal.GetComponent<Collider2D>());
+            Assert.All(inside, e => Assert.Equal("PortalSpawn(Clone)", e.GetComponent<AttackEffectEntity>().effectPosition.GetChild(0).name));
+            EngineHost.Run(1.05f);
+            Assert.All(inside, e => Assert.True(e.IsNowAlive() && e.gameObject.activeSelf));
+            Assert.Equal(new[] { 14f, 16f }, inside.Select(e => Mathf.Round(e.transform.position.x)));   // where they stood
+            Assert.All(inside, e => Assert.Equal(new ConstraintCoord(12f, 18f), ((EnemyGroundCore)e).holdLimits));
+            Assert.All(inside, e => Assert.NotEqual(EnemyStateLogic.SearchTarget, State(e)));   // after the player at once
+            Assert.True(Skin(inside[0]).a < 0.2f, "fading in");
+            EngineHost.Run(1f);
+            Assert.Equal(Color.white, Skin(inside[0]));
+            Assert.Equal(3, Field<int>(driver, "arrayCount"));
+
+            foreach (var e in inside) e.statsSystem.TakeDamagePercent(1f);
+            EngineHost.Run(3.1f);
+            Assert.False(portal.IsNowAlive());
+            Assert.Equal(2, Field<int>(driver, "arrayCount"));   // its manager drops it
+        }
+
+        [Fact]
+        public void AReappearingPortalArmsAgainTwelveSecondsAfterItsEnemiesDie()
+        {
+            StartLevel("WaterPlanet_Part2");
+            var portal = Enemy<EnemyPortalSpawn>(15f);
+            var wheel = portal.GetComponentInChildren<EnemyRamWheelController>(true);
+            Assert.False(wheel.gameObject.activeSelf);   // it hid itself
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => !portal.GetComponent<Collider2D>().enabled, 4f));
+            EngineHost.Release();
+            EngineHost.Run(1.05f);
+            EnemyCore[] inside = portal.GetComponentsInChildren<EnemyCore>();
+            Assert.Equal(2, inside.Length);
+            Assert.Contains(wheel, inside);
+            foreach (var e in inside) e.statsSystem.TakeDamagePercent(1f);
+            EngineHost.Run(7f);
+            Tap();   // a touch now and then: the game pauses itself when left untouched
+            EngineHost.Run(3.1f + 11.8f - 7f);
+            Assert.False(portal.GetComponent<Collider2D>().enabled);
+            Assert.True(portal.IsNowAlive());
+            EngineHost.Run(0.3f);
+            Assert.True(portal.GetComponent<Collider2D>().enabled);
+            WalkTo(Player.transform.position.x - 6f);
+            WalkTo(15f);   // the player comes again: so do they
+            EngineHost.Run(1.05f);
+            Assert.All(inside, e => Assert.True(e.IsNowAlive() && !e.IsDied));
         }
     }
 }
