@@ -627,5 +627,119 @@ namespace Game.Tests
             EngineHost.Run(1.05f);
             Assert.All(inside, e => Assert.True(e.IsNowAlive() && !e.IsDied));
         }
+
+        // ---- 10. eggs and cocoons (JunglePlanet_Tree: a cocoon hanging at 14, an egg at 24 whose nest holds 2 Clesh) ----
+
+        [Fact]
+        public void AnEggHatchesACleshWhenBumpedIntoAndTenSecondsAfterItIsLaidAgain()
+        {
+            StartLevel("JunglePlanet_Tree");
+            var egg = Enemy<CleshEgg>(24f);
+            Transform hatched = GameObject.Find("EggClesh Enemies").transform;
+            EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            Assert.True(Until(() => egg.IsDied, 6f));
+            EngineHost.Release();
+            float hatching = Time.time;
+            Assert.True(egg.animator.GetBool("IsDie"));
+            Assert.False(egg.entityCollider.enabled);
+            Assert.True(Until(() => hatched.childCount == 1, 0.8f));
+            Assert.InRange(Time.time - hatching, 0.65f, 0.75f);
+            var clesh = hatched.GetComponentInChildren<CleshController>();
+            float x = egg.transform.position.x;
+            Assert.Equal(x, clesh.transform.position.x, 3);
+            Assert.Equal(new ConstraintCoord(x - 2f, x + 2f), clesh.holdLimits);
+            Assert.NotEqual(EnemyStateLogic.SearchTarget, State(clesh));
+            EngineHost.Run(2f);
+            Assert.False(egg.gameObject.activeSelf);
+
+            egg.Activate(new Vector3(32f, 1f, 0f));   // laid again, as the Jungle boss does
+            Tap();
+            EngineHost.Run(9.85f);
+            Assert.False(egg.IsDied);
+            EngineHost.Run(0.9f);
+            Assert.Equal(2, hatched.childCount);
+            ConstraintCoord limits = hatched.GetChild(1).GetComponent<CleshController>().holdLimits;
+            Assert.Equal(4f, limits.max - limits.min, 3);   // around where the egg lay
+            Assert.InRange(limits.min + 2f, 31f, 35f);
+        }
+
+        [Fact]
+        public void ABombBreaksAnEggWithoutAClesh()
+        {
+            StartLevel("JunglePlanet_Tree");
+            SaveManager.SetTotalBombshels(1);
+            SaveManager.SaveData();
+            Fixture.Restart("JunglePlanet_Tree");
+            EngineHost.Run(1f);
+            var egg = Enemy<CleshEgg>(24f);
+            WalkTo(18f);   // past the cocoon
+            EngineHost.Click(EngineHost.FindPath("BombSlot"));
+            Assert.True(Until(() => egg.IsDied, 3f));
+            EngineHost.Run(3f);
+            Assert.False(egg.gameObject.activeSelf);
+            Assert.Equal(0, GameObject.Find("EggClesh Enemies").transform.childCount);
+        }
+
+        [Fact]
+        public void ACocoonTakesDamageOnlyInSightAndBreaksOpenWhenKilled()
+        {
+            StartLevel("JunglePlanet_Tree");
+            var cocoon = Enemy<CocoonController>(14f);
+            var stats = cocoon.GetComponent<StatsSystem>();
+            WalkTo(-8f);
+            EngineHost.Run(0.2f);
+            Assert.Equal(0f, stats.TakeDamage(50f));
+            Assert.Equal(150f, stats.CurrentHealth);
+            WalkTo(2f);
+            Assert.True(stats.TakeDamage(50f) > 0f);
+            stats.TakeDamagePercent(1f);
+            Assert.All(cocoon.GetComponents<CircleCollider2D>(), c => Assert.False(c.enabled));
+            Assert.False(cocoon.transform.Find("Alive").gameObject.activeSelf);
+            Transform dead = cocoon.transform.Find("Dead");
+            Assert.True(dead.gameObject.activeSelf);
+            Assert.True(dead.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("isDead"));
+        }
+
+        // ---- 11. the anger zone (the cocoon's: 8 by 4 under it) ----
+
+        [Fact]
+        public void AnAngerZoneTellsThePlayerComingInAndGoingOutAndIsLargerWhileThePlayerIsIn()
+        {
+            StartLevel("JunglePlanet_Tree");
+            var zone = UnityEngine.Object.FindObjectOfType<AngerZoneController>();
+            var box = zone.GetComponent<BoxCollider2D>();
+            var label = Field<SpriteRenderer>(zone, "attentionLabelSpriteRenderer");
+            int entered = 0, left = 0;
+            zone.OnEnter += () => entered++;
+            zone.OnExit += () => left++;
+            WalkTo(12f);
+            Assert.True(entered > 0);
+            Assert.Equal(new Vector2(8f, 4f) * Mathf.Pow(1.5f, entered), box.size);   // x 1.5 for each of the player's colliders in it
+            Assert.Equal(Color.white, label.color);
+            WalkTo(2f);
+            Assert.Equal(entered, left);
+            Assert.Equal(new Vector2(8f, 4f), box.size);
+            Assert.Equal(Color.clear, label.color);
+        }
+
+        // ---- 12. the developers' enemy test panel ----
+
+        [Fact]
+        public void TheEnemyTestPanelGivesTheTypedValuesToTheEnemyItSpawns()
+        {
+            StartLevel("IcePlanet_Start");
+            var panel = PlatformerEnemies.EnemiesTestPanel(new Vector3(8f, 1f, 0f), PlatformerEnemies.Clesh(), PlatformerEnemies.GunDrone());
+            EngineHost.Frame();
+            Assert.Equal(("150", "5", "2.5"), (panel.HP.text, panel.DMG.text, panel.MS.text));   // the chosen enemy's
+            panel.HP.text = "50";
+            panel.DMG.text = "7";
+            panel.MS.text = "2";
+            EngineHost.Click(EngineHost.FindPath("EnemiesTestCanvas/EnemiesTestPanel/SpawnButton"));
+            var clesh = UnityEngine.Object.FindObjectsOfType<CleshController>().Single();
+            Assert.Equal(new Vector3(8f, 1f, 0f), clesh.transform.position);
+            Assert.Equal((50f, 50f, 7f, 2f), (clesh.statsSystem.MaxHealth, clesh.statsSystem.CurrentHealth, clesh.damage, clesh.movementSpeed));
+            panel.selectEnemy.value = 1;
+            Assert.Equal(("120", "4", "4"), (panel.HP.text, panel.DMG.text, panel.MS.text));
+        }
     }
 }
