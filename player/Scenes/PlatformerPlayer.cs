@@ -70,8 +70,8 @@ namespace GamePlayer
 
         /// <summary>
         /// A weapon's prefab: its bullets (a looping particle system, one burst per duration, whose particles fly 15 units
-        /// and hit), its ammunition and its
-        /// effect on a hit, with the effect's hit and death prefabs named after the effect's kind (fire, ice, ...).
+        /// and hit), its ammunition and its effect on a hit, with the effect's hit and death prefabs named after the
+        /// effect's kind (fire, ice, ...).
         /// </summary>
         static PlayerWeaponAccess Weapon(AttackType type, Type effect, float shotDuration, string effectKind)
         {
