@@ -97,6 +97,7 @@ namespace GamePlayer
 
             PlatformerPieces.Place(level);
             scenePieces?.Invoke(level);
+            PlatformerEnemies.Place(level);
         }
 
         /// <summary>The camera's container (what the camera follows with) with the camera, its sound and its listener.</summary>
