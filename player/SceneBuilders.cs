@@ -48,13 +48,13 @@ namespace GamePlayer
             [Scenes.JunglePlanet_BossFight] = () => PlatformerLevels.Level(),
             [Scenes.LavaPlanet_Start] = () => PlatformerLevels.Level(),
             [Scenes.LavaPlanet_Part2] = () => PlatformerLevels.Level(),
-            [Scenes.LavaPlanet_Boss] = () => PlatformerLevels.Level(),
+            [Scenes.LavaPlanet_Boss] = () => PlatformerLevels.Level(PlatformerBosses.LavaPlanetBoss),
             [Scenes.WaterPlanet_Start] = () => PlatformerLevels.Level(),
             [Scenes.WaterPlanet_Part2] = () => PlatformerLevels.Level(),
             [Scenes.WaterPlanet_Boss] = () => PlatformerLevels.Level(),
             [Scenes.StonePlanet_Outdoors] = () => PlatformerLevels.Level(),
             [Scenes.StonePlanet_Underground] = () => PlatformerLevels.Level(),
-            [Scenes.StonePlanet_Boss] = () => PlatformerLevels.Level(),
+            [Scenes.StonePlanet_Boss] = () => PlatformerLevels.Level(PlatformerBosses.StonePlanetBoss),
 
             // the ad test screens
             [Scenes.Sample] = AdScreens.Sample,

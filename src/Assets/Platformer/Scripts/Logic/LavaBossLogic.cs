@@ -361,7 +361,7 @@ namespace Platformer.Enemy
             DealDamagePlayer();
             avalancheStalactites.Play();
             if (Random.value < 0.3f)
-                timeNextAttack = 1.5f;
+                timeNextAttack = Time.time + 1.5f;
             else
                 timeNextAttack = Time.time + 5f;
             yield return new WaitForSeconds(0.7f);
