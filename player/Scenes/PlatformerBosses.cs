@@ -20,6 +20,8 @@ namespace GamePlayer
 {
     public static class PlatformerBosses
     {
+        static readonly Quaternion ToLeft = Quaternion.Euler(0f, -90f, 0f), Down = Quaternion.Euler(90f, 0f, 0f);
+
         // ---- the lava boss ----
 
         /// <summary>
@@ -44,7 +46,7 @@ namespace GamePlayer
                 .Set("spawnPointStone", Build.Object("StoneSpawn", boss.transform, -5f, -1.5f).transform)
                 .Set("fallOfStalactites", Particle("FallOfStalactites", null, false)).Set("avalancheStalactites", Particle("AvalancheStalactites", null, false))
                 .Set("takeDamageParticle", Particle("LowHealthFire", boss.transform, true))
-                .Set("fireParticle", Fire(boss.transform, -5f, -1.5f, 3f)).Set("friendPosition", friend).Set("blockWayObject", wall)
+                .Set("fireParticle", Shots("Fire", boss.transform, -5f, -1.5f, 3f, ToLeft, 15f, false, 3f)).Set("friendPosition", friend).Set("blockWayObject", wall)
                 .Set("fireSound", Source(boss.gameObject, "lava_boss_fire")).Set("attakOneHendSound", Source(boss.gameObject, "lava_boss_slam"))
                 .Set("audioDie", Sound("lava_boss_die", 2f)).Set("rolingStoneSound", Sound("rolling_stone"))
                 .Set("angrySound", new[] { Sound("lava_boss_roar_0", 1f), Sound("lava_boss_roar_1", 1f) }).Set("erthquaqeAudio", Sound("earthquake", 3f))
@@ -162,6 +164,220 @@ namespace GamePlayer
             return tube;
         }
 
+        // ---- the ice boss ----
+
+        /// <summary>
+        /// The brain (x 20) between its three computers (x 10, 28, 40), each a flask that fills, a crane and a weapon over
+        /// the floor; the last weapon high in the middle; the room dark until the fight, which starts at x 5 and readies
+        /// the flasks; the friend on a platform high over x 14 that drops when the brain dies.
+        /// </summary>
+        public static void IcePlanetBunkerBoss(SharedLevel level)
+        {
+            var drones = Drones("Drones", new ConstraintCoord2D(0f, 40f, 5f, 11f), false);
+            var boss = Boss<BrainBigBoss>("Brain", 20f, 2f, 1500f, 4f, out Animator body, ("IsRun", 1f));
+            Trigger(boss.gameObject, 3f, 4f);
+            var computers = new List<BigBossComputer> { Computer(0, 10f), Computer(1, 28f), Computer(2, 40f) };
+            SpriteRenderer fade = Build.Sprite("RoomFade", null, 20f, 10f, 60f, 30f);
+            fade.color = new Color32(72, 40, 136, 255);
+            Transform room = Build.Object("FriendRoom", null, 14f, 30f).transform;
+            Transform platform = Build.Sprite("FallPlatform", room, 0f, 0f, 4f, 0.5f).transform;
+            Area("Friend", platform, 0f, 1.5f, 1.5f, 2.5f, boss.FriendSaved);
+
+            boss.Set("lastWeapon", BigWeapon("LastWeapon", null, 20f, 12f)).Set("facingRight", false).Set("moveSpeed", 3f)
+                .Set("destroyParticle", Particle("Destroy", boss.transform, false)).Set("spineAnimator", body)
+                .Set("friendRoomCameraPosition", room).Set("fadeBossRoom", fade).Set("fallPlatformm", platform)
+                .Set("fallPlatfogmSparks", Particle("Sparks", platform, false)).Set("zTargetAngleFallPlatform", 30f)
+                .Set("fireTime", 3f).Set("dronesPool", drones).Set("amountDronesInWawe", 4);
+            boss.computers = computers;
+
+            Area("FightStart", null, 5f, 4f, 1f, 8f, () =>
+            {
+                foreach (var computer in computers) computer.SetReadyColbe();
+                boss.ActiveLogic();
+            });
+        }
+
+        /// <summary>A computer: its flask (what the player shoots; its health is how full it is), crane and weapon.</summary>
+        static BigBossComputer Computer(int id, float x)
+        {
+            GameObject go = Build.Object("Computer" + id, null, x, 0f);
+            GameObject flask = Build.Sprite("Flask", go.transform, 0f, 4f, 1.5f, 3f).gameObject;
+            flask.layer = EnemyLayer;
+            var box = flask.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(1.5f, 3f);
+            box.enabled = false;   // it can be shot once full
+            var stats = flask.AddComponent<StatsSystem>().Set("maxHealth", 300f);
+            stats.destroyOnDie = false;
+            var computer = go.AddComponent<BigBossComputer>().Set("colbeTran", flask.transform)
+                .Set("craneTran", Build.Object("Crane", go.transform, 0f, 9f).transform).Set("timeFillFullColbe", 4f).Set("targetYCrane", 7f)
+                .Set("targetYColbe", 2f).Set("currentWeapon", BigWeapon("Weapon", go.transform, 0f, 13f))
+                .Set("aimParticle", Particle("Aim", flask.transform, true));
+            computer.attackPlatformId = id;
+            computer.statsSystem = stats;
+            return computer;
+        }
+
+        /// <summary>A weapon over the floor: it turns to its target angle to scan, then fires down.</summary>
+        static BigBossWeaponController BigWeapon(string name, Transform parent, float x, float y)
+        {
+            var weapon = Build.Sprite(name, parent, x, y, 1.5f, 1.5f).gameObject.AddComponent<BigBossWeaponController>();
+            weapon.weaponParticle = Shots("Shots", weapon.transform, 0f, 0f, 10f, Down, 20f);
+            weapon.scanParticle = Particle("Scan", weapon.transform, true);
+            weapon.targetRotation = -20f;
+            return weapon;
+        }
+
+        // ---- the water boss ----
+
+        /// <summary>
+        /// The water boss on the left (x -12) in its fight area (x -14 to -4), its back to the bottom door (x -17) and the
+        /// portal room behind it; the fight starts at x -3 and the top door (x 5) shuts behind the player. On the right the
+        /// moving room (x 8, it goes 14 to the right), the two small platforms, the right platform (x 20 to 36) with the
+        /// boss turret (x 34) and, high over it (x 26), the final room with the friend, that comes down when the boss dies.
+        /// </summary>
+        public static void WaterPlanetBoss(SharedLevel level)
+        {
+            var drones = Drones("LightningDrones", new ConstraintCoord2D(-16f, 4f, 5f, 9f), true);
+            var boss = Boss<BossSpruteLogic>("WaterBoss", -12f, 2.5f, 2000f, 5f, out Animator body, ("BasicAttack", 2.2f), ("SecondAttack", 2.2f));
+            boss.GetComponent<Rigidbody2D>().gravityScale = 3f;
+            boss.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3f, 5f);
+            Trigger(boss.gameObject, 6f, 5f).offset = new Vector2(3f, 0f);   // the reach of its melee
+            var shield = Build.Object("Shield", boss.transform).AddComponent<CircleCollider2D>();
+            shield.radius = 3f;
+            shield.isTrigger = true;
+            shield.enabled = false;
+
+            var portal = Build.Object("Portal", null, -20f, 2f).AddComponent<EnemyPortalSpawn>().Set("enemies", new List<EnemyCore>())
+                .Set("spawnParticlePrefab", ParticlePrefab("PortalSpawn"));
+            Trigger(portal.gameObject, 2f, 4f);
+            GameObject gap = Build.Object("GapOutOfGround", null, 16f, -2f);
+            Trigger(gap, 4f, 2f).enabled = false;
+            gap.AddComponent<OutOfGround>();
+            WaterPlanetMoovableRoom finalRoom = Room("FinalRoom", 26f, 14f, new Vector2(0f, -13f), false);
+            Area("Friend", finalRoom.transform, 0f, 1.5f, 2f, 3f, boss.FriendSaved);
+
+            boss.Set("animator", body).Set("shieldCollider", shield).Set("movementSpeed", 4f).Set("areaStartFight", new ConstraintCoord(-14f, -4f))
+                .Set("areaLeftPlatform", new ConstraintCoord(-16f, 6f)).Set("areaRightPlatform", new ConstraintCoord(20f, 36f))
+                .Set("botDoor", Door("BottomDoor", -17f, 0f, 6f, false)).Set("topDoor", Door("TopDoor", 5f, 0f, 6f, true))
+                .Set("movableRoomSpawnEnemies", portal).Set("outofGroundCollider", gap.GetComponent<BoxCollider2D>())
+                .Set("finalRoom", finalRoom).Set("lightningDrones", drones)
+                .Set("movableSmallPlatform1", SmallPlatform("SmallPlatform1", 12f, 4f)).Set("movablePlatf1EndPoint", Build.Object("SmallPlatform1End", null, 14f, 2f).transform)
+                .Set("movableSmallPlatform2", SmallPlatform("SmallPlatform2", 17f, 6f)).Set("movablePlatf2EndPoint", Build.Object("SmallPlatform2End", null, 18f, 3f).transform)
+                .Set("spruteSound", Sound("sprute_roar", 1f)).Set("shieldSound", Sound("sprute_shield")).Set("rangeAttackSound", Sound("sprute_range"));
+            boss.movableRoom = Room("MovableRoom", 8f, 0.25f, new Vector2(14f, 0f), true, Door("RoomDoor", 10f, 0.25f, 4f, true));
+
+            Area("FightStart", null, -3f, 4f, 1f, 8f, boss.ActivateBossLogic);
+            var turret = Build.Object("BossTurret", null, 34f, 3f).AddComponent<TurretControllerWaterBoss>();
+            turret.GetComponent<StatsSystem>().Set("maxHealth", 500f).destroyOnDie = false;
+            Turret(turret, Drones("TurretDrones", new ConstraintCoord2D(20f, 40f, 6f, 12f), false), 200f)
+                .Set("destroyParticle", Particle("Smoke", turret.transform, false)).Set("destroyExplosion", Particle("Explosion", turret.transform, false))
+                .Set("explosionSound", Sound("turret_explosion")).Set("spruteBoss", boss);
+            Area("TurretSeat", turret.transform, 0f, -1f, 2f, 2f, () => { turret.InitTurret(); turret.ActivateDrones(); });
+        }
+
+        /// <summary>A room that moves by nextOffset and back (a floor to stand on, the trigger that asks for the swipe).</summary>
+        static WaterPlanetMoovableRoom Room(string name, float x, float y, Vector2 nextOffset, bool logicEnabled, params WaterPlanetMoovableDoor[] doors)
+        {
+            GameObject go = Build.Object(name, null, x, y);
+            go.AddComponent<Rigidbody2D>().isKinematic = true;
+            GameObject floor = Build.Sprite("Floor", go.transform, 0f, -0.25f, 6f, 0.5f).gameObject;
+            floor.tag = "Movable";
+            floor.layer = GroundLayer;
+            floor.AddComponent<BoxCollider2D>().size = new Vector2(6f, 0.5f);
+            Trigger(go, 5f, 3f).offset = new Vector2(0f, 1.5f);
+            foreach (var door in doors) door.transform.SetParent(go.transform, true);
+            return go.AddComponent<WaterPlanetMoovableRoom>().Set("nextPositionOffset", nextOffset).Set("isEnabledLogic", logicEnabled)
+                .Set("doors", doors).Set("moveSound", Sound("room_move", 2f));
+        }
+
+        /// <summary>A door that slides up by its height to open.</summary>
+        static WaterPlanetMoovableDoor Door(string name, float x, float bottom, float height, bool open)
+        {
+            GameObject door = Build.Sprite(name, null, x, bottom + height / 2f, 1f, height).gameObject;
+            door.AddComponent<BoxCollider2D>().size = new Vector2(1f, height);
+            return door.AddComponent<WaterPlanetMoovableDoor>().Set("openShiftY", height).Set("isOpenOnStart", open).Set("doorSound", Sound("door"));
+        }
+
+        /// <summary>A small platform that, once set going, moves back and forth over four units.</summary>
+        static EndlessMovePhisic SmallPlatform(string name, float x, float y)
+        {
+            GameObject go = Build.Sprite(name, null, x, y, 2f, 0.5f).gameObject;
+            go.tag = "Ground";
+            go.layer = GroundLayer;
+            go.AddComponent<Rigidbody2D>().isKinematic = true;
+            go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.5f);
+            return go.AddComponent<EndlessMovePhisic>().Set("limits", new ConstraintCoord(x - 2f, x + 2f)).Set("speed", 1.5f);
+        }
+
+        /// <summary>A turret's head and its bullets (with their damage), turned by the attack joystick.</summary>
+        static T Turret<T>(T turret, EnemyFlyDronesPoolManager drones, float reach) where T : TurretCore
+        {
+            Transform head = Build.Sprite("Head", turret.transform, 0f, 1f, 2f, 1f).transform;
+            var bullets = Shots("Bullets", head, 1f, 0f, 0f, Quaternion.Euler(0f, 90f, 0f), reach);
+            ParticleSystem.CollisionModule collision = bullets.collision;
+            collision.collidesWith = 1 << EnemyLayer;
+            turret.Set("turretHead", head).Set("bullets", bullets.GetComponent<BulletsParticleControll>()).Set("bulletsDamage", 15f);
+            if (turret is TurretControllerWaterBoss) turret.Set("dronesManager", drones);
+            else turret.Set("flyDronesPoolManager", drones);
+            return turret;
+        }
+
+        // ---- the jungle boss ----
+
+        /// <summary>
+        /// The jungle boss, hidden until the fight (which starts at x 6) and then flying over x 12 to 28; it lays its eggs
+        /// on the ground; a pylon (x 34) comes up as the fight starts; the friend's cocoon hangs over x 8. The clesh the eggs
+        /// hatch are the enemies' (their prefab goes in the spawner, here none).
+        /// </summary>
+        public static void JunglePlanetBossFight(SharedLevel level)
+        {
+            var boss = Boss<BossUterusController>("JungleBoss", 20f, 8f, 2500f, 5f, out Animator body, ("BasicAttackTrig", 0.6f));
+            var hitBox = boss.gameObject.AddComponent<CircleCollider2D>();
+            hitBox.radius = 1.5f;
+            Trigger(boss.gameObject, 7f, 4f);   // the reach of its melee
+            boss.GetComponent<AudioSource>().clip = Sound("uterus_idle", 2f);
+
+            var spawner = Build.Object("CleshSpawner", null, 20f, 1f).AddComponent<EnemySpawner>().Set("isSpawned", false);
+            var eggs = Build.Object("CleshEggs", null, 20f, 1f).AddComponent<PoolManager>();
+            eggs.isSpawned = false;
+            for (int i = 0; i < 3; i++) Egg(eggs.transform, spawner);
+            Transform hanger = Build.Object("CocoonHanger", null, 8f, 14f).transform;
+            var pylon = Build.Sprite("Pylon", null, 34f, -3f, 2f, 6f).gameObject;
+            pylon.AddComponent<BoxCollider2D>().size = new Vector2(2f, 6f);
+            var move = pylon.AddComponent<MoveToPointThis>().Set("points", new[] { Build.Object("PylonUp", null, 34f, 3f).transform })
+                .Set("piloneSound", Sound("pylon"));
+            pylon.GetComponent<Rigidbody2D>().isKinematic = true;
+
+            boss.Set("animator", body).Set("bodyTransform", body.transform).Set("minimalCmeraForFight", Build.Object("CameraMinimum", null, 0f, -10f).transform)
+                .Set("diePosition", Build.Object("DiePosition", null, 12f, 8f).transform)
+                .Set("cleshEggStartPosition", Build.Object("EggStart", boss.transform, 0f, -1f).transform).Set("cleshSpawn", spawner)
+                .Set("cleshEggsPool", eggs).Set("ignorePlayerColliders", new[] { hitBox }).Set("secondPilone", move)
+                .Set("limitsInAir", new ConstraintCoord2D(12f, 28f, 5f, 10f)).Set("movementSpeedInAir", 3f).Set("heightGround", 2f)
+                .Set("directionMovement", new Vector2(-1f, 1f)).Set("movementSpeedOnGround", 2.5f)
+                .Set("cocoonTran", Build.Sprite("Cocoon", hanger, 0f, 0f, 1.5f, 2.5f).transform)
+                .Set("cocoonStringTran", Build.Sprite("String", hanger, 0f, 3f, 0.1f, 6f).transform).Set("dropCocoonSound", Sound("cocoon_drop"))
+                .Set("fallingLeaves", Particle("Leaves", hanger, false)).Set("attackSound", Sound("uterus_attack")).Set("voiceUpAirSound", Sound("uterus_up"))
+                .Set("voiceOnDieSound", Sound("uterus_die")).Set("voidIdleSound", Sound("uterus_voice")).Set("spawnEggSound", Sound("egg_drop"));
+
+            Area("FightStart", null, 6f, 4f, 1f, 8f, boss.ActivateFIght);
+        }
+
+        /// <summary>An egg in the boss's pool, waiting: when laid it hatches a clesh after 10 s, or at once when shot.</summary>
+        static void Egg(Transform pool, EnemySpawner spawner)
+        {
+            GameObject egg = Build.Sprite("CleshEgg", pool, 0f, 0f, 1f, 1.2f).gameObject;
+            egg.layer = EnemyLayer;
+            egg.tag = "Enemy";
+            egg.AddComponent<Rigidbody2D>().gravityScale = 2f;
+            egg.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1.2f);
+            var clesh = egg.AddComponent<CleshEgg>().Set("enemySpawner", spawner);
+            clesh.animator = egg.AddComponent<Animator>();
+            clesh.entityCollider = egg.GetComponent<BoxCollider2D>();
+            clesh.spawnEnemySound = Sound("egg_hatch");
+            clesh.isWaitSpawn = false;
+            egg.SetActive(false);
+        }
+
         // ---- shared parts ----
 
         /// <summary>
@@ -218,22 +434,23 @@ namespace GamePlayer
             return source;
         }
 
-        /// <summary>A stream of fire (or shots) that hurts what it meets on the player's layer: its particles fly along the
-        /// object's forward axis, turned to -x.</summary>
-        static ParticleSystem Fire(Transform parent, float x, float y, float damage, string name = "Fire")
+        /// <summary>A stream of shots (or fire) that hurts what it meets on the player's layer: its particles fly along the
+        /// object's forward axis (turned by direction) at 15 units a second, as far as reach.</summary>
+        static ParticleSystem Shots(string name, Transform parent, float x, float y, float damage, Quaternion direction, float reach,
+            bool loop = true, float duration = 1f)
         {
-            ParticleSystem fire = Particle(name, parent, false, 3f);
-            fire.transform.localPosition = new Vector3(x, y, 0f);
-            fire.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
-            fire.startSpeed = 15f;
-            fire.startLifetime = 1f;
-            fire.emissionRate = 10f;
-            ParticleSystem.CollisionModule collision = fire.collision;
+            ParticleSystem shots = Particle(name, parent, loop, duration);
+            shots.transform.localPosition = new Vector3(x, y, 0f);
+            shots.transform.localRotation = direction;
+            shots.startSpeed = 15f;
+            shots.startLifetime = reach / 15f;
+            shots.emissionRate = 10f;
+            ParticleSystem.CollisionModule collision = shots.collision;
             collision.enabled = true;
             collision.sendCollisionMessages = true;
             collision.collidesWith = 1 << EntityLayer;
-            fire.gameObject.AddComponent<BulletsParticleControll>().Set("damage", damage).Set("shootSounds", new AudioClip[0]);
-            return fire;
+            shots.gameObject.AddComponent<BulletsParticleControll>().Set("damage", damage).Set("shootSounds", new AudioClip[0]);
+            return shots;
         }
 
         /// <summary>

@@ -19,9 +19,10 @@ namespace Game.Tests
         static StatsPlayer PlayerStats => Player.statsPlayer;
         static string SceneName => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
-        static void StartScene(string scene)
+        static void StartScene(string scene, Action loaded = null)
         {
             Fixture.Load(scene);
+            loaded?.Invoke();
             EngineHost.Run(1f);
             EngineHost.Touch(960f, 600f);   // a finger on the screen, the game does not pause itself
         }
@@ -209,6 +210,241 @@ namespace Game.Tests
             Put(28f);
             EngineHost.Run(1f);
             Assert.Equal("LavaPlanet_FinalComic", SceneName);
+        }
+
+        // ---- 3. the ice boss ----
+
+        static BrainBigBoss Brain => UnityEngine.Object.FindObjectOfType<BrainBigBoss>();
+        static readonly Vector2 BehindTheComputers = new Vector2(-10f, 1f);
+
+        [Fact]
+        public void TheBrainWalksToEachComputerWhichFillsAndFiresAndWithAllActiveThePlayerIsKilled()
+        {
+            StartScene("IcePlanet_BunkerBoss");
+            Put(5f);
+            Put(BehindTheComputers.x);
+            List<BigBossComputer> computers = Brain.computers;
+            Assert.True(RunUntil(() => computers[0].isActive, 5f, BehindTheComputers));
+            Assert.InRange(Brain.transform.position.x, 10f, 13f);   // it walked there
+            Assert.True(computers[0].GetComponentInChildren<BigBossWeaponController>().scanParticle.isPlaying);
+            Assert.True(RunUntil(() => AliveDrones("Drones") > 0, 3f, BehindTheComputers));
+
+            StatsSystem flask = computers[0].statsSystem;
+            Assert.True(RunUntil(() => flask.CurrentHealthPercent() == 1f, 5f, BehindTheComputers));
+            Assert.True(flask.GetComponent<BoxCollider2D>().enabled);   // full, it can be shot
+            ParticleSystem shots = computers[0].GetComponentInChildren<BigBossWeaponController>().weaponParticle;
+            Assert.True(RunUntil(() => shots.isPlaying, 1.1f, BehindTheComputers));
+            Assert.False(GameObject.Find("LastWeapon/Shots").GetComponent<ParticleSystem>().isPlaying);
+
+            Assert.True(RunUntil(() => computers.All(c => c.isActive), 40f, BehindTheComputers));
+            bool hardKilled = false;
+            PlayerStats.OnDied += _ => hardKilled = PlayerStats.IsHardMove();
+            Assert.True(RunUntil(() => hardKilled, 8f));
+            Assert.True(GameObject.Find("LastWeapon/Shots").GetComponent<ParticleSystem>().isPlaying);
+        }
+
+        [Fact]
+        public void AFullComputerShotEmptyStopsFiring()
+        {
+            StartScene("IcePlanet_BunkerBoss");
+            Put(5f);
+            BigBossComputer computer = Brain.computers[0];
+            Assert.True(RunUntil(() => computer.statsSystem.CurrentHealthPercent() == 1f, 12f, BehindTheComputers));
+            computer.statsSystem.TakeDamagePercent(1f);
+            Assert.False(computer.isActive);
+            Assert.False(computer.statsSystem.GetComponent<BoxCollider2D>().enabled);
+            EngineHost.Run(1.1f);
+            Assert.False(computer.GetComponentInChildren<BigBossWeaponController>().weaponParticle.isPlaying);
+        }
+
+        [Fact]
+        public void TheBrainsDeathStopsItsComputersDropsTheFriendAndTheRescueGoesToTheComic()
+        {
+            StartScene("IcePlanet_BunkerBoss");
+            Put(5f);
+            Assert.True(RunUntil(() => Brain.computers[0].isActive && AliveDrones("Drones") > 0, 8f, BehindTheComputers));
+            EngineHost.Run(0.1f);
+            Stats(Brain).TakeDamagePercent(1f);
+            Assert.True(Body(Brain).GetBool("IsDie"));
+            Assert.All(Brain.computers, c => Assert.True(c.statsSystem.IsDied));
+            Assert.Equal(0, AliveDrones("Drones"));
+            Assert.False(PlayerStats.IsDied);
+            Transform platform = GameObject.Find("FallPlatform").transform;
+            Assert.True(RunUntil(() => platform.position.y < 29f, 5f));   // the camera on the friend, the platform falls
+            Assert.True(GameObject.Find("Sparks").GetComponent<ParticleSystem>().isPlaying);
+            EngineHost.Run(2f);
+            Assert.Equal(0f, platform.position.y, 3);
+
+            Put(14f);
+            EngineHost.Run(1f);
+            Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.IcePlanet_BunkerBoss));
+            Assert.Equal("IcePlanet_FinalComic", SceneName);
+        }
+
+        // ---- 4. the water boss ----
+
+        static BossSpruteLogic Sprute => UnityEngine.Object.FindObjectOfType<BossSpruteLogic>();
+
+        static void StartWaterFight()
+        {
+            StartScene("WaterPlanet_Boss");
+            PlayerStats.SetMaxHealth(1000f);   // it strikes hard: the player lives through the test
+            Put(-3f);
+        }
+
+        static List<float> Hits()
+        {
+            var hits = new List<float>();
+            PlayerStats.OnTakeDamage += hit => hits.Add(hit.damageTaken);
+            return hits;
+        }
+
+        [Fact]
+        public void TheWaterBossShutsThePlayerInAndStrikesAroundItAndInFront()
+        {
+            StartScene("WaterPlanet_Boss");
+            PlayerStats.SetMaxHealth(1000f);
+            var hits = Hits();
+            Transform platform = GameObject.Find("SmallPlatform1").transform;
+            Put(-3f);
+            Assert.True(BossBarShown);
+            Assert.True(RunUntil(() => hits.Count > 0, 1.5f));   // its circle attack reaches far to the right
+            Assert.InRange(hits[0], 45f, 110f);
+            Assert.True(Player.rigidbody2D.velocity.x > 10f);
+            Assert.Equal(3f, GameObject.Find("TopDoor").transform.position.y, 3);   // shut behind the player
+            Assert.NotEqual(12f, platform.position.x);   // the small platforms go
+
+            EngineHost.Run(1.3f);
+            PlayerStats.RestoreHealth();
+            hits.Clear();
+            Put(Sprute.transform.position.x + 4f);   // in its reach
+            Assert.NotNull(State(Sprute, "BasicAttack"));
+            Assert.True(RunUntil(() => hits.Count > 0, 1.1f));
+            Assert.Equal(new Vector2(14f, 9f), Player.rigidbody2D.velocity);
+        }
+
+        [Fact]
+        public void TheWaterBossHurtRetreatsBehindItsShieldWithLightningDronesAndLowOpensItsDoorToThePortal()
+        {
+            StartWaterFight();
+            var OutOfReach = new Vector2(3.5f, 1f);   // by the top door
+            RunUntil(() => false, 2.5f, OutOfReach);   // its first attack over
+            Stats(Sprute).TakeDamagePercent(0.1f);
+            Assert.True(RunUntil(() => Sprute.GetComponentInChildren<CircleCollider2D>().enabled, 5f, OutOfReach));
+            Assert.InRange(Sprute.transform.position.x, -14.2f, -14f);   // back at the end of its area, in its shield
+            Assert.True(Body(Sprute).GetBool("IsShield"));
+            Assert.Equal(0f, Stats(Sprute).TakeDamage(100f));
+            Assert.True(RunUntil(() => !Body(Sprute).GetBool("IsShield"), 4.1f, OutOfReach));
+            Assert.True(AliveDrones("LightningDrones") >= 3);
+            Assert.Equal(3f, GameObject.Find("BottomDoor").transform.position.y, 3);   // shut
+
+            RunUntil(() => false, 4.5f, OutOfReach);   // 8 s after it last went back, between two attacks
+            Stats(Sprute).TakeDamagePercent(0.25f);   // under 70 %: the door to the portal opens behind it
+            Assert.True(RunUntil(() => Body(Sprute).GetBool("IsShield"), 5f, OutOfReach));
+            EngineHost.Run(1f);
+            Assert.Equal(9f, GameObject.Find("BottomDoor").transform.position.y, 3);
+            EngineHost.Run(4f);
+            Assert.True(Body(Sprute).GetBool("IsShield"));   // until the player goes through the portal
+            Put(-20f);
+            EngineHost.Run(1.2f);
+            Assert.False(Body(Sprute).GetBool("IsShield"));
+            Put(2f);
+            float x = Sprute.transform.position.x;
+            EngineHost.Run(0.5f);
+            Assert.True(Sprute.transform.position.x > x + 2f, "it chases the player");
+        }
+
+        [Fact]
+        public void TheWaterBossDeathBringsDownTheFriendsRoomAndTheRescueGoesToTheFinalScene()
+        {
+            StartWaterFight();
+            RunUntil(() => false, 2.5f, new Vector2(-3f, 1f));
+            Stats(Sprute).TakeDamagePercent(1f);
+            Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.WaterPlanet_Boss));
+            Transform room = GameObject.Find("FinalRoom").transform;
+            EngineHost.Run(3.2f);
+            Assert.False(BossBarShown);
+            Assert.False(PlatformerUI.Instance.playerHasControllButtons);
+            Assert.True(room.position.y < 14f);   // it comes down
+            EngineHost.Run(5f);
+            Assert.Equal(1f, room.position.y, 3);
+            Assert.True(PlatformerUI.Instance.playerHasControllButtons);
+            Put(26f, 2f);
+            EngineHost.Run(1f);
+            Assert.Equal("WaterPlanet_Final", SceneName);
+        }
+
+        // ---- 5. the jungle boss ----
+
+        static BossUterusController Uterus;
+        static bool InAir => Body(Uterus).GetBool("InAir");
+        static CleshEgg[] LaidEggs => GameObject.Find("CleshEggs").GetComponentsInChildren<CleshEgg>().Where(e => e.IsNowAlive()).ToArray();
+
+        static void StartJungleFight()
+        {
+            StartScene("JunglePlanet_BossFight", () => Uterus = UnityEngine.Object.FindObjectOfType<BossUterusController>());   // before it hides
+            Assert.False(Uterus.gameObject.activeSelf);   // hidden until the fight
+            Put(6f);
+            EngineHost.Run(3.1f);
+            Assert.True(Uterus.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheJungleBossComesDownToLayItsEggsThenWalksAtThePlayerAndStrikes()
+        {
+            StartJungleFight();
+            Assert.True(BossBarShown);
+            Assert.Equal(50f, HalfAngle);
+            Assert.Equal(1, PlayerStats.GetCurrSpawnID());   // the fight's spawn point
+            Assert.True(RunUntil(() => LaidEggs.Length > 0, 5f, new Vector2(2f, 1f)));
+            Assert.False(InAir);   // it came down to the ground
+            Assert.Equal(2f, Uterus.GetComponent<Rigidbody2D>().gravityScale);
+            Assert.All(LaidEggs, e => Assert.False(e.spawnOnCollision));
+            EngineHost.Run(2.5f);
+            Assert.InRange(LaidEggs.Length, 1, 3);
+            Assert.True(Mathf.Abs(GameObject.Find("Pylon").transform.position.y - 3f) < 0.01f);   // the pylon came up
+
+            var hits = Hits();
+            float x = Uterus.transform.position.x;
+            Assert.True(RunUntil(() => hits.Count > 0, 8f, new Vector2(14f, 1f)));   // it walks at him and strikes
+            Assert.True(Uterus.transform.position.x < x - 2f);
+            Assert.Equal(15f, hits[0], 3);
+            Assert.NotNull(State(Uterus, "BasicAttackTrig"));
+        }
+
+        [Fact]
+        public void HeavyDamageSendsTheJungleBossUpAndLowHealthBringsItDown()
+        {
+            StartJungleFight();
+            Assert.True(RunUntil(() => LaidEggs.Length > 0, 5f, new Vector2(2f, 1f)));
+            EngineHost.Run(2.5f);
+            Stats(Uterus).TakeDamagePercent(0.05f);
+            Assert.False(InAir);
+            Stats(Uterus).TakeDamagePercent(0.05f);   // over 8 % in a row
+            Assert.True(InAir);
+            Assert.Equal(0f, Uterus.GetComponent<Rigidbody2D>().gravityScale);
+            EngineHost.Run(1f);
+            Assert.True(Uterus.transform.position.y > 2f, "it flies");
+
+            Stats(Uterus).TakeDamagePercent(0.65f);
+            Assert.True(Body(Uterus).GetBool("IsLowHealth"));
+            Assert.True(RunUntil(() => !InAir, 5f, new Vector2(2f, 1f)));   // down at once to lay eggs
+        }
+
+        [Fact]
+        public void TheJungleBossDeathDropsTheCocoonAndTheFinalComicFollows()
+        {
+            StartJungleFight();
+            EngineHost.Run(1f);
+            Stats(Uterus).TakeDamagePercent(1f);
+            Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.JunglePlanet_BossFight));
+            Assert.True(RunUntil(() => Body(Uterus).GetBool("IsDieBool"), 5f));
+            Assert.InRange(Uterus.transform.position.x, 11.9f, 12f);   // it went to its place to die
+            EngineHost.Run(1f);
+            Assert.True(GameObject.Find("Cocoon").transform.position.y < 8f);   // the cocoon falls
+            Assert.Equal("JunglePlanet_BossFight", SceneName);
+            EngineHost.Run(1.5f);
+            Assert.Equal("JunglePlanet_FinalComic", SceneName);
         }
 
         // ---- 2. the stone boss ----
