@@ -11,6 +11,7 @@ using Platformer.Attack;
 using Platformer.Background;
 using Platformer.Enemy;
 using Platformer.LevelLogic;
+using Platformer.UI;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
@@ -378,6 +379,151 @@ namespace GamePlayer
             egg.SetActive(false);
         }
 
+        // ---- the ice planet's turret ----
+
+        /// <summary>
+        /// The way into the turret at the level's end: its door (x 80) behind a shut way in (x 82), opened by shooting
+        /// the two flasks high on the wall (x 72 and 76), the cable between them and the door.
+        /// </summary>
+        public static void IcePlanetStart(SharedLevel level)
+        {
+            GameObject door = Build.Object("TurretEntrance", null, 80f, 2f);
+            Trigger(door, 2f, 4f);
+            door.AddComponent<Animator>();
+            var entrance = door.AddComponent<EntranceToTurret>();
+            entrance.cableSprite = Build.Sprite("Cable", null, 77f, 5f, 6f, 0.2f);
+            entrance.blocWayInTurret = Wall(level, "WayIn", 82f, 6f).GetComponent<BoxCollider2D>();
+            entrance.helpCableColor = Color.red;
+            entrance.errorSound = Sound("error");
+            entrance.doorSound = Sound("turret_door");
+            entrance.cameraTargetEntrance = Build.Object("CameraInTurret", null, 86f, 3f).transform;
+            entrance.cameraPositionOnTurret = Build.Object("CameraOnDoor", null, 81f, 4f).transform;
+            entrance.cameraPositionOnColbes = Build.Object("CameraOnFlasks", null, 74f, 5f).transform;
+            entrance.colbe1 = Colbe("Flask1", 72f, entrance);
+            entrance.colbe2 = Colbe("Flask2", 76f, entrance);
+        }
+
+        static ColbeActivteTurret Colbe(string name, float x, EntranceToTurret entrance)
+        {
+            SpriteRenderer look = Build.Sprite(name, null, x, 6f, 1f, 2f);
+            look.gameObject.layer = EnemyLayer;
+            Trigger(look.gameObject, 1f, 2f);
+            look.gameObject.AddComponent<StatsSystem>().destroyOnDie = false;
+            return look.gameObject.AddComponent<ColbeActivteTurret>().Set("aimTarget", Particle("Aim", look.transform, true))
+                .Set("destroySmoke", Particle("Smoke", look.transform, false)).Set("destroySprite", Build.Sprite("Broken", null, 0f, 0f).sprite)
+                .Set("colbeRenderer", look).Set("turretControl", entrance);
+        }
+
+        /// <summary>The turret the player sits in at the start, the drones coming at it from the right.</summary>
+        public static void IcePlanetTurret(SharedLevel level)
+        {
+            var drones = Drones("Drones", new ConstraintCoord2D(6f, 26f, 4f, 12f), false);
+            var turret = Build.Object("Turret", null, 0f, 3f).AddComponent<TurretControllIce>();
+            turret.GetComponent<StatsSystem>().destroyOnDie = false;
+            GameObject rocket = EngineHost.Prefab("FinalRocket");
+            rocket.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            Build.Sprite("Look", rocket.transform, 0f, 0f, 0.5f, 2f);
+            Turret(turret, drones, 25f).Set("FinalRocket", rocket).Set("finalRocketSpawn", Build.Object("RocketSpawn", turret.transform, 0f, 2f).transform)
+                .Set("colliderEnableinTurret", turret.gameObject.AddComponent<EdgeCollider2D>());
+        }
+
+        // ---- the water planet's set-pieces ----
+
+        /// <summary>
+        /// The ship: the robot with the laser gun (x 6), the console (x 12) that opens the ship's door (x 20) and sends
+        /// the hold (x 26, its crane on it) up, then lets the elevator (x 36) be used.
+        /// </summary>
+        public static void WaterPlanetStart(SharedLevel level)
+        {
+            var console = Build.Object("ShipConsole", null, 12f, 2f).AddComponent<ShipPulte>();
+            Trigger(console.gameObject, 2f, 4f);
+            console.finalDoor = Door("ShipDoor", 20f, 0f, 5f, false);
+            console.movableRoom = Room("ShipHold", 26f, 0.25f, new Vector2(0f, 6f), false, Door("HoldDoor", 28.5f, 0.25f, 3f, true));
+            console.cameraTargetRoom = console.movableRoom.transform;
+            console.elevatorInShip = Room("Elevator", 36f, 0.25f, new Vector2(0f, 8f), false);
+            Build.Object("Crane", console.movableRoom.transform, -2f, 2f).AddComponent<MiniCraneControlle>()
+                .Set("eventParticle", Particle("Sparks", console.movableRoom.transform, false)).Set("direction", SwipeController.SwipeDirection.Up);
+
+            GameObject robot = Build.Sprite("Robot", null, 6f, 1.5f, 2f, 3f).gameObject;
+            Trigger(robot, 2f, 3f);
+            var quest = robot.AddComponent<RobotQuestWeapon>();
+            quest.robotAnimation = robot.AddComponent<Animation>();
+            quest.robotAnimation.clips = new[] { Build.Clip(quest.activeAnimationName, 2f) };
+            quest.weaponRendere = Build.Sprite("LaserGun", robot.transform, 0.8f, 0f, 1f, 0.4f);
+            quest.robotAudioSources = Source(robot, "robot_idle");
+            quest.welcomeAudio = Sound("robot_welcome");
+        }
+
+        /// <summary>
+        /// The generator (x 10) that sends the elevator platform (x 40) 23.48 to the left and wakes the spawners; the
+        /// drone turret (x 20) that, its drones all down, opens the final door (x 26).
+        /// </summary>
+        public static void WaterPlanetPart2(SharedLevel level)
+        {
+            GameObject go = Build.Object("Generator", null, 10f, 2f);
+            GameObject spawners = Build.Object("Spawners", null, 14f, 6f);
+            spawners.SetActive(false);
+            var generator = go.AddComponent<WaterPlanetGenerator>().Set("animator", go.AddComponent<Animator>())
+                .Set("activeParticle", Particle("Active", go.transform, false)).Set("cameraPosition", Build.Object("CameraOnElevator", null, 28f, 3f).transform)
+                .Set("elevatorPlatform", Room("ElevatorPlatform", 40f, 0.25f, new Vector2(0f, 8f), false, Door("PlatformDoor", 42.5f, 0.25f, 3f, false)))
+                .Set("cable1Particle", Particle("Cable1", go.transform, false)).Set("cable2Particle", Particle("Cable2", go.transform, false))
+                .Set("colbe1Transform", Build.Sprite("Flask1", go.transform, -1f, 2f).transform).Set("colbe2Transform", Build.Sprite("Flask2", go.transform, 1f, 2f).transform)
+                .Set("spawners", new[] { spawners });
+            Area("GeneratorSwitch", go.transform, 0f, 0f, 2f, 4f, generator.PlayerActivateGenerator);
+
+            var drones = Drones("TurretDrones", new ConstraintCoord2D(24f, 40f, 5f, 12f), false);
+            var turret = Turret(Build.Object("DroneTurret", null, 20f, 3f).AddComponent<TurretControllWater>(), drones, 20f)
+                .Set("finalDoor", Door("FinalDoor", 26f, 0f, 6f, false));
+            Area("TurretSeat", turret.transform, 0f, -1f, 2f, 2f, turret.InitTurret);
+        }
+
+        // ---- the lava planet's props ----
+
+        /// <summary>Two valves (x 40 and 46) puffing burning smoke; the button at the edge of a ledge (x 51 to 55, its top
+        /// at y 5) that, knocked down, opens the gate at x 58.</summary>
+        public static void LavaPlanetStart(SharedLevel level)
+        {
+            foreach (float x in new[] { 40f, 46f })
+            {
+                ParticleSystem smoke = Shots("Valve", null, x, 0f, -1f, Quaternion.Euler(-90f, 0f, 0f), 4f, false, 2f);
+                smoke.gameObject.AddComponent<LavaPlanetValveSmoke>().Set("enabledDelay", 1f).Set("delayTime", 2f).Set("damagePerTick", 5f)
+                    .Set("flameSound", Source(smoke.gameObject, "valve_flame", 2f));
+            }
+            GameObject gate = Wall(level, "Gate", 58f, 8f);
+            level.Ground("Ledge", 53f, 5f, 4f, 0.5f);
+            GameObject button = Build.Sprite("Button", null, 50.2f, 5.5f, 1f, 1f).gameObject;
+            button.AddComponent<Rigidbody2D>().isKinematic = true;
+            button.AddComponent<BoxCollider2D>().size = Vector2.one;
+            var press = button.AddComponent<LavaPlanetButton>().Set("buttonDownSound", Sound("button_down")).Set("lookAtTarget", gate.transform)
+                .Set("rotationElement", Build.Object("Lever", button.transform).transform);
+            press.OnPressed = new UnityEvent();
+            press.OnPressed.AddListener(() => gate.SetActive(false));
+        }
+
+        /// <summary>Two factory carts going round a loop (x 20 to 30, y 1 to 8) and a crater (x 40) whose geyser blows by turns.</summary>
+        public static void LavaPlanetPart2(SharedLevel level)
+        {
+            var carts = Build.Object("FactoryCarts").AddComponent<ActivatorPhisicEnteties>();
+            foreach (var (name, x, y, direction) in new[] { ("Cart1", 20f, 1f, Vector2.right), ("Cart2", 30f, 8f, Vector2.left) })
+            {
+                GameObject cart = Build.Sprite(name, carts.transform, x, y, 3f, 0.5f).gameObject;
+                cart.tag = "Ground";
+                cart.layer = GroundLayer;
+                cart.AddComponent<Rigidbody2D>().isKinematic = true;
+                cart.AddComponent<BoxCollider2D>().size = new Vector2(3f, 0.5f);
+                cart.AddComponent<LavaPlanetFactoryCart>().Set("movementSpeed", 3f).Set("movementDirection", direction)
+                    .Set("limits", new ConstraintCoord2D(20f, 30f, 1f, 8f)).Set("gearsLeft", new Transform[0]).Set("gearsRight", new Transform[0])
+                    .Set("engineTran", Build.Object("Engine", cart.transform).transform);
+                cart.GetComponent<AudioSource>().clip = Sound("cart", 2f);
+            }
+
+            GameObject crater = Build.Object("Crater", null, 40f, 1f);
+            crater.AddComponent<AreaEffector2D>();
+            crater.AddComponent<CratorController>().Set("geyser", Particle("Geyser", crater.transform, true)).Set("geyserOnSpeed", 10f)
+                .Set("interpolationSpeed", 10f).Set("delaySleep", 4f);
+            crater.GetComponent<AudioSource>().clip = Sound("geyser", 2f);
+        }
+
         // ---- shared parts ----
 
         /// <summary>
@@ -434,8 +580,9 @@ namespace GamePlayer
             return source;
         }
 
-        /// <summary>A stream of shots (or fire) that hurts what it meets on the player's layer: its particles fly along the
-        /// object's forward axis (turned by direction) at 15 units a second, as far as reach.</summary>
+        /// <summary>A stream of shots (or fire) that hurts what it meets on the player's layer, by damage (under 0: the
+        /// one it meets is told, and hurts itself): its particles fly along the object's forward axis (turned by direction)
+        /// at 15 units a second, as far as reach.</summary>
         static ParticleSystem Shots(string name, Transform parent, float x, float y, float damage, Quaternion direction, float reach,
             bool loop = true, float duration = 1f)
         {
@@ -449,7 +596,7 @@ namespace GamePlayer
             collision.enabled = true;
             collision.sendCollisionMessages = true;
             collision.collidesWith = 1 << EntityLayer;
-            shots.gameObject.AddComponent<BulletsParticleControll>().Set("damage", damage).Set("shootSounds", new AudioClip[0]);
+            if (damage >= 0f) shots.gameObject.AddComponent<BulletsParticleControll>().Set("damage", damage).Set("shootSounds", new AudioClip[0]);
             return shots;
         }
 

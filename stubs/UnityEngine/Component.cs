@@ -91,7 +91,9 @@ namespace UnityEngine
         {
             var candidates = Methods(GetType(), name);
             if (candidates.Length == 0) return false;
-            MethodInfo m = candidates.FirstOrDefault(c => c.GetParameters().Length == 1 && (arg == null || c.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
+            // Without an argument (Invoke, a message sent bare) an overload without parameters is the one called.
+            MethodInfo m = (arg == null ? candidates.FirstOrDefault(c => c.GetParameters().Length == 0) : null)
+                ?? candidates.FirstOrDefault(c => c.GetParameters().Length == 1 && (arg == null || c.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
                 ?? candidates.FirstOrDefault(c => c.GetParameters().Length == 0);
             if (m == null) return false;
             object result = Call(m, m.GetParameters().Length == 1 ? new[] { arg } : null);

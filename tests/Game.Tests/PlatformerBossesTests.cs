@@ -35,6 +35,13 @@ namespace Game.Tests
             EngineHost.Run(0.1f);
         }
 
+        /// <summary>The finger lifted (it takes the frame it went down in, and one more).</summary>
+        static void Lift()
+        {
+            EngineHost.Release();
+            EngineHost.Run(0.05f);
+        }
+
         static bool RunUntil(Func<bool> done, float seconds, Vector2? hold = null)
         {
             for (int frame = 0; frame < seconds * 60f && !done(); frame++) Frame(hold);
@@ -537,6 +544,196 @@ namespace Game.Tests
             Put(-2f);
             Assert.True(BossBarShown);
             Assert.True(RunUntil(() => AliveDrones("Drones") > drones, 6f));
+        }
+        // ---- 6. the ice planet's turret ----
+
+        /// <summary>Shoots down each of the pool's drones 0.6 s after it comes, until done; the number downed (by the
+        /// test or otherwise).</summary>
+        static int ShootDrones(string pool, Func<bool> done, float seconds)
+        {
+            var counted = new HashSet<EnemyFlyCore>();
+            var outSince = new Dictionary<EnemyFlyCore, float>();
+            int downed = 0;
+            for (int frame = 0; frame < seconds * 60f && !done(); frame++)
+            {
+                foreach (var drone in GameObject.Find(pool).GetComponentsInChildren<EnemyFlyCore>(true).Where(d => d.statsSystem != null))
+                {
+                    if (counted.Add(drone)) drone.statsSystem.OnDied += _ => downed++;
+                    if (!drone.IsNowAlive() || drone.IsDied) outSince.Remove(drone);
+                    else if (!outSince.TryAdd(drone, Time.time) && Time.time - outSince[drone] > 0.6f) drone.statsSystem.KillSelf();
+                }
+                EngineHost.Frame();
+            }
+            return downed;
+        }
+
+        static bool Blocked(string wall) => GameObject.Find(wall).GetComponent<BoxCollider2D>().enabled;
+
+        [Fact]
+        public void TheTurretDoorOpensOnceBothFlasksAreShotAndLeadsIntoTheTurret()
+        {
+            StartScene("IcePlanet_Start");
+            var cable = GameObject.Find("Cable").GetComponent<SpriteRenderer>();
+            Put(79f);   // at the door, the flasks whole
+            EngineHost.Run(1f);
+            Assert.NotEqual(Color.white, cable.color);   // the cable shows the way to them
+            Assert.True(Blocked("WayIn"));
+            Put(70f);
+            EngineHost.Run(3f);
+            GameObject.Find("Flask1").GetComponent<StatsSystem>().TakeDamagePercent(1f);
+            EngineHost.Run(2f);
+            Assert.True(Blocked("WayIn"));
+            GameObject.Find("Flask2").GetComponent<StatsSystem>().TakeDamagePercent(1f);
+            Assert.True(RunUntil(() => !Blocked("WayIn"), 5f));
+            EngineHost.Run(2f);
+            Put(79f);
+            EngineHost.Run(3.5f);
+            Assert.Equal("IcePlanet_Turret", SceneName);
+        }
+
+        [Fact]
+        public void TheIceTurretAimsWithTheAttackJoystickAndGoesDownWhenItsFiftyDronesAreDown()
+        {
+            StartScene("IcePlanet_Turret");
+            var turret = UnityEngine.Object.FindObjectOfType<TurretControllIce>();
+            Lift();
+            EngineHost.Touch(1610f, 240f);   // the attack joystick pushed up
+            EngineHost.Run(0.5f);
+            Assert.Equal(60f, turret.transform.Find("Head").localEulerAngles.z, 1);
+            Assert.True(turret.GetComponentInChildren<ParticleSystem>().isPlaying);
+            Lift();
+            EngineHost.Touch(960f, 600f);
+            Assert.Equal(50, ShootDrones("Drones", () => turret.isTurredDead, 120f));
+            Assert.True(Stats(turret).IsDied);
+            Assert.NotNull(GameObject.Find("FinalRocket(Clone)"));
+        }
+
+        // ---- 7. the water planet's set-pieces ----
+
+        static void SwipeUp()
+        {
+            Lift();
+            EngineHost.Touch(960f, 300f);
+            EngineHost.Frame();
+            EngineHost.Touch(960f, 700f);
+            EngineHost.Run(0.1f);
+            EngineHost.Release();
+            EngineHost.Frame();
+        }
+
+        [Fact]
+        public void TheShipConsoleOpensTheDoorAndSendsTheHoldUpThenTheElevatorGoesUpWithASwipe()
+        {
+            StartScene("WaterPlanet_Start");
+            Transform door = GameObject.Find("ShipDoor").transform, hold = GameObject.Find("ShipHold").transform;
+            Animator crane = hold.GetComponentInChildren<Animator>();
+            Put(12f);
+            EngineHost.Run(2.5f);
+            Assert.Equal(7.5f, door.position.y, 2);   // open
+            Assert.False(PlatformerUI.Instance.playerHasControllButtons);
+            EngineHost.Run(2f);
+            Assert.True(hold.GetComponent<WaterPlanetMoovableRoom>().isMoovingNow);
+            Assert.False(crane.GetBool("IsEnabled"));
+            EngineHost.Run(3.5f);
+            Assert.Equal(6.25f, hold.position.y, 3);
+            Assert.True(RunUntil(() => crane.GetBool("IsEnabled"), 4f));   // the crane works once up
+
+            Transform elevator = GameObject.Find("Elevator").transform;
+            Put(36f);
+            SwipeUp();
+            EngineHost.Run(3f);
+            Assert.Equal(8.25f, elevator.position.y, 3);
+        }
+
+        [Fact]
+        public void TheGeneratorSendsTheElevatorPlatformOverAndTheDroneTurretOpensTheFinalDoor()
+        {
+            StartScene("WaterPlanet_Part2");
+            Transform platform = GameObject.Find("ElevatorPlatform").transform;
+            Put(10f);
+            EngineHost.Run(0.5f);
+            Assert.NotNull(GameObject.Find("Spawners"));
+            EngineHost.Run(8f);
+            Assert.Equal(40f - 23.48f, platform.position.x, 2);
+            Assert.Equal(1.75f + 3f, GameObject.Find("PlatformDoor").transform.position.y, 2);   // its door open
+
+            Put(20f, 2f);   // into the turret
+            Assert.Equal(50, ShootDrones("TurretDrones", () => GameObject.Find("FinalDoor").transform.position.y > 8.9f, 120f));
+            Assert.Same(Player.attackSystem, Field<object>(PlatformerUI.Instance, "currentAttackEntity"));   // the joystick is the player's again
+        }
+
+        [Fact]
+        public void TheBossTurretFiresOnItsOwnUntilTheWaterBossDies()
+        {
+            StartWaterFight();
+            Put(34f, 2f);   // into the turret
+            Assert.True(GameObject.Find("CancelButton").activeSelf);
+            EngineHost.Run(2.5f);
+            Assert.True(GameObject.Find("BossTurret/Head/Bullets").GetComponent<ParticleSystem>().isPlaying);
+            Assert.True(AliveDrones("TurretDrones") > 0);
+            Stats(Sprute).TakeDamagePercent(1f);
+            EngineHost.Run(0.5f);
+            Assert.Equal(0, AliveDrones("TurretDrones"));
+            Assert.Null(GameObject.Find("CancelButton"));
+            Assert.False(GameObject.Find("BossTurret/Head/Bullets").GetComponent<ParticleSystem>().isPlaying);
+        }
+
+        // ---- 8. the lava planet's props ----
+
+        [Fact]
+        public void TheLavaValvesPuffBurningSmokeAndTheButtonKnockedDownOpensTheGate()
+        {
+            StartScene("LavaPlanet_Start");
+            var hits = Hits();
+            var valve = GameObject.Find("Valve").GetComponent<ParticleSystem>();
+            Assert.True(RunUntil(() => valve.isPlaying, 5f, new Vector2(40f, 1f)));
+            RunUntil(() => false, 1f, new Vector2(40f, 1f));
+            Assert.InRange(hits.Count, 2, 4);   // a tick each 0.3 s in the smoke
+            Assert.True(RunUntil(() => !valve.isPlaying, 2f, new Vector2(40f, 1f)));
+            Assert.True(RunUntil(() => valve.isPlaying, 5f, new Vector2(40f, 1f)));   // and again
+
+            Put(51.2f, 6f);   // against the button on the ledge
+            Assert.True(RunUntil(() => GameObject.Find("Gate") == null, 6f));
+        }
+
+        [Fact]
+        public void TheFactoryCartsGoRoundTheirLoopAndTheCraterGeyserBlowsByTurns()
+        {
+            StartScene("LavaPlanet_Part2");
+            Transform cart = GameObject.Find("Cart1").transform;
+            var geyser = GameObject.Find("Crater").GetComponent<AreaEffector2D>();
+            var corners = new HashSet<(int, int)>();
+            int turns = 0;
+            bool on = geyser.enabled;
+            for (int frame = 0; frame < 60 * 15; frame++)
+            {
+                EngineHost.Frame();
+                corners.Add((Mathf.RoundToInt(cart.position.x), Mathf.RoundToInt(cart.position.y)));
+                if (geyser.enabled != on) { turns++; on = geyser.enabled; }
+            }
+            Assert.Subset(corners, new HashSet<(int, int)> { (20, 1), (30, 1), (30, 8), (20, 8) });
+            Assert.InRange(turns, 3, 6);
+        }
+
+        // ---- 9. the laser gun from the robot ----
+
+        [Fact]
+        public void TheRobotGivesTheLaserGunOnce()
+        {
+            StartScene("WaterPlanet_Start");
+            Put(6f);
+            Assert.True(SaveManager.IsUnlockWeapon(AttackType.LaserGun));
+            Assert.Equal(AttackType.LaserGun, SaveManager.GetCurrWeaponID());
+            Assert.False(GameObject.Find("Robot").GetComponent<BoxCollider2D>().enabled);
+            Assert.False(GameObject.Find("LaserGun").GetComponent<SpriteRenderer>().enabled);
+
+            SaveManager.EquipWeapon(AttackType.MachineGun);
+            SaveManager.SaveData();
+            Fixture.Restart("WaterPlanet_Start");
+            EngineHost.Run(1f);
+            Assert.False(GameObject.Find("Robot").GetComponent<BoxCollider2D>().enabled);   // already done
+            Put(6f);
+            Assert.Equal(AttackType.MachineGun, SaveManager.GetCurrWeaponID());
         }
     }
 }
