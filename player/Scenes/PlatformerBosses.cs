@@ -5,14 +5,12 @@
 // The flying drones the bosses and turrets call are a plain shooting (or lightning) drone in a pool, made here.
 using System.Collections.Generic;
 using System.Linq;
-using FenveFen;
 using Platformer;
 using Platformer.Attack;
 using Platformer.Background;
 using Platformer.Enemy;
 using Platformer.LevelLogic;
 using Platformer.UI;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 using static GamePlayer.PlatformerLevels;
@@ -27,7 +25,7 @@ namespace GamePlayer
 
         /// <summary>
         /// The lava boss at x 20 in front of the way to the friend (a wall at x 25, the friend at x 28): the fight starts
-        /// at x 4; a platform on the left (its top at y 5) and a tube at x -8 change its attacks.
+        /// where the player comes in (x -1 to 3); a platform on the left (its top at y 5) and a tube at x -8 change its attacks.
         /// </summary>
         public static void LavaPlanetBoss(SharedLevel level)
         {
@@ -45,15 +43,18 @@ namespace GamePlayer
                 .Set("emergingCrystalSpawn", Crystals()).Set("rollingStonePrefab", RollingStone()).Set("rollingStoneMoveOnTop", onTop)
                 .Set("avalancheOfStones", Particle("AvalancheOfStones", boss.transform, false))
                 .Set("spawnPointStone", Build.Object("StoneSpawn", boss.transform, -5f, -1.5f).transform)
-                .Set("fallOfStalactites", Particle("FallOfStalactites", null, false)).Set("avalancheStalactites", Particle("AvalancheStalactites", null, false))
+                .Set("fallOfStalactites", Particle("FallOfStalactites", null, false))
+                .Set("avalancheStalactites", Particle("AvalancheStalactites", null, false))
                 .Set("takeDamageParticle", Particle("LowHealthFire", boss.transform, true))
-                .Set("fireParticle", Shots("Fire", boss.transform, -5f, -1.5f, 3f, ToLeft, 15f, false, 3f)).Set("friendPosition", friend).Set("blockWayObject", wall)
+                .Set("fireParticle", Shots("Fire", boss.transform, -5f, -1.5f, 3f, ToLeft, 15f, false, 3f))
+                .Set("friendPosition", friend).Set("blockWayObject", wall)
                 .Set("fireSound", Source(boss.gameObject, "lava_boss_fire")).Set("attakOneHendSound", Source(boss.gameObject, "lava_boss_slam"))
                 .Set("audioDie", Sound("lava_boss_die", 2f)).Set("rolingStoneSound", Sound("rolling_stone"))
-                .Set("angrySound", new[] { Sound("lava_boss_roar_0", 1f), Sound("lava_boss_roar_1", 1f) }).Set("erthquaqeAudio", Sound("earthquake", 3f))
+                .Set("angrySound", new[] { Sound("lava_boss_roar_0", 1f), Sound("lava_boss_roar_1", 1f) })
+                .Set("erthquaqeAudio", Sound("earthquake", 3f))
                 .Set("moveArea", new ConstraintCoord(14f, 24f)).Set("movementSpeed", 2f);
 
-            Area("FightStart", null, 4f, 4f, 2f, 8f, boss.ActivateFight);
+            Area("FightStart", null, 1f, 4f, 4f, 8f, boss.ActivateFight);
             level.Ground("TopPlatform", 2f, 5f, 4f, 0.5f);
             Area("OnTopPlatform", null, 2f, 6f, 4f, 2f, () => boss.PlayerOnTopPlatform(true), () => boss.PlayerOnTopPlatform(false));
             Area("Tube", null, -8f, 2f, 3f, 4f, () => boss.IsPlayerInTube(true), () => boss.IsPlayerInTube(false));
@@ -79,8 +80,9 @@ namespace GamePlayer
         {
             GameObject scale = Build.Object("Scale", crystal.transform);
             scale.layer = EnemyLayer;
-            scale.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 3f);
-            scale.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 1.5f);
+            var box = scale.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(1.5f, 3f);
+            box.offset = new Vector2(0f, 1.5f);
             var stats = scale.AddComponent<StatsSystem>().Set("maxHealth", 60f);
             stats.destroyOnDie = false;
             crystal.AddComponent<EmergingCrystal>().Set("scaleTransform", scale.transform)
@@ -89,13 +91,14 @@ namespace GamePlayer
                 .Set("distanceY", 3f);
         }
 
-        /// <summary>The stone the boss's right hand sends rolling at the player; it hurts on contact.</summary>
+        /// <summary>The stone the boss's right hand sends rolling along the ground at the player; it hurts what it rolls over.</summary>
         static GameObject RollingStone()
         {
             GameObject stone = EngineHost.Prefab("RollingStone");
-            var body = stone.AddComponent<Rigidbody2D>();
-            body.gravityScale = 3f;
-            stone.AddComponent<CircleCollider2D>().radius = 1f;
+            stone.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            var round = stone.AddComponent<CircleCollider2D>();
+            round.radius = 1f;
+            round.isTrigger = true;
             Build.Sprite("Look", stone.transform, 0f, 0f, 2f, 2f);
             stone.AddComponent<RollingStoneAttack>();
             stone.AddComponent<DamageOnCollision>().damage = 20f;
@@ -130,10 +133,12 @@ namespace GamePlayer
             var conveyor = belt.AddComponent<ConveyorLogic>();
 
             boss.Set("animator", body).Set("cameraMaximum", Build.Object("CameraMaximum", level.Root, 40f, 30f).transform).Set("attackDelay", 5f)
-                .Set("deathCollider", death).Set("headCollider", head).Set("trashTube", TrashTube(4f, 12f)).Set("basicAttackSound", Sound("stone_boss_attack"))
+                .Set("deathCollider", death).Set("headCollider", head).Set("trashTube", TrashTube(4f, 12f))
+                .Set("basicAttackSound", Sound("stone_boss_attack"))
                 .Set("frontSaw", saw).Set("dronePool", drones)
                 .Set("repulsionLayers", (LayerMask)((1 << EntityLayer) | (1 << EnemyLayer))).Set("repulsionForce", new Vector2(25f, 12f))
-                .Set("repulsionParticle", Particle("Repulsion", boss.transform, false)).Set("repulsionSound", Source(boss.gameObject, "stone_boss_repulsion"))
+                .Set("repulsionParticle", Particle("Repulsion", boss.transform, false))
+                .Set("repulsionSound", Source(boss.gameObject, "stone_boss_repulsion"))
                 .Set("conveyorLogic", conveyor).Set("cutterParticle", Particle("Cutter", saw.transform, true))
                 .Set("sawActiveSound", Source(saw, "saw", 2f));
 
@@ -232,7 +237,7 @@ namespace GamePlayer
 
         /// <summary>
         /// The water boss on the left (x -12) in its fight area (x -14 to -4), its back to the bottom door (x -17) and the
-        /// portal room behind it; the fight starts at x -3 and the top door (x 5) shuts behind the player. On the right the
+        /// portal room behind it; the fight starts at x -3 and the top door (x -6, up at y 7) shuts. On the right the
         /// moving room (x 8, it goes 14 to the right), the two small platforms, the right platform (x 20 to 36) with the
         /// boss turret (x 34) and, high over it (x 26), the final room with the friend, that comes down when the boss dies.
         /// </summary>
@@ -257,21 +262,26 @@ namespace GamePlayer
             WaterPlanetMoovableRoom finalRoom = Room("FinalRoom", 26f, 14f, new Vector2(0f, -13f), false);
             Area("Friend", finalRoom.transform, 0f, 1.5f, 2f, 3f, boss.FriendSaved);
 
-            boss.Set("animator", body).Set("shieldCollider", shield).Set("movementSpeed", 4f).Set("areaStartFight", new ConstraintCoord(-14f, -4f))
+            boss.Set("animator", body).Set("shieldCollider", shield).Set("movementSpeed", 4f)
+                .Set("areaStartFight", new ConstraintCoord(-14f, -4f))
                 .Set("areaLeftPlatform", new ConstraintCoord(-16f, 6f)).Set("areaRightPlatform", new ConstraintCoord(20f, 36f))
-                .Set("botDoor", Door("BottomDoor", -17f, 0f, 6f, false)).Set("topDoor", Door("TopDoor", 5f, 0f, 6f, true))
+                .Set("botDoor", Door("BottomDoor", -17f, 0f, 6f, false)).Set("topDoor", Door("TopDoor", -6f, 7f, 4f, true))
                 .Set("movableRoomSpawnEnemies", portal).Set("outofGroundCollider", gap.GetComponent<BoxCollider2D>())
                 .Set("finalRoom", finalRoom).Set("lightningDrones", drones)
-                .Set("movableSmallPlatform1", SmallPlatform("SmallPlatform1", 12f, 4f)).Set("movablePlatf1EndPoint", Build.Object("SmallPlatform1End", null, 14f, 2f).transform)
-                .Set("movableSmallPlatform2", SmallPlatform("SmallPlatform2", 17f, 6f)).Set("movablePlatf2EndPoint", Build.Object("SmallPlatform2End", null, 18f, 3f).transform)
-                .Set("spruteSound", Sound("sprute_roar", 1f)).Set("shieldSound", Sound("sprute_shield")).Set("rangeAttackSound", Sound("sprute_range"));
+                .Set("movableSmallPlatform1", SmallPlatform("SmallPlatform1", 12f, 4f))
+                .Set("movablePlatf1EndPoint", Build.Object("SmallPlatform1End", null, 14f, 2f).transform)
+                .Set("movableSmallPlatform2", SmallPlatform("SmallPlatform2", 17f, 6f))
+                .Set("movablePlatf2EndPoint", Build.Object("SmallPlatform2End", null, 18f, 3f).transform)
+                .Set("spruteSound", Sound("sprute_roar", 1f)).Set("shieldSound", Sound("sprute_shield"))
+                .Set("rangeAttackSound", Sound("sprute_range"));
             boss.movableRoom = Room("MovableRoom", 8f, 0.25f, new Vector2(14f, 0f), true, Door("RoomDoor", 10f, 0.25f, 4f, true));
 
             Area("FightStart", null, -3f, 4f, 1f, 8f, boss.ActivateBossLogic);
             var turret = Build.Object("BossTurret", null, 34f, 3f).AddComponent<TurretControllerWaterBoss>();
             turret.GetComponent<StatsSystem>().Set("maxHealth", 500f).destroyOnDie = false;
             Turret(turret, Drones("TurretDrones", new ConstraintCoord2D(20f, 40f, 6f, 12f), false), 200f)
-                .Set("destroyParticle", Particle("Smoke", turret.transform, false)).Set("destroyExplosion", Particle("Explosion", turret.transform, false))
+                .Set("destroyParticle", Particle("Smoke", turret.transform, false))
+                .Set("destroyExplosion", Particle("Explosion", turret.transform, false))
                 .Set("explosionSound", Sound("turret_explosion")).Set("spruteBoss", boss);
             Area("TurretSeat", turret.transform, 0f, -1f, 2f, 2f, () => { turret.InitTurret(); turret.ActivateDrones(); });
         }
@@ -467,7 +477,8 @@ namespace GamePlayer
                 .Set("activeParticle", Particle("Active", go.transform, false)).Set("cameraPosition", Build.Object("CameraOnElevator", null, 28f, 3f).transform)
                 .Set("elevatorPlatform", Room("ElevatorPlatform", 40f, 0.25f, new Vector2(0f, 8f), false, Door("PlatformDoor", 42.5f, 0.25f, 3f, false)))
                 .Set("cable1Particle", Particle("Cable1", go.transform, false)).Set("cable2Particle", Particle("Cable2", go.transform, false))
-                .Set("colbe1Transform", Build.Sprite("Flask1", go.transform, -1f, 2f).transform).Set("colbe2Transform", Build.Sprite("Flask2", go.transform, 1f, 2f).transform)
+                .Set("colbe1Transform", Build.Sprite("Flask1", go.transform, -1f, 2f).transform)
+                .Set("colbe2Transform", Build.Sprite("Flask2", go.transform, 1f, 2f).transform)
                 .Set("spawners", new[] { spawners });
             Area("GeneratorSwitch", go.transform, 0f, 0f, 2f, 4f, generator.PlayerActivateGenerator);
 
@@ -580,9 +591,9 @@ namespace GamePlayer
             return source;
         }
 
-        /// <summary>A stream of shots (or fire) that hurts what it meets on the player's layer, by damage (under 0: the
-        /// one it meets is told, and hurts itself): its particles fly along the object's forward axis (turned by direction)
-        /// at 15 units a second, as far as reach.</summary>
+        /// <summary>A stream of shots (or fire) that hurts what it meets on the player's layer by damage (with a damage
+        /// under 0 it only tells the one it meets, for a script beside it that hurts by itself): its particles fly along
+        /// the object's forward axis (turned by direction) at 15 units a second, as far as reach.</summary>
         static ParticleSystem Shots(string name, Transform parent, float x, float y, float damage, Quaternion direction, float reach,
             bool loop = true, float duration = 1f)
         {
@@ -642,7 +653,8 @@ namespace GamePlayer
             {
                 core = drone.AddComponent<EnemyFlyLightningCasing>().Set("LightingEnd", Build.Object("LightningEnd", drone.transform).transform)
                     .Set("lightningBolt", Build.Object("Bolt", drone.transform).AddComponent<LightningBoltScript>())
-                    .Set("attackSound", Source(drone, "lightning_strike")).Set("lightningHead", Build.Object("Head", drone.transform).AddComponent<LightningBoltScript>())
+                    .Set("attackSound", Source(drone, "lightning_strike"))
+                    .Set("lightningHead", Build.Object("Head", drone.transform).AddComponent<LightningBoltScript>())
                     .Set("ParticleAttack1", Particle("Attack1", drone.transform, false)).Set("ParticleAttack2", Particle("Attack2", drone.transform, false))
                     .Set("leftHeadParticle", Particle("LeftHead", drone.transform, false)).Set("rightHeadParticle", Particle("RightHead", drone.transform, false));
                 core.fireRate = 1.5f;

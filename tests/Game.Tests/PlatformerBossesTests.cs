@@ -78,17 +78,13 @@ namespace Game.Tests
         static LavaBossLogic Lava => UnityEngine.Object.FindObjectOfType<LavaBossLogic>();
         static readonly string[] LavaAttacks = { "AttackFire", "AttackLeft", "AttackRight" };
 
-        static void StartLavaFight()
-        {
-            StartScene("LavaPlanet_Boss");
-            Put(4f);
-        }
+        static void StartLavaFight() => StartScene("LavaPlanet_Boss");   // the player comes in where the fight starts
 
         [Fact]
         public void TheLavaBossFightStartsAsThePlayerComesAndItsHandsSlamCrystalsStonesAndDronesAtHim()
         {
             StartLavaFight();
-            EngineHost.Run(2.5f);
+            EngineHost.Run(1.5f);
             Assert.True(BossBarShown);
             Assert.Equal(13.5f, Camera.main.orthographicSize, 1);
 
@@ -318,7 +314,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => hits.Count > 0, 1.5f));   // its circle attack reaches far to the right
             Assert.InRange(hits[0], 45f, 110f);
             Assert.True(Player.rigidbody2D.velocity.x > 10f);
-            Assert.Equal(3f, GameObject.Find("TopDoor").transform.position.y, 3);   // shut behind the player
+            Assert.Equal(9f, GameObject.Find("TopDoor").transform.position.y, 3);   // the way back shut
             Assert.NotEqual(12f, platform.position.x);   // the small platforms go
 
             EngineHost.Run(1.3f);
@@ -359,6 +355,27 @@ namespace Game.Tests
             float x = Sprute.transform.position.x;
             EngineHost.Run(0.5f);
             Assert.True(Sprute.transform.position.x > x + 2f, "it chases the player");
+        }
+
+        [Fact]
+        public void TheWaterBossHoldsStillWhileTheMovingRoomCarriesThePlayerOff()
+        {
+            StartWaterFight();
+            RunUntil(() => false, 2.5f, new Vector2(3.5f, 1f));
+            var room = GameObject.Find("MovableRoom").GetComponent<WaterPlanetMoovableRoom>();
+            Put(8f);   // into the room: a swipe to the right sends it
+            Assert.True(GameObject.Find("SwipeHint").activeSelf);
+            Swipe(300f, 0f);
+            Assert.True(room.isMoovingNow);
+            int attacks = 0;
+            for (string last = State(Sprute, "SecondAttack"); room.isMoovingNow; last = State(Sprute, "SecondAttack"))
+            {
+                Frame(new Vector2(14f, 1f));
+                if (room.isMoovingNow && last == null && State(Sprute, "SecondAttack") != null) attacks++;
+            }
+            Assert.Equal(0, attacks);   // none all the way (3.5 s)
+            Assert.Equal(22f, room.transform.position.x, 2);
+            Assert.NotNull(State(Sprute, "SecondAttack"));   // and once there, again
         }
 
         [Fact]
@@ -608,14 +625,26 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("FinalRocket(Clone)"));
         }
 
+        [Fact]
+        public void FromItsCheckpointTheIceTurretIsAlreadyDown()
+        {
+            StartScene("IcePlanet_Turret");
+            SaveManager.SetSavedPointOnPlanet("IcePlanet_Turret", 1);
+            SaveManager.SaveData();
+            Fixture.Restart("IcePlanet_Turret");
+            EngineHost.Run(1f);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TurretControllIce>());
+            Assert.Null(GameObject.Find("Drones"));
+        }
+
         // ---- 7. the water planet's set-pieces ----
 
-        static void SwipeUp()
+        static void Swipe(float dx, float dy)
         {
             Lift();
-            EngineHost.Touch(960f, 300f);
+            EngineHost.Touch(960f, 500f);
             EngineHost.Frame();
-            EngineHost.Touch(960f, 700f);
+            EngineHost.Touch(960f + dx, 500f + dy);
             EngineHost.Run(0.1f);
             EngineHost.Release();
             EngineHost.Frame();
@@ -640,7 +669,7 @@ namespace Game.Tests
 
             Transform elevator = GameObject.Find("Elevator").transform;
             Put(36f);
-            SwipeUp();
+            Swipe(0f, 300f);
             EngineHost.Run(3f);
             Assert.Equal(8.25f, elevator.position.y, 3);
         }
