@@ -330,20 +330,20 @@ namespace Game.Tests
         public void TheWaterBossHurtRetreatsBehindItsShieldWithLightningDronesAndLowOpensItsDoorToThePortal()
         {
             StartWaterFight();
-            var OutOfReach = new Vector2(3.5f, 1f);   // by the top door
-            RunUntil(() => false, 2.5f, OutOfReach);   // its first attack over
+            var outOfReach = new Vector2(3.5f, 1f);   // out of its reach
+            RunUntil(() => false, 2.5f, outOfReach);   // its first attack over
             Stats(Sprute).TakeDamagePercent(0.1f);
-            Assert.True(RunUntil(() => Sprute.GetComponentInChildren<CircleCollider2D>().enabled, 5f, OutOfReach));
+            Assert.True(RunUntil(() => Sprute.GetComponentInChildren<CircleCollider2D>().enabled, 5f, outOfReach));
             Assert.InRange(Sprute.transform.position.x, -14.2f, -14f);   // back at the end of its area, in its shield
             Assert.True(Body(Sprute).GetBool("IsShield"));
             Assert.Equal(0f, Stats(Sprute).TakeDamage(100f));
-            Assert.True(RunUntil(() => !Body(Sprute).GetBool("IsShield"), 4.1f, OutOfReach));
+            Assert.True(RunUntil(() => !Body(Sprute).GetBool("IsShield"), 4.1f, outOfReach));
             Assert.True(AliveDrones("LightningDrones") >= 3);
             Assert.Equal(3f, GameObject.Find("BottomDoor").transform.position.y, 3);   // shut
 
-            RunUntil(() => false, 4.5f, OutOfReach);   // 8 s after it last went back, between two attacks
+            RunUntil(() => false, 4.5f, outOfReach);   // 8 s after it last went back, between two attacks
             Stats(Sprute).TakeDamagePercent(0.25f);   // under 70 %: the door to the portal opens behind it
-            Assert.True(RunUntil(() => Body(Sprute).GetBool("IsShield"), 5f, OutOfReach));
+            Assert.True(RunUntil(() => Body(Sprute).GetBool("IsShield"), 5f, outOfReach));
             EngineHost.Run(1f);
             Assert.Equal(9f, GameObject.Find("BottomDoor").transform.position.y, 3);
             EngineHost.Run(4f);
