@@ -215,6 +215,97 @@ namespace Game.Tests
             Assert.Equal("LavaPlanet_FinalComic", SceneName);
         }
 
+        // ---- 2. the stone boss ----
+
+        static StoneBossLogic Stone => UnityEngine.Object.FindObjectOfType<StoneBossLogic>();
+        static ConveyorLogic Conveyor => UnityEngine.Object.FindObjectOfType<ConveyorLogic>();
+        static float HalfAngle => Field<float>(PlatformerUI.Instance.attackJoystick, "halfAngle");
+        static readonly Vector2 OnConveyor = new Vector2(3f, 1.5f), AtConsole = new Vector2(-1f, 8f);
+
+        [Fact]
+        public void TheStoneBossSendsDronesAndTurnsItsConveyorSawHeadAndTopPlatformAttacksOnThePlayer()
+        {
+            StartScene("StonePlanet_Boss");
+            Put(-2f);
+            Assert.True(BossBarShown);
+            Assert.Equal(50f, HalfAngle);
+            RunUntil(() => false, 3.4f, OnConveyor);
+            Assert.Equal(18f, Camera.main.orthographicSize, 1);   // the first sight of it
+            Assert.True(AliveDrones("Drones") >= 2);
+
+            // the conveyor runs at the saw for 4 s, then the head and the saw strike in turn
+            Assert.Equal(-7f, Conveyor.GetSpeed());
+            Assert.True(Stone.transform.Find("Saw/Cutter").GetComponent<ParticleSystem>().isPlaying);
+            RunUntil(() => false, 2f, OnConveyor);
+            Assert.Equal(2f, Conveyor.GetSpeed());
+            var attacks = new List<string>();
+            string last = null;
+            for (int frame = 0; frame < 60 * 15; frame++)
+            {
+                Frame(OnConveyor);
+                string state = State(Stone, "Attack1Def", "Attack2Def", "AttackTopPlatform");
+                if (state != last && state != null) attacks.Add(state);
+                last = state;
+            }
+            Assert.Equal(new[] { "Attack2Def", "Attack1Def" }, attacks);
+            Assert.Equal(11f, Camera.main.orthographicSize, 1);
+            Assert.True(RunUntil(() => State(Stone, "AttackTopPlatform") != null, 10f, AtConsole));   // the player at the console
+        }
+
+        [Fact]
+        public void TouchingTheStoneBossThrowsThePlayerBackAndKillsAnEnemy()
+        {
+            StartScene("StonePlanet_Boss");
+            Put(-2f);
+            EngineHost.Run(1f);
+            Put(-7.9f);   // against its saw
+            Assert.NotNull(State(Stone, "ThrovPlayerBack"));
+            EngineHost.Run(0.45f);
+            Assert.True(Player.IsStunned);
+            Assert.Equal(25f, Player.rigidbody2D.velocity.x);   // thrown away from it
+            Assert.InRange(Player.rigidbody2D.velocity.y, 11f, 12f);
+
+            var drone = GameObject.Find("Drones").GetComponentsInChildren<EnemyFlyCore>().First(d => d.IsNowAlive());
+            drone.transform.position = Stone.transform.position;
+            EngineHost.Run(0.1f);
+            Assert.True(drone.IsDied);
+        }
+
+        [Fact]
+        public void TheBarrelKnockedDownKillsTheStoneBossAndTheFinalComicFollows()
+        {
+            StartScene("StonePlanet_Boss");
+            Put(-2f);
+            Put(-4.3f, 8f);   // at the barrel on the platform's edge
+            Assert.True(RunUntil(() => Stats(Stone).IsDied, 5f));
+            Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.StonePlanet_Boss));
+            Assert.False(UnityEngine.Object.FindObjectOfType<PoolManager>().isSpawned);
+            Assert.Equal(0f, Conveyor.GetSpeed());
+            Assert.Null(GameObject.Find("Saw"));
+            Assert.False(PlatformerUI.Instance.playerHasControllButtons);
+            EngineHost.Run(4f);
+            Assert.Equal("StonePlanet_FinalComic", SceneName);
+        }
+
+        [Fact]
+        public void ThePlayersDeathStopsTheStoneBossFightUntilHeComesBack()
+        {
+            StartScene("StonePlanet_Boss");
+            Put(-2f);
+            EngineHost.Run(3f);
+            PlayerStats.TakeDamagePercent(1f);
+            EngineHost.Run(2f);
+            Assert.Equal(7f, Camera.main.orthographicSize, 1);
+            Assert.Equal(25f, HalfAngle);
+            Assert.False(BossBarShown);
+            int drones = AliveDrones("Drones");
+            EngineHost.Run(6f);
+            Assert.True(AliveDrones("Drones") <= drones);   // no new wave
+
+            Put(-2f);
+            Assert.True(BossBarShown);
+            Assert.True(RunUntil(() => AliveDrones("Drones") > drones, 6f));
+        }
         // ---- 3. the ice boss ----
 
         static BrainBigBoss Brain => UnityEngine.Object.FindObjectOfType<BrainBigBoss>();
@@ -471,97 +562,6 @@ namespace Game.Tests
             Assert.Equal("JunglePlanet_FinalComic", SceneName);
         }
 
-        // ---- 2. the stone boss ----
-
-        static StoneBossLogic Stone => UnityEngine.Object.FindObjectOfType<StoneBossLogic>();
-        static ConveyorLogic Conveyor => UnityEngine.Object.FindObjectOfType<ConveyorLogic>();
-        static float HalfAngle => Field<float>(PlatformerUI.Instance.attackJoystick, "halfAngle");
-        static readonly Vector2 OnConveyor = new Vector2(3f, 1.5f), AtConsole = new Vector2(-1f, 8f);
-
-        [Fact]
-        public void TheStoneBossSendsDronesAndTurnsItsConveyorSawHeadAndTopPlatformAttacksOnThePlayer()
-        {
-            StartScene("StonePlanet_Boss");
-            Put(-2f);
-            Assert.True(BossBarShown);
-            Assert.Equal(50f, HalfAngle);
-            RunUntil(() => false, 3.4f, OnConveyor);
-            Assert.Equal(18f, Camera.main.orthographicSize, 1);   // the first sight of it
-            Assert.True(AliveDrones("Drones") >= 2);
-
-            // the conveyor runs at the saw for 4 s, then the head and the saw strike in turn
-            Assert.Equal(-7f, Conveyor.GetSpeed());
-            Assert.True(Stone.transform.Find("Saw/Cutter").GetComponent<ParticleSystem>().isPlaying);
-            RunUntil(() => false, 2f, OnConveyor);
-            Assert.Equal(2f, Conveyor.GetSpeed());
-            var attacks = new List<string>();
-            string last = null;
-            for (int frame = 0; frame < 60 * 15; frame++)
-            {
-                Frame(OnConveyor);
-                string state = State(Stone, "Attack1Def", "Attack2Def", "AttackTopPlatform");
-                if (state != last && state != null) attacks.Add(state);
-                last = state;
-            }
-            Assert.Equal(new[] { "Attack2Def", "Attack1Def" }, attacks);
-            Assert.Equal(11f, Camera.main.orthographicSize, 1);
-            Assert.True(RunUntil(() => State(Stone, "AttackTopPlatform") != null, 10f, AtConsole));   // the player at the console
-        }
-
-        [Fact]
-        public void TouchingTheStoneBossThrowsThePlayerBackAndKillsAnEnemy()
-        {
-            StartScene("StonePlanet_Boss");
-            Put(-2f);
-            EngineHost.Run(1f);
-            Put(-7.9f);   // against its saw
-            Assert.NotNull(State(Stone, "ThrovPlayerBack"));
-            EngineHost.Run(0.45f);
-            Assert.True(Player.IsStunned);
-            Assert.Equal(25f, Player.rigidbody2D.velocity.x);   // thrown away from it
-            Assert.InRange(Player.rigidbody2D.velocity.y, 11f, 12f);
-
-            var drone = GameObject.Find("Drones").GetComponentsInChildren<EnemyFlyCore>().First(d => d.IsNowAlive());
-            drone.transform.position = Stone.transform.position;
-            EngineHost.Run(0.1f);
-            Assert.True(drone.IsDied);
-        }
-
-        [Fact]
-        public void TheBarrelKnockedDownKillsTheStoneBossAndTheFinalComicFollows()
-        {
-            StartScene("StonePlanet_Boss");
-            Put(-2f);
-            Put(-4.3f, 8f);   // at the barrel on the platform's edge
-            Assert.True(RunUntil(() => Stats(Stone).IsDied, 5f));
-            Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.StonePlanet_Boss));
-            Assert.False(UnityEngine.Object.FindObjectOfType<PoolManager>().isSpawned);
-            Assert.Equal(0f, Conveyor.GetSpeed());
-            Assert.Null(GameObject.Find("Saw"));
-            Assert.False(PlatformerUI.Instance.playerHasControllButtons);
-            EngineHost.Run(4f);
-            Assert.Equal("StonePlanet_FinalComic", SceneName);
-        }
-
-        [Fact]
-        public void ThePlayersDeathStopsTheStoneBossFightUntilHeComesBack()
-        {
-            StartScene("StonePlanet_Boss");
-            Put(-2f);
-            EngineHost.Run(3f);
-            PlayerStats.TakeDamagePercent(1f);
-            EngineHost.Run(2f);
-            Assert.Equal(7f, Camera.main.orthographicSize, 1);
-            Assert.Equal(25f, HalfAngle);
-            Assert.False(BossBarShown);
-            int drones = AliveDrones("Drones");
-            EngineHost.Run(6f);
-            Assert.True(AliveDrones("Drones") <= drones);   // no new wave
-
-            Put(-2f);
-            Assert.True(BossBarShown);
-            Assert.True(RunUntil(() => AliveDrones("Drones") > drones, 6f));
-        }
         // ---- 6. the ice planet's turret ----
 
         /// <summary>Shoots down each of the pool's drones 0.6 s after it comes, until done; the number downed (by the
