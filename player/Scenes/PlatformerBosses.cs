@@ -2,7 +2,9 @@
 // (PlatformerLevels.Level(PlatformerBosses.LavaPlanetBoss), ...). A boss is its logic on a body with its StatsSystem and
 // Rigidbody2D, a "Body" child (Animator, the Spine skeleton updated by the boss, the renderer that tells it is seen),
 // and the parts its inspector points to; the scene's triggers (PlayerInArea) call it as their UnityEvents would.
-// The flying drones the bosses and turrets call are a plain shooting (or lightning) drone in a pool, made here.
+// The drones the bosses and turrets call are the levels' gun (or lightning) drones of PlatformerEnemies in a pool, the
+// clesh the jungle boss's eggs hatch the levels' Clesh; the shared pieces a boss uses (the lava boss's crystals, the stone
+// boss's conveyor, the jungle boss's pylon) are PlatformerPieces', found under Level.
 using System.Collections.Generic;
 using System.Linq;
 using Platformer;
@@ -40,7 +42,8 @@ namespace GamePlayer
 
             boss.Set("animator", body).Set("attackPoint", Build.Object("AttackPoint", boss.transform, -6f, -2f).transform)
                 .Set("droneManager", drones)
-                .Set("emergingCrystalSpawn", Crystals()).Set("rollingStonePrefab", RollingStone()).Set("rollingStoneMoveOnTop", onTop)
+                .Set("emergingCrystalSpawn", level.Root.Find("CrystalSpawn").GetComponent<SpawnNearThePlayer>())
+                .Set("rollingStonePrefab", RollingStone()).Set("rollingStoneMoveOnTop", onTop)
                 .Set("avalancheOfStones", Particle("AvalancheOfStones", boss.transform, false))
                 .Set("spawnPointStone", Build.Object("StoneSpawn", boss.transform, -5f, -1.5f).transform)
                 .Set("fallOfStalactites", Particle("FallOfStalactites", null, false))
@@ -60,37 +63,6 @@ namespace GamePlayer
             Area("Tube", null, -8f, 2f, 3f, 4f, () => boss.IsPlayerInTube(true), () => boss.IsPlayerInTube(false));
         }
 
-        /// <summary>Crystals that come up out of the ground near the player (three in the pool, more made as needed).</summary>
-        static SpawnNearThePlayer Crystals()
-        {
-            var spawner = Build.Object("EmergingCrystals").AddComponent<SpawnNearThePlayer>();
-            GameObject prefab = EngineHost.Prefab("EmergingCrystal");
-            Crystal(prefab);
-            spawner.Set("emergingCrystalPrefab", prefab);
-            for (int i = 0; i < 3; i++)
-            {
-                GameObject crystal = Build.Object("EmergingCrystal" + i, spawner.transform);
-                Crystal(crystal);
-                crystal.SetActive(false);
-            }
-            return spawner;
-        }
-
-        static void Crystal(GameObject crystal)
-        {
-            GameObject scale = Build.Object("Scale", crystal.transform);
-            scale.layer = EnemyLayer;
-            var box = scale.AddComponent<BoxCollider2D>();
-            box.size = new Vector2(1.5f, 3f);
-            box.offset = new Vector2(0f, 1.5f);
-            var stats = scale.AddComponent<StatsSystem>().Set("maxHealth", 60f);
-            stats.destroyOnDie = false;
-            crystal.AddComponent<EmergingCrystal>().Set("scaleTransform", scale.transform)
-                .Set("piloneSpriteTran", Build.Sprite("Pilone", scale.transform, 0f, 1.5f, 1.5f, 3f).transform)
-                .Set("lavaSpot", Build.Sprite("LavaSpot", crystal.transform, 0f, 0f, 2f, 0.3f)).Set("destroySound", Sound("crystal_break"))
-                .Set("distanceY", 3f);
-        }
-
         /// <summary>The stone the boss's right hand sends rolling along the ground at the player; it hurts what it rolls over.</summary>
         static GameObject RollingStone()
         {
@@ -108,7 +80,7 @@ namespace GamePlayer
         // ---- the stone boss ----
 
         /// <summary>
-        /// The stone boss on the left (x -14), its saw over the end of a conveyor (x -9 to 9) that the trash tube drops
+        /// The stone boss on the left (x -14), its saw over the end of the conveyor (x -9 to 26) that the trash tube drops
         /// trash on; the fight starts at x -2; over it a platform with the console (its top at y 7, x -4 to 0) and the
         /// barrel on its edge that, knocked down, kills the boss.
         /// </summary>
@@ -127,11 +99,6 @@ namespace GamePlayer
             var death = Build.Object("DeathCollider", boss.transform).AddComponent<PolygonCollider2D>();
             death.enabled = false;
 
-            GameObject belt = level.Ground("Conveyor", 0f, 0.5f, 18f, 0.5f).gameObject;
-            belt.AddComponent<SurfaceEffector2D>().speed = 2f;
-            belt.AddComponent<BackgroundPlatformer>().BGLayers = new BackgroundPlatformer.BackgroundPlatformerParams[0];
-            var conveyor = belt.AddComponent<ConveyorLogic>();
-
             boss.Set("animator", body).Set("cameraMaximum", Build.Object("CameraMaximum", level.Root, 40f, 30f).transform).Set("attackDelay", 5f)
                 .Set("deathCollider", death).Set("headCollider", head).Set("trashTube", TrashTube(4f, 12f))
                 .Set("basicAttackSound", Sound("stone_boss_attack"))
@@ -139,7 +106,8 @@ namespace GamePlayer
                 .Set("repulsionLayers", (LayerMask)((1 << EntityLayer) | (1 << EnemyLayer))).Set("repulsionForce", new Vector2(25f, 12f))
                 .Set("repulsionParticle", Particle("Repulsion", boss.transform, false))
                 .Set("repulsionSound", Source(boss.gameObject, "stone_boss_repulsion"))
-                .Set("conveyorLogic", conveyor).Set("cutterParticle", Particle("Cutter", saw.transform, true))
+                .Set("conveyorLogic", level.Root.Find("Conveyor").GetComponent<ConveyorLogic>())
+                .Set("cutterParticle", Particle("Cutter", saw.transform, true))
                 .Set("sawActiveSound", Source(saw, "saw", 2f));
 
             Area("FightStart", null, -2f, 4f, 1f, 8f, boss.ActivateFightState);
@@ -243,7 +211,7 @@ namespace GamePlayer
         /// </summary>
         public static void WaterPlanetBoss(SharedLevel level)
         {
-            var drones = Drones("LightningDrones", new ConstraintCoord2D(-16f, 4f, 5f, 9f), true);
+            var drones = Drones("LightningDrones", new ConstraintCoord2D(-9f, 4f, 5f, 10f), true);   // they come in clear of the boss
             var boss = Boss<BossSpruteLogic>("WaterBoss", -12f, 2.5f, 2000f, 5f, out Animator body, ("BasicAttack", 2.2f), ("SecondAttack", 2.2f));
             boss.GetComponent<Rigidbody2D>().gravityScale = 3f;
             boss.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3f, 5f);
@@ -337,27 +305,25 @@ namespace GamePlayer
 
         /// <summary>
         /// The jungle boss, hidden until the fight (which starts at x 6) and then flying over x 12 to 28; it lays its eggs
-        /// on the ground; a pylon (x 34) comes up as the fight starts; the friend's cocoon hangs over x 8. The clesh the eggs
-        /// hatch are the enemies' (their prefab goes in the spawner, here none).
+        /// on the ground, which hatch the levels' Clesh (up to three out at once); the middle pylon (x 34) comes up a point
+        /// as the fight starts; the friend's cocoon hangs over x 8.
         /// </summary>
         public static void JunglePlanetBossFight(SharedLevel level)
         {
             var boss = Boss<BossUterusController>("JungleBoss", 20f, 8f, 2500f, 5f, out Animator body, ("BasicAttackTrig", 0.6f));
             var hitBox = boss.gameObject.AddComponent<CircleCollider2D>();
             hitBox.radius = 1.5f;
-            Trigger(boss.gameObject, 7f, 4f);   // the reach of its melee
+            GameObject reach = Build.Object("MeleeReach", boss.transform);
+            reach.layer = 2;   // Ignore Raycast: the player's kick finds its body, not the reach of its melee
+            Trigger(reach, 9f, 4f);
             boss.GetComponent<AudioSource>().clip = Sound("uterus_idle", 2f);
 
-            var spawner = Build.Object("CleshSpawner", null, 20f, 1f).AddComponent<EnemySpawner>().Set("isSpawned", false);
+            var spawner = PlatformerEnemies.Spawner(null, "CleshSpawner", PlatformerEnemies.Clesh(), 20f, 8f, 3, 3f, false);
             var eggs = Build.Object("CleshEggs", null, 20f, 1f).AddComponent<PoolManager>();
             eggs.isSpawned = false;
             for (int i = 0; i < 3; i++) Egg(eggs.transform, spawner);
             Transform hanger = Build.Object("CocoonHanger", null, 8f, 14f).transform;
-            var pylon = Build.Sprite("Pylon", null, 34f, -3f, 2f, 6f).gameObject;
-            pylon.AddComponent<BoxCollider2D>().size = new Vector2(2f, 6f);
-            var move = pylon.AddComponent<MoveToPointThis>().Set("points", new[] { Build.Object("PylonUp", null, 34f, 3f).transform })
-                .Set("piloneSound", Sound("pylon"));
-            pylon.GetComponent<Rigidbody2D>().isKinematic = true;
+            var move = level.Root.Find("Pylon").GetComponent<MoveToPointThis>();
 
             boss.Set("animator", body).Set("bodyTransform", body.transform).Set("minimalCmeraForFight", Build.Object("CameraMinimum", null, 0f, -10f).transform)
                 .Set("diePosition", Build.Object("DiePosition", null, 12f, 8f).transform)
@@ -440,17 +406,17 @@ namespace GamePlayer
         // ---- the water planet's set-pieces ----
 
         /// <summary>
-        /// The ship: the robot with the laser gun (x 6), the console (x 12) that opens the ship's door (x 20) and sends
-        /// the hold (x 26, its crane on it) up, then lets the elevator (x 36) be used.
+        /// The robot with the laser gun (x 6) at the start; past the second checkpoint the ship: its console (x 64) that
+        /// opens the ship's door (x 72) and sends the hold (x 78, its crane on it) up, then lets the elevator (x 88) be used.
         /// </summary>
         public static void WaterPlanetStart(SharedLevel level)
         {
-            var console = Build.Object("ShipConsole", null, 12f, 2f).AddComponent<ShipPulte>();
+            var console = Build.Object("ShipConsole", null, 64f, 2f).AddComponent<ShipPulte>();
             Trigger(console.gameObject, 2f, 4f);
-            console.finalDoor = Door("ShipDoor", 20f, 0f, 5f, false);
-            console.movableRoom = Room("ShipHold", 26f, 0.25f, new Vector2(0f, 6f), false, Door("HoldDoor", 28.5f, 0.25f, 3f, true));
+            console.finalDoor = Door("ShipDoor", 72f, 0f, 5f, false);
+            console.movableRoom = Room("ShipHold", 78f, 0.25f, new Vector2(0f, 6f), false, Door("HoldDoor", 80.5f, 0.25f, 3f, true));
             console.cameraTargetRoom = console.movableRoom.transform;
-            console.elevatorInShip = Room("Elevator", 36f, 0.25f, new Vector2(0f, 8f), false);
+            console.elevatorInShip = Room("Elevator", 88f, 0.25f, new Vector2(0f, 8f), false);
             Build.Object("Crane", console.movableRoom.transform, -2f, 2f).AddComponent<MiniCraneControlle>()
                 .Set("eventParticle", Particle("Sparks", console.movableRoom.transform, false)).Set("direction", SwipeController.SwipeDirection.Up);
 
@@ -465,26 +431,26 @@ namespace GamePlayer
         }
 
         /// <summary>
-        /// The generator (x 10) that sends the elevator platform (x 40) 23.48 to the left and wakes the spawners; the
-        /// drone turret (x 20) that, its drones all down, opens the final door (x 26).
+        /// Past the first checkpoint, the generator (x 34) that sends the elevator platform (x 64) 23.48 to the left and
+        /// wakes the spawners; the drone turret (x 44) that, its drones all down, opens the final door (x 50).
         /// </summary>
         public static void WaterPlanetPart2(SharedLevel level)
         {
-            GameObject go = Build.Object("Generator", null, 10f, 2f);
-            GameObject spawners = Build.Object("Spawners", null, 14f, 6f);
+            GameObject go = Build.Object("Generator", null, 34f, 2f);
+            GameObject spawners = Build.Object("Spawners", null, 38f, 6f);
             spawners.SetActive(false);
             var generator = go.AddComponent<WaterPlanetGenerator>().Set("animator", go.AddComponent<Animator>())
-                .Set("activeParticle", Particle("Active", go.transform, false)).Set("cameraPosition", Build.Object("CameraOnElevator", null, 28f, 3f).transform)
-                .Set("elevatorPlatform", Room("ElevatorPlatform", 40f, 0.25f, new Vector2(0f, 8f), false, Door("PlatformDoor", 42.5f, 0.25f, 3f, false)))
+                .Set("activeParticle", Particle("Active", go.transform, false)).Set("cameraPosition", Build.Object("CameraOnElevator", null, 52f, 3f).transform)
+                .Set("elevatorPlatform", Room("ElevatorPlatform", 64f, 0.25f, new Vector2(0f, 8f), false, Door("PlatformDoor", 66.5f, 0.25f, 3f, false)))
                 .Set("cable1Particle", Particle("Cable1", go.transform, false)).Set("cable2Particle", Particle("Cable2", go.transform, false))
                 .Set("colbe1Transform", Build.Sprite("Flask1", go.transform, -1f, 2f).transform)
                 .Set("colbe2Transform", Build.Sprite("Flask2", go.transform, 1f, 2f).transform)
                 .Set("spawners", new[] { spawners });
             Area("GeneratorSwitch", go.transform, 0f, 0f, 2f, 4f, generator.PlayerActivateGenerator);
 
-            var drones = Drones("TurretDrones", new ConstraintCoord2D(24f, 40f, 5f, 12f), false);
-            var turret = Turret(Build.Object("DroneTurret", null, 20f, 3f).AddComponent<TurretControllWater>(), drones, 20f)
-                .Set("finalDoor", Door("FinalDoor", 26f, 0f, 6f, false));
+            var drones = Drones("TurretDrones", new ConstraintCoord2D(48f, 64f, 5f, 12f), false);
+            var turret = Turret(Build.Object("DroneTurret", null, 44f, 3f).AddComponent<TurretControllWater>(), drones, 20f)
+                .Set("finalDoor", Door("FinalDoor", 50f, 0f, 6f, false));
             Area("TurretSeat", turret.transform, 0f, -1f, 2f, 2f, turret.InitTurret);
         }
 
@@ -628,51 +594,9 @@ namespace GamePlayer
             var deaths = Build.Object(name + "Deaths").AddComponent<ParticlePoolManager>();
             deaths.particlePrefab = ParticlePrefab("DroneDeath");
             deaths.particlePrefab.AddComponent<ParticleInPool>();
-            pool.prefabFly = Drone(lightning);
+            pool.prefabFly = lightning ? PlatformerEnemies.LightningDrone() : PlatformerEnemies.GunDrone(true);
             return pool.Set("setCustomParameters", !lightning).Set("boundsSquare", bounds).Set("spawnPointsElem", points.ToArray())
                 .Set("deathAudioClip", Sound("drone_death")).Set("deathParticles", deaths);
-        }
-
-        static GameObject Drone(bool lightning)
-        {
-            GameObject drone = EngineHost.Prefab(lightning ? "LightningDrone" : "Drone");
-            drone.layer = EnemyLayer;
-            drone.tag = "Enemy";
-            drone.AddComponent<Rigidbody2D>().gravityScale = 0f;
-            drone.AddComponent<CircleCollider2D>().radius = 0.6f;
-            drone.AddComponent<StatsSystem>().Set("maxHealth", 30f).destroyOnDie = false;
-            Source(drone, "drone_alarm");
-            GameObject zone = Build.Object("AngerZone", drone.transform);
-            var look = Build.Sprite("Body", drone.transform, 0f, 0f, 1.2f, 1f);
-            look.gameObject.AddComponent<RendererFlyHandler>();
-            GameObject stunned = Build.Object("Stunned", drone.transform);
-            stunned.SetActive(false);
-            Transform weapon = Build.Object("Weapon", drone.transform).transform;
-            EnemyFlyCore core;
-            if (lightning)
-            {
-                core = drone.AddComponent<EnemyFlyLightningCasing>().Set("LightingEnd", Build.Object("LightningEnd", drone.transform).transform)
-                    .Set("lightningBolt", Build.Object("Bolt", drone.transform).AddComponent<LightningBoltScript>())
-                    .Set("attackSound", Source(drone, "lightning_strike"))
-                    .Set("lightningHead", Build.Object("Head", drone.transform).AddComponent<LightningBoltScript>())
-                    .Set("ParticleAttack1", Particle("Attack1", drone.transform, false)).Set("ParticleAttack2", Particle("Attack2", drone.transform, false))
-                    .Set("leftHeadParticle", Particle("LeftHead", drone.transform, false)).Set("rightHeadParticle", Particle("RightHead", drone.transform, false));
-                core.fireRate = 1.5f;
-                core.damage = 8f;
-            }
-            else
-            {
-                GameObject bullets = EngineHost.Prefab("DroneBullets");
-                bullets.AddComponent<ParticleSystem>().playOnAwake = false;
-                bullets.AddComponent<BulletsParticleControll>().Set("shootSounds", new[] { Sound("drone_shot", 0.3f) });
-                drone.AddComponent<ShotsController>().Set("prefabBullets", bullets).Set("bulletsSpawn", weapon);
-                core = drone.AddComponent<EnemyFlyDroneCasing>().Set("droneParts", new GameObject[0]);
-                core.fireRate = 1f;
-                core.damage = 5f;
-            }
-            core.movementSpeed = 3f;
-            return core.Set("inPool", true).Set("animator", look.gameObject.AddComponent<Animator>()).Set("stunnedEffect", stunned)
-                .Set("colliderAngerZone", Trigger(zone, 8f, 8f)).Set("weaponTran", weapon).gameObject;
         }
     }
 }

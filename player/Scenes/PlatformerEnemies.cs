@@ -17,7 +17,8 @@ namespace GamePlayer
 {
     public static class PlatformerEnemies
     {
-        /// <summary>The running level's enemies (the shared level calls this for every platformer scene).</summary>
+        /// <summary>The running level's enemies (the shared level calls this for every platformer scene): from x 15 on, clear
+        /// of the scene's pieces and set-pieces (past them where those fill the way).</summary>
         public static void Place(SharedLevel level)
         {
             Transform driven = Build.Object("Enemies", level.Root).AddComponent<UpdateManager>().transform;
@@ -28,7 +29,7 @@ namespace GamePlayer
                     Walker(driven, Clesh(), 50f, 6f);
                     break;
                 case "JunglePlanet_Cave":
-                    Spawner(level.Root, "CleshNest", Clesh(), 20f, 6f, 2, 3f, true);
+                    Spawner(level.Root, "CleshNest", Clesh(), 45f, 6f, 2, 3f, true);
                     Walker(driven, Clesh(), 70f, 6f);
                     break;
                 case "JunglePlanet_Tree":
@@ -61,16 +62,16 @@ namespace GamePlayer
                     DronePool(level.Root, LightningDrone(), 50f, 8f, 2, new Vector2(0f, -1f));
                     break;
                 case "WaterPlanet_Part2":
-                    Portal(driven, 15f, true, (RamWheel(false), true), (Clesh(), false));
-                    Walker(driven, Defender(), 40f, 6f);
+                    Portal(driven, 24f, true, (RamWheel(false), true), (Clesh(), false));
+                    Walker(driven, Defender(), 75f, 6f);
                     break;
                 case "StonePlanet_Outdoors":
-                    Portal(driven, 15f, false, (Clesh(), false), (Soldier(), false));
-                    Walker(driven, Titan(), 45f, 8f);
-                    Walker(driven, RamWheel(true), 75f, 8f);
+                    Portal(driven, 28f, false, (Clesh(), false), (Soldier(), false));
+                    Walker(driven, RamWheel(true), 40f, 4f);
+                    Walker(driven, Titan(), 50f, 4f);
                     break;
                 case "StonePlanet_Underground":
-                    DronePool(level.Root, LightningDrone(), 12f, 8f, 2, new Vector2(0f, -1f));
+                    DronePool(level.Root, LightningDrone(), 20f, 8f, 2, new Vector2(0f, -1f));
                     Walker(driven, Defender(), 45f, 6f);
                     Flyer(driven, GunDrone(), 80f, 5f);
                     break;

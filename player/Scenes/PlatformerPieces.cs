@@ -2,8 +2,9 @@
 // breakable walls, the exits (checkpoints that change scene, doors, the elevator, the bunker gate, the friend dog),
 // player areas, the jungle boss's pylon, pools and spawners, moving platforms and the conveyor, hazards and props,
 // backgrounds and decoration. The shared level has the ground from x -20 to 100 (top at y 0) and checkpoints at 30 and
-// 60; the pieces stand between, and the exits at the far end. A planet's background is part of its camera (the prefab
-// of the planet's first scene, kept through its scenes), its layers moved against the camera's moves.
+// 60; the pieces stand between x 5 and 28 (in a boss's arena where its fight leaves room), and the exits at the far
+// end. A planet's background is part of its camera (the prefab of the planet's first scene, kept through its scenes), its
+// layers moved against the camera's moves.
 // PlatformerLevels.Level places the pieces before the scene's hook, which finds them under Level by name (Pylon,
 // CrystalSpawn, Conveyor, PushPlatform) or builds its own with the public builders here.
 using System;
@@ -30,16 +31,16 @@ namespace GamePlayer
             [Scenes.JunglePlanet_Forest] = l => { Forest(l); Exit(l, Scenes.JunglePlanet_Cave); },
             [Scenes.JunglePlanet_Cave] = l => { Thorns(l, 10f); LootBox(l, 20f); Door(l, Scenes.JunglePlanet_Tree); },
             [Scenes.JunglePlanet_Tree] = l => { RottenLog(l, 10f); Bramble(l, 20f); Door(l, Scenes.JunglePlanet_BossFight); },
-            [Scenes.JunglePlanet_BossFight] = l => { BossCheckpoint(l, Pylon(l, 20f)); FriendDog(l, 90f); },
+            [Scenes.JunglePlanet_BossFight] = l => { BossCheckpoint(l, Pylon(l, 34f)); FriendDog(l, 90f); },   // the pylon past the boss's way
             [Scenes.LavaPlanet_Start] = l => { Lava(l, 12f); Smoke(l); Exit(l, Scenes.LavaPlanet_Part2); },
             [Scenes.LavaPlanet_Part2] = l => Exit(l, Scenes.LavaPlanet_Boss),
             [Scenes.LavaPlanet_Boss] = l => CrystalSpawn(l),
             [Scenes.WaterPlanet_Start] = l => { Globe(l); Exit(l, Scenes.WaterPlanet_Part2); },
             [Scenes.WaterPlanet_Part2] = l => { SpruteHead(l, 16f); Exit(l, Scenes.WaterPlanet_Boss); },
-            [Scenes.WaterPlanet_Boss] = l => PushPlatform(l, "PushPlatform", 10f, 20f),
+            [Scenes.WaterPlanet_Boss] = l => PushPlatform(l, "PushPlatform", 64f, 74f),   // past the boss's arena, its room and turret
             [Scenes.StonePlanet_Outdoors] = l => { AreaPlatform(l, 8f); Lift(l, 24f); Mountains(l); Elevator(l); },
             [Scenes.StonePlanet_Underground] = l => { Rockfall(l, 14f); Walls(l, 24f); Door(l, Scenes.StonePlanet_Boss); },
-            [Scenes.StonePlanet_Boss] = l => Conveyor(l, 6f, 26f, 2f),
+            [Scenes.StonePlanet_Boss] = l => Conveyor(l, -9f, 26f, 2f),   // from under the boss's saw
         };
 
         /// <summary>The running scene's pieces.</summary>
@@ -401,7 +402,7 @@ namespace GamePlayer
             var limits = root.gameObject.AddComponent<BackgroundLimits>().Set("defaultHeightCamera", 1f);
             limits.BGLayers = new[] { new BackgroundLimits.BackgroundPlatformerParams().Set("spritesParent", mountains.transform)
                 .Set("minimumLimits", new Vector2(0f, -1f)).Set("maximumLimits", new Vector2(0f, 3f)) };
-            SpriteRenderer robot = Build.Sprite("Repairman", level.Root, 12f, 1.5f);
+            SpriteRenderer robot = Build.Sprite("Repairman", level.Root, 20f, 1.5f);
             var repairman = robot.gameObject.AddComponent<BossRepairman>();
             repairman.mainRenderer = robot;
             repairman.toggleSprite = Art("RepairmanWorking");

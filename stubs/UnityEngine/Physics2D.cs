@@ -2,7 +2,7 @@
 // the effectors). Shapes are axis-aligned boxes in world space (the offset follows the transform, the size only its
 // lossy scale); bodies move in each fixed step; overlaps send the trigger and collision messages and push dynamic
 // bodies out; a body pressed on a floor is slowed by friction (0.4); a surface effector drives the bodies on its collider
-// along it. No joints, bounciness or rotation of shapes.
+// along it (without friction, unless useFriction). No joints, bounciness or rotation of shapes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -254,11 +254,12 @@ namespace UnityEngine
     // ---- effectors ----
     public sealed class AreaEffector2D : Behaviour { }
     /// <summary>Each fixed step, a dynamic body resting on (or under) a collider of this object that is usedByEffector has
-    /// its velocity along the surface (x) moved toward speed by forceScale.</summary>
+    /// its velocity along the surface (x) moved toward speed by forceScale; the surface rubs only with useFriction.</summary>
     public sealed class SurfaceEffector2D : Behaviour
     {
         public float speed { get; set; }
         public float forceScale { get; set; } = 0.1f;
+        public bool useFriction { get; set; }
     }
 
     // ---- results ----
@@ -510,8 +511,15 @@ namespace UnityEngine
             else rb.velocity += n * (sa - sb);
             if (n.y == 0f) return;
             // On a floor (or under a ceiling) the pressing slows the sliding: Coulomb friction of Unity's default material.
-            if (da) Rub(ra, Math.Abs(Vector2.Dot(ra.velocity, n) - sa), vb.x);
-            if (db) Rub(rb, Math.Abs(Vector2.Dot(rb.velocity, n) - sb), va.x);
+            if (da && Rubs(b)) Rub(ra, Math.Abs(Vector2.Dot(ra.velocity, n) - sa), vb.x);
+            if (db && Rubs(a)) Rub(rb, Math.Abs(Vector2.Dot(rb.velocity, n) - sb), va.x);
+        }
+
+        /// <summary>Whether the floor rubs: not the surface of a working surface effector (its useFriction off, Unity's default).</summary>
+        static bool Rubs(Collider2D floor)
+        {
+            var effector = floor.usedByEffector ? floor.GetComponent<SurfaceEffector2D>() : null;
+            return effector == null || !effector.isActiveAndEnabled || effector.useFriction;
         }
 
         const float Friction = 0.4f;

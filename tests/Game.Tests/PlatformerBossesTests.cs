@@ -70,7 +70,8 @@ namespace Game.Tests
         static Animator Body(Component boss) => boss.transform.Find("Body").GetComponent<Animator>();
         static string State(Component boss, params string[] states) => states.FirstOrDefault(Body(boss).GetCurrentAnimatorStateInfo(0).IsName);
         static StatsSystem Stats(Component boss) => boss.GetComponent<StatsSystem>();
-        static int AliveDrones(string pool) => GameObject.Find(pool).GetComponentsInChildren<EnemyFlyCore>().Count(d => d.IsNowAlive());
+        /// <summary>The pool's drones out and not shot down (a downed one takes its death effect's time to go).</summary>
+        static int AliveDrones(string pool) => GameObject.Find(pool).GetComponentsInChildren<EnemyFlyCore>().Count(d => d.IsNowAlive() && !d.IsDied);
         static bool BossBarShown => GameObject.Find("BossBar") != null;
 
         // ---- 1. the lava boss ----
@@ -229,7 +230,7 @@ namespace Game.Tests
             Put(-2f);
             Assert.True(BossBarShown);
             Assert.Equal(50f, HalfAngle);
-            RunUntil(() => false, 3.4f, OnConveyor);
+            RunUntil(() => false, 3.6f, OnConveyor);   // (the camera turns back from ahead of the player the conveyor carried on)
             Assert.Equal(18f, Camera.main.orthographicSize, 1);   // the first sight of it
             Assert.True(AliveDrones("Drones") >= 2);
 
@@ -517,7 +518,8 @@ namespace Game.Tests
             Assert.All(LaidEggs, e => Assert.False(e.spawnOnCollision));
             EngineHost.Run(2.5f);
             Assert.InRange(LaidEggs.Length, 1, 3);
-            Assert.True(Mathf.Abs(GameObject.Find("Pylon").transform.position.y - 3f) < 0.01f);   // the pylon came up
+            float firstPoint = GameObject.Find("PylonPoint0").transform.position.y;
+            Assert.True(Mathf.Abs(GameObject.Find("Pylon").transform.position.y - firstPoint) < 0.01f);   // the middle pylon came up a point
 
             var hits = Hits();
             float x = Uterus.transform.position.x;
@@ -656,7 +658,7 @@ namespace Game.Tests
             StartScene("WaterPlanet_Start");
             Transform door = GameObject.Find("ShipDoor").transform, hold = GameObject.Find("ShipHold").transform;
             Animator crane = hold.GetComponentInChildren<Animator>();
-            Put(12f);
+            Put(64f);
             EngineHost.Run(2.5f);
             Assert.Equal(7.5f, door.position.y, 2);   // open
             Assert.False(PlatformerUI.Instance.playerHasControllButtons);
@@ -668,7 +670,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => crane.GetBool("IsEnabled"), 4f));   // the crane works once up
 
             Transform elevator = GameObject.Find("Elevator").transform;
-            Put(36f);
+            Put(88f);
             Swipe(0f, 300f);
             EngineHost.Run(3f);
             Assert.Equal(8.25f, elevator.position.y, 3);
@@ -679,14 +681,14 @@ namespace Game.Tests
         {
             StartScene("WaterPlanet_Part2");
             Transform platform = GameObject.Find("ElevatorPlatform").transform;
-            Put(10f);
+            Put(34f);
             EngineHost.Run(0.5f);
             Assert.NotNull(GameObject.Find("Spawners"));
             EngineHost.Run(8f);
-            Assert.Equal(40f - 23.48f, platform.position.x, 2);
+            Assert.Equal(64f - 23.48f, platform.position.x, 2);
             Assert.Equal(1.75f + 3f, GameObject.Find("PlatformDoor").transform.position.y, 2);   // its door open
 
-            Put(20f, 2f);   // into the turret
+            Put(44f, 2f);   // into the turret
             Assert.Equal(50, ShootDrones("TurretDrones", () => GameObject.Find("FinalDoor").transform.position.y > 8.9f, 120f));
             Assert.Same(Player.attackSystem, Field<object>(PlatformerUI.Instance, "currentAttackEntity"));   // the joystick is the player's again
         }

@@ -491,15 +491,15 @@ namespace Game.Tests
             var pool = UnityEngine.Object.FindObjectOfType<EnemyFlyDronesPoolManager>();
             int allDead = 0;
             pool.OnDieAllDrones += () => allDead++;
-            WalkTo(6f);
+            WalkTo(12f);
             Assert.Equal(2, Drones(pool).Length);
             Assert.DoesNotContain(Drones(pool), d => d.IsNowAlive());
 
             pool.ActivateDrone(3);   // as a turret or a boss calls it
             EnemyFlyCore first = Drones(pool).Single(d => d.IsNowAlive());
-            Assert.Equal(new Vector3(12f, 8f, 0f), first.transform.position);
+            Assert.Equal(new Vector3(20f, 8f, 0f), first.transform.position);
             EngineHost.Run(0.5f);
-            Assert.Equal(12f, first.transform.position.x, 3);   // down its pipe
+            Assert.Equal(20f, first.transform.position.x, 3);   // down its pipe
             Assert.Equal(8f - 0.5f * 4f, first.transform.position.y, 0);
             Assert.True(Until(() => Drones(pool).Count(d => d.IsNowAlive()) == 3, 1.5f));
             Assert.Equal(3, Drones(pool).Length);   // one more made
@@ -522,7 +522,7 @@ namespace Game.Tests
             Assert.Equal(100f, Drones(pool).First(d => d.IsNowAlive()).statsSystem.CurrentHealth);
         }
 
-        // ---- 8. the spawner (JunglePlanet_Cave: up to 2 Clesh, one each 3 s, within 14 and 26) ----
+        // ---- 8. the spawner (JunglePlanet_Cave: up to 2 Clesh, one each 3 s, within 39 and 51) ----
 
         [Fact]
         public void ASpawnerKeepsItsEnemiesAliveUpToItsMaximumBringingTheDeadOnesBack()
@@ -532,8 +532,8 @@ namespace Game.Tests
             Transform enemies = GameObject.Find("CleshNest Enemies").transform;
             Assert.Equal(1, enemies.childCount);
             var first = enemies.GetChild(0).GetComponent<CleshController>();
-            Assert.Equal(new ConstraintCoord(14f, 26f), first.holdLimits);
-            Assert.Equal(20f, first.transform.position.x, 1);
+            Assert.Equal(new ConstraintCoord(39f, 51f), first.holdLimits);
+            Assert.Equal(45f, first.transform.position.x, 1);
             Assert.True(first.IsStunned);
             Assert.Equal(EnemyStateLogic.MoveToTarget, State(first));   // out for the player
             EngineHost.Run(1.05f);
@@ -572,7 +572,7 @@ namespace Game.Tests
         public void AOneTimePortalSpawnsItsEnemiesWhenThePlayerEntersAndIsGoneOnceTheyAreDead()
         {
             StartLevel("StonePlanet_Outdoors");
-            var portal = Enemy<EnemyPortalSpawn>(15f);
+            var portal = Enemy<EnemyPortalSpawn>(28f);
             var driver = portal.GetComponentInParent<UpdateManager>();
             EnemyCore[] inside = portal.GetComponentsInChildren<EnemyCore>(true);
             Assert.Equal(2, inside.Length);
@@ -586,8 +586,8 @@ namespace Game.Tests
             Assert.All(inside, e => Assert.Equal("PortalSpawn(Clone)", e.GetComponent<AttackEffectEntity>().effectPosition.GetChild(0).name));
             EngineHost.Run(1.05f);
             Assert.All(inside, e => Assert.True(e.IsNowAlive() && e.gameObject.activeSelf));
-            Assert.Equal(new[] { 14f, 16f }, inside.Select(e => Mathf.Round(e.transform.position.x)));   // where they stood
-            Assert.All(inside, e => Assert.Equal(new ConstraintCoord(12f, 18f), ((EnemyGroundCore)e).holdLimits));
+            Assert.Equal(new[] { 27f, 29f }, inside.Select(e => Mathf.Round(e.transform.position.x)));   // where they stood
+            Assert.All(inside, e => Assert.Equal(new ConstraintCoord(25f, 31f), ((EnemyGroundCore)e).holdLimits));
             Assert.All(inside, e => Assert.NotEqual(EnemyStateLogic.SearchTarget, State(e)));   // after the player at once
             Assert.True(Skin(inside[0]).a < 0.2f, "fading in");
             EngineHost.Run(1f);
@@ -604,7 +604,7 @@ namespace Game.Tests
         public void AReappearingPortalArmsAgainTwelveSecondsAfterItsEnemiesDie()
         {
             StartLevel("WaterPlanet_Part2");
-            var portal = Enemy<EnemyPortalSpawn>(15f);
+            var portal = Enemy<EnemyPortalSpawn>(24f);
             var wheel = portal.GetComponentInChildren<EnemyRamWheelController>(true);
             Assert.False(wheel.gameObject.activeSelf);   // it hid itself
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
@@ -623,12 +623,13 @@ namespace Game.Tests
             EngineHost.Run(0.3f);
             Assert.True(portal.GetComponent<Collider2D>().enabled);
             WalkTo(Player.transform.position.x - 6f);
-            WalkTo(15f);   // the player comes again: so do they
+            WalkTo(24f);   // the player comes again: so do they
             EngineHost.Run(1.05f);
             Assert.All(inside, e => Assert.True(e.IsNowAlive() && !e.IsDied));
         }
 
-        // ---- 10. eggs and cocoons (JunglePlanet_Tree: a cocoon hanging at 14, an egg at 24 whose nest holds 2 Clesh) ----
+        // ---- 10. eggs and cocoons (JunglePlanet_Tree: a cocoon hanging at 14, an egg at 24 whose nest holds 2 Clesh; the
+        // level's bramble at 20 between) ----
 
         [Fact]
         public void AnEggHatchesACleshWhenBumpedIntoAndTenSecondsAfterItIsLaidAgain()
@@ -636,7 +637,11 @@ namespace Game.Tests
             StartLevel("JunglePlanet_Tree");
             var egg = Enemy<CleshEgg>(24f);
             Transform hatched = GameObject.Find("EggClesh Enemies").transform;
+            WalkTo(16f);   // past the rotten log
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
+            EngineHost.Click(EngineHost.FindPath("JumpButton"));   // over the bramble, a jump and a double jump
+            EngineHost.Run(0.2f);
+            EngineHost.Click(EngineHost.FindPath("JumpButton"));
             Assert.True(Until(() => egg.IsDied, 6f));
             EngineHost.Release();
             float hatching = Time.time;

@@ -429,7 +429,7 @@ namespace Game.Tests
         [Fact]
         public void ThePushPlatformSweepsTheGroundAndShocksAndThrowsBackThePlayerItTouchesOncePerSecond()
         {
-            Start("WaterPlanet_Boss");
+            Start("WaterPlanet_Boss", 2);   // past the boss's arena, at the far end
             var platform = Piece<WaterBossPushPlatform>();
             Walk(1f, () => Stats.CurrentHealth < 100f);
             float hit = 100f - Stats.CurrentHealth;
@@ -603,7 +603,7 @@ namespace Game.Tests
             }
             Assert.Equal(-1f, lowest);   // held at the lowest as the camera went up with the lift
             Assert.True(Camera.main.transform.position.y > 3f);
-            Assert.NotEqual(look, robot.GetComponent<SpriteRenderer>().sprite);
+            Assert.True(Until(() => robot.GetComponent<SpriteRenderer>().sprite != look, 1f), "the robot works (a new look each 5 to 10 s)");
             Assert.NotEqual(0f, radar.eulerAngles.y);
         }
 
