@@ -55,8 +55,14 @@ namespace UnityEngine
         {
             if (!scenes.TryGetValue(name, out var scene)) throw new ArgumentException($"Scene '{name}' is not registered.");
             pendingScene = null;
-            foreach (var go in GameObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad && !g.isPrefabAsset))
-                DestroyNow(go);
+            // As Unity unloads a scene: every object is disabled first (OnDisable), then all are destroyed (OnDestroy).
+            var unloaded = GameObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad && !g.isPrefabAsset).ToArray();
+            foreach (var go in unloaded)
+            {
+                foreach (var part in go.GetComponentsInChildren<Transform>(true)) part.gameObject.dying = true;
+                if (go.activeInHierarchy) go.Deactivate();
+            }
+            foreach (var go in unloaded) if (!go.destroyed) DestroyHierarchy(go);
             destroyQueue.RemoveAll(d => d.obj.destroyed);
             CurrentSceneHandle++;
             ActiveScene = new Scene(name, scene.index, CurrentSceneHandle);
