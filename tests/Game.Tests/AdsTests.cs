@@ -14,7 +14,7 @@ namespace Game.Tests
     /// The ad plumbing, on the ad test screens' scene (Sample) with the persistent services: the scenes' calls go through
     /// ManagerGoogle and AdsInterop to AdsManager and the stand-in networks, in which only the test's own call makes an ad loaded.
     /// </summary>
-    public class AdsTests : IDisposable
+    public class AdsTests : NoErrorsLogged
     {
         readonly List<string> log = new List<string>();
         int interstitialsShown, interstitialsClosed;
@@ -22,22 +22,17 @@ namespace Game.Tests
         public AdsTests()
         {
             AdsManager.OnMessageLogged += log.Add;
-            Debug.Logged += Record;
             AdsInterop.OnInterstitialShown += CountShown;
             AdsInterop.OnInterstitialClosed += CountClosed;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             AdsManager.OnMessageLogged -= log.Add;
-            Debug.Logged -= Record;
             AdsInterop.OnInterstitialShown -= CountShown;
             AdsInterop.OnInterstitialClosed -= CountClosed;
-            Assert.Empty(errors);
+            base.Dispose();
         }
-
-        readonly List<string> errors = new List<string>();
-        void Record(string text, LogType type) { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); }
 
         void CountShown() => interstitialsShown++;
         void CountClosed() => interstitialsClosed++;
@@ -49,7 +44,6 @@ namespace Game.Tests
             EngineHost.Frame();
         }
 
-        static void Click(string path) => EngineHost.Click(EngineHost.FindPath(path));
 
         static T Find<T>(string path) where T : Component => EngineHost.FindPath(path).GetComponent<T>();
 
@@ -447,8 +441,8 @@ namespace Game.Tests
             Assert.Contains("&tid=UA-XXXXXXXX-X&", url);
             Assert.Contains("&cid=" + Utils.GetUID() + "&", url);
             Assert.Contains("&ea=Open%20planet&", url);
-            Assert.Equal("GoogleAnalytics: error sending event - Cannot connect to destination host (no network)", Assert.Single(errors));
-            errors.Clear();
+            Assert.Equal("GoogleAnalytics: error sending event - Cannot connect to destination host (no network)", Assert.Single(Errors));
+            Errors.Clear();
         }
     }
 }

@@ -1,9 +1,11 @@
 // Loads a scene the way the player does: a fresh engine, the player's builders, then frames.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using GamePlayer;
 using GooglePlayGames;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -37,6 +39,34 @@ namespace Game.Tests
             DontDestroyThis.destroyOnNextScene = false;
             SceneBuilders.RegisterAll();
             EngineHost.LoadScene(scene);
+        }
+    }
+
+    /// <summary>Fails a test whose run logged an error or an exception that the test did not take out of Errors.</summary>
+    public abstract class NoErrorsLogged : IDisposable
+    {
+        protected readonly List<string> Errors = new List<string>();
+
+        protected NoErrorsLogged() => Debug.Logged += OnLogged;
+
+        void OnLogged(string text, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception) Errors.Add(text);
+        }
+
+        public virtual void Dispose()
+        {
+            Debug.Logged -= OnLogged;
+            Assert.Empty(Errors);
+        }
+
+        protected static string Scene => SceneManager.GetActiveScene().name;
+
+        protected static void Click(string path)
+        {
+            GameObject target = EngineHost.FindPath(path);
+            Assert.True(target != null, "no object at " + path);
+            EngineHost.Click(target);
         }
     }
 }

@@ -13,34 +13,6 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    /// <summary>Fails a test whose run logged an error or an exception that the test did not take out of Errors.</summary>
-    public abstract class NoErrorsLogged : IDisposable
-    {
-        protected readonly List<string> Errors = new List<string>();
-
-        protected NoErrorsLogged() => Debug.Logged += OnLogged;
-
-        void OnLogged(string text, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception) Errors.Add(text);
-        }
-
-        public void Dispose()
-        {
-            Debug.Logged -= OnLogged;
-            Assert.Empty(Errors);
-        }
-
-        protected static string Scene => SceneManager.GetActiveScene().name;
-
-        protected static void Click(string path)
-        {
-            GameObject target = EngineHost.FindPath(path);
-            Assert.True(target != null, "no object at " + path);
-            EngineHost.Click(target);
-        }
-    }
-
     public class MenuAndSaveTests : NoErrorsLogged
     {
         static string SaveFile => Path.Combine(Fixture.Saves, "werwerwgdfgdthrjytyufghe");

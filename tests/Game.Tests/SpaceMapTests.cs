@@ -18,17 +18,8 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    public class SpaceMapTests : IDisposable
+    public class SpaceMapTests : NoErrorsLogged
     {
-        readonly List<string> errors = new List<string>();
-
-        public SpaceMapTests() => Debug.Logged += Record;
-        void Record(string text, LogType type) { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); }
-        public void Dispose()
-        {
-            Debug.Logged -= Record;
-            Assert.Empty(errors);
-        }
 
         /// <summary>The map on saves made by the action (a first start otherwise), past its first second.</summary>
         static void Map(Action saves = null)
