@@ -418,8 +418,9 @@ namespace Game.Tests
             Assert.Equal(0, interstitialsShown); // its own network, not the game's
 
             Click("Canvas/MediationTest/GoToGameButton");
-            EngineHost.Frame();
-            Assert.Equal("InitScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            EngineHost.Run(0.1f);
+            Assert.Equal("MainMenu", Scene);
+            Assert.NotNull(EngineHost.FindPath("Canvas/PlayButton"));
         }
 
         // ---- the analytics of the services: sent through WWW, which fails here ----

@@ -37,12 +37,6 @@ namespace FenveFen
 			SceneManager.sceneLoaded += OnSceneLoaded;
 		}
 
-		private void Start()
-		{
-			if (Instance == this && GetCurrentScene() == Scenes.InitScene)
-				SwitchToScene(Scenes.MainMenu);
-		}
-
 		private void OnDestroy()
 		{
 			if (Instance != this) return;
@@ -82,6 +76,7 @@ namespace FenveFen
 		private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			isSwitching = false;
+			if (scene.name == Scenes.InitScene.ToString()) SwitchToScene(Scenes.MainMenu);
 			if (!fader || fader.alpha <= 0f) return;
 			fader.blocksRaycasts = false;
 			fader.DOFade(0f, 0.3f).SetUpdate(true).OnComplete(() => fader.gameObject.SetActive(false));
