@@ -8,6 +8,7 @@ using FenveFen;
 using Platformer.UI;
 using SpaceMap;
 using SpaceMap.Chests;
+using Stores;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -281,7 +282,8 @@ namespace GamePlayer
 
             top.crystalsShopCountainer = Container("CrystalShop", box);
             foreach (var (amount, i) in new[] { 100, 500, 1000 }.Select((a, i) => (a, i)))
-                Build.Button("Pack" + amount, top.crystalsShopCountainer.transform, -300f + 300f * i, 100f, () => top.BuyCrystalPack(amount));
+                Build.Button("Pack" + amount, top.crystalsShopCountainer.transform, -300f + 300f * i, 100f, () => top.BuyCrystalPack(amount))
+                    .onClick.AddListener(() => BillingManager.Purchase((BillingManager.Products)i));   // the store's purchase request
             Build.Button("RewardButton", top.crystalsShopCountainer.transform, 0f, -150f, gui.ShowReward);   // the rewarded ad's crystals
 
             top.Set("spaceshipUpgradePanel", Upgrades(box, factory)).Set("satelateCrystalsUI", SatelliteCrystals(box));

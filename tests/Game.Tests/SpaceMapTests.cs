@@ -386,12 +386,11 @@ namespace Game.Tests
         {
             Map(() => SaveManager.SetTotalCrystals(10));
             Click("CrystalsShopButton");
-            Click("Pack500", 0.1f);
-            Assert.Equal(10, SaveManager.GetTotalCrystals());   // nothing is bought by a tap: the store answers unpaid
-
-            BillingManager.RaisePurchaseForTest(BillingManager.Products.CrystalPack500, false);
+            Click("Pack500", 0.1f);   // the store answers unpaid at once: nothing is bought, the pack stops listening
+            BillingManager.RaisePurchaseForTest(BillingManager.Products.CrystalPack500, true);
             Assert.Equal(10, SaveManager.GetTotalCrystals());
-            Click("Pack500", 0.1f);
+
+            Find("Pack500").GetComponentInParent<TopMidPanel>().BuyCrystalPack(500);   // waits on a store that answers paid
             BillingManager.RaisePurchaseForTest(BillingManager.Products.CrystalPack500, true);
             BillingManager.RaisePurchaseForTest(BillingManager.Products.CrystalPack500, true);
             Assert.Equal(510, SaveManager.GetTotalCrystals());
