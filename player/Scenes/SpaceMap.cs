@@ -223,7 +223,9 @@ namespace GamePlayer
             panel.panelDisabler = Backdrop(info.transform, 690f);
             panel.panelDisabler.GetComponent<CanvasGroup>().blocksRaycasts = true;
             panel.infoPanelAnimator = info.AddComponent<Animator>();
-            panel.infoPanelAnimator.runtimeAnimatorController = new RuntimeAnimatorController(Build.Clip("Idle", 1f), Build.Clip("ShowTrigg", 0.5f), Build.Clip("HideTrigg", 0.5f));
+            AnimationClip show = Build.Clip("ShowTrigg", 0.5f);
+            show.SetCurve("", typeof(Transform), "localScale.y", AnimationCurve.Linear(0f, 0f, 0.5f, 1f));   // unfolds from the flat panel
+            panel.infoPanelAnimator.runtimeAnimatorController = new RuntimeAnimatorController(Build.Clip("Idle", 1f), show, Build.Clip("HideTrigg", 0.5f));
             panel.planetImage = Build.Image("PlanetImage", info.transform, -800f, 0f, 200f, 200f, Color.white);
             panel.infoIcon1 = Build.Image("InfoIcon1", info.transform, -620f, 50f, 100f, 100f, Color.white);
             panel.infoIcon2 = Build.Image("InfoIcon2", info.transform, -620f, -70f, 100f, 100f, Color.white);

@@ -1,4 +1,5 @@
-// Stand-in for Unity: Animator and the legacy Animation. State holders: parameters, and the state that Play or a trigger set.
+// Stand-in for Unity: Animator and the legacy Animation. State holders: parameters, and the state that Play or a trigger set;
+// an Animator plays its state's clip: its events and its transform curves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -109,13 +110,14 @@ namespace UnityEngine
         internal override void OnEngineDisable() => playing.Remove(this);
         internal override void Destroyed() => playing.Remove(this);
 
-        /// <summary>Plays the current state's clip on: its events are sent to the object as their times pass.</summary>
+        /// <summary>Plays the current state's clip on: its curves set the transforms, its events are sent to the object as their times pass.</summary>
         void Advance()
         {
             if (clip == null || !isActiveAndEnabled) return;
             float from = clipTime;
             clipTime += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
             AnimationClip playingClip = clip;
+            playingClip.Apply(transform, Math.Min(clipTime, playingClip.length));
             foreach (var e in playingClip.events)
             {
                 if (clip != playingClip || !isActiveAndEnabled) return;
@@ -158,10 +160,44 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         [NonSerialized] readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
+        [NonSerialized] readonly List<(string path, int axis, AnimationCurve curve)> scaleCurves = new List<(string, int, AnimationCurve)>();
         public float length = 1f;
         public bool isLooping;
         public AnimationEvent[] events => eventList.ToArray();
         public void AddEvent(AnimationEvent evt) => eventList.Add(evt);
+
+        /// <summary>Animates a property of the object at relativePath ("" for the animator's own); here only a Transform's localScale.x, .y or .z.</summary>
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            int axis = Array.IndexOf(new[] { "localScale.x", "localScale.y", "localScale.z" }, propertyName);
+            if (type != typeof(Transform) || axis < 0) throw new NotSupportedException($"the stand-in's clips animate only a Transform's localScale, not {type.Name}.{propertyName}");
+            scaleCurves.Add((relativePath, axis, curve));
+        }
+
+        internal void Apply(Transform root, float time)
+        {
+            foreach (var (path, axis, curve) in scaleCurves)
+            {
+                Transform target = path == "" ? root : root.Find(path);
+                if (target == null) continue;
+                Vector3 scale = target.localScale;
+                scale[axis] = curve.Evaluate(time);
+                target.localScale = scale;
+            }
+        }
+    }
+
+    /// <summary>The straight curve that AnimationCurve.Linear makes, held at its end values outside its times.</summary>
+    public class AnimationCurve
+    {
+        readonly float timeStart, valueStart, timeEnd, valueEnd;
+        AnimationCurve(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            this.timeStart = timeStart; this.valueStart = valueStart; this.timeEnd = timeEnd; this.valueEnd = valueEnd;
+        }
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
+            new AnimationCurve(timeStart, valueStart, timeEnd, valueEnd);
+        public float Evaluate(float time) => Mathf.Lerp(valueStart, valueEnd, Mathf.InverseLerp(timeStart, timeEnd, time));
     }
 
     public class AnimationState

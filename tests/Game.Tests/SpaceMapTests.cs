@@ -47,6 +47,14 @@ namespace Game.Tests
             EngineHost.Run(wait);
         }
 
+        static void Tap(float x, float y, float wait = 1f)
+        {
+            EngineHost.Touch(x, y);
+            EngineHost.Frame();
+            EngineHost.Release();
+            EngineHost.Run(wait);
+        }
+
         /// <summary>Registers an empty scene, so that a switch to it can be seen (its own builder is someone else's).</summary>
         static void Empty(Scenes scene) => EngineHost.RegisterScene(scene.ToString(), () => { }, (int)scene);
 
@@ -198,7 +206,7 @@ namespace Game.Tests
             Assert.Equal(ice.PanelCameraPositionX, CameraX);
 
             Empty(Scenes.IcePlanet_Start);
-            Click("PlayButton", 0.1f);
+            Tap(1740f, 75f, 0.1f);   // Play, on the panel that its ShowTrigg clip has unfolded
             Assert.Equal(Scenes.IcePlanet_Start, ActiveScene);
             Assert.Equal("PLANET2", SaveManager.GetCurrentAttackObject());
             Assert.Equal(AttackType.LaserGun, TableOfResults.Instance.GetUnlockWeapon());
@@ -419,10 +427,7 @@ namespace Game.Tests
             Drag(560f, 1900f, 800f);
             Assert.Equal(0f, CameraX);   // the left limit
 
-            EngineHost.Touch(960f, 800f);
-            EngineHost.Frame();
-            EngineHost.Release();
-            EngineHost.Run(1f);
+            Tap(960f, 800f);
             Assert.True(Active("SpaceshipLevel"));
         }
 
