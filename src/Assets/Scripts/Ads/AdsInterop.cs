@@ -86,20 +86,15 @@ namespace FenveFen {
             }
         }
 
-        // a fullscreen request nobody answers is closed at once, so its caller is never left waiting
         public static void ShowInterstitialAd(bool use_home_ads) {
             if(OnShowInterstitialAd != null) {
                 OnShowInterstitialAd(use_home_ads);
-            } else {
-                InterstitialClosed();
             }
         }
 
         public static void ShowRewarded(bool use_home_ads) {
             if(OnShowRewarded != null) {
                 OnShowRewarded(use_home_ads);
-            } else {
-                RewardedClosed();
             }
         }
         #endregion
