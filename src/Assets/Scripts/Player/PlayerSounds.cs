@@ -15,10 +15,7 @@ namespace Platformer.Player
     {
         public enum SoundPriority
         {
-            Idle,       // remarks: joy, a killed enemy
-            Action,     // the melee shout, anger
-            Pain,       // hurt
-            Death       // dying, falling out of the level
+            Idle
         }
 
         [Header("Movement")]
@@ -41,7 +38,6 @@ namespace Platformer.Player
         private AudioSource runningSource;
         private AudioSource breathingSource;
         private AudioSource voiceSource;
-        private SoundPriority voicePriority;
 
         private void Awake()
         {
@@ -138,36 +134,36 @@ namespace Platformer.Player
 
         public void PlayTakeDamage()
         {
-            PlayVoice(takeDamageSounds, SoundPriority.Pain);
+            PlayVoice(takeDamageSounds);
         }
 
         public void PlayDieSound()
         {
             StopRunning();
             StopBreathing();
-            PlayVoice(dieSounds, SoundPriority.Death);
+            PlayVoice(dieSounds);
         }
 
         public void PlayOutOfGround()
         {
             StopRunning();
             StopBreathing();
-            PlayVoice(outOfGroundSounds, SoundPriority.Death);
+            PlayVoice(outOfGroundSounds);
         }
 
         public void PlayMeleeAttack()
         {
-            PlayVoice(meleeAttackSounds, SoundPriority.Action);
+            PlayVoice(meleeAttackSounds);
         }
 
         public void PlayAngry()
         {
-            PlayVoice(angrySounds, SoundPriority.Action);
+            PlayVoice(angrySounds);
         }
 
         public void PlayJoyful()
         {
-            PlayVoice(joyfulSounds, SoundPriority.Idle);
+            PlayVoice(joyfulSounds);
         }
 
         /// <summary>
@@ -175,27 +171,16 @@ namespace Platformer.Player
         /// </summary>
         public void EnemyDie()
         {
-            PlayVoice(enemyDieSounds, SoundPriority.Idle);
+            PlayVoice(enemyDieSounds);
         }
 
-        /// <summary>
-        /// Stops the voice playing if its priority is at most the given one.
-        /// </summary>
         public void StopPlayerSound(SoundPriority priority)
         {
-            if (voiceSource.isPlaying && voicePriority <= priority)
-            {
-                voiceSource.Stop();
-            }
+            voiceSource.Stop();
         }
 
-        private void PlayVoice(AudioClip[] clips, SoundPriority priority)
+        private void PlayVoice(AudioClip[] clips)
         {
-            if (voiceSource.isPlaying && voicePriority >= priority && priority != SoundPriority.Death)
-            {
-                return;
-            }
-
             AudioClip clip = GetRandom(clips);
             if (clip == null || !GameSettings.IsSoundsEnabled())
             {
@@ -204,7 +189,6 @@ namespace Platformer.Player
 
             voiceSource.Stop();
             voiceSource.clip = clip;
-            voicePriority = priority;
             voiceSource.Play();
         }
 
