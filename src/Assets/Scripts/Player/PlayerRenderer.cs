@@ -26,15 +26,10 @@ namespace Platformer.Player
         private static readonly int idIsDie = Animator.StringToHash("IsDie");
         private static readonly int idHasControll = Animator.StringToHash("HasControll");
         private static readonly int idRandomIdle = Animator.StringToHash("RandomIdleTrigg");
-        private const string idleNumberName = "IdleNumber";
 
         [SerializeField] private bool isFaceRotatedRight = true;
         [SerializeField] private ParticleSystem jatFire = null;
         [SerializeField] private Color flashHitColor = Color.gray;
-        [Tooltip("How many random idles the animator has: IdleNumber goes from 0 to this count - 1")]
-        [SerializeField] private int randomIdleCount = 2;
-        [Tooltip("Seconds between two random idles while the player does nothing")]
-        [SerializeField] private float randomIdleDelay = 8f;
 
         private Animator animator;
         private MeshRenderer mainRenderer;
@@ -257,7 +252,6 @@ namespace Platformer.Player
         public void SetHasControll(bool hasControll)
         {
             animator.SetBool(idHasControll, hasControll);
-            nextRandomIdleTime = Time.time + randomIdleDelay;
         }
 
         /// <summary>
@@ -266,12 +260,11 @@ namespace Platformer.Player
         /// </summary>
         public void SetRandomIdle()
         {
-            if (isDied || isAttacking || isRunning || !isGrounded || randomIdleCount < 1 || Time.time < nextRandomIdleTime)
+            if (isDied || isAttacking || isRunning || !isGrounded || Time.time < nextRandomIdleTime)
             {
                 return;
             }
-            nextRandomIdleTime = Time.time + randomIdleDelay;
-            animator.SetInteger(idleNumberName, Random.Range(0, randomIdleCount));
+            nextRandomIdleTime = Time.time + 8f;
             animator.SetTrigger(idRandomIdle);
         }
 
