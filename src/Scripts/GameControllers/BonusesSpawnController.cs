@@ -1,9 +1,3 @@
-// The game's own code (written for the port from its callers: SpaceFlyController's forwarding methods and the pickups in
-// FlyBonuses): the pickups of the flight level. It sits on the SpaceFlyController's object; its bonuses parent holds the
-// pooled pickups (FlyBonusController: first aid, double fire, shield; CrystalController: crystals). A pickup is dropped
-// where an enemy died; when every pickup of that kind is out, one of them is cloned into the pool. Crystals fly here
-// sideways (SIDE_MOVEMENT): they drift to the left, as the bonuses do, until the ship picks them up or they leave the
-// screen. The double-fire bonuses picked up are counted; each new one gives the ship its double fire.
 using System.Collections.Generic;
 
 using Platformer;
@@ -92,8 +86,7 @@ namespace SpaceFly.GameController
             _doubleFireBonusesCount = count;
         }
 
-        // An inactive pickup of that kind; if all of them are out, a clone of one of them (an active one, so that its
-        // Awake, which switches it off, has run before it is activated).
+        // all of that kind out: a clone of an active one, whose Awake has run
         private IElementInPool GetInactiveBonus(string distinctive)
         {
             IElementInPool sample = null;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>Everything the game saves, written by SaveManager.</summary>
 [Serializable]
 public class SaveInfo
 {

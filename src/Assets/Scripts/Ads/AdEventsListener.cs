@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace FenveFen {
-    // Listens to the availability events that AdsInterop passes on from the ad networks and keeps, for each kind of ad,
-    // whether each network has one ready; tells who listens (the ad events screen, ManagerGoogle) of every change.
     public class AdEventsListener : MonoBehaviour {
 
         public enum EventSource {
@@ -16,7 +14,7 @@ namespace FenveFen {
 
         public static AdEventsListener Instance;
 
-        public static event Action<string, EventSource, bool> OnAdEvent; // network, kind of ad, available
+        public static event Action<string, EventSource, bool> OnAdEvent;
 
         private Dictionary<EventSource, Dictionary<string, bool>> ad_ready = new Dictionary<EventSource, Dictionary<string, bool>>() {
             { EventSource.Banner, new Dictionary<string, bool>() },
@@ -57,7 +55,6 @@ namespace FenveFen {
             AdsInterop.OnNativeEvent -= OnNativeEvent;
         }
 
-        // network -> ready, for one kind of ad (a copy)
         public Dictionary<string, bool> GetAdReady(EventSource src) {
             return new Dictionary<string, bool>(ad_ready[src]);
         }

@@ -1,9 +1,7 @@
 namespace FenveFen
 {
-	/// <summary>The ad networks. The names are read back from remote settings, so they are spelt as there.</summary>
 	public enum AdNetwork { NeatPlug, GoogleAds, HomeAds }
 
-	/// <summary>The ad networks' parameters; the names are the remote settings' keys.</summary>
 	public enum ProviderParams
 	{
 		NEATPLUG_BANNER_ID,

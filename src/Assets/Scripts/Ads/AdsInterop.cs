@@ -1,8 +1,6 @@
 using System;
 
 namespace FenveFen {
-    // The event hub between the game and AdsManager: the game raises the requests (show/hide/refresh ads), AdsManager
-    // answers them through its providers and raises back here what the networks report (availability, shown, closed, reward).
     public static class AdsInterop {
 
         public enum AdPosition {
@@ -19,20 +17,18 @@ namespace FenveFen {
             Native_banner_minimal_320x80,
         }
 
-        // requests: the game -> AdsManager
         public static Action<bool, bool, bool> OnInitialiseAds; // ads_enabled, children_tagged, for_families
-        public static Action<bool> OnShowBannerAd;              // use_home_ads
+        public static Action<bool> OnShowBannerAd;
         public static Action OnHideBannerAd;
         public static Action<AdPosition, AdSize> OnRefreshBannerAd;
-        public static Action<bool> OnShowNativeAd;              // use_home_ads
+        public static Action<bool> OnShowNativeAd;
         public static Action OnHideNativeAd;
         public static Action<AdPosition, AdSize> OnRefreshNativeAd;
-        public static Action<bool> OnShowInterstitialAd;        // use_home_ads
-        public static Action<bool> OnShowRewarded;              // use_home_ads
+        public static Action<bool> OnShowInterstitialAd;
+        public static Action<bool> OnShowRewarded;
         public static Action OnDisableAds;
         public static Action OnEnableAds;
 
-        // answers: AdsManager -> the game
         public static Action<string, bool> OnBannerEvent;       // network, available
         public static Action<string, bool> OnInterstitialEvent;
         public static Action<string, bool> OnRewardedEvent;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 namespace FenveFen {
-    // A UI element that follows the banner on screen: whenever ManagerGoogle's banner is shown, hidden or moved it gets
-    // BannerUpdated with the banner's size (zero when none is on screen) and its anchor (0..1 on each axis).
     public abstract class BannerListener : MonoBehaviour {
 
         protected virtual void OnEnable() {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 namespace FenveFen {
-    // One ad network as AdsManager drives it: it is initialised with its ids, shows or hides its banner and native ad,
-    // shows an interstitial or a rewarded video if it has one loaded, and reports what happens through its events.
     public interface IAdProvider {
 
         event Action OnInterstitialShown;
@@ -13,8 +11,8 @@ namespace FenveFen {
         event Action OnRewardedClosed;
         event Action OnBannerReadyChanged;
         event Action OnNativeReadyChanged;
-        event Action<string> OnEventOccured;                // an event worth logging to analytics
-        event Action<AdNetwork, bool> OnBannerEvent;        // this network, ad available
+        event Action<string> OnEventOccured;
+        event Action<AdNetwork, bool> OnBannerEvent;
         event Action<AdNetwork, bool> OnInterstitialEvent;
         event Action<AdNetwork, bool> OnRewardedEvent;
         event Action<AdNetwork, bool> OnNativeEvent;
@@ -30,7 +28,6 @@ namespace FenveFen {
         void RefreshBannerAd(AdsInterop.AdPosition ad_pos, AdsInterop.AdSize ad_size);
         void RefreshNativeAd(AdsInterop.AdPosition ad_pos, AdsInterop.AdSize ad_size);
 
-        // true when the ad is being shown; false when there is none to show
         bool ShowInterstitialAd();
         bool ShowRewardedAd();
 

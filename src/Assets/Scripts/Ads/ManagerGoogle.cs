@@ -2,16 +2,11 @@ using System;
 using UnityEngine;
 
 namespace FenveFen {
-    // The ads front that the scenes call: it turns their calls into AdsInterop's requests, which AdsManager answers with
-    // its networks. It starts the networks, keeps the pacing of interstitials (no two within interstitial_interval seconds
-    // unless forced), knows where the banner and the native ad were asked for and tells the banner panels (BannerListener)
-    // when the banner space changes. The networks' ready state comes from the AdEventsListener beside it.
     [RequireComponent(typeof(AdEventsListener))]
     public class ManagerGoogle : MonoBehaviour {
 
         public static ManagerGoogle Instance;
 
-        // a banner or native ad was shown, hidden or moved, or a network's banner/native availability changed
         public static Action OnBannerChanged;
 
         [SerializeField]
@@ -58,7 +53,6 @@ namespace FenveFen {
         }
 
         #region fullscreen
-        // force: show even if the last interstitial was shown less than interstitial_interval seconds ago
         public void ShowFullscreenBanner(bool is_home, bool force) {
             float since_last = Time.unscaledTime - last_interstitial_time;
             if(!force && since_last < interstitial_interval) {
@@ -69,7 +63,6 @@ namespace FenveFen {
             AdsInterop.ShowInterstitialAd(is_home);
         }
 
-        // counts from now, as if an interstitial was just shown (after a rewarded video, no interstitial right away)
         public void ResetLastInterstitialTime() {
             last_interstitial_time = Time.unscaledTime;
         }
@@ -94,8 +87,6 @@ namespace FenveFen {
             BannerChanged();
         }
 
-        // destroy: drop the banner rather than only hide it, as the AdMob banner view's Destroy/Hide; the networks
-        // behind AdsInterop keep their banner views, so both hide it
         public void HideSmallBanner(bool destroy) {
             small_banner_visible = false;
             AdsInterop.HideBannerAd();
@@ -128,8 +119,6 @@ namespace FenveFen {
             BannerChanged();
         }
 
-        // the space the shown banner takes (its size, zero when none is on screen) and its anchor on the screen
-        // (0..1 on each axis); the small banner if it is on screen, else the native ad
         public void GetBannerLayout(out Vector2 size, out Vector2 anchor) {
             if(small_banner_visible && IsAnyReady(AdEventsListener.EventSource.Banner)) {
                 size = GetSize(small_banner_size);

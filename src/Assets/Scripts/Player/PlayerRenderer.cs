@@ -2,13 +2,6 @@ using UnityEngine;
 
 namespace Platformer.Player
 {
-    /// <summary>
-    /// The look of the player: the dog's Spine skeleton posed by the Animator beside it, on the body object under the
-    /// player (PlayerController.playerRenderer). PlayerController, PlayerAttackSystem, StatsPlayer and PlatformerUI tell it
-    /// what the dog does (runs, jumps, aims and shoots, kicks, dies...) and it sets the animator's parameters; it also
-    /// turns the body to face left or right, flashes the body when the player is hit and fires the jetpack of the
-    /// double jump.
-    /// </summary>
     [RequireComponent(typeof(Animator))]
     [RequireComponent(typeof(MeshRenderer))]
     public class PlayerRenderer : MonoBehaviour
@@ -40,10 +33,6 @@ namespace Platformer.Player
         private bool isDied;
         private float nextRandomIdleTime;
 
-        /// <summary>
-        /// The "tint black" colour of the Spine skeleton shader: set to a light colour it flashes a body, Color.clear is
-        /// its rest value. The enemies' renderers flash through it too.
-        /// </summary>
         public string BlackColorID { get { return "_Black"; } }
 
         public bool IsFaceRotatedRight { get { return isFaceRotatedRight; } }
@@ -63,10 +52,6 @@ namespace Platformer.Player
             animator.SetBool(idIsGrounded, isGrounded);
         }
 
-        /// <summary>
-        /// Running speed (0..1). With isFaceToMovement the dog runs the way it faces, whatever the sign of value;
-        /// without it (legs running while aiming) value is relative to the face: 1 forward, -1 backward.
-        /// </summary>
         public void SetRunning(float value, bool isFaceToMovement = true)
         {
             float speed = isFaceToMovement ? Mathf.Abs(value) : value;
@@ -74,9 +59,6 @@ namespace Platformer.Player
             animator.SetFloat(idSpeed, speed);
         }
 
-        /// <summary>
-        /// The player stops on the ground: the run ends with the stop animation.
-        /// </summary>
         public void SetStopRunning()
         {
             if (isRunning && isGrounded)
@@ -87,9 +69,6 @@ namespace Platformer.Player
             animator.SetFloat(idSpeed, 0f);
         }
 
-        /// <summary>
-        /// Vertical speed while in the air: rising, then falling poses.
-        /// </summary>
         public void SetJump(float velocityY)
         {
             animator.SetFloat(idVelocityY, velocityY);
@@ -100,9 +79,6 @@ namespace Platformer.Player
             animator.SetTrigger(idTurboJump);
         }
 
-        /// <summary>
-        /// Fires the jetpack for duration seconds.
-        /// </summary>
         public void JatFireActivate(float duration)
         {
             if (jatFire == null)
@@ -141,9 +117,6 @@ namespace Platformer.Player
             }
         }
 
-        /// <summary>
-        /// Faces the way of a horizontal input: right above 0, left below 0, unchanged at 0.
-        /// </summary>
         public void SetFaceRotation(float horizontal)
         {
             if (horizontal > 0f)
@@ -182,18 +155,12 @@ namespace Platformer.Player
             animator.SetBool(idIsAttack, isAttack);
         }
 
-        /// <summary>
-        /// Aims the weapon: angle 90 is straight ahead, less is down, more is up.
-        /// </summary>
         public void SetArrowAttack(float angle, bool isAttack)
         {
             animator.SetFloat(idAngleAttack, angle);
             SetArrowAttack(isAttack);
         }
 
-        /// <summary>
-        /// Speed of the shooting animation: the weapon's AnimationSpeed, 0 while it has no ammunition.
-        /// </summary>
         public void SetAttackSpeed(float speed)
         {
             animator.SetFloat(idAttackSpeed, speed);
@@ -204,9 +171,6 @@ namespace Platformer.Player
             animator.SetTrigger(idMeleeAttack);
         }
 
-        /// <summary>
-        /// Kicks with the leg (freeing itself from an enemy's grab).
-        /// </summary>
         public void HitLeg()
         {
             animator.SetTrigger(idHitLeg);
@@ -246,18 +210,11 @@ namespace Platformer.Player
             }
         }
 
-        /// <summary>
-        /// Whether the player has the controls (they are hidden in cut-scenes, menus and on death).
-        /// </summary>
         public void SetHasControll(bool hasControll)
         {
             animator.SetBool(idHasControll, hasControll);
         }
 
-        /// <summary>
-        /// Called every frame while the player does nothing: now and then plays one of the random idles, when the dog
-        /// stands on the ground doing nothing else.
-        /// </summary>
         public void SetRandomIdle()
         {
             if (isDied || isAttacking || isRunning || !isGrounded || Time.time < nextRandomIdleTime)

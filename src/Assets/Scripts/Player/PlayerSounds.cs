@@ -2,15 +2,6 @@ using UnityEngine;
 
 namespace Platformer.Player
 {
-    /// <summary>
-    /// The player's sounds, on AudioSources of the player routed to the mixer's player group:
-    /// - the footsteps, looped while running (the clip is the level's, set by LevelPlayerInitiate);
-    /// - the heavy breathing, looped while an enemy holds the dog;
-    /// - jump and landing, one-shot;
-    /// - the dog's voice (pain, death, the fall into the abyss, the melee shout, joy, anger, a remark on a killed enemy):
-    ///   one voice at a time, a new voice cuts the playing one only if its priority is higher, so a pain yelp is not cut by
-    ///   a remark, and the remarks of several kills in a row do not stutter.
-    /// </summary>
     public class PlayerSounds : MonoBehaviour
     {
         public enum SoundPriority
@@ -68,9 +59,6 @@ namespace Platformer.Player
 
         #region Movement
 
-        /// <summary>
-        /// The footsteps of the level's ground.
-        /// </summary>
         public void SetRunningSound(AudioClip runningSound)
         {
             if (runningSource.clip == runningSound)
@@ -86,9 +74,6 @@ namespace Platformer.Player
             }
         }
 
-        /// <summary>
-        /// Called every frame the player runs on the ground: starts the footsteps if they are not playing.
-        /// </summary>
         public void PlayRunning()
         {
             if (!runningSource.isPlaying && runningSource.clip != null && GameSettings.IsSoundsEnabled())
@@ -166,9 +151,6 @@ namespace Platformer.Player
             PlayVoice(joyfulSounds);
         }
 
-        /// <summary>
-        /// A remark on an enemy the player has killed.
-        /// </summary>
         public void EnemyDie()
         {
             PlayVoice(enemyDieSounds);

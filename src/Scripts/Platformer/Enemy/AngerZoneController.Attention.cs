@@ -2,8 +2,6 @@ namespace Platformer.Enemy
 {
     using UnityEngine;
 
-    // The other half of AngerZoneController: the attention label ("!") shown for a second when the player comes in
-    // (also by the zone's owner when autoShowLabel is off), and hidden again.
     public partial class AngerZoneController
     {
         public void ActivateAttention()

@@ -2,9 +2,6 @@ using UnityEngine;
 
 namespace Platformer.Enemy
 {
-    // The lava boss's rolling stone, thrown by its right hand (LavaBossLogic.AttackRightHandStone): it rolls along the
-    // ground toward the player's side and is gone after its life time, or as soon as the boss dies
-    // (the hurt it does comes from the DamageOnCollision beside it).
     [RequireComponent(typeof(Rigidbody2D))]
     public class RollingStoneAttack : MonoBehaviour
     {
@@ -41,7 +38,6 @@ namespace Platformer.Enemy
                 boss.OnDied -= Boss_OnDied;
         }
 
-        // The stone goes when this boss dies.
         public void OnBossDie(StatsSystem boss)
         {
             this.boss = boss;

@@ -3,9 +3,6 @@ using Platformer.Attack;
 
 namespace Platformer.LevelLogic
 {
-    // The base of the turrets the player fires from (the ice and the water planet). InitTurret hands the attack joystick
-    // to the turret: the head turns to the joystick's angle (CalculateAngle) and the bullets fire while the joystick is
-    // held, or all the time after ActivateBullets. SetDefaultParams hands the joystick back to the player.
     public abstract class TurretCore : MonoBehaviour, IAttackHandler
     {
         [Header("Turret")]
@@ -24,7 +21,6 @@ namespace Platformer.LevelLogic
                 bullets.Init(bulletsDamage);
         }
 
-        // While the bullets are activated they are kept firing, as a held joystick keeps a weapon firing.
         private void Update()
         {
             if (isTurretActive && isBulletsActivated)
@@ -43,13 +39,12 @@ namespace Platformer.LevelLogic
             PlatformerUI.Instance.attackJoystick.SetHalfAngleAttack(halfAngleAttack);
         }
 
-        // The joystick gives a negative angle upward (as for the player's weapon); the head turns the other way round.
+        // the joystick's angle is negative upward
         protected virtual float CalculateAngle(float inputAngle)
         {
             return headAngleLimits.Clamp(-inputAngle);
         }
 
-        // Leaves the turret: the bullets stop and the attack joystick is the player's again.
         protected void SetDefaultParams()
         {
             isTurretActive = false;
@@ -62,7 +57,6 @@ namespace Platformer.LevelLogic
             PlatformerUI.Instance.SetAttackHandlerPlayer(true);
         }
 
-        // The bullets fire without stopping until the turret is left; the joystick only aims.
         protected void ActivateBullets()
         {
             isBulletsActivated = true;

@@ -3,8 +3,6 @@ using UnityEngine;
 
 namespace Platformer.LevelLogic
 {
-    // A sliding door of the water planet (the ship, the boss hall, the moving rooms): it slides up by openShiftY to open
-    // and back down to close. OpenDoorInAnyCase opens it from whatever state it is in, also while it is closing.
     public class WaterPlanetMoovableDoor : MonoBehaviour
     {
         [SerializeField] private float openShiftY = 4f;

@@ -5,12 +5,6 @@ using Platformer.UI;
 
 namespace Platformer.LevelLogic
 {
-    // A room of the water planet (the ship's hold, the elevators) that goes back and forth between two positions:
-    // the first is where it stands (CalculatePositions takes it again after the room was carried elsewhere), the second
-    // lies nextPositionOffset away. While its logic is enabled, a player who steps in is asked to swipe toward the other
-    // position, and the swipe moves the room there; scripts move it with MoveToNextPosition(true) even when its logic is off.
-    // Its doors close for the trip and open at the end; OnMoveAction tells the start (false) and the end (true) of a move,
-    // with the direction of the move.
     [RequireComponent(typeof(Rigidbody2D))]
     public class WaterPlanetMoovableRoom : MonoBehaviour
     {
@@ -67,7 +61,6 @@ namespace Platformer.LevelLogic
                 ShowSwipe();
         }
 
-        // The two positions again, from where the room stands now.
         public void CalculatePositions()
         {
             if (isFirstPosition)
@@ -98,7 +91,6 @@ namespace Platformer.LevelLogic
             }
         }
 
-        // isForced: moves the room even while its logic is disabled (the level's scripts do).
         public void MoveToNextPosition(bool isForced = false)
         {
             if (isMoovingNow || (!isForced && !isEnabledLogic))

@@ -1,7 +1,3 @@
-// The game's own code (written for the port from its callers, BomberWreckBehaviour and StationHandler): the HUD of the
-// space levels (flight and station defence). It tells whether the game is paused (the game's PauseManager, as
-// PlatformerUI does on the planets) and shows the health bar of a boss: ShowHealthProgressBar opens the bar full and
-// hands back the callback that the boss calls with its health left; the bar hides when that reaches 0.
 using System;
 using FenveFen;
 using UnityEngine;

@@ -4,11 +4,6 @@ namespace Platformer.UI
 	using UnityEngine;
 	using UnityEngine.UI;
 
-	/// <summary>
-	/// The "tap fast to break free" bar of the HUD (PlatformerUI.progressBar, shown with the tap hint while an enemy holds
-	/// the player): each tap on the screen fills it by a step, and it drains while no one taps. Once full it raises OnDone
-	/// (the enemy lets the player go) and forgets its listeners; hiding the bar forgets them too, the hold being over.
-	/// </summary>
 	public class ProgressAction : MonoBehaviour
 	{
 		public event Action OnDone;

@@ -4,12 +4,6 @@ namespace Platformer.UI
 	using UnityEngine;
 	using UnityEngine.UI;
 
-	/// <summary>
-	/// The HUD's help icon (PlatformerUI.helpMessage): it pops up over a point of the screen for a moment (a loot used or
-	/// refused, a save point that could not be bought), or flies in to a point (a picked-up loot going to its slot), then
-	/// fades out. One message at a time: a new one replaces the one showing. It plays on unscaled time, because the
-	/// save-point menu shows it while the game is paused.
-	/// </summary>
 	public class UIHelpMessage : MonoBehaviour
 	{
 		[SerializeField]
@@ -30,9 +24,6 @@ namespace Platformer.UI
 
 		private Sequence messageSequence;
 
-		/// <summary>
-		/// Pops the icon up at the position (a world position of the canvas) and keeps it there for duration seconds.
-		/// </summary>
 		public void ShowMessage(Sprite icon, Vector3 position, float duration = 0.6f)
 		{
 			Prepare(icon, position);
@@ -46,10 +37,6 @@ namespace Platformer.UI
 				.SetUpdate(true);
 		}
 
-		/// <summary>
-		/// Flies the icon in to the position: it comes from below it for directionY = 1 (a slot in the top panel),
-		/// from above for -1 (a slot in the bottom panel).
-		/// </summary>
 		public void ShowMessageToPoint(Sprite icon, Vector3 position, float directionY)
 		{
 			Prepare(icon, position);

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public partial class ClearSavesMenu
 {
-    /// <summary>Slides the confirmation panel in, or back out, over a darkened screen.</summary>
     public void ShowMenu()
     {
         if (isMoving)

@@ -1,9 +1,6 @@
 using FenveFen;
 using UnityEngine;
 
-/// <summary>
-/// The main menu: its music, the play button (the comics until they are seen, then the space map) and clearing the saves.
-/// </summary>
 public class MainMenuController : MonoBehaviour
 {
     private const string MainMusic = "main_theme";

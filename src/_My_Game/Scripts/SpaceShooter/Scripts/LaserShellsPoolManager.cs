@@ -1,7 +1,3 @@
-// The game's own code (written for the port from its caller, StationHandler, in the pattern of the enemy shell pools
-// such as EnemyShellsPoolManager): the pool of the station's laser shells. Its children are the shells
-// (LaserShellController, tagged "LaserShell"); ActivateLaserShell sends the next free one from the turret's muzzle
-// toward the finger, cloning one more when all of them are flying.
 using System.Collections.Generic;
 using UnityEngine;
 

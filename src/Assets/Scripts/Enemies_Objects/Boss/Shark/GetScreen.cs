@@ -1,4 +1,3 @@
-// The game's own code (written for the port from its callers): the world-space edges of the main camera's view.
 using UnityEngine;
 
 public static class GetScreen

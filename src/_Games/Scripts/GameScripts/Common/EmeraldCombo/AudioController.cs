@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The game's sound system: plays clips, by name (from Resources "Sounds/") or as given, through AudioSources pooled by stream
-/// group on one object kept across scenes. FX and VOICE follow the sounds switch and volume of GameSettings, MUSIC the music
-/// switch and volume times the volume of the music playing, and the sounds switch too; a switched-off group plays muted, so
-/// it is heard again at once when switched on.
-/// </summary>
 public static class AudioController
 {
 	public enum StreamGroup
@@ -28,7 +22,6 @@ public static class AudioController
 	static readonly List<Channel> channels = new List<Channel>();
 	static float musicVolume = 1f;
 
-	/// <summary>Plays the clip of that name; a volume below 0 means the group's own volume. Returns how long it plays, 0 when not found.</summary>
 	public static float PlaySound(string name, StreamGroup group = StreamGroup.FX, float volume = 1f, bool loop = false, float pitch = 1f)
 	{
 		AudioClip clip = LanguageAudio.GetSoundByName(name, true);
@@ -44,7 +37,6 @@ public static class AudioController
 		return PlaySound(clip, out AudioSource source, group, volume, loop, pitch);
 	}
 
-	/// <summary>As PlaySound, and hands out the source that plays it (null when there is no clip).</summary>
 	public static float PlaySound(AudioClip clip, out AudioSource source, StreamGroup group = StreamGroup.FX, float volume = 1f, bool loop = false, float pitch = 1f)
 	{
 		source = null;
@@ -70,7 +62,6 @@ public static class AudioController
 				Free(c);
 	}
 
-	/// <summary>Stops every sound; the music too when withMusic.</summary>
 	public static void Release(bool withMusic)
 	{
 		ReleaseSources(StreamGroup.FX);
@@ -89,7 +80,6 @@ public static class AudioController
 			musicVolume = 1f;
 	}
 
-	/// <summary>Plays the music of that name, looped, in place of the music playing.</summary>
 	public static void PlayMusic(string name, float volume = 1f)
 	{
 		ReleaseSources(StreamGroup.MUSIC);
@@ -97,14 +87,12 @@ public static class AudioController
 		PlaySound(name, StreamGroup.MUSIC, 1f, true);
 	}
 
-	/// <summary>Sets the volume of the music playing (reset when the music is released).</summary>
 	public static void SetMusicVolume(float volume)
 	{
 		musicVolume = volume;
 		ApplySettings();
 	}
 
-	/// <summary>Called by GameSettings when a switch changes: brings the sources to the new settings.</summary>
 	internal static void ApplySettings()
 	{
 		foreach (var c in Channels())
@@ -132,7 +120,7 @@ public static class AudioController
 	{
 		if (c.group == StreamGroup.MUSIC)
 		{
-			// the sounds switch silences the music too (the menu shows no music switch; the levels' mixer mutes it so)
+			// the sounds switch silences the music too
 			c.source.mute = !GameSettings.IsMusicEnabled() || !GameSettings.IsSoundsEnabled();
 			c.source.volume = c.volume * musicVolume * GameSettings.GetMusicVol();
 		}
@@ -173,7 +161,6 @@ public static class AudioController
 		return channel;
 	}
 
-	/// <summary>The pooled channels, forgetting them when their object is gone (a new one is made on the next sound).</summary>
 	static List<Channel> Channels()
 	{
 		if (!host)

@@ -1,4 +1,3 @@
-// The game's own code (written for the port from its callers): a rectangle as two ranges, one for each axis.
 using System;
 
 [Serializable]

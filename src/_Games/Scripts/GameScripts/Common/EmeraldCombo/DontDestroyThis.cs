@@ -1,10 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-/// <summary>
-/// Keeps its object from one scene to the next, until a scene is loaded while destroyOnNextScene is set; while it stays,
-/// it tells its parts that keep scene objects (IOnSwitchScene) that the scene has changed.
-/// </summary>
 public class DontDestroyThis : MonoBehaviour
 {
 	public static bool destroyOnNextScene;

@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The player's settings: the sounds, music and vibration switches and the volumes, kept in PlayerPrefs (all on, volumes 1,
-/// until changed). A change is applied to the sounds playing at once and then announced.
-/// </summary>
 public static class GameSettings
 {
 	const string SoundsKey = "settings_sounds";
@@ -20,7 +16,6 @@ public static class GameSettings
 	public static bool IsSoundsEnabled() => GetSwitch(SoundsKey);
 	public static bool IsMusicEnabled() => GetSwitch(MusicKey);
 	public static bool IsVibroEnabled() => GetSwitch(VibroKey);
-	/// <summary>Whether damage numbers are shown over the characters.</summary>
 	public static bool IsDmgEnabled() => GetSwitch(DmgKey);
 
 	public static float GetSoundsVol() => PlayerPrefs.GetFloat(SoundsVolKey, 1f);

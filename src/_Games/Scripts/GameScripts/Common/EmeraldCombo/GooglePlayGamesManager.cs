@@ -2,7 +2,6 @@ using System;
 using GooglePlayGames;
 using UnityEngine;
 
-/// <summary>The game's side of Google Play Games: the sign-in, and whether the network is there.</summary>
 public static class GooglePlayGamesManager
 {
 	public static event Action<bool> OnAuthenticateGPG;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>Tells who listens which key was pressed (the back key is Escape).</summary>
 public class KeyListener : MonoBehaviour
 {
 	public static event Action<KeyCode> OnKeyPressed;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>The game's texts by key; the English ones.</summary>
 public static class LocalizationManager
 {
 	private static readonly Dictionary<string, string> strings = new Dictionary<string, string>

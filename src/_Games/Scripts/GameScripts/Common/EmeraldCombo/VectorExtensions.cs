@@ -1,10 +1,7 @@
-// The game's own code (written for the port from its callers): vector helpers. Angles are in degrees, counter-clockwise
-// from the +x axis, as a transform's z rotation.
 using UnityEngine;
 
 public static class VectorExtensions
 {
-    /// <summary>The vector turned counter-clockwise by degrees.</summary>
     public static Vector2 Rotate(this Vector2 v, float degrees)
     {
         float rad = degrees * Mathf.Deg2Rad;
@@ -12,13 +9,11 @@ public static class VectorExtensions
         return new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos);
     }
 
-    /// <summary>The angle, in [0, 360), of the direction from this point to the point to.</summary>
     public static float Angle360(this Vector3 from, Vector3 to)
     {
         return Angle360(to.x - from.x, to.y - from.y);
     }
 
-    /// <summary>The angle, in [0, 360), of the direction dir (this point, where it starts, does not change it).</summary>
     public static float Angle360ByDir(this Vector3 from, Vector2 dir)
     {
         return Angle360(dir.x, dir.y);

@@ -4,7 +4,6 @@ namespace FenveFen
 {
 	public enum AnalyticsEvents { PlayerAction, CheckPoint, LevelComplete, Custom }
 
-	/// <summary>The game's analytics events: they are logged.</summary>
 	public static class AnalyticsManager
 	{
 		public static void LogEvent(AnalyticsEvents analyticsEvent, string data)

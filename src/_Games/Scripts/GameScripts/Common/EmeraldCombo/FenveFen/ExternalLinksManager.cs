@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace FenveFen
 {
-	/// <summary>A panel that can lead out of the game (a link, a store page).</summary>
 	public interface IExternalLink
 	{
 		bool IsStatic { get; }
@@ -12,7 +11,6 @@ namespace FenveFen
 		void DestroyLink();
 	}
 
-	/// <summary>Keeps the external links that are open now.</summary>
 	public class ExternalLinksManager : MonoBehaviour
 	{
 		public static ExternalLinksManager Instance { get; private set; }

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace FenveFen
 {
-	/// <summary>The game's pause: stops game time and tells who listens.</summary>
 	public class PauseManager : MonoBehaviour
 	{
 		public static PauseManager Instance { get; private set; }

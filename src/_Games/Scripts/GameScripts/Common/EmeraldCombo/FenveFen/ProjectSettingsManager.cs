@@ -2,7 +2,6 @@ using System;
 
 namespace FenveFen
 {
-	/// <summary>The project's settings: the ad networks' ids and order, analytics.</summary>
 	[Serializable]
 	public class ProjectSettingsContainer
 	{

@@ -6,17 +6,12 @@ using UnityEngine.SceneManagement;
 
 namespace FenveFen
 {
-	/// <summary>
-	/// Switches the scenes, at once or behind a fade to black. It lives through the whole game, from InitScene,
-	/// where it boots the saves and the sign-in and goes on to the main menu.
-	/// </summary>
 	public class SceneLoader : MonoBehaviour
 	{
 		public enum TransitionMethod { Default, Tween }
 
 		public static SceneLoader Instance { get; private set; }
 
-		/// <summary>The screen is covered: the scene is about to change.</summary>
 		public static event Action OnScreenObscured;
 
 		[SerializeField] private CanvasGroup fader;

@@ -3,9 +3,6 @@ using UnityEngine.UI;
 
 namespace FenveFen
 {
-	/// <summary>
-	/// Base of the settings switches: drives the Toggle on the same object and passes the player's clicks on to OnValueChanged.
-	/// </summary>
 	[RequireComponent(typeof(Toggle))]
 	public abstract class ToggleButton : MonoBehaviour
 	{
@@ -22,7 +19,6 @@ namespace FenveFen
 
 		protected abstract void OnValueChanged(bool param);
 
-		/// <summary>Shows the value on the Toggle without calling OnValueChanged.</summary>
 		protected void SetToggle(bool value)
 		{
 			settingToggle = true;

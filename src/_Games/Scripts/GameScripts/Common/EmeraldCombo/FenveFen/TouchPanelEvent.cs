@@ -1,5 +1,3 @@
-// The game's own code (written for the port from its callers): a screen panel (a backdrop, a free area) that reports
-// touches on it. It is a "button" while its group blocks raycasts; DisableButton puts it out of use.
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -29,8 +27,6 @@ namespace FenveFen
                 OnTouch();
         }
 
-        /// <summary>Hides the panel at once and lets touches through it, so it raises no more OnTouch until its group
-        /// blocks raycasts again.</summary>
         public void DisableButton()
         {
             group.alpha = 0f;

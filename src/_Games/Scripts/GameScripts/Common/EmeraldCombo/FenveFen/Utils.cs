@@ -9,7 +9,6 @@ namespace FenveFen
 	{
 		private const string UidKey = "fenvefen_uid";
 
-		/// <summary>This install's id, made once and kept.</summary>
 		public static string GetUID()
 		{
 			string uid = PlayerPrefs.GetString(UidKey, string.Empty);
