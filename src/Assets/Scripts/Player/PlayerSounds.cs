@@ -2,23 +2,11 @@ using UnityEngine;
 
 namespace Platformer.Player
 {
-    /// <summary>
-    /// The player's sounds, on AudioSources of the player routed to the mixer's player group:
-    /// - the footsteps, looped while running (the clip is the level's, set by LevelPlayerInitiate);
-    /// - the heavy breathing, looped while an enemy holds the dog;
-    /// - jump and landing, one-shot;
-    /// - the dog's voice (pain, death, the fall into the abyss, the melee shout, joy, anger, a remark on a killed enemy):
-    ///   one voice at a time, a new voice cuts the playing one only if its priority is higher, so a pain yelp is not cut by
-    ///   a remark, and the remarks of several kills in a row do not stutter.
-    /// </summary>
     public class PlayerSounds : MonoBehaviour
     {
         public enum SoundPriority
         {
-            Idle,       // remarks: joy, a killed enemy
-            Action,     // the melee shout, anger
-            Pain,       // hurt
-            Death       // dying, falling out of the level
+            Idle
         }
 
         [Header("Movement")]
@@ -41,7 +29,6 @@ namespace Platformer.Player
         private AudioSource runningSource;
         private AudioSource breathingSource;
         private AudioSource voiceSource;
-        private SoundPriority voicePriority;
 
         private void Awake()
         {
@@ -72,9 +59,6 @@ namespace Platformer.Player
 
         #region Movement
 
-        /// <summary>
-        /// The footsteps of the level's ground.
-        /// </summary>
         public void SetRunningSound(AudioClip runningSound)
         {
             if (runningSource.clip == runningSound)
@@ -90,9 +74,6 @@ namespace Platformer.Player
             }
         }
 
-        /// <summary>
-        /// Called every frame the player runs on the ground: starts the footsteps if they are not playing.
-        /// </summary>
         public void PlayRunning()
         {
             if (!runningSource.isPlaying && runningSource.clip != null && GameSettings.IsSoundsEnabled())
@@ -138,64 +119,50 @@ namespace Platformer.Player
 
         public void PlayTakeDamage()
         {
-            PlayVoice(takeDamageSounds, SoundPriority.Pain);
+            PlayVoice(takeDamageSounds);
         }
 
         public void PlayDieSound()
         {
             StopRunning();
             StopBreathing();
-            PlayVoice(dieSounds, SoundPriority.Death);
+            PlayVoice(dieSounds);
         }
 
         public void PlayOutOfGround()
         {
             StopRunning();
             StopBreathing();
-            PlayVoice(outOfGroundSounds, SoundPriority.Death);
+            PlayVoice(outOfGroundSounds);
         }
 
         public void PlayMeleeAttack()
         {
-            PlayVoice(meleeAttackSounds, SoundPriority.Action);
+            PlayVoice(meleeAttackSounds);
         }
 
         public void PlayAngry()
         {
-            PlayVoice(angrySounds, SoundPriority.Action);
+            PlayVoice(angrySounds);
         }
 
         public void PlayJoyful()
         {
-            PlayVoice(joyfulSounds, SoundPriority.Idle);
+            PlayVoice(joyfulSounds);
         }
 
-        /// <summary>
-        /// A remark on an enemy the player has killed.
-        /// </summary>
         public void EnemyDie()
         {
-            PlayVoice(enemyDieSounds, SoundPriority.Idle);
+            PlayVoice(enemyDieSounds);
         }
 
-        /// <summary>
-        /// Stops the voice playing if its priority is at most the given one.
-        /// </summary>
         public void StopPlayerSound(SoundPriority priority)
         {
-            if (voiceSource.isPlaying && voicePriority <= priority)
-            {
-                voiceSource.Stop();
-            }
+            voiceSource.Stop();
         }
 
-        private void PlayVoice(AudioClip[] clips, SoundPriority priority)
+        private void PlayVoice(AudioClip[] clips)
         {
-            if (voiceSource.isPlaying && voicePriority >= priority && priority != SoundPriority.Death)
-            {
-                return;
-            }
-
             AudioClip clip = GetRandom(clips);
             if (clip == null || !GameSettings.IsSoundsEnabled())
             {
@@ -204,7 +171,6 @@ namespace Platformer.Player
 
             voiceSource.Stop();
             voiceSource.clip = clip;
-            voicePriority = priority;
             voiceSource.Play();
         }
 
