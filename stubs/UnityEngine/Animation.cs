@@ -5,15 +5,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { UnscaledTime }
 
     public struct AnimatorStateInfo
     {
         internal string name;
         internal float start;
-        public int shortNameHash => Animator.StringToHash(name ?? "");
         public bool IsName(string n) => name == n;
-        public float normalizedTime => Time.time - start;
     }
 
     /// <summary>
@@ -81,7 +79,6 @@ namespace UnityEngine
         public void SetFloat(int id, float value) => parameters[id] = value;
         public float GetFloat(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is float f ? f : 0f;
         public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
         public void SetTrigger(string name) { parameters[StringToHash(name)] = true; SetState(name); }
         public void SetTrigger(int id) => parameters[id] = true;
         public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
@@ -174,7 +171,6 @@ namespace UnityEngine
             get => length > 0f ? Math.Min((Time.time - start) / length, 1f) : 1f;
             set => start = Time.time - value * length;
         }
-        public float speed = 1f;
     }
 
     public class Animation : Behaviour

@@ -14,9 +14,9 @@ namespace UnityEngine
         LinuxPlayer = 13, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20
     }
 
-    public enum SystemLanguage { English = 10, Unknown = 42 }
+    public enum SystemLanguage { English = 10 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -36,8 +36,6 @@ namespace UnityEngine
         public static string bundleIdentifier => "com.spacedogs.game";
         /// <summary>The device's network state: none here unless the host says so (nothing goes to the network either way).</summary>
         public static NetworkReachability internetReachability { get; internal set; }
-        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-        public static void Quit() => Debug.Log("Application.Quit");
     }
 
     public static partial class EngineHost
@@ -74,9 +72,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) =>
             float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
         public static void SetFloat(string key, float value) => Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
         public static void Save() =>
             File.WriteAllLines(FilePath, Values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
 
@@ -115,8 +110,6 @@ namespace UnityEngine
         public string url { get; }
         public string error => "Cannot connect to destination host (no network)";
         public string text => "";
-        public byte[] bytes => new byte[0];
-        public bool isDone => true;
         public override bool keepWaiting => false;
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
         public void Dispose() { }
@@ -125,7 +118,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -133,7 +126,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
         public int buildIndex { get; }
         public int handle { get; }
-        public bool isLoaded => handle != 0;
     }
 
     public static class SceneManager
@@ -142,12 +134,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => EngineHost.ActiveScene;
         /// <summary>The scene is switched at the end of this frame, as Unity does.</summary>
         public static void LoadScene(string sceneName) => EngineHost.RequestScene(sceneName);
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            if (!EngineHost.SceneIndex(sceneBuildIndex, out string name))
-                throw new ArgumentException($"Scene with build index {sceneBuildIndex} couldn't be loaded.");
-            EngineHost.RequestScene(name);
-        }
         internal static void RaiseSceneLoaded(Scene scene) => sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
     }
 }

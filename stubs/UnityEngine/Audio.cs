@@ -26,11 +26,9 @@ namespace UnityEngine
         [NonSerialized] public AudioClip lastPlayed;
 
         public bool isPlaying => playing && (loop || Time.unscaledTime - startTime < playLength);
-        public float time => isPlaying ? Time.unscaledTime - startTime : 0f;
         public void Play() { if (clip != null) Start(clip); }
         public void PlayOneShot(AudioClip oneShot) { if (oneShot != null) Start(oneShot); }
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
 
         void Start(AudioClip c)
         {

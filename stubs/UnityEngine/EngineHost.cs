@@ -39,11 +39,6 @@ namespace UnityEngine
         /// <summary>Registers the builder that makes a scene's objects; buildIndex is the scene's place in the build.</summary>
         public static void RegisterScene(string name, Action builder, int buildIndex = -1) => scenes[name] = (builder, buildIndex);
         public static bool HasScene(string name) => scenes.ContainsKey(name);
-        internal static bool SceneIndex(int index, out string name)
-        {
-            name = scenes.FirstOrDefault(s => s.Value.index == index).Key;
-            return name != null;
-        }
         internal static void RequestScene(string name)
         {
             if (!scenes.ContainsKey(name)) throw new ArgumentException($"Scene '{name}' couldn't be loaded because it has not been added to the build settings.");

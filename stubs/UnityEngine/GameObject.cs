@@ -19,13 +19,7 @@ namespace UnityEngine
         /// <summary>Being destroyed: it gets no more physics messages while it goes (e.g. the exits of its triggers).</summary>
         internal bool dying;
         internal int sceneHandle;
-
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool constructing)
         {
             this.name = name;
@@ -131,9 +125,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
-        public Component GetComponent(string type) => Live.FirstOrDefault(c => c.GetType().Name == type);
         public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => Live.Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -157,9 +149,6 @@ namespace UnityEngine
                 if (includeInactive || t.gameObject.activeInHierarchy) result.AddRange(t.gameObject.Live.OfType<T>());
             return result.ToArray();
         }
-
-        // ---- messages ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -170,11 +159,6 @@ namespace UnityEngine
                 received |= mb.CallMessage(methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var go in GetComponentsInChildren<Transform>().Select(t => t.gameObject))
-                go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         // ---- find ----
@@ -193,7 +177,6 @@ namespace UnityEngine
             return EngineHost.GameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             EngineHost.GameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }

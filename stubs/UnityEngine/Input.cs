@@ -37,7 +37,6 @@ namespace UnityEngine
         }
         public static Vector3 mousePosition => position;
         public static bool GetMouseButtonDown(int button) => button == 0 && began;
-        public static bool GetMouseButton(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && ended;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 

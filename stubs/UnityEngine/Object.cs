@@ -42,9 +42,6 @@ namespace UnityEngine
             (T)Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Clone(original, parent, true, position, rotation);
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Clone(original, null, true, position, rotation);
 
         static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
         {
@@ -123,8 +120,6 @@ namespace UnityEngine
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T)).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => Find(type).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type) => Find(type).ToArray();
 
         static IEnumerable<Object> Find(Type type)
         {

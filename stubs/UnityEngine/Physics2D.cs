@@ -17,8 +17,6 @@ namespace UnityEngine
             null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
             null, null, null, null, null, null, null, null };
         int mask;
-
-        public int value { get => mask; set => mask = value; }
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
 
@@ -33,7 +31,6 @@ namespace UnityEngine
             return m;
         }
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 
         internal static void Define(int layer, string name)
         {
@@ -46,7 +43,7 @@ namespace UnityEngine
 
     public static partial class EngineHost
     {
-        /// <summary>Names a layer, as the project's tag manager does (for LayerMask.GetMask / NameToLayer / LayerToName).</summary>
+        /// <summary>Names a layer, as the project's tag manager does (for LayerMask.GetMask / NameToLayer).</summary>
         public static void DefineLayer(int layer, string name) => LayerMask.Define(layer, name);
     }
 
@@ -180,16 +177,6 @@ namespace UnityEngine
                 return null;
             }
         }
-        public Bounds bounds
-        {
-            get
-            {
-                Box2 b = WorldBox();
-                return new Bounds(new Vector3(b.center.x, b.center.y, transform.position.z), new Vector3(b.x1 - b.x0, b.y1 - b.y0, 0f));
-            }
-        }
-        /// <summary>Touching as of the last physics step.</summary>
-        public bool IsTouching(Collider2D collider) => Physics2D.Touching(this, o => o == collider);
         public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers) =>
             Physics2D.Touching(this, o => (layerMask & (1 << o.gameObject.layer)) != 0);
 
@@ -226,12 +213,6 @@ namespace UnityEngine
         internal override Vector2 WorldSize(Vector2 scale) => Vector2.one * (2f * radius * Math.Max(scale.x, scale.y));
     }
 
-    public sealed class CapsuleCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
-        internal override Vector2 WorldSize(Vector2 scale) => Vector2.Scale(size, scale);
-    }
-
     public sealed class PolygonCollider2D : Collider2D
     {
         // Unity's default shape: a pentagon.
@@ -245,8 +226,6 @@ namespace UnityEngine
     public sealed class EdgeCollider2D : Collider2D
     {
         Vector2[] pointList = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-        public Vector2[] points { get => (Vector2[])pointList.Clone(); set => pointList = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-        public int pointCount => pointList.Length;
         internal override Vector2 LocalCenter => offset + PointsCenter(pointList);
         internal override Vector2 WorldSize(Vector2 scale) => PointsSize(pointList, scale);
     }
@@ -588,21 +567,15 @@ namespace UnityEngine
             Cast(origin, radius, direction, distance, layerMask).FirstOrDefault();
         public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results,
             float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Fill(Cast(origin, radius, direction, distance, layerMask), results);
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
             Candidates(layerMask).Where(c => WithinCircle(c.WorldBox(), point, radius)).ToArray();
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers) =>
             Fill(OverlapCircleAll(point, radius, layerMask), results);
-        /// <summary>The box is axis-aligned: the angle is not used.</summary>
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
         {
             var q = new Box2(point.x - Math.Abs(size.x) / 2f, point.y - Math.Abs(size.y) / 2f, point.x + Math.Abs(size.x) / 2f, point.y + Math.Abs(size.y) / 2f);
             return Candidates(layerMask).Where(c => { Box2 b = c.WorldBox(); return b.OverlapX(q) >= 0f && b.OverlapY(q) >= 0f; }).ToArray();
         }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) =>
-            Candidates(layerMask).FirstOrDefault(c => WithinCircle(c.WorldBox(), point, 0f));
 
         static bool WithinCircle(Box2 b, Vector2 center, float radius) => (b.Closest(center) - center).sqrMagnitude <= radius * radius;
 

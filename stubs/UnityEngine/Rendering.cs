@@ -28,7 +28,6 @@ namespace UnityEngine
     {
         [NonSerialized] readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public Material(Material source) { if (source != null) foreach (var c in source.colors) colors[c.Key] = c.Value; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
     }
@@ -38,8 +37,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public void SetColor(string name, Color value) => values[name] = value;
         public void SetFloat(string name, float value) => values[name] = value;
-        public Color GetColor(string name) => values.TryGetValue(name, out var v) && v is Color c ? c : default;
-        public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0f;
         internal void CopyTo(MaterialPropertyBlock other) { other.values.Clear(); foreach (var p in values) other.values[p.Key] = p.Value; }
     }
 
@@ -62,7 +59,6 @@ namespace UnityEngine
         public bool enabled { get => isEnabled; set => isEnabled = value; }
         public bool isVisible => visible;
         public Material material { get => instance ??= new Material(null) { name = name + " (Instance)" }; set => instance = value; }
-        public Material sharedMaterial { get => material; set => material = value; }
         public void GetPropertyBlock(MaterialPropertyBlock properties) => block.CopyTo(properties);
         public void SetPropertyBlock(MaterialPropertyBlock properties) => properties.CopyTo(block);
         public Bounds bounds
@@ -101,7 +97,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
         internal override Vector3 LocalSize => sprite ? sprite.bounds.size : Vector3.one;
     }
 
@@ -110,7 +105,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public class Camera : Behaviour
@@ -119,14 +113,11 @@ namespace UnityEngine
         static Camera() => EngineHost.ResetHooks += cameras.Clear;
 
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public Color backgroundColor = Color.black;
         float? aspectOverride;
 
         public static Camera main => cameras.FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
         public static Camera[] allCameras => cameras.Where(c => c.isActiveAndEnabled).ToArray();
         public float aspect { get => aspectOverride ?? (float)Screen.width / Screen.height; set => aspectOverride = value; }
-        public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
         internal Bounds ViewBounds =>
@@ -180,8 +171,6 @@ namespace UnityEngine
         [NonSerialized] readonly List<(Vector3 position, float age)> particles = new List<(Vector3, float)>();
 
         public bool isPlaying => playing && (loop || Time.time - startTime < duration);
-        public bool isStopped => !isPlaying;
-        public int particleCount => particles.Count;
         public CollisionModule collision => new CollisionModule(this);
         public void Play() => Play(true);
         public void Play(bool withChildren)

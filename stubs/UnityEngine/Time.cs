@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float unscaledTime => realtime;
         public static float unscaledDeltaTime => unscaledDeltaTime_;
         public static float realtimeSinceStartup => realtime;
-        public static float timeSinceLevelLoad => frameTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float timeScale

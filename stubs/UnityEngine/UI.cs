@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI: Graphic, Image, Text, Selectable, Button, Toggle, Slider, InputField, Dropdown,
-// ScrollRect, GridLayoutGroup, GraphicRaycaster) and the UI types of UnityEngine (Canvas, CanvasGroup, RectTransformUtility,
+// GridLayoutGroup, GraphicRaycaster) and the UI types of UnityEngine (Canvas, CanvasGroup, RectTransformUtility,
 // GUI, GUIStyle, TextAnchor, Font). Nothing is drawn: the components hold their state, UnityEvents invoke their listeners,
 // and the raycaster tests the screen rects of the graphics. Pointer events come from the host (EngineHost.Click, in EventSystems.cs).
 using System;
@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
 
     /// <summary>A root canvas in screen space drives its RectTransform to cover the screen, as Unity does.</summary>
     [RequireComponent(typeof(RectTransform))]
@@ -282,7 +282,6 @@ namespace UnityEngine.UI
         [Serializable]
         public class OptionData
         {
-            public OptionData() { }
             public OptionData(string text) => this.text = text;
             public string text { get; set; }
         }
@@ -307,12 +306,6 @@ namespace UnityEngine.UI
             options.Clear();
             selected = 0;
         }
-    }
-
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content { get; set; }
-        public Vector2 normalizedPosition { get; set; }
     }
 
     public class GridLayoutGroup : UIBehaviour

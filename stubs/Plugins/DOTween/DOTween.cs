@@ -37,7 +37,7 @@ namespace DG.Tweening
         internal float overshoot = 1.70158f;
         internal bool independentUpdate, autoKill = true, active = true, started, completed, inSequence;
         internal readonly int createdFrame = Time.frameCount;
-        internal TweenCallback onStart, onUpdate, onComplete, onKill;
+        internal TweenCallback onStart, onComplete;
 
         internal Tween(object target, float duration)
         {
@@ -84,7 +84,6 @@ namespace DG.Tweening
             loop = i;
             completed = false;
             ApplyLoop(i, t);
-            DOTween.Call(onUpdate);
             if (!done || !active) return;
             completed = true;
             DOTween.Call(onComplete);
@@ -124,7 +123,6 @@ namespace DG.Tweening
             if (complete) { DoComplete(); if (!active) return; }
             active = false;
             if (this is Sequence s) s.KillParts();
-            DOTween.Call(onKill);
         }
 
         internal void DoRestart(bool includeDelay, float changeDelayTo)
@@ -267,15 +265,6 @@ namespace DG.Tweening
             return n;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            int n = 0;
-            foreach (var t in tweens.ToArray())
-                if (t.active) { t.DoKill(complete); n++; }
-            tweens.Clear();
-            return n;
-        }
-
         /// <summary>Nothing is pooled here, so nothing to clear.</summary>
         public static void ClearCachedTweens() { }
 
@@ -360,7 +349,6 @@ namespace DG.Tweening
             t.loopType = loopType;
             return t;
         }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = Math.Max(0f, delay); return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.independentUpdate = isIndependentUpdate; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
         public static T SetAs<T>(this T t, TweenParams tweenParams) where T : Tween
@@ -372,9 +360,7 @@ namespace DG.Tweening
             return t;
         }
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
 
         /// <summary>Makes it a tween from the given value to the current one: the target jumps to the given value now.</summary>
         public static T From<T>(this T t) where T : Tweener
@@ -396,7 +382,6 @@ namespace DG.Tweening
         /// <summary>True until the tween is killed (a completed tween with autoKill off stays active).</summary>
         public static bool IsActive(this Tween t) => t != null && t.active;
         public static void Kill(this Tween t, bool complete = false) => t?.DoKill(complete);
-        public static void Complete(this Tween t) => t?.DoComplete();
         public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1f) => t?.DoRestart(includeDelay, changeDelayTo);
         /// <summary>For a coroutine: waits until the tween completes or is killed.</summary>
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => new WaitForTween(t);

@@ -55,10 +55,6 @@ namespace DG.Tweening
             };
             return t;
         }
-
-        // ---- Transform: punches and shakes (they end where they started) ----
-        public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false) =>
-            Offsets(target, duration, () => Punch(punch, duration, vibrato, elasticity), LocalPosition(target, snapping));
         public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f) =>
             Offsets(target, duration, () => Punch(punch, duration, vibrato, elasticity), LocalRotation(target));
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f) =>

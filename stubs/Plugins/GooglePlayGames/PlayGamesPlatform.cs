@@ -1,7 +1,7 @@
 // Stand-in for the Google Play Games plug-in for Unity (namespaces GooglePlayGames, .BasicApi, .BasicApi.SavedGame).
 // A stand-in written from the game's calls in src/ (SaveManager, TableOfResults), not a copy of the plug-in. A sign-in
 // service: it never signs in by itself, and while signed out every call answers failure. Only a test signs it in
-// (SignInForTest); then saved games open, read and commit in memory, and achievements and scores are kept in memory,
+// (SignInForTest); then saved games open, read and commit in memory, and achievements are kept in memory,
 // all for the life of the process (across scene loads). Callbacks are answered at once, within the call.
 using System;
 using System.Collections.Generic;
@@ -13,18 +13,12 @@ namespace GooglePlayGames
     public class PlayGamesPlatform
     {
         readonly Dictionary<string, int> achievementSteps = new Dictionary<string, int>();
-        readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
 
         PlayGamesPlatform() => SavedGame = new MemorySavedGameClient(this);
 
         public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
 
         public ISavedGameClient SavedGame { get; }
-
-        /// <summary>Stand-in only: the steps reported to each achievement while signed in.</summary>
-        public IReadOnlyDictionary<string, int> AchievementSteps => achievementSteps;
-        /// <summary>Stand-in only: the best score reported to each leaderboard while signed in.</summary>
-        public IReadOnlyDictionary<string, long> BestScores => bestScores;
 
         public bool IsAuthenticated() => SignedIn;
 
@@ -44,13 +38,6 @@ namespace GooglePlayGames
             if (!SignedIn || string.IsNullOrEmpty(achievementID)) { callback?.Invoke(false); return; }
             achievementSteps.TryGetValue(achievementID, out int done);
             achievementSteps[achievementID] = done + steps;
-            callback?.Invoke(true);
-        }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            if (!SignedIn || string.IsNullOrEmpty(board)) { callback?.Invoke(false); return; }
-            if (!bestScores.TryGetValue(board, out long best) || score > best) bestScores[board] = score;
             callback?.Invoke(true);
         }
     }
@@ -122,7 +109,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
     public interface ISavedGameMetadata
     {
-        string Filename { get; }
         TimeSpan TotalTimePlayed { get; }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Spine runtime (Esoteric Software, namespace Spine): Skeleton, AnimationState and its TrackEntry,
-// Animation, Event, AtlasPage. A stand-in written from the game's calls in src/, not a copy of the library. State only:
-// no bones, no meshes. A track entry's Start, Event, Complete and End callbacks fire as its time passes, which the
+// Animation, AtlasPage. A stand-in written from the game's calls in src/, not a copy of the library. State only:
+// no bones, no meshes. A track entry's Start, Complete and End callbacks fire as its time passes, which the
 // owning component drives from its Update. The Spine enums and interfaces src already declares are not redeclared here.
 using System;
 using System.Collections.Generic;
@@ -17,11 +17,9 @@ namespace Spine
         public void SetToSetupPose() { }
     }
 
-    /// <summary>An animation of a skeleton: its name and length in seconds, and the user events on its timeline.</summary>
+    /// <summary>An animation of a skeleton: its name and length in seconds.</summary>
     public class Animation
     {
-        internal readonly List<(EventData data, float time)> events = new List<(EventData, float)>();
-
         public Animation(string name, float duration)
         {
             Name = name ?? throw new ArgumentNullException(nameof(name));
@@ -30,55 +28,26 @@ namespace Spine
 
         public string Name { get; }
         public float Duration { get; }
-
-        /// <summary>Stand-in only: puts a user event on the timeline, for the host that describes the animation.</summary>
-        public Animation AddEvent(string eventName, float time)
-        {
-            events.Add((new EventData(eventName), time));
-            return this;
-        }
-    }
-
-    public class EventData
-    {
-        public EventData(string name) => Name = name ?? throw new ArgumentNullException(nameof(name));
-        public string Name { get; }
-    }
-
-    /// <summary>A user event reached on an animation's timeline.</summary>
-    public class Event
-    {
-        public Event(EventData data, float time) { Data = data; Time = time; }
-        public EventData Data { get; }
-        public float Time { get; }
-        public override string ToString() => Data.Name;
     }
 
     /// <summary>The atlas page a TextureLoader loads (src declares TextureLoader); nothing is loaded here.</summary>
     public class AtlasPage
     {
-        public string name;
     }
 
     /// <summary>Plays animations on numbered tracks, one entry per track.</summary>
     public class AnimationState
     {
         public delegate void TrackEntryDelegate(TrackEntry trackEntry);
-        public delegate void TrackEntryEventDelegate(TrackEntry trackEntry, Event e);
 
-        readonly Func<Spine.Unity.SkeletonDataAsset> data;
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
-
-        /// <summary>The animations' lengths come from the data asset the owning component holds when an animation is set.</summary>
-        internal AnimationState(Func<Spine.Unity.SkeletonDataAsset> data) => this.data = data;
 
         /// <summary>Sets the track's animation at once: the entry that was playing there ends, the new one starts at the next update.</summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             if (trackIndex < 0) throw new ArgumentOutOfRangeException(nameof(trackIndex));
             if (animationName == null) throw new ArgumentNullException(nameof(animationName));
-            Animation animation = data()?.FindAnimation(animationName)
-                ?? new Animation(animationName, Spine.Unity.SkeletonDataAsset.DefaultDuration);
+            var animation = new Animation(animationName, Spine.Unity.SkeletonDataAsset.DefaultDuration);
             while (tracks.Count <= trackIndex) tracks.Add(null);
             TrackEntry old = tracks[trackIndex];
             var entry = new TrackEntry(trackIndex, animation, loop);
@@ -112,8 +81,6 @@ namespace Spine
         public int TrackIndex { get; }
         public Animation Animation { get; }
         public bool Loop { get; }
-        /// <summary>Seconds played since the entry started.</summary>
-        public float TrackTime => (float)trackTime;
 
         /// <summary>Fires at the first update after SetAnimation.</summary>
         public event AnimationState.TrackEntryDelegate Start;
@@ -121,8 +88,6 @@ namespace Spine
         public event AnimationState.TrackEntryDelegate Complete;
         /// <summary>Fires when the entry leaves its track (another animation is set on the track).</summary>
         public event AnimationState.TrackEntryDelegate End;
-        /// <summary>Fires as the animation's user events are passed.</summary>
-        public event AnimationState.TrackEntryEventDelegate Event;
 
         internal void RaiseEnd() => End?.Invoke(this);
 
@@ -135,36 +100,16 @@ namespace Spine
             }
             double from = trackTime, to = from + Math.Max(0f, deltaTime), d = Animation.Duration;
             trackTime = to;
-            if (d <= 0)
-            {
-                if (Loop || !completed) { completed = true; Complete?.Invoke(this); }
-                return;
-            }
             if (!Loop)
             {
-                if (completed) return;
-                bool ends = to + Epsilon >= d;
-                FireEvents(from, Math.Min(to, d), ends);
-                if (ends) { completed = true; Complete?.Invoke(this); }
+                if (completed || to + Epsilon < d) return;
+                completed = true;
+                Complete?.Invoke(this);
                 return;
             }
-            // A looping entry: each time round is fired in turn, with Complete at each end passed.
+            // A looping entry: Complete at each end passed.
             long first = (long)Math.Floor((from + Epsilon) / d), last = (long)Math.Floor((to + Epsilon) / d);
-            for (long round = first; round <= last; round++)
-            {
-                double offset = round * d;
-                FireEvents(Math.Max(from, offset) - offset, Math.Min(to, offset + d) - offset, round < last);
-                if (round < last) Complete?.Invoke(this);
-            }
-        }
-
-        /// <summary>Fires the user events in [start, end) of one time round, or in [start, duration] when the round ends.</summary>
-        void FireEvents(double start, double end, bool roundEnds)
-        {
-            if (Event == null) return;
-            foreach (var (eventData, time) in Animation.events)
-                if (time >= start && (time < end || roundEnds && time <= Animation.Duration))
-                    Event?.Invoke(this, new Spine.Event(eventData, time));
+            for (long round = first; round < last; round++) Complete?.Invoke(this);
         }
 
         public override string ToString() => Animation.Name;

@@ -7,20 +7,10 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
-    /// <summary>A skeleton's data (an asset). The host describes the animations: their names, lengths and events.</summary>
+    /// <summary>A skeleton's data (an asset); every animation lasts DefaultDuration.</summary>
     public class SkeletonDataAsset : UnityEngine.Object
     {
-        /// <summary>The length given to an animation the asset doesn't describe.</summary>
         public const float DefaultDuration = 1f;
-
-        readonly Dictionary<string, Animation> animations = new Dictionary<string, Animation>();
-
-        /// <summary>Stand-in only: describes an animation (replacing one of that name); add its events on the result.</summary>
-        public Animation DefineAnimation(string animationName, float duration) => animations[animationName] = new Animation(animationName, duration);
-
-        /// <summary>The described animation of that name, or null.</summary>
-        public Animation FindAnimation(string animationName) =>
-            animationName != null && animations.TryGetValue(animationName, out var a) ? a : null;
     }
 
     /// <summary>Shows a skeleton (here: holds it). The MeshRenderer it draws with in Unity is the one its callers test for visibility.</summary>
@@ -43,7 +33,7 @@ namespace Spine.Unity
     {
         AnimationState stateInstance;
 
-        public AnimationState state => stateInstance ??= new AnimationState(() => skeletonDataAsset);
+        public AnimationState state => stateInstance ??= new AnimationState();
         public AnimationState AnimationState => state;
 
         public event UpdateBonesDelegate UpdateLocal;
