@@ -138,6 +138,7 @@ namespace UnityEngine
             }
             force = Vector2.zero;
             torque = 0f;
+            stepVelocity = movePosition.HasValue ? (movePosition.Value - position) / dt : velocity;
             if (movePosition.HasValue) position = movePosition.Value;
             else if (velocity.sqrMagnitude > 0f) position += velocity * dt;
             movePosition = null;
@@ -149,7 +150,6 @@ namespace UnityEngine
                 lastAngle = before + angularVelocity * dt;
             }
             moveRotation = null;
-            stepVelocity = velocity;
         }
 
         internal override void Activate() { base.Activate(); Physics2D.Add(this); }
@@ -498,7 +498,8 @@ namespace UnityEngine
             if (da) ra.position += n * (depth * shareA);
             if (db) rb.position -= n * (depth * (1f - shareA));
 
-            Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
+            // A kinematic body moves by its step (MovePosition's too), a dynamic one by the velocity it has now.
+            Vector2 va = da ? ra.velocity : ra != null ? ra.stepVelocity : Vector2.zero, vb = db ? rb.velocity : rb != null ? rb.stepVelocity : Vector2.zero;
             float sa = Vector2.Dot(va, n), sb = Vector2.Dot(vb, n);
             if (sa - sb >= 0f) return;   // already moving apart
             if (da && db)

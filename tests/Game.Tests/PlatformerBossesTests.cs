@@ -462,11 +462,12 @@ namespace Game.Tests
             int attacks = 0;
             for (string last = State(Sprute, "SecondAttack"); room.isMoovingNow; last = State(Sprute, "SecondAttack"))
             {
-                Frame(new Vector2(14f, 1f));
+                Frame();
                 if (room.isMoovingNow && last == null && State(Sprute, "SecondAttack") != null) attacks++;
             }
             Assert.Equal(0, attacks);   // none all the way (3.5 s)
             Assert.Equal(22f, room.transform.position.x, 2);
+            Assert.InRange(Player.transform.position.x, 20f, 24f);   // he rode along on its floor
             Assert.NotNull(State(Sprute, "SecondAttack"));   // and once there, again
         }
 
