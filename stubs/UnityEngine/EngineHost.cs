@@ -98,11 +98,13 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 RunLoop(0);
                 FixedStep?.Invoke();
+                RunStarts();
                 Resume(c => c.waiting is WaitForFixedUpdate);
                 Time.inFixedStep = false;
             }
             ProcessTouch();
             RunLoop(1);
+            RunStarts();
             RunInvokes();
             Resume(c => c.steppedFrame != Time.frameCount && c.waiting switch
             {
@@ -120,6 +122,7 @@ namespace UnityEngine
             if (pendingScene != null) LoadScene(pendingScene);
         }
 
+        // As Unity's delayed calls, first in each of their passes: at the frame's start, after each fixed step's physics, after Update.
         static void RunStarts()
         {
             while (pendingStarts.Count > 0)

@@ -689,7 +689,12 @@ namespace Game.Tests
             Assert.Equal(64f - 23.48f, platform.position.x, 2);
             Assert.Equal(1.75f + 3f, GameObject.Find("PlatformDoor").transform.position.y, 2);   // its door open
 
+            var exceptions = new List<string>();
+            Action<string, LogType> logged = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Debug.Logged += logged;
             Put(44f, 2f);   // into the turret
+            Debug.Logged -= logged;
+            Assert.Empty(exceptions);   // its first drone started before the pool updates it
             Assert.Equal(50, ShootDrones("TurretDrones", () => GameObject.Find("FinalDoor").transform.position.y > 8.9f, 120f));
             Assert.Same(Player.attackSystem, Field<object>(PlatformerUI.Instance, "currentAttackEntity"));   // the joystick is the player's again
         }
