@@ -79,7 +79,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => parameters[id] = value;
         public float GetFloat(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
         public void SetTrigger(string name) { parameters[StringToHash(name)] = true; SetState(name); }
         public void SetTrigger(int id) => parameters[id] = true;
         public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
