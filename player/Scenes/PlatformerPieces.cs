@@ -101,11 +101,10 @@ namespace GamePlayer
             box.AddComponent<BoxController>().Set("chanceDrop", 5f).Set("effectOnDie", ParticlePrefab("BoxDust"));
         }
 
-        /// <summary>Two rock walls in a chain that only the howitzer breaks, and the collider that blocks the way through them.</summary>
+        /// <summary>Two rock walls in a chain that only the howitzer breaks, and the collider that blocks the way through them:
+        /// from the first wall's middle and made after the walls, so that the bullets reach the wall first, even from its face.</summary>
         static void Walls(SharedLevel level, float x)
         {
-            var blockWay = Solid("BlockWay", level.Root, x + 0.75f, 3f, 3f, 6f, "Ground", GroundLayer).GetComponent<BoxCollider2D>();
-            blockWay.GetComponent<SpriteRenderer>().enabled = false;
             CrushedWall next = null;
             for (int i = 1; i >= 0; i--)
             {
@@ -113,10 +112,13 @@ namespace GamePlayer
                 wall.layer = EnemyLayer;
                 wall.AddComponent<StatsSystem>().destroyOnDie = false;
                 next = wall.AddComponent<CrushedWall>().Set("mainRenders", new[] { wall.GetComponent<SpriteRenderer>() })
-                    .Set("nextCrushedWall", next).Set("weaponType", AttackType.Howitzer).Set("blockWay", blockWay)
+                    .Set("nextCrushedWall", next).Set("weaponType", AttackType.Howitzer)
                     .Set("nextOffsetBlockWay", 1.5f).Set("isLastPart", i == 1);
                 Trigger(wall, 1.5f, 6f);
             }
+            var blockWay = Solid("BlockWay", level.Root, x + 1.125f, 3f, 2.25f, 6f, "Ground", GroundLayer).GetComponent<BoxCollider2D>();
+            blockWay.GetComponent<SpriteRenderer>().enabled = false;
+            foreach (var wall in level.Root.GetComponentsInChildren<CrushedWall>(true)) wall.Set("blockWay", blockWay);
         }
 
         // ---- 4. checkpoints and exits ----

@@ -52,6 +52,16 @@ namespace Game.Tests
             return condition();
         }
 
+        /// <summary>Holds the attack joystick to the right until the condition holds (at most that long), then lets go; whether it held.</summary>
+        static bool Fire(Func<bool> until, float seconds)
+        {
+            EngineHost.Touch(1710f, 140f);
+            bool held = Until(until, seconds);
+            EngineHost.Release();
+            EngineHost.Frame();
+            return held;
+        }
+
         /// <summary>A bullet of the equipped weapon hits the object (the weapon's particle collision).</summary>
         static void Shoot(GameObject target) =>
             Player.attackSystem.GetComponentInChildren<BulletsParticleControll>().gameObject.SendMessage("OnParticleCollision", target);
@@ -156,14 +166,13 @@ namespace Game.Tests
             Start("StonePlanet_Underground");
             Walk(1f, () => Player.transform.position.x > 9f);
             StatsSystem first = Find("Level/Wall0").GetComponent<StatsSystem>(), second = Find("Level/Wall1").GetComponent<StatsSystem>();
-            for (int i = 0; i < 10; i++) Shoot(first.gameObject);
+            Fire(() => false, 2f);
             Assert.Equal(100f, first.CurrentHealth);   // the machine gun's bullets
             SaveManager.UnlockWeapon(AttackType.Howitzer);
             SaveManager.EquipWeapon(AttackType.Howitzer);
             EngineHost.Frame();
-            Shoot(first.gameObject);
-            Assert.True(first.CurrentHealth < 100f);
-            Assert.True(Until(() => { Shoot(first.gameObject); return first.IsDied; }, 2f));
+            Walk(1f, () => false, 4f);   // up against it
+            Assert.True(Fire(() => first.IsDied, 4f), $"the howitzer's shots from its face: {first.CurrentHealth}");
             Assert.True(second.IsDied);
             EngineHost.Run(1.2f);
             Assert.Null(GameObject.Find("BlockWay"));
