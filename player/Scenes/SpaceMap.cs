@@ -407,7 +407,7 @@ namespace GamePlayer
 
         /// <summary>The results window that TableOfResults puts up on the map after a level; its show animation ends by
         /// letting the table fill (the animation event SetReadyFillTable).</summary>
-        static GameObject ResultsCanvas()
+        public static GameObject ResultsCanvas()
         {
             GameObject prefab = EngineHost.Prefab("TableOfResultsCanvas");
             AnimationClip skip = Build.Clip("Skip", 0.3f), hide = Build.Clip("Hide", 1f);

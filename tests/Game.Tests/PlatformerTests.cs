@@ -705,7 +705,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FinishingThePlanetMarksItDoneClearsItsCheckpointAndLeavesTheResultsForTheMap()
+        public void FinishingThePlanetMarksItDoneClearsItsCheckpointAndTheMapAfterTheComicShowsTheResults()
         {
             StartLevel();
             SaveManager.SetSavedPointOnPlanet(Level, 2);
@@ -714,11 +714,19 @@ namespace Game.Tests
             SavedPoint(out string scene, out int point);
             Assert.Equal((Level, 0), (scene, point));
             Assert.True(TableOfResults.Instance.IsShowTable());
-            Register("IcePlanet_FinalComic");
-            FenveFen.SceneLoader.Instance.SwitchToScene(FenveFen.Scenes.IcePlanet_FinalComic);
+            FenveFen.SceneLoader.Instance.SwitchToScene(FenveFen.Scenes.IcePlanet_FinalComic);   // as the friend's rescue does
             EngineHost.Run(0.5f);
             Assert.Null(Player);
             Assert.Null(Hud);
+            for (int page = 0; page < 3; page++)
+            {
+                Click("Canvas/NextButton");
+                EngineHost.Frame();
+            }
+            EngineHost.Run(3f);
+            Assert.Equal("SpaceMapNew", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Transform table = Object.FindObjectOfType<TableOfResultsCanvas>()?.transform;
+            Assert.True(table != null && table.Find("Time").gameObject.activeSelf, "the results shown and filled");
         }
 
         // ---- 12. update loops and pools ----

@@ -61,17 +61,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WinningMarksTheSatelliteConqueredSavesTheCrystalsAndReturnsToTheMap()
+        public void WinningMarksTheSatelliteConqueredSavesTheCrystalsAndReturnsToTheMapsResults()
         {
             Load("SATELITE3");
+            EngineHost.RegisterScene("SpaceMapNew", GamePlayer.SpaceMapScene.SpaceMapNew, (int)Scenes.SpaceMapNew);
             int crystals = SaveManager.GetTotalCrystals();
             Level.AddTotalCrystalsNumber(4);
             Level.AddGameScore(100);
             EngineHost.Frame();
             Assert.Equal(1.06f, Time.timeScale, 4);   // 100 is not yet more than 100
 
-            Level.AddGameScore(1);
-            EngineHost.Frame();
+            GameObject asteroid = Spawn("AsteroidsSmall", new Vector2(3f, 0f));
+            Shoot(asteroid.transform.position);   // the last point
+            Assert.True(RunUntil(() => Time.timeScale < 1f, 1f), "won");
             Assert.Equal(0.2f, Time.timeScale, 4);
             Assert.False(Level.isShootingAllowed);
             Assert.True(SaveManager.IsConqueredState("SATELITE3"));
@@ -82,6 +84,9 @@ namespace Game.Tests
             Assert.Equal("SpaceMapNew", SceneManager.GetActiveScene().name);
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(crystals + 4, SaveManager.GetTotalCrystals());
+            EngineHost.Run(3f);
+            Transform table = Object.FindObjectOfType<Platformer.UI.TableOfResultsCanvas>()?.transform;
+            Assert.True(table != null && table.Find("Kills").gameObject.activeSelf, "the results shown and filled");
             Fixture.Restart("InitScene");
             Assert.True(SaveManager.IsConqueredState("SATELITE3"));
             Assert.Equal(crystals + 4, SaveManager.GetTotalCrystals());
