@@ -194,7 +194,7 @@ namespace GamePlayer
         static BeesPoolManager Bees(EffectsPoolManager explosions)
         {
             GameObject pool = Build.Object("Bees");
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < 8; i++)   // one chunk: the pool marks its last child as the chunk's last bee
             {
                 GameObject bee = Enemy("Bee" + i, pool.transform, 0f, 0.8f, out GameObject model, out GameObject shield);
                 bee.AddComponent<Parent3dModelRotator>().Set("enemyShipType", Enums.EnemyShipType.SPACE_SHIP).Set("tilt", 15f).model = model;

@@ -193,7 +193,7 @@ namespace Game.Tests
         // ---- 2. the comics level ----
 
         [Fact]
-        public void ComicsLevelFliesItsListAtGradeZeroAndGoesOnToTheNextComicOnTheTimer()
+        public void ComicsLevelFliesItsListAtGradeZeroWaveAfterWaveAndGoesOnToTheNextComicOnTheTimer()
         {
             Fixture.Load("SpaceFlyComics");
             SaveManager.SetCurrShipFireGrade(3);
@@ -204,6 +204,11 @@ namespace Game.Tests
             EngineHost.Run(3.6f);
             GameObject bee = Active("Bees").Single();   // the list's first wave: bees on path 2
             Assert.InRange(bee.transform.position.y, 0.4f, 1.4f);
+            Vector2 away = ScreenPoint(-6f, -4f);
+            EngineHost.Touch(away.x, away.y);   // the ship steered out of their way: they all fly by
+            RunUntil(() => Active("Bees").Length == 0, 15f, "the bees flown by");
+            Assert.Equal(0, Find<BeesPoolManager>("Bees").GetKilledBeesCount());
+            RunUntil(() => Active("Kamikadzes").Length > 0, 1f, "the next wave as the chunk's last bee leaves");
             Find<SpaceFlyComicsController>("GameController").levelDuration = 5f;
             RunUntil(() => Scene == nameof(Scenes.ComicStoryPart9_15), 2f, "the next comic on the timer");
         }
