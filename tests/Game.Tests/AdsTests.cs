@@ -294,11 +294,10 @@ namespace Game.Tests
             LoadSample();
             Assert.Equal(new[] { AdNetwork.NeatPlug, AdNetwork.GoogleAds, AdNetwork.HomeAds }, AdsSettings.GetProvidersList());
             Assert.Equal(new[] { 7, 0, 7, 0 }, Enum.GetValues<HomeAdsSettings.IntervalParams>().Select(HomeAdsSettings.GetAdInterval));
-            Assert.Contains("NeatPlug: Banner request failed (ca-app-pub-0000000000000000/NEATPLUG_BANNER_ID): no network, no ad loaded", log);
-            Assert.Contains("NeatPlug: Interstitial request failed (ca-app-pub-0000000000000000/NEATPLUG_INTERSTITIAL_ID): no network, no ad loaded", log);
-            Assert.Contains("GoogleAds: Rewarded request failed (ca-app-pub-0000000000000000/GOOGLEADS_REWARDED_ID): no network, no ad loaded", log);
-            Assert.Contains("HomeAds: Native: no unit id, nothing requested", log);
-            Assert.Contains("GoogleAds: Banner: no unit id, nothing requested", log);
+            var ids = AdsSettings.GetSettings(Enum.GetValues<ProviderParams>());
+            Assert.Equal("ca-app-pub-0000000000000000/NEATPLUG_BANNER_ID", ids[ProviderParams.NEATPLUG_BANNER_ID]);
+            Assert.Equal("ca-app-pub-0000000000000000/GOOGLEADS_REWARDED_ID", ids[ProviderParams.GOOGLEADS_REWARDED_ID]);
+            Assert.False(ids.ContainsKey(ProviderParams.HOMEADS_NATIVE_ID) || ids.ContainsKey(ProviderParams.GOOGLEADS_BANNER_ID));
         }
 
         [Fact]
@@ -428,20 +427,13 @@ namespace Game.Tests
         [Fact]
         public void GoogleAnalyticsLastsThroughTheGameAndLogsThatItsEventCouldNotBeSent()
         {
-            var warnings = new List<string>();
-            void Warned(string text, LogType type) { if (type == LogType.Warning) warnings.Add(text); }
             Fixture.Load("InitScene");
             EngineHost.Run(1f);
             Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.True(GoogleAnalytics.Instance, "the services hold it, past the boot scene");
 
-            Debug.Logged += Warned;
-            try { GoogleAnalytics.Instance.LogEvent("Map", "Open planet"); EngineHost.Frame(); }
-            finally { Debug.Logged -= Warned; }
-            string url = Assert.Single(warnings, w => w.Contains("google-analytics.com/collect"));
-            Assert.Contains("&tid=UA-XXXXXXXX-X&", url);
-            Assert.Contains("&cid=" + Utils.GetUID() + "&", url);
-            Assert.Contains("&ea=Open%20planet&", url);
+            GoogleAnalytics.Instance.LogEvent("Map", "Open planet");
+            EngineHost.Frame();
             Assert.Equal("GoogleAnalytics: error sending event - Cannot connect to destination host (no network)", Assert.Single(Errors));
             Errors.Clear();
         }

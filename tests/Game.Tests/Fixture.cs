@@ -2,8 +2,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GamePlayer;
 using GooglePlayGames;
+using Platformer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -39,6 +41,35 @@ namespace Game.Tests
             DontDestroyThis.destroyOnNextScene = false;
             SceneBuilders.RegisterAll();
             EngineHost.LoadScene(scene);
+        }
+
+        /// <summary>A platformer level started afresh, then that much game time.</summary>
+        public static void StartLevel(string scene, float seconds = 2f)
+        {
+            Load(scene);
+            EngineHost.Run(seconds);
+        }
+
+        public static PlayerController Player => PlayerController.CurrentPlayer;
+
+        /// <summary>The level's joysticks' bases on the screen, and the stick's reach in pixels.</summary>
+        public static readonly Vector2 MoveStick = new Vector2(310f, 140f), AttackStick = new Vector2(1610f, 140f);
+        public const float Reach = 100f;
+
+        /// <summary>Frames until the condition holds, at most that long; whether it held.</summary>
+        public static bool Until(Func<bool> condition, float seconds)
+        {
+            for (int frame = 0; frame < seconds * 60f && !condition(); frame++) EngineHost.Frame();
+            return condition();
+        }
+
+        /// <summary>A value the scene holds (a private or serialised field).</summary>
+        public static T Field<T>(object target, string name)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
+                    return (T)f.GetValue(target);
+            throw new MissingFieldException(name);
         }
     }
 

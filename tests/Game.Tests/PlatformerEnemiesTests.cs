@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GamePlayer;
 using Platformer;
 using Platformer.Attack;
@@ -8,6 +7,7 @@ using Platformer.Enemy;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using Xunit;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
@@ -15,17 +15,6 @@ namespace Game.Tests
     /// from x -20 to 100, the player starting at (0, 1)).</summary>
     public class PlatformerEnemiesTests
     {
-        static readonly Vector2 MoveStick = new Vector2(310f, 140f), AttackStick = new Vector2(1610f, 140f);
-        const float Reach = 100f;
-
-        static PlayerController Player => PlayerController.CurrentPlayer;
-
-        static void StartLevel(string scene)
-        {
-            Fixture.Load(scene);
-            EngineHost.Frame();
-        }
-
         /// <summary>Holds the movement joystick toward x until the player gets there (or the time is up), then lets go.</summary>
         static void WalkTo(float x, float seconds = 10f)
         {
@@ -34,26 +23,6 @@ namespace Game.Tests
             Until(() => side * (Player.transform.position.x - x) >= 0f, seconds);
             EngineHost.Release();
             EngineHost.Frame();
-        }
-
-        /// <summary>Runs frames until the condition holds; false if the time ran out first.</summary>
-        static bool Until(Func<bool> condition, float seconds)
-        {
-            for (int frame = 0; frame < seconds * 60f; frame++)
-            {
-                if (condition()) return true;
-                EngineHost.Frame();
-            }
-            return condition();
-        }
-
-        /// <summary>A scene's value (a private or serialised field).</summary>
-        static T Field<T>(object target, string name)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
-                    return (T)f.GetValue(target);
-            throw new MissingFieldException(name);
         }
 
         /// <summary>A tap on the screen (not on a control).</summary>
@@ -81,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void AGroundEnemyPatrolsWithinItsLimitsTurningAtThem()
         {
-            StartLevel("JunglePlanet_Forest");
+            StartLevel("JunglePlanet_Forest", EngineHost.FrameTime);
             var clesh = Enemy<CleshController>(16f);
             Assert.Equal(new ConstraintCoord(11f, 21f), clesh.holdLimits);
             WalkTo(3f);   // the camera sees all of its way, the player stays out of its zone
@@ -106,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void AGroundEnemyJumpsOverAnObstacleInItsWay()
         {
-            StartLevel("JunglePlanet_Forest");
+            StartLevel("JunglePlanet_Forest", EngineHost.FrameTime);
             var clesh = Enemy<CleshController>(16f);
             WalkTo(3f);
             float side = clesh.rendererHandler.IsRotatedRight ? 1f : -1f, wallX = clesh.transform.position.x + side * 1.6f;
@@ -124,7 +93,7 @@ namespace Game.Tests
         [Fact]
         public void AShotGroundEnemyFlashesGivesChaseAndDiesLeavingItsBodyThatGoesAfterwards()
         {
-            StartLevel("JunglePlanet_Forest");
+            StartLevel("JunglePlanet_Forest", EngineHost.FrameTime);
             var clesh = Enemy<CleshController>(16f);
             var driver = clesh.GetComponentInParent<UpdateManager>();
             WalkTo(3f);
@@ -157,7 +126,7 @@ namespace Game.Tests
         [Fact]
         public void AGroundEnemyOutOfSightSleepsAndWakesWhenSeenAgain()
         {
-            StartLevel("JunglePlanet_Forest");
+            StartLevel("JunglePlanet_Forest", EngineHost.FrameTime);
             var clesh = Enemy<CleshController>(16f);
             WalkTo(-8f);   // the camera looks left of the player
             EngineHost.Run(1.5f);
@@ -180,7 +149,7 @@ namespace Game.Tests
         [Fact]
         public void ACleshChasesThePlayerInItsZoneBitesInReachAndChasesAgainWhenItGetsAway()
         {
-            StartLevel("JunglePlanet_Forest");
+            StartLevel("JunglePlanet_Forest", EngineHost.FrameTime);
             var clesh = Enemy<CleshController>(16f);
             Vector2 zone = Zone(clesh).size;
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
@@ -204,7 +173,7 @@ namespace Game.Tests
         [Fact]
         public void AKickStunsAGroundEnemyForASecondAndKnocksItAway()
         {
-            StartLevel("JunglePlanet_Forest");
+            StartLevel("JunglePlanet_Forest", EngineHost.FrameTime);
             var clesh = Enemy<CleshController>(16f);
             GameObject stars = Field<GameObject>(clesh, "stunnedEffect");
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
@@ -226,7 +195,7 @@ namespace Game.Tests
         [Fact]
         public void AFlamethrowerHitTintsAnEnemyAndSetsItOnFireUntilTheEffectEnds()
         {
-            StartLevel("IcePlanet_Part2");
+            StartLevel("IcePlanet_Part2", EngineHost.FrameTime);
             SaveManager.UnlockWeapon(AttackType.Flamethrower);
             SaveManager.EquipWeapon(AttackType.Flamethrower);
             var titan = Enemy<EnemyTitanController>(20f);
@@ -254,7 +223,7 @@ namespace Game.Tests
         [Fact]
         public void ASoldierNoticesThePlayerAndAfterTwoSecondsFiresBurstsAtIt()
         {
-            StartLevel("IcePlanet_BunkerPart1");
+            StartLevel("IcePlanet_BunkerPart1", EngineHost.FrameTime);
             var soldier = Enemy<EnemySoldierController>(18f);
             Vector2 zone = Zone(soldier).size;
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
@@ -285,7 +254,7 @@ namespace Game.Tests
         [Fact]
         public void AShotSoldierRunsAtThePlayerFiringSingleShots()
         {
-            StartLevel("IcePlanet_BunkerPart1");
+            StartLevel("IcePlanet_BunkerPart1", EngineHost.FrameTime);
             var soldier = Enemy<EnemySoldierController>(18f);
             WalkTo(3f);
             GameObject bullets = Player.attackSystem.GetComponentInChildren<BulletsParticleControll>().gameObject;
@@ -311,7 +280,7 @@ namespace Game.Tests
         [Fact]
         public void ATitanAtItsLimitFiresItsTwoGunsInTurn()
         {
-            StartLevel("IcePlanet_Part2");
+            StartLevel("IcePlanet_Part2", EngineHost.FrameTime);
             var titan = Enemy<EnemyTitanController>(20f);
             WalkTo(9f);   // in its zone, beyond its push
             Assert.True(Until(() => State(titan) == EnemyStateLogic.AttackTarget, 6f));
@@ -340,7 +309,7 @@ namespace Game.Tests
         [Fact]
         public void ATitanPushesANearPlayerAwayAndWalksOnAfterThePush()
         {
-            StartLevel("IcePlanet_Part2");
+            StartLevel("IcePlanet_Part2", EngineHost.FrameTime);
             var titan = Enemy<EnemyTitanController>(20f);
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
             Assert.True(Until(() => State(titan) == EnemyStateLogic.Idle, 8f));   // the push begins
@@ -368,7 +337,7 @@ namespace Game.Tests
         [Fact]
         public void ADefenderZapsThePlayerGrabsItUntilThePlayerTapsFreeThenLiesStunnedAndChasesAgain()
         {
-            StartLevel("WaterPlanet_Start");
+            StartLevel("WaterPlanet_Start", EngineHost.FrameTime);
             var defender = Enemy<EnemyDefenderController>(18f);
             var bolt = Field<LightningBoltScript>(defender, "lightningAttack");
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
@@ -407,7 +376,7 @@ namespace Game.Tests
         [Fact]
         public void ARamWheelChargesFasterAndFasterRamsThePlayerAwayAndBlowsUpWhenItDies()
         {
-            StartLevel("LavaPlanet_Start");
+            StartLevel("LavaPlanet_Start", EngineHost.FrameTime);
             var wheel = Enemy<EnemyRamWheelController>(20f);
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
             Assert.True(Until(() => State(wheel) == EnemyStateLogic.AttackTarget, 6f));
@@ -439,7 +408,7 @@ namespace Game.Tests
         [Fact]
         public void AGunDroneFollowsAndShootsThePlayerInItsZoneAndFliesBackWhenThePlayerLeaves()
         {
-            StartLevel("LavaPlanet_Part2");
+            StartLevel("LavaPlanet_Part2", EngineHost.FrameTime);
             var drone = Enemy<EnemyFlyDroneCasing>(15f);
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
             Assert.True(Until(() => State(drone) == EnemyStateLogic.AttackTarget, 4f));
@@ -465,7 +434,7 @@ namespace Game.Tests
         [Fact]
         public void ABombedDroneFallsWhileStunnedAndFliesAgainAfterwards()
         {
-            StartLevel("LavaPlanet_Part2");
+            StartLevel("LavaPlanet_Part2", EngineHost.FrameTime);
             SaveManager.SetTotalBombshels(1);
             SaveManager.SaveData();
             Fixture.Restart("LavaPlanet_Part2");
@@ -487,7 +456,7 @@ namespace Game.Tests
         [Fact]
         public void ADronePoolSendsAWaveOutOfItsPipeReusesDeadDronesAndTellsWhenAllAreDead()
         {
-            StartLevel("StonePlanet_Underground");
+            StartLevel("StonePlanet_Underground", EngineHost.FrameTime);
             var pool = UnityEngine.Object.FindObjectOfType<EnemyFlyDronesPoolManager>();
             int allDead = 0;
             pool.OnDieAllDrones += () => allDead++;
@@ -527,7 +496,7 @@ namespace Game.Tests
         [Fact]
         public void ASpawnerKeepsItsEnemiesAliveUpToItsMaximumBringingTheDeadOnesBack()
         {
-            StartLevel("JunglePlanet_Cave");
+            StartLevel("JunglePlanet_Cave", EngineHost.FrameTime);
             var nest = UnityEngine.Object.FindObjectOfType<EnemySpawner>();
             Transform enemies = GameObject.Find("CleshNest Enemies").transform;
             Assert.Equal(1, enemies.childCount);
@@ -571,7 +540,7 @@ namespace Game.Tests
         [Fact]
         public void AOneTimePortalSpawnsItsEnemiesWhenThePlayerEntersAndIsGoneOnceTheyAreDead()
         {
-            StartLevel("StonePlanet_Outdoors");
+            StartLevel("StonePlanet_Outdoors", EngineHost.FrameTime);
             var portal = Enemy<EnemyPortalSpawn>(28f);
             var driver = portal.GetComponentInParent<UpdateManager>();
             EnemyCore[] inside = portal.GetComponentsInChildren<EnemyCore>(true);
@@ -603,7 +572,7 @@ namespace Game.Tests
         [Fact]
         public void AReappearingPortalArmsAgainTwelveSecondsAfterItsEnemiesDie()
         {
-            StartLevel("WaterPlanet_Part2");
+            StartLevel("WaterPlanet_Part2", EngineHost.FrameTime);
             var portal = Enemy<EnemyPortalSpawn>(24f);
             var wheel = portal.GetComponentInChildren<EnemyRamWheelController>(true);
             Assert.False(wheel.gameObject.activeSelf);   // it hid itself
@@ -634,7 +603,7 @@ namespace Game.Tests
         [Fact]
         public void AnEggHatchesACleshWhenBumpedIntoAndTenSecondsAfterItIsLaidAgain()
         {
-            StartLevel("JunglePlanet_Tree");
+            StartLevel("JunglePlanet_Tree", EngineHost.FrameTime);
             var egg = Enemy<CleshEgg>(24f);
             Transform hatched = GameObject.Find("EggClesh Enemies").transform;
             WalkTo(16f);   // past the rotten log
@@ -671,7 +640,7 @@ namespace Game.Tests
         [Fact]
         public void ABombBreaksAnEggWithoutAClesh()
         {
-            StartLevel("JunglePlanet_Tree");
+            StartLevel("JunglePlanet_Tree", EngineHost.FrameTime);
             SaveManager.SetTotalBombshels(1);
             SaveManager.SaveData();
             Fixture.Restart("JunglePlanet_Tree");
@@ -688,7 +657,7 @@ namespace Game.Tests
         [Fact]
         public void ACocoonTakesDamageOnlyInSightAndBreaksOpenWhenKilled()
         {
-            StartLevel("JunglePlanet_Tree");
+            StartLevel("JunglePlanet_Tree", EngineHost.FrameTime);
             var cocoon = Enemy<CocoonController>(14f);
             var stats = cocoon.GetComponent<StatsSystem>();
             WalkTo(-8f);
@@ -710,7 +679,7 @@ namespace Game.Tests
         [Fact]
         public void AnAngerZoneTellsThePlayerComingInAndGoingOutAndIsLargerWhileThePlayerIsIn()
         {
-            StartLevel("JunglePlanet_Tree");
+            StartLevel("JunglePlanet_Tree", EngineHost.FrameTime);
             var zone = UnityEngine.Object.FindObjectOfType<AngerZoneController>();
             var box = zone.GetComponent<BoxCollider2D>();
             var label = Field<SpriteRenderer>(zone, "attentionLabelSpriteRenderer");
@@ -732,7 +701,7 @@ namespace Game.Tests
         [Fact]
         public void TheEnemyTestPanelGivesTheTypedValuesToTheEnemyItSpawns()
         {
-            StartLevel("IcePlanet_Start");
+            StartLevel("IcePlanet_Start", EngineHost.FrameTime);
             var panel = PlatformerEnemies.EnemiesTestPanel(new Vector3(8f, 1f, 0f), PlatformerEnemies.Clesh(), PlatformerEnemies.GunDrone());
             EngineHost.Frame();
             Assert.Equal(("150", "5", "2.5"), (panel.HP.text, panel.DMG.text, panel.MS.text));   // the chosen enemy's

@@ -9,6 +9,7 @@ using Platformer.Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
@@ -16,7 +17,6 @@ namespace Game.Tests
     /// (0, 1); checkpoints at 30 and 60; the pieces between, the exits at the far end), played by the player's joystick.</summary>
     public class PlatformerPiecesTests
     {
-        static PlayerController Player => PlayerController.CurrentPlayer;
         static StatsPlayer Stats => Player.statsPlayer;
         static PlatformerUI Hud => PlatformerUI.Instance;
         static T Piece<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
@@ -39,23 +39,16 @@ namespace Game.Tests
         /// <summary>Holds the movement joystick that way until the condition holds (at most that long), then lets go.</summary>
         static void Walk(float direction, Func<bool> until, float seconds = 8f)
         {
-            EngineHost.Touch(310f + 100f * direction, 140f);
-            for (int frame = 0; frame < seconds * 60 && !until(); frame++) EngineHost.Frame();
+            EngineHost.Touch(MoveStick.x + Reach * direction, MoveStick.y);
+            Until(until, seconds);
             EngineHost.Release();
             EngineHost.Frame();
-        }
-
-        /// <summary>Frames until the condition holds, at most that long; whether it held.</summary>
-        static bool Until(Func<bool> condition, float seconds)
-        {
-            for (int frame = 0; frame < seconds * 60 && !condition(); frame++) EngineHost.Frame();
-            return condition();
         }
 
         /// <summary>Holds the attack joystick to the right until the condition holds (at most that long), then lets go; whether it held.</summary>
         static bool Fire(Func<bool> until, float seconds)
         {
-            EngineHost.Touch(1710f, 140f);
+            EngineHost.Touch(AttackStick.x + Reach, AttackStick.y);
             bool held = Until(until, seconds);
             EngineHost.Release();
             EngineHost.Frame();

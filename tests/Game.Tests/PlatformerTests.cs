@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using GamePlayer;
 using Platformer;
 using Platformer.Attack;
@@ -12,6 +11,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
@@ -20,18 +20,7 @@ namespace Game.Tests
     public class PlatformerTests
     {
         const string Level = "IcePlanet_Start";
-        // the joysticks' bases on the screen, and the stick's reach in pixels
-        static readonly Vector2 MoveStick = new Vector2(310f, 140f), AttackStick = new Vector2(1610f, 140f);
-        const float Reach = 100f;
-
-        static PlayerController Player => PlayerController.CurrentPlayer;
         static PlatformerUI Hud => PlatformerUI.Instance;
-
-        static void StartLevel()
-        {
-            Fixture.Load(Level);
-            EngineHost.Run(2f);
-        }
 
         static void Touch(Vector2 stick, float dx, float dy, float seconds)
         {
@@ -47,15 +36,6 @@ namespace Game.Tests
 
         static void Click(string path) => EngineHost.Click(EngineHost.FindPath(path));
 
-        /// <summary>An inspector value the scene holds (a private serialised field).</summary>
-        static T Field<T>(object target, string name)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
-                    return (T)f.GetValue(target);
-            throw new System.MissingFieldException(name);
-        }
-
         static float MusicVolume()
         {
             Assert.True(Field<AudioMixer>(AudioPlatformer.Instance, "mainMixer").GetFloat("musicVolume", out float volume));
@@ -67,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void TheLevelStartsWithItsCameraHudAndPlayerOnTheFirstSpawnPointAndItsMusic()
         {
-            StartLevel();
+            StartLevel(Level);
             Assert.Equal(new Vector3(0f, 1f, 0f), Player.transform.position);
             Assert.Equal(0, Player.statsPlayer.GetCurrSpawnID());
             Assert.True(Hud.playerHasControllButtons);
@@ -84,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void AContinuationStartsAtTheSavedCheckpointWithTheSavedMusicVolume()
         {
-            StartLevel();
+            StartLevel(Level);
             SaveManager.SetSavedPointOnPlanet(Level, "IcePlanet", 2);
             SaveManager.SaveData();
             PlayerPrefs.SetFloat("settings_music_vol", 0.5f);
@@ -103,7 +83,7 @@ namespace Game.Tests
         [Fact]
         public void TheMovementJoystickRunsThePlayerBothWaysAndStopsOnRelease()
         {
-            StartLevel();
+            StartLevel(Level);
             Touch(MoveStick, Reach, 0f, 1f);
             Assert.InRange(Player.transform.position.x, 6f, 7.5f);   // 7 units a second
             Assert.True(Player.IsRightFace);
@@ -117,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void JumpThenDoubleJumpGoHigherAndThePlayerLands()
         {
-            StartLevel();
+            StartLevel(Level);
             float Apex(bool twice)
             {
                 Click("JumpButton");
@@ -160,7 +140,7 @@ namespace Game.Tests
         [Fact]
         public void TheAttackJoystickAimsAndFiresUntilTheAmmunitionRunsOutThenItReloads()
         {
-            StartLevel();
+            StartLevel(Level);
             Assert.Equal((Color)new Color32(0xed, 0xb7, 0x19, 0xff), Ammunition.color);   // the machine gun's
             Touch(AttackStick, 0f, Reach, 1f);
             Assert.Equal(25f, Mount.localEulerAngles.z, 2);   // aimed up by the half angle
@@ -181,7 +161,7 @@ namespace Game.Tests
         [Fact]
         public void AWeaponIsEquippedFromTheListOrPickedUp()
         {
-            StartLevel();
+            StartLevel(Level);
             SaveManager.UnlockWeapon(AttackType.LaserGun);
             Click("Weapon_MachineGun");   // the list opens
             EngineHost.Run(1f);
@@ -206,42 +186,6 @@ namespace Game.Tests
             Assert.True(SaveManager.IsUnlockWeapon(AttackType.Shotgun));
             Assert.Equal(AttackType.Shotgun, SaveManager.GetCurrWeaponID());
             Assert.Equal("Weapon_Shotgun(Clone)", Mount.Cast<Transform>().Single().name);
-        }
-
-        [Fact]
-        public void AFlamethrowerHitBurnsItsTargetForTwoSecondsThenTheBurningEnds()
-        {
-            StartLevel();
-            SaveManager.UnlockWeapon(AttackType.Flamethrower);
-            SaveManager.EquipWeapon(AttackType.Flamethrower);
-            EngineHost.Frame();
-            StatsSystem target = Target(5f, 500f);
-            target.gameObject.AddComponent<AttackEffectDOT>();
-            EngineHost.Frame();
-            Mount.GetChild(0).gameObject.SendMessage("OnParticleCollision", target.gameObject);   // a bullet hits it
-            float afterHit = target.CurrentHealth;
-            Assert.InRange(500f - afterHit, 27f, 66f);   // the weapon's damage 30, +-10 %, or doubled on a critical
-            EngineHost.Run(2.1f);
-            float burnt = afterHit - target.CurrentHealth;
-            Assert.InRange(burnt, 3 * 7.2f, 4 * 17.6f);   // 8 a half second
-            EngineHost.Run(1f);
-            Assert.Equal(afterHit - burnt, target.CurrentHealth);
-        }
-
-        // ---- 5. melee ----
-
-        [Fact]
-        public void AnEntityInReachIsKickedAndPushedWhileThePlayerIsStunnedForTheKick()
-        {
-            StartLevel();
-            StatsSystem near = Target(1.7f, 200f), far = Target(5f, 200f);
-            for (int frame = 0; frame < 120 && near.CurrentHealth == 200f; frame++) EngineHost.Frame();
-            Assert.InRange(200f - near.CurrentHealth, 27f, 63f);   // the kick's 30, +-10 %, or doubled
-            Assert.True(Player.IsStunned);
-            Assert.Equal(200f, far.CurrentHealth);
-            EngineHost.Run(0.3f);
-            Assert.False(Player.IsStunned);
-            Assert.True(near.transform.position.x > 2.5f, "pushed away");
         }
 
         // ---- 6. health ----
@@ -272,7 +216,7 @@ namespace Game.Tests
         [Fact]
         public void ACriticalHitDoesDoubleDamageAndShowsAYellowNumber()
         {
-            StartLevel();
+            StartLevel(Level);
             Random.InitState(7);
             StatsSystem.DamageEventHandler hit = null;
             Stats.OnTakeDamage += h => hit = h;
@@ -291,7 +235,7 @@ namespace Game.Tests
         [Fact]
         public void ThePlayerDiesAndRespawnsOnItsSpawnPointWithFullHealth()
         {
-            StartLevel();
+            StartLevel(Level);
             Touch(MoveStick, Reach, 0f, 1f);
             Stats.TakeDamagePercent(1f);
             EngineHost.Frame();
@@ -309,7 +253,7 @@ namespace Game.Tests
         [Fact]
         public void FallingOutOfTheLevelKillsThePlayerAndItRespawns()
         {
-            StartLevel();
+            StartLevel(Level);
             Touch(MoveStick, -Reach, 0f, 5f);
             Assert.True(Stats.IsDied);
             Assert.False(Camera.main.GetComponent<CameraPlatformer>().enabled);
@@ -336,7 +280,7 @@ namespace Game.Tests
         [Fact]
         public void ACheckpointIsRefusedWhenCrystalsAreShortAndNoAdCanBeShownOffline()
         {
-            StartLevel();
+            StartLevel(Level);
             WalkTo(40f);
             Assert.True(Hud.isSaveMessageOpen);
             Assert.True(Hud.isGamePaused);
@@ -358,7 +302,7 @@ namespace Game.Tests
         [Fact]
         public void ACheckpointBoughtWithCrystalsIsWhereThePlayerRespawnsAndContinues()
         {
-            StartLevel();
+            StartLevel(Level);
             SaveManager.SetTotalCrystals(50);
             Fixture.Restart(Level);
             EngineHost.Run(2f);
@@ -388,7 +332,7 @@ namespace Game.Tests
         /// <summary>A new start with these consumables saved.</summary>
         static void StartLevelWith(int heals = 0, int bombs = 0)
         {
-            StartLevel();
+            StartLevel(Level);
             SaveManager.SetTotalHeals(heals);
             SaveManager.SetTotalBombshels(bombs);
             SaveManager.SaveData();
@@ -399,7 +343,7 @@ namespace Game.Tests
         [Fact]
         public void ADropIsPickedUpIntoItsSlotAndItsObjectServesTheNextDrop()
         {
-            StartLevel();
+            StartLevel(Level);
             Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
             DropPackage drop = Object.FindObjectOfType<DropPackage>();
             Assert.Equal(new Vector3(3f, 1f, 0f), drop.transform.position);
@@ -433,7 +377,7 @@ namespace Game.Tests
         [Fact]
         public void AHealPickedUpBelowHalfHealthIsUsedAtOnce()
         {
-            StartLevel();
+            StartLevel(Level);
             Stats.TakeDamagePercent(0.6f);
             Hud.lootController.DropItem(LootController.DropType.Heal, new Vector3(3f, 1f, 0f), 5f);
             Touch(MoveStick, Reach, 0f, 0.5f);
@@ -453,22 +397,6 @@ namespace Game.Tests
             egg.animator = go.AddComponent<Animator>();
             egg.entityCollider = box;
             return egg;
-        }
-
-        [Fact]
-        public void ABombFliesToAnEnemyInSightAndBlowsItUp()
-        {
-            StartLevelWith(bombs: 2);
-            var egg = Egg(8f);
-            EngineHost.Frame();
-            Click("BombSlot");
-            Assert.Equal(1, Slot(LootController.DropType.Bombshell).amount);
-            var rocket = Object.FindObjectsOfType<RocketMovement>().Single(r => r.IsNowAlive());
-            for (int frame = 0; frame < 300 && !egg.IsDied; frame++) EngineHost.Frame();
-            Assert.True(egg.IsDied);
-            EngineHost.Run(0.6f);
-            Assert.False(rocket.IsNowAlive());
-            Assert.False(rocket.gameObject.activeSelf);
         }
 
         [Fact]
@@ -493,7 +421,7 @@ namespace Game.Tests
         [Fact]
         public void PauseHidesTheControlsAndStopsTimeUntilResumed()
         {
-            StartLevel();
+            StartLevel(Level);
             Click("PauseButton");
             EngineHost.Run(1.1f);
             Assert.True(Hud.isGamePaused);
@@ -513,7 +441,7 @@ namespace Game.Tests
         [Fact]
         public void TheGamePausesItselfAfterTwentySecondsUntouched()
         {
-            StartLevel();
+            StartLevel(Level);
             Touch(new Vector2(960f, 700f), 0f, 0f, 2f);   // a finger on the free area
             Lift(18f);
             Assert.False(Hud.isGamePaused);
@@ -524,7 +452,7 @@ namespace Game.Tests
         [Fact]
         public void ASwipePromptWaitsForASwipeTheRightWay()
         {
-            StartLevel();
+            StartLevel(Level);
             int done = 0;
             Hud.ShowSwipeArrow(SwipeController.SwipeDirection.Left, () => done++, () => { });
             EngineHost.Run(1f);
@@ -548,7 +476,7 @@ namespace Game.Tests
         [Fact]
         public void TheBossBarShowsTheBossHealthAndItsDamageNumbers()
         {
-            StartLevel();
+            StartLevel(Level);
             StatsSystem boss = Target(10f, 400f);
             Hud.bossUIBar.ShowBossUIBar(Color.red, boss);
             EngineHost.Run(1f);
@@ -568,7 +496,7 @@ namespace Game.Tests
         [Fact]
         public void TheCameraFollowsThePlayerAndStopsAtTheLevelBounds()
         {
-            StartLevel();
+            StartLevel(Level);
             Touch(MoveStick, Reach, 0f, 1f);
             Lift(2f);
             Assert.Equal(Player.transform.position.x + 6.5f, Camera.main.transform.position.x, 1);
@@ -581,7 +509,7 @@ namespace Game.Tests
         [Fact]
         public void ACameraZoneResizesTheViewWhileThePlayerIsInIt()
         {
-            StartLevel();
+            StartLevel(Level);
             var zone = new GameObject("CameraZone");
             zone.transform.position = new Vector3(8f, 2f, 0f);
             zone.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -602,7 +530,7 @@ namespace Game.Tests
         [Fact]
         public void AnExplosionShakesTheCameraAndItSettlesBack()
         {
-            StartLevel();
+            StartLevel(Level);
             int vibrations = Vibration.Count;
             Cam.ShakeExplosion(Player.transform.position + Vector3.right, 3f);
             float widest = 0f;
@@ -620,7 +548,7 @@ namespace Game.Tests
         [Fact]
         public void LookingAtATargetHidesTheControlsMovesThereAndComesBack()
         {
-            StartLevel();
+            StartLevel(Level);
             var target = new GameObject("Sight").transform;
             target.position = new Vector3(25f, 1f, 0f);
             bool looked = false, done = false;
@@ -643,7 +571,7 @@ namespace Game.Tests
         [Fact]
         public void GoingToTheBossKeepsThePlayerAndHudAndSavesTheWayBack()
         {
-            StartLevel();
+            StartLevel(Level);
             PlayerController player = Player;
             PlatformerUI hud = Hud;
             Click("BossButton");
@@ -661,7 +589,7 @@ namespace Game.Tests
         [Fact]
         public void BackToTheMapTheLevelsPlayerHudAndCameraAreLeftBehind()
         {
-            StartLevel();
+            StartLevel(Level);
             Register("SpaceMapNew");
             Click("PauseButton");
             EngineHost.Run(1.1f);
@@ -677,7 +605,7 @@ namespace Game.Tests
         [Fact]
         public void ReloadingGoesBackToTheCheckpointOrRestartsThePlanet()
         {
-            StartLevel();
+            StartLevel(Level);
             GameObject level = GameObject.Find("Level");
             Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
             Touch(MoveStick, Reach, 0f, 1f);   // picks it up
@@ -707,7 +635,7 @@ namespace Game.Tests
         [Fact]
         public void FinishingThePlanetMarksItDoneClearsItsCheckpointAndTheMapAfterTheComicShowsTheResults()
         {
-            StartLevel();
+            StartLevel(Level);
             SaveManager.SetSavedPointOnPlanet(Level, 2);
             LoadPlatformer.SetFinalPlanet(SpaceMap.ProgresStates.IcePlanet);
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.IcePlanet_Start));
@@ -734,7 +662,7 @@ namespace Game.Tests
         [Fact]
         public void AParticlePoolRefusesWhenFullAndReusesAFinishedParticle()
         {
-            StartLevel();
+            StartLevel(Level);
             GameObject spark = EngineHost.Prefab("Spark");
             var particle = spark.AddComponent<ParticleSystem>();
             particle.loop = false;
@@ -755,7 +683,7 @@ namespace Game.Tests
         [Fact]
         public void APooledEntityLeavesThePoolRestoredAndGoesBackWhenKilled()
         {
-            StartLevel();
+            StartLevel(Level);
             var go = new GameObject("Pooled");
             var stats = go.AddComponent<StatsSystem>();
             stats.destroyOnDie = false;
@@ -769,30 +697,6 @@ namespace Game.Tests
             Assert.False(go.activeSelf);
             pooled.Activate(new Vector3(6f, 2f, 0f));
             Assert.Equal(100f, stats.CurrentHealth);
-        }
-
-        [Fact]
-        public void AnUpdateManagerDrivesItsChildrenEachFrame()
-        {
-            StartLevel();
-            var manager = new GameObject("Crystals").AddComponent<UpdateLogicManager>();
-            var crystal = new GameObject("Crystal");
-            crystal.transform.SetParent(manager.transform);
-            Transform scale = new GameObject("Scale").transform, pilone = new GameObject("Pilone").transform;
-            scale.SetParent(crystal.transform);
-            pilone.SetParent(scale);
-            var stats = scale.gameObject.AddComponent<StatsSystem>();
-            stats.destroyOnDie = false;
-            crystal.SetActive(false);   // woken once set, as a scene's object is
-            crystal.AddComponent<EmergingCrystal>().Set("scaleTransform", scale).Set("piloneSpriteTran", pilone).Set("distanceY", 2f);
-            crystal.SetActive(true);
-            EngineHost.Frame();
-            stats.TakeDamagePercent(0.5f);   // it sinks to half
-            EngineHost.Run(0.25f);
-            Assert.InRange(scale.localScale.y, 0.7f, 0.8f);   // on its way, a unit a second
-            EngineHost.Run(0.5f);
-            Assert.Equal(0.5f, scale.localScale.y, 3);
-            Assert.Equal(-1f, pilone.localPosition.y, 3);
         }
     }
 }

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Fixture;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
@@ -45,12 +46,6 @@ namespace Game.Tests
         {
             Load(attackObject);
             EngineHost.Run(6.05f);
-        }
-
-        static void RunUntil(Func<bool> done, float seconds, string what)
-        {
-            for (int frame = 0; frame < seconds * 60 && !done(); frame++) EngineHost.Frame();
-            Assert.True(done(), what);
         }
 
         /// <summary>Destroys the waves' enemies on screen (bees, kamikadzes, sharks) as the ship's fire would.</summary>
@@ -142,13 +137,13 @@ namespace Game.Tests
             EngineHost.Run(5.5f);
             GameObject kamikadze = Active("Kamikadzes").First();
             Assert.InRange(Find<Slider>("HUD/ProgressBar").value, 0.6f, 0.9f);
-            RunUntil(() => Time.timeScale < 1f, 2f, "the level ends when its time is up");
+            Assert.True(Until(() => Time.timeScale < 1f, 2f), "the level ends when its time is up");
             Assert.Equal(1f, Find<Slider>("HUD/ProgressBar").value);
             Assert.False(kamikadze.activeSelf);
             Assert.False(Ship.isMovementAllowed);
             Assert.False(EngineHost.FindPath("GameController").activeSelf);
             int level = SaveManager.GetCurrentLevel();
-            RunUntil(() => Scene == nameof(Scenes.SpaceShooter), 1.1f, "to the station defence after a second");
+            Assert.True(Until(() => Scene == nameof(Scenes.SpaceShooter), 1.1f), "to the station defence after a second");
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(level, SaveManager.GetCurrentLevel());
         }
@@ -163,7 +158,7 @@ namespace Game.Tests
             Fly.ActivateCrystal(Ship.transform.position);
             EngineHost.Run(0.2f);
             Assert.Equal(1, TableOfResults.Instance.GetTotalCrystallPickUp());
-            RunUntil(() => Scene == nameof(Scenes.SpaceMapNew), 8f, "to the map");
+            Assert.True(Until(() => Scene == nameof(Scenes.SpaceMapNew), 8f), "to the map");
             Assert.Equal(level + 1, SaveManager.GetCurrentLevel());
             Assert.Equal(crystals + 1, SaveManager.GetTotalCrystals());
             Assert.True(TableOfResults.Instance.IsVictoryLast());
@@ -184,7 +179,7 @@ namespace Game.Tests
             Assert.False(Find<Transform>("HUD/LoseText").gameObject.activeSelf);
             EngineHost.Run(0.2f);
             Assert.True(Find<Transform>("HUD/LoseText").gameObject.activeSelf);
-            RunUntil(() => Scene == nameof(Scenes.SpaceMapNew), 1.1f, "to the map a second later");
+            Assert.True(Until(() => Scene == nameof(Scenes.SpaceMapNew), 1.1f), "to the map a second later");
             Assert.False(TableOfResults.Instance.IsVictoryLast());
             Assert.NotNull(Object.FindObjectOfType<TableOfResultsCanvas>());
             Assert.Equal(level, SaveManager.GetCurrentLevel());
@@ -206,11 +201,11 @@ namespace Game.Tests
             Assert.InRange(bee.transform.position.y, 0.4f, 1.4f);
             Vector2 away = ScreenPoint(-6f, -4f);
             EngineHost.Touch(away.x, away.y);   // the ship steered out of their way: they all fly by
-            RunUntil(() => Active("Bees").Length == 0, 15f, "the bees flown by");
+            Assert.True(Until(() => Active("Bees").Length == 0, 15f), "the bees flown by");
             Assert.Equal(0, Find<BeesPoolManager>("Bees").GetKilledBeesCount());
-            RunUntil(() => Active("Kamikadzes").Length > 0, 1f, "the next wave as the chunk's last bee leaves");
+            Assert.True(Until(() => Active("Kamikadzes").Length > 0, 1f), "the next wave as the chunk's last bee leaves");
             Find<SpaceFlyComicsController>("GameController").levelDuration = 5f;
-            RunUntil(() => Scene == nameof(Scenes.ComicStoryPart9_15), 2f, "the next comic on the timer");
+            Assert.True(Until(() => Scene == nameof(Scenes.ComicStoryPart9_15), 2f), "the next comic on the timer");
         }
 
         [Fact]
@@ -239,7 +234,7 @@ namespace Game.Tests
             // A bee of the wave (stage 4 begins with bees, stage 3 with kamikadzes and then bees): its shield and its health.
             EngineHost.Run(3f);
             if (Active("Bees").Length == 0) DestroyWave();
-            RunUntil(() => Active("Bees").Length > 0, 1f, "a bee");
+            Assert.True(Until(() => Active("Bees").Length > 0, 1f), "a bee");
             EngineHost.Run(0.1f);
             GameObject bee = Active("Bees").First();
             Assert.Equal(shield, bee.transform.Find("Shield").gameObject.activeSelf);
@@ -313,7 +308,7 @@ namespace Game.Tests
             GameObject turret = EngineHost.FindPath("Turrets/Turret0");
             turret.GetComponent<TurretAttackBehaviour>().Activate(new Vector2(3f, 0f));
             int kills = TableOfResults.Instance.GetTotalKills();
-            RunUntil(() => !turret.activeSelf, 1.5f, "the turret is shot down");
+            Assert.True(Until(() => !turret.activeSelf, 1.5f), "the turret is shot down");
             Assert.Equal(kills + 1, TableOfResults.Instance.GetTotalKills());
             Assert.Single(Active("Explosions"));
         }
@@ -342,7 +337,7 @@ namespace Game.Tests
             Transform ahead = rockets.Select(r => r.transform).OrderBy(r => r.position.x).Last();
             GameObject turret = EngineHost.FindPath("Turrets/Turret1");
             turret.GetComponent<TurretAttackBehaviour>().Activate(ahead.position + new Vector3(1f, 0f));
-            RunUntil(() => !turret.activeSelf, 0.5f, "a rocket brings the turret down");
+            Assert.True(Until(() => !turret.activeSelf, 0.5f), "a rocket brings the turret down");
             Assert.Contains(rockets, r => !r.activeSelf);
             EngineHost.Run(3.5f);   // 4 s after their launch
             Assert.Empty(Active("RageRockets"));
@@ -380,18 +375,18 @@ namespace Game.Tests
             GameObject[] kamikadzes = Active("Kamikadzes");
             Assert.Equal(6, kamikadzes.Length);
             var heights = new float?[6];   // where each crosses x = 4, the second point of its path
-            RunUntil(() =>
+            Assert.True(Until(() =>
             {
                 for (int i = 0; i < 6; i++)
                     if (heights[i] == null && kamikadzes[i].transform.position.x < 4f) heights[i] = kamikadzes[i].transform.position.y;
                 return heights.All(h => h != null);
-            }, 4f, "the chunk passes x = 4");
+            }, 4f), "the chunk passes x = 4");
             for (int i = 0; i < 6; i++)
                 Assert.Equal(EngineHost.FindPath($"KamikadzePaths/Paths6/Path{i % 2}/Point1").transform.position.y, heights[i].Value, 1);
             // The ship waits on a point of the first path.
             Vector2 point = EngineHost.FindPath("KamikadzePaths/Paths6/Path0/Point2").transform.position, at = ScreenPoint(point.x, point.y);
             EngineHost.Touch(at.x, at.y);
-            RunUntil(() => Health < 20f, 8f, "a kamikadze rams the ship");
+            Assert.True(Until(() => Health < 20f, 8f), "a kamikadze rams the ship");
             Assert.Equal(17f, Health, 3);
             Assert.False(kamikadzes[0].activeSelf);
             Assert.Equal(1, Find<KamikadzesPoolManager>("Kamikadzes").GetKilledKamikadzesCount());
@@ -410,7 +405,7 @@ namespace Game.Tests
             Assert.True(shark.activeSelf && shark.transform.Find("Shield").gameObject.activeSelf);
             EngineHost.Run(1f);
             Assert.InRange(shark.transform.position.x, 7.4f, 7.6f);
-            RunUntil(() => Active("EnemyArrows").Length > 0, 3f, "arrows");
+            Assert.True(Until(() => Active("EnemyArrows").Length > 0, 3f), "arrows");
             EngineHost.Run(0.35f);
             Assert.Equal(3, Active("EnemyArrows").Length);
             Assert.All(Active("EnemyArrows"), a => Assert.True(a.transform.position.x < shark.transform.position.x));
@@ -437,12 +432,12 @@ namespace Game.Tests
             EngineHost.Touch(away.x, away.y);
             EngineHost.Run(0.8f);
             Assert.True(first.transform.position.y < y - 0.4f);   // down for a second, then up
-            RunUntil(() => second.activeSelf, 0.3f, "the second a second later");
+            Assert.True(Until(() => second.activeSelf, 0.3f), "the second a second later");
             Assert.True(Mathf.Abs(second.transform.position.y - y) >= 1.9f);
             y = first.transform.position.y;
             EngineHost.Run(0.8f);
             Assert.True(first.transform.position.y > y + 0.4f);
-            RunUntil(() => Active("EnemyShellsT").Length > 0, 3f, "a shell at the ship, 4 s after it came");
+            Assert.True(Until(() => Active("EnemyShellsT").Length > 0, 3f), "a shell at the ship, 4 s after it came");
             Transform shell = Active("EnemyShellsT")[0].transform;
             Vector3 from = shell.position;
             EngineHost.Run(0.2f);
@@ -464,7 +459,7 @@ namespace Game.Tests
             GameObject catcher = EngineHost.FindPath("Catcher");
             catcher.SetActive(true);   // as the level does every other 18 s
             Assert.True(Find<Platformer.LightningBoltScript>("Catcher/Lighting").IsActive);
-            RunUntil(() => Health < 20f, 15f, "the lightning strikes the ship");
+            Assert.True(Until(() => Health < 20f, 15f), "the lightning strikes the ship");
             Assert.Equal(19f, Health, 3);
             Assert.True(Vector2.Distance(catcher.transform.position, Ship.transform.position) < 0.5f);
             EngineHost.Run(0.9f);
@@ -487,7 +482,7 @@ namespace Game.Tests
             Play("SATELITE4");   // shells 2, turret shells 2, arrows 2, bombs 4
             Vector2 ship = Ship.transform.position;
             EnemyShellsPoolManager.Instance.ActivateShell(ship + new Vector2(2f, 0f), Vector2.left);
-            RunUntil(() => Health < 20f, 1f, "the shell hits");
+            Assert.True(Until(() => Health < 20f, 1f), "the shell hits");
             Assert.Equal(18f, Health, 3);
             Assert.Empty(Active("EnemyShells"));
             Assert.Single(Active("PurpleExplosions"));
@@ -517,7 +512,7 @@ namespace Game.Tests
         public void AsteroidsComeFromTheSpawnPointAndBreakInTwoHits()
         {
             Play("SATELITE1");
-            RunUntil(() => Active("Asteroids").Length > 0, 5f, "an asteroid");
+            Assert.True(Until(() => Active("Asteroids").Length > 0, 5f), "an asteroid");
             GameObject asteroid = Active("Asteroids")[0];
             Assert.InRange(asteroid.transform.position.x, 10.9f, 11.1f);
             Vector3[] parts = asteroid.transform.Cast<Transform>().Select(t => t.localPosition).ToArray();
@@ -543,12 +538,12 @@ namespace Game.Tests
             GameObject stone = Active("Stones").Single();
             EngineHost.Run(0.1f);
             EnemyShellsPoolManager.Instance.ActivateShell(stone.transform.position, Vector2.left);
-            RunUntil(() => !stone.activeSelf, 0.5f, "an enemy shell breaks the stone");
+            Assert.True(Until(() => !stone.activeSelf, 0.5f), "an enemy shell breaks the stone");
             Assert.Empty(Active("EnemyShells"));
             Assert.NotEmpty(Active("PurpleExplosions"));
             Assert.NotEmpty(Active("Explosions"));
             stones.ActivateRandomAsteroid((Vector2)Ship.transform.position + new Vector2(1.5f, 0f));   // a medium one
-            RunUntil(() => Health < 20f, 1f, "the stone hits the ship");
+            Assert.True(Until(() => Health < 20f, 1f), "the stone hits the ship");
             Assert.Equal(18f, Health, 3);
             EngineHost.Run(0.1f);
             Assert.Empty(Active("Stones"));
@@ -564,18 +559,18 @@ namespace Game.Tests
             Vector2 ahead = (Vector2)Ship.transform.position + new Vector2(1.5f, 0f);
             Ship.MakeDamage(10);
             bonuses.SpawnBonus(ahead, Enums.FlyBonusType.FIRST_AID_KIT);   // it drifts left into the ship
-            RunUntil(() => Health == 20f, 1f, "healed");
+            Assert.True(Until(() => Health == 20f, 1f), "healed");
             Assert.Empty(Active("Bonuses"));
 
             bonuses.SpawnBonus(ahead, Enums.FlyBonusType.DOUBLE_FIRE);
-            RunUntil(() => Fly.GetDoubleFireBonusCount() == 1, 1f, "double fire");
+            Assert.True(Until(() => Fly.GetDoubleFireBonusCount() == 1, 1f), "double fire");
             Assert.True(Find<Transform>("SpaceShip/FireStreamPowerUp").gameObject.activeSelf);
             Assert.False(Find<Transform>("SpaceShip/FireStream0").gameObject.activeSelf);
             EngineHost.Run(5.1f);
             Assert.True(Find<Transform>("SpaceShip/FireStream0").gameObject.activeSelf);
 
             bonuses.SpawnBonus(ahead, Enums.FlyBonusType.SHIELD);
-            RunUntil(() => Find<Transform>("SpaceShip/Shield").gameObject.activeSelf, 1f, "shield");
+            Assert.True(Until(() => Find<Transform>("SpaceShip/Shield").gameObject.activeSelf, 1f), "shield");
             Assert.False(Ship.GetComponent<Collider2D>().enabled);
             EnemyShellsPoolManager.Instance.ActivateShell(ahead, Vector2.left);
             EngineHost.Run(0.5f);
@@ -585,7 +580,7 @@ namespace Game.Tests
 
             int total = SpaceMap.FactoryManager.totalCrystals;
             Fly.ActivateCrystal(ahead);
-            RunUntil(() => TableOfResults.Instance.GetTotalCrystallPickUp() == 1, 1f, "a crystal");
+            Assert.True(Until(() => TableOfResults.Instance.GetTotalCrystallPickUp() == 1, 1f), "a crystal");
             Assert.Equal((total + 1).ToString(), Find<Text>("HUD/CrystalsLabel").text);
         }
     }

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Fixture;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
@@ -73,7 +74,7 @@ namespace Game.Tests
 
             GameObject asteroid = Spawn("AsteroidsSmall", new Vector2(3f, 0f));
             Shoot(asteroid.transform.position);   // the last point
-            Assert.True(RunUntil(() => Time.timeScale < 1f, 1f), "won");
+            Assert.True(Until(() => Time.timeScale < 1f, 1f), "won");
             Assert.Equal(0.2f, Time.timeScale, 4);
             Assert.False(Level.isShootingAllowed);
             Assert.True(SaveManager.IsConqueredState("SATELITE3"));
@@ -119,7 +120,7 @@ namespace Game.Tests
             Vector2 finger = new Vector2(4f, 3f);
             Touch(finger);
             float start = Time.time;
-            RunUntil(() => Time.time >= start + 0.8f, 1f);
+            Until(() => Time.time >= start + 0.8f, 1f);
 
             Transform turret = Path("Station/Turret").transform;
             Assert.True(Vector2.Angle(turret.up, finger - (Vector2)turret.position) < 0.1f, "the turret points at the finger");
@@ -178,7 +179,7 @@ namespace Game.Tests
             {
                 GameObject asteroid = Spawn("Asteroids" + size, at);
                 Shoot(at);
-                Assert.True(RunUntil(() => !asteroid.activeSelf, 1f), size + " should be shot down");
+                Assert.True(Until(() => !asteroid.activeSelf, 1f), size + " should be shot down");
                 score += points;
                 Assert.Equal(score, Score, 3);
                 Assert.Contains(Path("Explosions").transform.Cast<Transform>(), e => e.gameObject.activeSelf && Vector2.Distance(e.position, asteroid.transform.position) < 0.01f);
@@ -198,7 +199,7 @@ namespace Game.Tests
                 Vector2 at = new Vector2(-4f + kills % 8, 3.5f);
                 GameObject asteroid = Spawn("AsteroidsLarge", at);
                 lasers.ActivateLaserShell(asteroid.transform.position, Vector2.up);
-                Assert.True(RunUntil(() => asteroid.transform.GetChild(0).gameObject.activeSelf, 0.1f), "hit");
+                Assert.True(Until(() => asteroid.transform.GetChild(0).gameObject.activeSelf, 0.1f), "hit");
                 Transform[] dropped = Path("Bonuses").transform.Cast<Transform>().Concat(Path("EnemyRockets").transform.Cast<Transform>())
                     .Where(t => t.gameObject.activeSelf).ToArray();
                 Assert.InRange(dropped.Length, 0, 1);
@@ -208,7 +209,7 @@ namespace Game.Tests
                     Assert.True(Vector2.Distance(asteroid.transform.position, dropped[0].position) < 0.05f, "where the asteroid was");
                     dropped[0].gameObject.SetActive(false);
                 }
-                Assert.True(RunUntil(() => !asteroid.activeSelf, 0.2f), "gone after its flash");
+                Assert.True(Until(() => !asteroid.activeSelf, 0.2f), "gone after its flash");
             }
             Assert.InRange(drops, 3, 27);   // 40 % of the large ones
         }
@@ -218,7 +219,7 @@ namespace Game.Tests
         {
             Load();
             GameObject[] asteroids = { Spawn("AsteroidsSmall", new Vector2(3f, 0f)), Spawn("AsteroidsMedium", new Vector2(-3f, 0f)), Spawn("AsteroidsLarge", new Vector2(0f, 3f)) };
-            Assert.True(RunUntil(() => asteroids.All(a => !a.activeSelf), 5f));
+            Assert.True(Until(() => asteroids.All(a => !a.activeSelf), 5f));
             Assert.Equal(17f, Station.GetHealth());
             Assert.Equal(0f, Score);
         }
@@ -232,18 +233,18 @@ namespace Game.Tests
             GameObject small = Spawn("AsteroidsSmall", new Vector2(3.5f, 0f));
             GameObject rocket = Rocket(new Vector2(-3.5f, 0f));
             EngineHost.Click(rocket);
-            Assert.True(RunUntil(() => !small.activeSelf && !rocket.activeSelf, 3f));
+            Assert.True(Until(() => !small.activeSelf && !rocket.activeSelf, 3f));
             Assert.Equal(20f, Station.GetHealth());
             Assert.True(shield.gameObject.activeSelf);
             Assert.Equal(1f, Score, 3);   // the small one scores on the shield, the rocket does not
 
             GameObject medium = Spawn("AsteroidsMedium", new Vector2(0f, 3.5f));
-            Assert.True(RunUntil(() => !medium.activeSelf, 3f));
+            Assert.True(Until(() => !medium.activeSelf, 3f));
             Assert.True(shield.gameObject.activeSelf);
             Assert.Equal(1f, Score, 3);   // nor does the medium one
 
             GameObject large = Spawn("AsteroidsLarge", new Vector2(0f, -3.5f));
-            Assert.True(RunUntil(() => !large.activeSelf, 3f));
+            Assert.True(Until(() => !large.activeSelf, 3f));
             Assert.False(shield.gameObject.activeSelf, "three hits wear it out");
             Assert.Equal(4f, Score, 3);
             Assert.Equal(20f, Station.GetHealth());
@@ -255,12 +256,12 @@ namespace Game.Tests
         public void MockingbirdsFlyTheirPathFireAHomingShellAndScoreAtThePathsEnd()
         {
             Load();
-            RunUntil(() => Time.time >= 2.1f, 3f);
+            Until(() => Time.time >= 2.1f, 3f);
             Transform bird = Path("Mockingbirds").transform.Cast<Transform>().Single(b => b.gameObject.activeSelf);
             Transform path = Path("MockingbirdPaths").transform.Cast<Transform>().Single(p => Mathf.Abs(p.GetChild(0).position.x - bird.position.x) < 1f);
             Assert.Equal(path.GetChild(0).position.y, bird.position.y, 0);
 
-            Assert.True(RunUntil(() => Object.FindObjectOfType<EnemyMBShellController>() != null, 11f));
+            Assert.True(Until(() => Object.FindObjectOfType<EnemyMBShellController>() != null, 11f));
             var shell = Object.FindObjectOfType<EnemyMBShellController>().transform;
             Vector3 station = Path("Station/StationBody").transform.position;
             float distance = Vector3.Distance(shell.position, station), health = Station.GetHealth();
@@ -274,7 +275,7 @@ namespace Game.Tests
             Assert.Equal(health - 0.5f, Station.GetHealth());
             Assert.NotNull(GameObject.Find("ShellExplosion(Clone)"));
 
-            Assert.True(RunUntil(() => !bird.gameObject.activeSelf, 6f));
+            Assert.True(Until(() => !bird.gameObject.activeSelf, 6f));
             Assert.Equal(path.GetChild(path.childCount - 1).position.x, bird.position.x, 1);
             Assert.Equal(1f, Score, 3);
             Assert.Equal(1, TableOfResults.Instance.GetTotalKills());
@@ -284,10 +285,10 @@ namespace Game.Tests
         public void AShotMockingbirdExplodesAndScores()
         {
             Load();
-            RunUntil(() => Time.time >= 3f, 4f);
+            Until(() => Time.time >= 3f, 4f);
             Transform bird = Path("Mockingbirds").transform.Cast<Transform>().First(b => b.gameObject.activeSelf);
             LaserShellsPoolManager.Instance.ActivateLaserShell(bird.position, Vector2.down);
-            Assert.True(RunUntil(() => !bird.gameObject.activeSelf, 0.1f));
+            Assert.True(Until(() => !bird.gameObject.activeSelf, 0.1f));
             Assert.Equal(1f, Score, 3);
             Assert.Equal(1, TableOfResults.Instance.GetTotalKills());
             Assert.Contains(Path("Explosions").transform.Cast<Transform>(), e => e.gameObject.activeSelf);
@@ -305,8 +306,8 @@ namespace Game.Tests
                 GameObject bonus = Path("Bonuses/Bonus_" + type);
                 bonus.GetComponent<BonusHandler>().Activate(at);
                 Shoot(at);
-                Assert.True(RunUntil(() => Path("Bonuses/Bonus_" + type + "/PickUp").GetComponent<ParticleSystem>().isPlaying, 1f), type + " should be shot");
-                Assert.True(RunUntil(() => !bonus.activeSelf, 1f));
+                Assert.True(Until(() => Path("Bonuses/Bonus_" + type + "/PickUp").GetComponent<ParticleSystem>().isPlaying, 1f), type + " should be shot");
+                Assert.True(Until(() => !bonus.activeSelf, 1f));
             }
             Assert.Equal(20f, Station.GetHealth());
             Assert.True(Path("Station/Shield").activeSelf);
@@ -317,7 +318,7 @@ namespace Game.Tests
         public void TheBombClearsAsteroidsMockingbirdsAndRocketsForAMoment()
         {
             Load();
-            RunUntil(() => Time.time >= 3.5f, 4f);
+            Until(() => Time.time >= 3.5f, 4f);
             GameObject rocket = Rocket(new Vector2(4f, -3f));
             Assert.Contains(Path("Mockingbirds").transform.Cast<Transform>(), b => b.gameObject.activeSelf);
             Assert.Contains(Path("AsteroidsSmall").transform.Cast<Transform>(), b => b.gameObject.activeSelf);
@@ -365,7 +366,7 @@ namespace Game.Tests
             EngineHost.Run(0.1f);
             Assert.Equal(1, TableOfResults.Instance.GetTotalCrystallPickUp());
             Assert.Equal((SaveManager.GetTotalCrystals() + 1).ToString(), Path("Canvas/Crystals").GetComponent<Text>().text);
-            Assert.True(RunUntil(() => !crystal.gameObject.activeSelf, 1f));
+            Assert.True(Until(() => !crystal.gameObject.activeSelf, 1f));
         }
 
         // ---- enemy rockets ----
@@ -379,7 +380,7 @@ namespace Game.Tests
             EngineHost.Run(1f);
             Assert.Equal(new Vector3(4f, 3f, 0f), rocket.transform.position);
             Shoot(new Vector2(4f, 3f));
-            Assert.True(RunUntil(() => !rocket.activeSelf, 1f));
+            Assert.True(Until(() => !rocket.activeSelf, 1f));
             Assert.Equal(1f, Score, 3);
             Assert.Equal(20f, Station.GetHealth());
         }
@@ -393,7 +394,7 @@ namespace Game.Tests
             EngineHost.Run(0.3f);
             Assert.True(rocket.activeSelf);
             Assert.True(rocket.transform.position.magnitude < 4.5f, "it sets off toward the station");
-            Assert.True(RunUntil(() => !rocket.activeSelf, 2.2f));
+            Assert.True(Until(() => !rocket.activeSelf, 2.2f));
             Assert.Equal(18f, Station.GetHealth());
             Assert.Equal(0f, Score);
         }
@@ -475,12 +476,6 @@ namespace Game.Tests
             EngineHost.Frame();
             EngineHost.Release();
             EngineHost.Frame();
-        }
-
-        static bool RunUntil(Func<bool> done, float seconds)
-        {
-            for (int frame = 0; frame < seconds * 60f && !done(); frame++) EngineHost.Frame();
-            return done();
         }
 
         /// <summary>An asteroid of that pool sent from that point, as the spawner sends them.</summary>
