@@ -35,6 +35,7 @@ namespace GamePlayer
             var boss = Boss<LavaBossLogic>("LavaBoss", 20f, 3f, 3000f, 6f, out Animator body,
                 ("IdlePlus", 1f), ("AttackFire", 3.7f), ("AttackLeft", 1f), ("AttackRight", 1.7f), ("TakeDamage", 0.4f));
             Trigger(boss.gameObject, 15f, 6f).offset = new Vector2(-4.5f, 0f);   // the body and the hands' reach
+            boss.GetComponent<StatsSystem>().Set("isCanTakeMeleeDamage", false);   // a kick does not throw it
             GameObject wall = Wall(level, "BlockWay", 25f, 12f);
             Transform friend = Build.Object("Friend", null, 28f, 2f).transform;
             Area("FriendCage", friend, 0f, 0f, 2f, 4f, boss.FriendSaved);

@@ -42,6 +42,29 @@ namespace Game.Tests
             EngineHost.Run(0.05f);
         }
 
+        /// <summary>The player walks with the movement joystick pushed by dx until done, then lets go.</summary>
+        static bool Walk(float dx, Func<bool> done, float seconds)
+        {
+            Lift();
+            EngineHost.Touch(310f + dx, 140f);
+            RunUntil(done, seconds);
+            Lift();
+            return done();
+        }
+
+        /// <summary>The player fires with the attack joystick pushed by (dx, dy), letting go to reload as it runs dry, until done.</summary>
+        static bool Shoot(float dx, float dy, Func<bool> done, float seconds)
+        {
+            for (float time = Time.time + seconds; Time.time < time && !done(); RunUntil(done, 0.5f))
+            {
+                Lift();
+                EngineHost.Touch(1610f + dx, 140f + dy);
+                RunUntil(done, 2.5f);
+                Lift();
+            }
+            return done();
+        }
+
         static bool RunUntil(Func<bool> done, float seconds, Vector2? hold = null)
         {
             for (int frame = 0; frame < seconds * 60f && !done(); frame++) Frame(hold);
@@ -199,8 +222,10 @@ namespace Game.Tests
         public void TheLavaBossDeathSavesThePlanetOpensTheWayAndTheFriendsRescueGoesToTheComic()
         {
             StartLavaFight();
-            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<RollingStoneAttack>() != null && AliveDrones("Drones") > 0, 60f, new Vector2(-3f, 1f)));
-            Stats(Lava).TakeDamagePercent(1f);
+            Assert.True(Walk(100f, () => Player.transform.position.x > 5.5f, 2f));   // within a kick of its hands
+            EngineHost.Run(1.2f);
+            Assert.True(Walk(-100f, () => Player.transform.position.x < -1.5f, 2f));   // out of its fire's reach
+            Assert.True(Shoot(100f, 0f, () => Stats(Lava).IsDied, 30f));
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.LavaPlanet_Boss));
             Assert.Null(GameObject.Find("BlockWay"));   // the way to the friend is open
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<EmergingCrystal>(), c => c.IsNowAlive());
