@@ -26,8 +26,9 @@ namespace GamePlayer
         // ---- the lava boss ----
 
         /// <summary>
-        /// The lava boss at x 20 in front of the way to the friend (a wall at x 25, the friend at x 28): the fight starts
-        /// where the player comes in (x -1 to 3); a platform on the left (its top at y 5) and a tube at x -8 change its attacks.
+        /// The lava boss at x 20 in front of the way to the friend (a wall at x 24, the friend at x 25, well before the
+        /// checkpoint at x 30): the fight starts where the player comes in (x -1 to 3); a platform on the left (its top at
+        /// y 5) and a tube at x -8 change its attacks.
         /// </summary>
         public static void LavaPlanetBoss(SharedLevel level)
         {
@@ -36,8 +37,8 @@ namespace GamePlayer
                 ("IdlePlus", 1f), ("AttackFire", 3.7f), ("AttackLeft", 1f), ("AttackRight", 1.7f), ("TakeDamage", 0.4f));
             Trigger(boss.gameObject, 15f, 6f).offset = new Vector2(-4.5f, 0f);   // the body and the hands' reach
             boss.GetComponent<StatsSystem>().Set("isCanTakeMeleeDamage", false);   // a kick does not throw it
-            GameObject wall = Wall(level, "BlockWay", 25f, 12f);
-            Transform friend = Build.Object("Friend", null, 28f, 2f).transform;
+            GameObject wall = Wall(level, "BlockWay", 24f, 12f);
+            Transform friend = Build.Object("Friend", null, 25f, 2f).transform;
             Area("FriendCage", friend, 0f, 0f, 2f, 4f, boss.FriendSaved);
             GameObject onTop = Build.Object("RollingStonesOnTop", boss.transform, 0f, 8f);
 
@@ -58,7 +59,8 @@ namespace GamePlayer
                 .Set("erthquaqeAudio", Sound("earthquake", 3f))
                 .Set("moveArea", new ConstraintCoord(14f, 24f)).Set("movementSpeed", 2f);
 
-            Area("FightStart", null, 1f, 4f, 4f, 8f, boss.ActivateFight);
+            PlayerInArea start = Area("FightStart", null, 1f, 4f, 4f, 8f, boss.ActivateFight);
+            start.OnEnter.AddListener(() => start.gameObject.SetActive(false));   // once: the way to the friend crosses it
             level.Ground("TopPlatform", 2f, 5f, 4f, 0.5f);
             Area("OnTopPlatform", null, 2f, 6f, 4f, 2f, () => boss.PlayerOnTopPlatform(true), () => boss.PlayerOnTopPlatform(false));
             Area("Tube", null, -8f, 2f, 3f, 4f, () => boss.IsPlayerInTube(true), () => boss.IsPlayerInTube(false));

@@ -236,9 +236,8 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("Drones"));
             Assert.True(Body(Lava).GetBool("IsDie"));
 
-            Put(28f);
-            EngineHost.Run(1f);
-            Assert.Equal("LavaPlanet_FinalComic", SceneName);
+            Assert.True(Walk(100f, () => SceneName == "LavaPlanet_FinalComic", 8f));   // to the friend, the stick held into the comic
+            Assert.Equal(1f, Time.timeScale);   // which runs
         }
 
         // ---- 2. the stone boss ----
