@@ -153,6 +153,7 @@ namespace GamePlayer
             var drones = Drones("Drones", new ConstraintCoord2D(0f, 40f, 5f, 11f), false);
             var boss = Boss<BrainBigBoss>("Brain", 20f, 2f, 1500f, 4f, out Animator body, ("IsRun", 1f));
             Trigger(boss.gameObject, 3f, 4f);
+            boss.GetComponent<StatsSystem>().Set("isCanTakeMeleeDamage", false);   // a kick does not throw it
             var computers = new List<BigBossComputer> { Computer(0, 10f), Computer(1, 28f), Computer(2, 40f) };
             SpriteRenderer fade = Build.Sprite("RoomFade", null, 20f, 10f, 60f, 30f);
             fade.color = new Color32(72, 40, 136, 255);

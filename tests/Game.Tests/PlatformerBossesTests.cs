@@ -380,10 +380,10 @@ namespace Game.Tests
         public void TheBrainsDeathStopsItsComputersDropsTheFriendAndTheRescueGoesToTheComic()
         {
             StartScene("IcePlanet_BunkerBoss");
-            Put(5f);
-            Assert.True(RunUntil(() => Brain.computers[0].isActive && AliveDrones("Drones") > 0, 8f, BehindTheComputers));
-            EngineHost.Run(0.1f);
-            Stats(Brain).TakeDamagePercent(1f);
+            Assert.True(Walk(100f, () => Player.transform.position.x > Brain.transform.position.x - 4f, 4f));   // within a kick of it
+            Assert.True(RunUntil(() => Brain.computers[0].isActive && AliveDrones("Drones") > 0, 5f));
+            Assert.True(Shoot(100f, 0f, () => Stats(Brain).IsDied, 15f));
+            Assert.True(Walk(-100f, () => Player.transform.position.x < 11f, 1f));   // from under the friend's platform
             Assert.True(Body(Brain).GetBool("IsDie"));
             Assert.All(Brain.computers, c => Assert.True(c.statsSystem.IsDied));
             Assert.Equal(0, AliveDrones("Drones"));
