@@ -43,7 +43,7 @@ namespace GamePlayer
             LootInPanelConsumable crystals = Slot<LootCrystalComponent>("CrystalSlot", top, -300f, 200f, true);
             ui.Set("topButtonsControll", top);
             WeaponList(hud.GetComponent<LootController>(), top);
-            BossBar(hud.GetComponent<BossUIBar>(), top);
+            BossBar(hud.GetComponent<BossUIBar>(), canvas);
 
             // the bottom panel: the joysticks, jump, heal and bomb
             RectTransform bottom = Build.Rect("BottomControls", canvas, 0f, -270f, 1920f, 540f);
@@ -156,12 +156,14 @@ namespace GamePlayer
             loot.Set("weaponsPanel", list.GetComponent<PanelListControll>());
         }
 
-        static void BossBar(BossUIBar bar, Transform top)
+        /// <summary>The boss bar (slid down to the screen's top to show, up off it to hide) and under it, not in it, its
+        /// damage numbers: a boss may be hit while its bar is hidden.</summary>
+        static void BossBar(BossUIBar bar, Transform canvas)
         {
-            RectTransform bossBar = Build.Rect("BossBar", top, 0f, 330f, 800f, 60f);
+            RectTransform bossBar = Build.Rect("BossBar", canvas, 0f, 648f, 800f, 60f);
             bar.Set("bossBarTran", bossBar).Set("bossHealthFillImage", Build.Image("Fill", bossBar, 0f, 0f, 800f, 60f, Color.red))
                 .Set("bossHealthValue", bossBar.gameObject.AddComponent<Slider>());
-            Popups(bar, bossBar, 0f, 60f);
+            Popups(bar, canvas, 0f, 320f);
             bossBar.gameObject.SetActive(false);
         }
 

@@ -497,9 +497,8 @@ namespace Game.Tests
         [Fact]
         public void TheWaterBossDeathBringsDownTheFriendsRoomAndTheRescueGoesToTheFinalScene()
         {
-            StartWaterFight();
-            RunUntil(() => false, 2.5f, new Vector2(-3f, 1f));
-            Stats(Sprute).TakeDamagePercent(1f);
+            StartScene("WaterPlanet_Boss");
+            Assert.True(Shoot(-100f, 0f, () => Stats(Sprute).IsDied, 15f));   // from where he comes in: before its fight, its bar hidden
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.WaterPlanet_Boss));
             Transform room = GameObject.Find("FinalRoom").transform;
             EngineHost.Run(3.2f);

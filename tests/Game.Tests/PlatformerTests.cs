@@ -553,9 +553,10 @@ namespace Game.Tests
             Hud.bossUIBar.ShowBossUIBar(Color.red, boss);
             EngineHost.Run(1f);
             Slider bar = GameObject.Find("BossBar").GetComponent<Slider>();
+            Assert.InRange(bar.transform.position.y, 540f, 1050f);   // at the top of the screen
             boss.TakeDamagePercent(0.25f);
             Assert.Equal(0.75f, bar.value, 3);
-            Assert.Contains(GameObject.Find("BossBar").GetComponentsInChildren<Text>(), t => t.text == "- 100");
+            Assert.Contains(Hud.bossUIBar.GetComponentsInChildren<Text>(), t => t.text == "- 100");
             Hud.bossUIBar.HideBossUIBar();
             EngineHost.Run(1.1f);
             Assert.Null(GameObject.Find("BossBar"));
