@@ -84,8 +84,8 @@ namespace GamePlayer
 
         /// <summary>
         /// The stone boss on the left (x -14), its saw over the end of the conveyor (x -9 to 26) that the trash tube drops
-        /// trash on; the fight starts at x -2; over it a platform with the console (its top at y 7, x -4 to 0) and the
-        /// barrel on its edge that, knocked down, kills the boss.
+        /// trash on; the fight starts at x -2; over it a platform that a double jump reaches (its top at y 4.5, x -4 to 0)
+        /// with the console and, on its left end, the barrel that, knocked down, kills the boss.
         /// </summary>
         public static void StonePlanetBoss(SharedLevel level)
         {
@@ -114,9 +114,9 @@ namespace GamePlayer
                 .Set("sawActiveSound", Source(saw, "saw", 2f));
 
             Area("FightStart", null, -2f, 4f, 1f, 8f, boss.ActivateFightState);
-            level.Ground("TopPlatform", -2f, 7f, 4f, 0.5f);
-            Area("Console", null, -1f, 8f, 2f, 2f, () => boss.OnPlayerBehindePulte(true), () => boss.OnPlayerBehindePulte(false));
-            GameObject barrel = Build.Sprite("Barrel", null, -4.5f, 7.75f, 1f, 1.5f).gameObject;
+            level.Ground("TopPlatform", -2f, 4.5f, 4f, 0.5f);
+            Area("Console", null, -1f, 5.5f, 2f, 2f, () => boss.OnPlayerBehindePulte(true), () => boss.OnPlayerBehindePulte(false));
+            GameObject barrel = Build.Sprite("Barrel", null, -3.5f, 5.25f, 1f, 1.5f).gameObject;
             barrel.AddComponent<Rigidbody2D>().isKinematic = true;
             barrel.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1.5f);
             var fall = barrel.AddComponent<LavaPlanetButton>().Set("buttonDownSound", Sound("barrel_fall")).Set("lookAtTarget", boss.transform);

@@ -65,6 +65,8 @@ namespace Game.Tests
             return done();
         }
 
+        static void Jump() => EngineHost.Click(EngineHost.FindPath("JumpButton"));
+
         static bool RunUntil(Func<bool> done, float seconds, Vector2? hold = null)
         {
             for (int frame = 0; frame < seconds * 60f && !done(); frame++) Frame(hold);
@@ -245,7 +247,7 @@ namespace Game.Tests
         static StoneBossLogic Stone => UnityEngine.Object.FindObjectOfType<StoneBossLogic>();
         static ConveyorLogic Conveyor => UnityEngine.Object.FindObjectOfType<ConveyorLogic>();
         static float HalfAngle => Field<float>(PlatformerUI.Instance.attackJoystick, "halfAngle");
-        static readonly Vector2 OnConveyor = new Vector2(3f, 1.5f), AtConsole = new Vector2(-1f, 8f);
+        static readonly Vector2 OnConveyor = new Vector2(3f, 1.5f);
 
         [Fact]
         public void TheStoneBossSendsDronesAndTurnsItsConveyorSawHeadAndTopPlatformAttacksOnThePlayer()
@@ -274,7 +276,6 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { "Attack2Def", "Attack1Def" }, attacks);
             Assert.Equal(11f, Camera.main.orthographicSize, 1);
-            Assert.True(RunUntil(() => State(Stone, "AttackTopPlatform") != null, 10f, AtConsole));   // the player at the console
         }
 
         [Fact]
@@ -300,9 +301,13 @@ namespace Game.Tests
         public void TheBarrelKnockedDownKillsTheStoneBossAndTheFinalComicFollows()
         {
             StartScene("StonePlanet_Boss");
-            Put(-2f);
-            Put(-4.3f, 8f);   // at the barrel on the platform's edge
-            Assert.True(RunUntil(() => Stats(Stone).IsDied, 5f));
+            Assert.True(Walk(100f, () => Player.transform.position.x > 4f, 1f));   // out from under the platform
+            EngineHost.Touch(210f, 140f);   // then left, with a double jump up onto it
+            Jump();
+            EngineHost.Run(0.35f);
+            Jump();
+            Assert.True(RunUntil(() => State(Stone, "AttackTopPlatform") != null, 2f));   // behind the console
+            Assert.True(RunUntil(() => Stats(Stone).IsDied, 3f));   // on to the barrel at its end
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.StonePlanet_Boss));
             Assert.False(UnityEngine.Object.FindObjectOfType<PoolManager>().isSpawned);
             Assert.Equal(0f, Conveyor.GetSpeed());
