@@ -323,7 +323,7 @@ namespace GamePlayer
             boss.GetComponent<AudioSource>().clip = Sound("uterus_idle", 2f);
 
             var spawner = PlatformerEnemies.Spawner(null, "CleshSpawner", PlatformerEnemies.Clesh(), 20f, 8f, 3, 3f, false);
-            var eggs = Build.Object("CleshEggs", null, 20f, 1f).AddComponent<PoolManager>();
+            var eggs = Build.Object("CleshEggs", null, 20f, 1f).AddComponent<PoolManager>().Set("specificParamm", spawner.transform);   // a new egg's spawner
             eggs.isSpawned = false;
             for (int i = 0; i < 3; i++) Egg(eggs.transform, spawner);
             Transform hanger = Build.Object("CocoonHanger", null, 8f, 14f).transform;

@@ -555,6 +555,15 @@ namespace Game.Tests
             Assert.True(Uterus.transform.position.x < x - 2f);
             Assert.Equal(15f, hits[0], 3);
             Assert.NotNull(State(Uterus, "BasicAttackTrig"));
+
+            float laying = Time.time;   // and it goes on laying, past the pool's three eggs, each time done in under 3 s
+            for (int frame = 0; frame < 60 * 25; frame++)
+            {
+                EngineHost.Frame();
+                if (!Body(Uterus).GetBool("IsSpawnEgg")) laying = Time.time;
+                Assert.True(Time.time - laying < 3f, "an egg phase that never ends");
+            }
+            Assert.True(GameObject.Find("CleshEggs").transform.childCount > 3);
         }
 
         [Fact]
