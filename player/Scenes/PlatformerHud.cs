@@ -29,7 +29,7 @@ namespace GamePlayer
             hud.GetComponent<ScreanSmoothUI>().Set("damageFrame", Frame("DamageFrame", canvas, Color.red)).Set("healFrame", Frame("HealFrame", canvas, Color.green))
                 .Set("stunFrame", Frame("StunFrame", canvas, Color.blue)).Set("criticalFrame", Frame("CriticalFrame", canvas, Color.red));
 
-            // the top panel: pause, health, play time, crystals, weapons, the boss bar
+            // the top panel: pause, health, play time, crystals, weapons; over it, the boss bar
             RectTransform top = Build.Rect("TopControls", canvas, 0f, 270f, 1920f, 540f);
             Build.Button("PauseButton", top, 860f, 200f, ui.PauseGame).GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
             Build.Button("BossButton", top, 700f, 200f, ui.GoToBoss).GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
