@@ -26,8 +26,9 @@ namespace GamePlayer
         // ---- the lava boss ----
 
         /// <summary>
-        /// The lava boss at x 20 in front of the way to the friend (a wall at x 25, the friend at x 28): the fight starts
-        /// where the player comes in (x -1 to 3); a platform on the left (its top at y 5) and a tube at x -8 change its attacks.
+        /// The lava boss at x 20 in front of the way to the friend (a wall at x 24, the friend at x 25, well before the
+        /// checkpoint at x 30): the fight starts where the player comes in (x -1 to 3); a platform on the left (its top at
+        /// y 5) and a tube at x -8 change its attacks.
         /// </summary>
         public static void LavaPlanetBoss(SharedLevel level)
         {
@@ -35,8 +36,9 @@ namespace GamePlayer
             var boss = Boss<LavaBossLogic>("LavaBoss", 20f, 3f, 3000f, 6f, out Animator body,
                 ("IdlePlus", 1f), ("AttackFire", 3.7f), ("AttackLeft", 1f), ("AttackRight", 1.7f), ("TakeDamage", 0.4f));
             Trigger(boss.gameObject, 15f, 6f).offset = new Vector2(-4.5f, 0f);   // the body and the hands' reach
-            GameObject wall = Wall(level, "BlockWay", 25f, 12f);
-            Transform friend = Build.Object("Friend", null, 28f, 2f).transform;
+            boss.GetComponent<StatsSystem>().Set("isCanTakeMeleeDamage", false);   // a kick does not throw it
+            GameObject wall = Wall(level, "BlockWay", 24f, 12f);
+            Transform friend = Build.Object("Friend", null, 25f, 2f).transform;
             Area("FriendCage", friend, 0f, 0f, 2f, 4f, boss.FriendSaved);
             GameObject onTop = Build.Object("RollingStonesOnTop", boss.transform, 0f, 8f);
 
@@ -57,7 +59,8 @@ namespace GamePlayer
                 .Set("erthquaqeAudio", Sound("earthquake", 3f))
                 .Set("moveArea", new ConstraintCoord(14f, 24f)).Set("movementSpeed", 2f);
 
-            Area("FightStart", null, 1f, 4f, 4f, 8f, boss.ActivateFight);
+            PlayerInArea start = Area("FightStart", null, 1f, 4f, 4f, 8f, boss.ActivateFight);
+            start.OnEnter.AddListener(() => start.gameObject.SetActive(false));   // once: the way to the friend crosses it
             level.Ground("TopPlatform", 2f, 5f, 4f, 0.5f);
             Area("OnTopPlatform", null, 2f, 6f, 4f, 2f, () => boss.PlayerOnTopPlatform(true), () => boss.PlayerOnTopPlatform(false));
             Area("Tube", null, -8f, 2f, 3f, 4f, () => boss.IsPlayerInTube(true), () => boss.IsPlayerInTube(false));
@@ -81,8 +84,8 @@ namespace GamePlayer
 
         /// <summary>
         /// The stone boss on the left (x -14), its saw over the end of the conveyor (x -9 to 26) that the trash tube drops
-        /// trash on; the fight starts at x -2; over it a platform with the console (its top at y 7, x -4 to 0) and the
-        /// barrel on its edge that, knocked down, kills the boss.
+        /// trash on; the fight starts at x -2; over it a platform that a double jump reaches (its top at y 4.5, x -4 to 0)
+        /// with the console and, on its left end, the barrel that, knocked down, kills the boss.
         /// </summary>
         public static void StonePlanetBoss(SharedLevel level)
         {
@@ -111,9 +114,9 @@ namespace GamePlayer
                 .Set("sawActiveSound", Source(saw, "saw", 2f));
 
             Area("FightStart", null, -2f, 4f, 1f, 8f, boss.ActivateFightState);
-            level.Ground("TopPlatform", -2f, 7f, 4f, 0.5f);
-            Area("Console", null, -1f, 8f, 2f, 2f, () => boss.OnPlayerBehindePulte(true), () => boss.OnPlayerBehindePulte(false));
-            GameObject barrel = Build.Sprite("Barrel", null, -4.5f, 7.75f, 1f, 1.5f).gameObject;
+            level.Ground("TopPlatform", -2f, 4.5f, 4f, 0.5f);
+            Area("Console", null, -1f, 5.5f, 2f, 2f, () => boss.OnPlayerBehindePulte(true), () => boss.OnPlayerBehindePulte(false));
+            GameObject barrel = Build.Sprite("Barrel", null, -3.5f, 5.25f, 1f, 1.5f).gameObject;
             barrel.AddComponent<Rigidbody2D>().isKinematic = true;
             barrel.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1.5f);
             var fall = barrel.AddComponent<LavaPlanetButton>().Set("buttonDownSound", Sound("barrel_fall")).Set("lookAtTarget", boss.transform);
@@ -150,6 +153,7 @@ namespace GamePlayer
             var drones = Drones("Drones", new ConstraintCoord2D(0f, 40f, 5f, 11f), false);
             var boss = Boss<BrainBigBoss>("Brain", 20f, 2f, 1500f, 4f, out Animator body, ("IsRun", 1f));
             Trigger(boss.gameObject, 3f, 4f);
+            boss.GetComponent<StatsSystem>().Set("isCanTakeMeleeDamage", false);   // a kick does not throw it
             var computers = new List<BigBossComputer> { Computer(0, 10f), Computer(1, 28f), Computer(2, 40f) };
             SpriteRenderer fade = Build.Sprite("RoomFade", null, 20f, 10f, 60f, 30f);
             fade.color = new Color32(72, 40, 136, 255);
@@ -319,7 +323,7 @@ namespace GamePlayer
             boss.GetComponent<AudioSource>().clip = Sound("uterus_idle", 2f);
 
             var spawner = PlatformerEnemies.Spawner(null, "CleshSpawner", PlatformerEnemies.Clesh(), 20f, 8f, 3, 3f, false);
-            var eggs = Build.Object("CleshEggs", null, 20f, 1f).AddComponent<PoolManager>();
+            var eggs = Build.Object("CleshEggs", null, 20f, 1f).AddComponent<PoolManager>().Set("specificParamm", spawner.transform);   // a new egg's spawner
             eggs.isSpawned = false;
             for (int i = 0; i < 3; i++) Egg(eggs.transform, spawner);
             Transform hanger = Build.Object("CocoonHanger", null, 8f, 14f).transform;

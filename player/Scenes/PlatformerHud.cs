@@ -29,7 +29,7 @@ namespace GamePlayer
             hud.GetComponent<ScreanSmoothUI>().Set("damageFrame", Frame("DamageFrame", canvas, Color.red)).Set("healFrame", Frame("HealFrame", canvas, Color.green))
                 .Set("stunFrame", Frame("StunFrame", canvas, Color.blue)).Set("criticalFrame", Frame("CriticalFrame", canvas, Color.red));
 
-            // the top panel: pause, health, play time, crystals, weapons, the boss bar
+            // the top panel: pause, health, play time, crystals, weapons; over it, the boss bar
             RectTransform top = Build.Rect("TopControls", canvas, 0f, 270f, 1920f, 540f);
             Build.Button("PauseButton", top, 860f, 200f, ui.PauseGame).GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
             Build.Button("BossButton", top, 700f, 200f, ui.GoToBoss).GetComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
@@ -43,7 +43,7 @@ namespace GamePlayer
             LootInPanelConsumable crystals = Slot<LootCrystalComponent>("CrystalSlot", top, -300f, 200f, true);
             ui.Set("topButtonsControll", top);
             WeaponList(hud.GetComponent<LootController>(), top);
-            BossBar(hud.GetComponent<BossUIBar>(), top);
+            BossBar(hud.GetComponent<BossUIBar>(), canvas);
 
             // the bottom panel: the joysticks, jump, heal and bomb
             RectTransform bottom = Build.Rect("BottomControls", canvas, 0f, -270f, 1920f, 540f);
@@ -156,12 +156,14 @@ namespace GamePlayer
             loot.Set("weaponsPanel", list.GetComponent<PanelListControll>());
         }
 
-        static void BossBar(BossUIBar bar, Transform top)
+        /// <summary>The boss bar (slid down to the screen's top to show, up off it to hide) and under it, not in it, its
+        /// damage numbers: a boss may be hit while its bar is hidden.</summary>
+        static void BossBar(BossUIBar bar, Transform canvas)
         {
-            RectTransform bossBar = Build.Rect("BossBar", top, 0f, 330f, 800f, 60f);
+            RectTransform bossBar = Build.Rect("BossBar", canvas, 0f, 648f, 800f, 60f);
             bar.Set("bossBarTran", bossBar).Set("bossHealthFillImage", Build.Image("Fill", bossBar, 0f, 0f, 800f, 60f, Color.red))
                 .Set("bossHealthValue", bossBar.gameObject.AddComponent<Slider>());
-            Popups(bar, bossBar, 0f, 60f);
+            Popups(bar, canvas, 0f, 320f);
             bossBar.gameObject.SetActive(false);
         }
 

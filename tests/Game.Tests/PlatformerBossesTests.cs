@@ -42,6 +42,31 @@ namespace Game.Tests
             EngineHost.Run(0.05f);
         }
 
+        /// <summary>The player walks with the movement joystick pushed by dx until done, then lets go.</summary>
+        static bool Walk(float dx, Func<bool> done, float seconds)
+        {
+            Lift();
+            EngineHost.Touch(310f + dx, 140f);
+            RunUntil(done, seconds);
+            Lift();
+            return done();
+        }
+
+        /// <summary>The player fires with the attack joystick pushed by (dx, dy), letting go to reload as it runs dry, until done.</summary>
+        static bool Shoot(float dx, float dy, Func<bool> done, float seconds)
+        {
+            for (float time = Time.time + seconds; Time.time < time && !done(); RunUntil(done, 0.5f))
+            {
+                Lift();
+                EngineHost.Touch(1610f + dx, 140f + dy);
+                RunUntil(done, 2.5f);
+                Lift();
+            }
+            return done();
+        }
+
+        static void Jump() => EngineHost.Click(EngineHost.FindPath("JumpButton"));
+
         static bool RunUntil(Func<bool> done, float seconds, Vector2? hold = null)
         {
             for (int frame = 0; frame < seconds * 60f && !done(); frame++) Frame(hold);
@@ -199,8 +224,10 @@ namespace Game.Tests
         public void TheLavaBossDeathSavesThePlanetOpensTheWayAndTheFriendsRescueGoesToTheComic()
         {
             StartLavaFight();
-            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<RollingStoneAttack>() != null && AliveDrones("Drones") > 0, 60f, new Vector2(-3f, 1f)));
-            Stats(Lava).TakeDamagePercent(1f);
+            Assert.True(Walk(100f, () => Player.transform.position.x > 5.5f, 2f));   // within a kick of its hands
+            EngineHost.Run(1.2f);
+            Assert.True(Walk(-100f, () => Player.transform.position.x < -1.5f, 2f));   // out of its fire's reach
+            Assert.True(Shoot(100f, 0f, () => Stats(Lava).IsDied, 30f));
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.LavaPlanet_Boss));
             Assert.Null(GameObject.Find("BlockWay"));   // the way to the friend is open
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<EmergingCrystal>(), c => c.IsNowAlive());
@@ -211,9 +238,8 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("Drones"));
             Assert.True(Body(Lava).GetBool("IsDie"));
 
-            Put(28f);
-            EngineHost.Run(1f);
-            Assert.Equal("LavaPlanet_FinalComic", SceneName);
+            Assert.True(Walk(100f, () => SceneName == "LavaPlanet_FinalComic", 8f));   // to the friend, the stick held into the comic
+            Assert.Equal(1f, Time.timeScale);   // which runs
         }
 
         // ---- 2. the stone boss ----
@@ -221,7 +247,7 @@ namespace Game.Tests
         static StoneBossLogic Stone => UnityEngine.Object.FindObjectOfType<StoneBossLogic>();
         static ConveyorLogic Conveyor => UnityEngine.Object.FindObjectOfType<ConveyorLogic>();
         static float HalfAngle => Field<float>(PlatformerUI.Instance.attackJoystick, "halfAngle");
-        static readonly Vector2 OnConveyor = new Vector2(3f, 1.5f), AtConsole = new Vector2(-1f, 8f);
+        static readonly Vector2 OnConveyor = new Vector2(3f, 1.5f);
 
         [Fact]
         public void TheStoneBossSendsDronesAndTurnsItsConveyorSawHeadAndTopPlatformAttacksOnThePlayer()
@@ -250,7 +276,6 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { "Attack2Def", "Attack1Def" }, attacks);
             Assert.Equal(11f, Camera.main.orthographicSize, 1);
-            Assert.True(RunUntil(() => State(Stone, "AttackTopPlatform") != null, 10f, AtConsole));   // the player at the console
         }
 
         [Fact]
@@ -276,9 +301,13 @@ namespace Game.Tests
         public void TheBarrelKnockedDownKillsTheStoneBossAndTheFinalComicFollows()
         {
             StartScene("StonePlanet_Boss");
-            Put(-2f);
-            Put(-4.3f, 8f);   // at the barrel on the platform's edge
-            Assert.True(RunUntil(() => Stats(Stone).IsDied, 5f));
+            Assert.True(Walk(100f, () => Player.transform.position.x > 4f, 1f));   // out from under the platform
+            EngineHost.Touch(210f, 140f);   // then left, with a double jump up onto it
+            Jump();
+            EngineHost.Run(0.35f);
+            Jump();
+            Assert.True(RunUntil(() => State(Stone, "AttackTopPlatform") != null, 2f));   // behind the console
+            Assert.True(RunUntil(() => Stats(Stone).IsDied, 3f));   // on to the barrel at its end
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.StonePlanet_Boss));
             Assert.False(UnityEngine.Object.FindObjectOfType<PoolManager>().isSpawned);
             Assert.Equal(0f, Conveyor.GetSpeed());
@@ -356,10 +385,10 @@ namespace Game.Tests
         public void TheBrainsDeathStopsItsComputersDropsTheFriendAndTheRescueGoesToTheComic()
         {
             StartScene("IcePlanet_BunkerBoss");
-            Put(5f);
-            Assert.True(RunUntil(() => Brain.computers[0].isActive && AliveDrones("Drones") > 0, 8f, BehindTheComputers));
-            EngineHost.Run(0.1f);
-            Stats(Brain).TakeDamagePercent(1f);
+            Assert.True(Walk(100f, () => Player.transform.position.x > Brain.transform.position.x - 4f, 4f));   // within a kick of it
+            Assert.True(RunUntil(() => Brain.computers[0].isActive && AliveDrones("Drones") > 0, 5f));
+            Assert.True(Shoot(100f, 0f, () => Stats(Brain).IsDied, 15f));
+            Assert.True(Walk(-100f, () => Player.transform.position.x < 11f, 1f));   // from under the friend's platform
             Assert.True(Body(Brain).GetBool("IsDie"));
             Assert.All(Brain.computers, c => Assert.True(c.statsSystem.IsDied));
             Assert.Equal(0, AliveDrones("Drones"));
@@ -474,9 +503,8 @@ namespace Game.Tests
         [Fact]
         public void TheWaterBossDeathBringsDownTheFriendsRoomAndTheRescueGoesToTheFinalScene()
         {
-            StartWaterFight();
-            RunUntil(() => false, 2.5f, new Vector2(-3f, 1f));
-            Stats(Sprute).TakeDamagePercent(1f);
+            StartScene("WaterPlanet_Boss");
+            Assert.True(Shoot(-100f, 0f, () => Stats(Sprute).IsDied, 15f));   // from where he comes in: before its fight, its bar hidden
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.WaterPlanet_Boss));
             Transform room = GameObject.Find("FinalRoom").transform;
             EngineHost.Run(3.2f);
@@ -528,6 +556,15 @@ namespace Game.Tests
             Assert.True(Uterus.transform.position.x < x - 2f);
             Assert.Equal(15f, hits[0], 3);
             Assert.NotNull(State(Uterus, "BasicAttackTrig"));
+
+            float laying = Time.time;   // and it goes on laying, past the pool's three eggs, each time done in under 3 s
+            for (int frame = 0; frame < 60 * 25; frame++)
+            {
+                EngineHost.Frame();
+                if (!Body(Uterus).GetBool("IsSpawnEgg")) laying = Time.time;
+                Assert.True(Time.time - laying < 3f, "an egg phase that never ends");
+            }
+            Assert.True(GameObject.Find("CleshEggs").transform.childCount > 3);
         }
 
         [Fact]
