@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Platformer;
 using Platformer.Enemy;
 using Platformer.LevelLogic;
 using Platformer.Player;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
@@ -15,7 +15,6 @@ namespace Game.Tests
     /// ground from x -20 to 100 with its top at y 0, the player starting at x 0).</summary>
     public class PlatformerBossesTests
     {
-        static PlayerController Player => PlayerController.CurrentPlayer;
         static StatsPlayer PlayerStats => Player.statsPlayer;
         static string SceneName => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
@@ -46,8 +45,8 @@ namespace Game.Tests
         static bool Walk(float dx, Func<bool> done, float seconds)
         {
             Lift();
-            EngineHost.Touch(310f + dx, 140f);
-            RunUntil(done, seconds);
+            EngineHost.Touch(MoveStick.x + dx, MoveStick.y);
+            Until(done, seconds);
             Lift();
             return done();
         }
@@ -55,11 +54,11 @@ namespace Game.Tests
         /// <summary>The player fires with the attack joystick pushed by (dx, dy), letting go to reload as it runs dry, until done.</summary>
         static bool Shoot(float dx, float dy, Func<bool> done, float seconds)
         {
-            for (float time = Time.time + seconds; Time.time < time && !done(); RunUntil(done, 0.5f))
+            for (float time = Time.time + seconds; Time.time < time && !done(); Until(done, 0.5f))
             {
                 Lift();
-                EngineHost.Touch(1610f + dx, 140f + dy);
-                RunUntil(done, 2.5f);
+                EngineHost.Touch(AttackStick.x + dx, AttackStick.y + dy);
+                Until(done, 2.5f);
                 Lift();
             }
             return done();
@@ -67,7 +66,8 @@ namespace Game.Tests
 
         static void Jump() => EngineHost.Click(EngineHost.FindPath("JumpButton"));
 
-        static bool RunUntil(Func<bool> done, float seconds, Vector2? hold = null)
+        /// <summary>Until, with the player standing at that spot unhurt all the while.</summary>
+        static bool HoldUntil(Func<bool> done, float seconds, Vector2 hold)
         {
             for (int frame = 0; frame < seconds * 60f && !done(); frame++) Frame(hold);
             return done();
@@ -82,14 +82,6 @@ namespace Game.Tests
                 PlayerStats.RestoreHealth();
             }
             EngineHost.Frame();
-        }
-
-        static T Field<T>(object target, string name)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
-                    return (T)f.GetValue(target);
-            throw new MissingFieldException(name);
         }
 
         static Animator Body(Component boss) => boss.transform.Find("Body").GetComponent<Animator>();
@@ -120,12 +112,12 @@ namespace Game.Tests
             bool crystals = false, stone = false;
             for (int slam = 0; slam < 6 && !(crystals && stone); slam++)
             {
-                Assert.True(RunUntil(() => State(Lava, "AttackLeft", "AttackRight") != null, 30f, new Vector2(-3f, 1f)));
+                Assert.True(HoldUntil(() => State(Lava, "AttackLeft", "AttackRight") != null, 30f, new Vector2(-3f, 1f)));
                 bool left = State(Lava, "AttackLeft") != null;
                 Put(12f);
                 PlayerStats.RestoreHealth();
                 hits.Clear();
-                Assert.True(RunUntil(() => hits.Contains(40f), 1.05f));   // 40 % of the player's health
+                Assert.True(Until(() => hits.Contains(40f), 1.05f));   // 40 % of the player's health
                 Assert.Equal(-20f, Player.rigidbody2D.velocity.x, 3);   // and a push
                 EngineHost.Run(1f);
                 var crystalsUp = UnityEngine.Object.FindObjectsOfType<EmergingCrystal>().Where(c => c.IsNowAlive()).ToArray();
@@ -137,7 +129,7 @@ namespace Game.Tests
                 }
                 else
                 {
-                    Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<RollingStoneAttack>() != null, 1f));
+                    Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<RollingStoneAttack>() != null, 1f));
                     var rolling = UnityEngine.Object.FindObjectOfType<RollingStoneAttack>();
                     stone = true;
                     float x = rolling.transform.position.x;
@@ -166,17 +158,17 @@ namespace Game.Tests
             Assert.True(fires >= 2);
 
             // out in front of it the fire burns
-            Assert.True(RunUntil(() => fire.isPlaying, 10f));
+            Assert.True(Until(() => fire.isPlaying, 10f));
             Put(10f);
             PlayerStats.RestoreHealth();
             EngineHost.Run(1f);
             Assert.True(PlayerStats.CurrentHealth < 100f);
 
             var stalactites = GameObject.Find("FallOfStalactites").GetComponent<ParticleSystem>();
-            Assert.True(RunUntil(() => State(Lava, "AttackRight") != null, 60f, new Vector2(2f, 6f)));
+            Assert.True(HoldUntil(() => State(Lava, "AttackRight") != null, 60f, new Vector2(2f, 6f)));
             var avalanche = GameObject.Find("AvalancheStalactites").GetComponent<ParticleSystem>();
-            Assert.True(RunUntil(() => avalanche.isPlaying, 1.1f, new Vector2(2f, 6f)));   // as the hand comes down
-            Assert.True(RunUntil(() => stalactites.isPlaying, 1.5f, new Vector2(2f, 6f)));   // then they fall
+            Assert.True(HoldUntil(() => avalanche.isPlaying, 1.1f, new Vector2(2f, 6f)));   // as the hand comes down
+            Assert.True(HoldUntil(() => stalactites.isPlaying, 1.5f, new Vector2(2f, 6f)));   // then they fall
             Assert.Null(UnityEngine.Object.FindObjectOfType<RollingStoneAttack>());
         }
 
@@ -203,10 +195,10 @@ namespace Game.Tests
         {
             StartLavaFight();
             var tube = new Vector2(-8f, 1f);
-            Assert.True(RunUntil(() => State(Lava, "AttackFire") != null, 5f, tube));
-            Assert.True(RunUntil(() => State(Lava, "AttackFire") == null, 5f, tube));
+            Assert.True(HoldUntil(() => State(Lava, "AttackFire") != null, 5f, tube));
+            Assert.True(HoldUntil(() => State(Lava, "AttackFire") == null, 5f, tube));
             Stats(Lava).TakeDamagePercent(0.03f);   // as its attack ends: under 5 % of its health, it stands
-            RunUntil(() => false, 0.4f, tube);
+            HoldUntil(() => false, 0.4f, tube);
             Assert.Equal(20f, Lava.transform.position.x, 3);
             Stats(Lava).TakeDamagePercent(0.03f);   // more than 5 % in a row
             float farthest = 20f, nearest = 20f;
@@ -256,14 +248,14 @@ namespace Game.Tests
             Put(-2f);
             Assert.True(BossBarShown);
             Assert.Equal(50f, HalfAngle);
-            RunUntil(() => false, 3.6f, OnConveyor);   // (the camera turns back from ahead of the player the conveyor carried on)
+            HoldUntil(() => false, 3.6f, OnConveyor);   // (the camera turns back from ahead of the player the conveyor carried on)
             Assert.Equal(18f, Camera.main.orthographicSize, 1);   // the first sight of it
             Assert.True(AliveDrones("Drones") >= 2);
 
             // the conveyor runs at the saw for 4 s, then the head and the saw strike in turn
             Assert.Equal(-7f, Conveyor.GetSpeed());
             Assert.True(Stone.transform.Find("Saw/Cutter").GetComponent<ParticleSystem>().isPlaying);
-            RunUntil(() => false, 2f, OnConveyor);
+            HoldUntil(() => false, 2f, OnConveyor);
             Assert.Equal(2f, Conveyor.GetSpeed());
             var attacks = new List<string>();
             string last = null;
@@ -306,8 +298,8 @@ namespace Game.Tests
             Jump();
             EngineHost.Run(0.35f);
             Jump();
-            Assert.True(RunUntil(() => State(Stone, "AttackTopPlatform") != null, 2f));   // behind the console
-            Assert.True(RunUntil(() => Stats(Stone).IsDied, 3f));   // on to the barrel at its end
+            Assert.True(Until(() => State(Stone, "AttackTopPlatform") != null, 2f));   // behind the console
+            Assert.True(Until(() => Stats(Stone).IsDied, 3f));   // on to the barrel at its end
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.StonePlanet_Boss));
             Assert.False(UnityEngine.Object.FindObjectOfType<PoolManager>().isSpawned);
             Assert.Equal(0f, Conveyor.GetSpeed());
@@ -334,7 +326,7 @@ namespace Game.Tests
 
             Put(-2f);
             Assert.True(BossBarShown);
-            Assert.True(RunUntil(() => AliveDrones("Drones") > drones, 6f));
+            Assert.True(Until(() => AliveDrones("Drones") > drones, 6f));
         }
         // ---- 3. the ice boss ----
 
@@ -348,22 +340,22 @@ namespace Game.Tests
             Put(5f);
             Put(BehindTheComputers.x);
             List<BigBossComputer> computers = Brain.computers;
-            Assert.True(RunUntil(() => computers[0].isActive, 5f, BehindTheComputers));
+            Assert.True(HoldUntil(() => computers[0].isActive, 5f, BehindTheComputers));
             Assert.InRange(Brain.transform.position.x, 10f, 13f);   // it walked there
             Assert.True(computers[0].GetComponentInChildren<BigBossWeaponController>().scanParticle.isPlaying);
-            Assert.True(RunUntil(() => AliveDrones("Drones") > 0, 3f, BehindTheComputers));
+            Assert.True(HoldUntil(() => AliveDrones("Drones") > 0, 3f, BehindTheComputers));
 
             StatsSystem flask = computers[0].statsSystem;
-            Assert.True(RunUntil(() => flask.CurrentHealthPercent() == 1f, 5f, BehindTheComputers));
+            Assert.True(HoldUntil(() => flask.CurrentHealthPercent() == 1f, 5f, BehindTheComputers));
             Assert.True(flask.GetComponent<BoxCollider2D>().enabled);   // full, it can be shot
             ParticleSystem shots = computers[0].GetComponentInChildren<BigBossWeaponController>().weaponParticle;
-            Assert.True(RunUntil(() => shots.isPlaying, 1.1f, BehindTheComputers));
+            Assert.True(HoldUntil(() => shots.isPlaying, 1.1f, BehindTheComputers));
             Assert.False(GameObject.Find("LastWeapon/Shots").GetComponent<ParticleSystem>().isPlaying);
 
-            Assert.True(RunUntil(() => computers.All(c => c.isActive), 40f, BehindTheComputers));
+            Assert.True(HoldUntil(() => computers.All(c => c.isActive), 40f, BehindTheComputers));
             bool hardKilled = false;
             PlayerStats.OnDied += _ => hardKilled = PlayerStats.IsHardMove();
-            Assert.True(RunUntil(() => hardKilled, 8f));
+            Assert.True(Until(() => hardKilled, 8f));
             Assert.True(GameObject.Find("LastWeapon/Shots").GetComponent<ParticleSystem>().isPlaying);
         }
 
@@ -373,7 +365,7 @@ namespace Game.Tests
             StartScene("IcePlanet_BunkerBoss");
             Put(5f);
             BigBossComputer computer = Brain.computers[0];
-            Assert.True(RunUntil(() => computer.statsSystem.CurrentHealthPercent() == 1f, 12f, BehindTheComputers));
+            Assert.True(HoldUntil(() => computer.statsSystem.CurrentHealthPercent() == 1f, 12f, BehindTheComputers));
             computer.statsSystem.TakeDamagePercent(1f);
             Assert.False(computer.isActive);
             Assert.False(computer.statsSystem.GetComponent<BoxCollider2D>().enabled);
@@ -386,7 +378,7 @@ namespace Game.Tests
         {
             StartScene("IcePlanet_BunkerBoss");
             Assert.True(Walk(100f, () => Player.transform.position.x > Brain.transform.position.x - 4f, 4f));   // within a kick of it
-            Assert.True(RunUntil(() => Brain.computers[0].isActive && AliveDrones("Drones") > 0, 5f));
+            Assert.True(Until(() => Brain.computers[0].isActive && AliveDrones("Drones") > 0, 5f));
             Assert.True(Shoot(100f, 0f, () => Stats(Brain).IsDied, 15f));
             Assert.True(Walk(-100f, () => Player.transform.position.x < 11f, 1f));   // from under the friend's platform
             Assert.True(Body(Brain).GetBool("IsDie"));
@@ -394,7 +386,7 @@ namespace Game.Tests
             Assert.Equal(0, AliveDrones("Drones"));
             Assert.False(PlayerStats.IsDied);
             Transform platform = GameObject.Find("FallPlatform").transform;
-            Assert.True(RunUntil(() => platform.position.y < 29f, 5f));   // the camera on the friend, the platform falls
+            Assert.True(Until(() => platform.position.y < 29f, 5f));   // the camera on the friend, the platform falls
             Assert.True(GameObject.Find("Sparks").GetComponent<ParticleSystem>().isPlaying);
             EngineHost.Run(2f);
             Assert.Equal(0f, platform.position.y, 3);
@@ -432,7 +424,7 @@ namespace Game.Tests
             Transform platform = GameObject.Find("SmallPlatform1").transform;
             Put(-3f);
             Assert.True(BossBarShown);
-            Assert.True(RunUntil(() => hits.Count > 0, 1.5f));   // its circle attack reaches far to the right
+            Assert.True(Until(() => hits.Count > 0, 1.5f));   // its circle attack reaches far to the right
             Assert.InRange(hits[0], 45f, 110f);
             Assert.True(Player.rigidbody2D.velocity.x > 10f);
             Assert.Equal(9f, GameObject.Find("TopDoor").transform.position.y, 3);   // the way back shut
@@ -443,7 +435,7 @@ namespace Game.Tests
             hits.Clear();
             Put(Sprute.transform.position.x + 4f);   // in its reach
             Assert.NotNull(State(Sprute, "BasicAttack"));
-            Assert.True(RunUntil(() => hits.Count > 0, 1.1f));
+            Assert.True(Until(() => hits.Count > 0, 1.1f));
             Assert.Equal(new Vector2(14f, 9f), Player.rigidbody2D.velocity);
         }
 
@@ -452,19 +444,19 @@ namespace Game.Tests
         {
             StartWaterFight();
             var outOfReach = new Vector2(3.5f, 1f);   // out of its reach
-            RunUntil(() => false, 2.5f, outOfReach);   // its first attack over
+            HoldUntil(() => false, 2.5f, outOfReach);   // its first attack over
             Stats(Sprute).TakeDamagePercent(0.1f);
-            Assert.True(RunUntil(() => Sprute.GetComponentInChildren<CircleCollider2D>().enabled, 5f, outOfReach));
+            Assert.True(HoldUntil(() => Sprute.GetComponentInChildren<CircleCollider2D>().enabled, 5f, outOfReach));
             Assert.InRange(Sprute.transform.position.x, -14.2f, -14f);   // back at the end of its area, in its shield
             Assert.True(Body(Sprute).GetBool("IsShield"));
             Assert.Equal(0f, Stats(Sprute).TakeDamage(100f));
-            Assert.True(RunUntil(() => !Body(Sprute).GetBool("IsShield"), 4.1f, outOfReach));
+            Assert.True(HoldUntil(() => !Body(Sprute).GetBool("IsShield"), 4.1f, outOfReach));
             Assert.True(AliveDrones("LightningDrones") >= 3);
             Assert.Equal(3f, GameObject.Find("BottomDoor").transform.position.y, 3);   // shut
 
-            RunUntil(() => false, 4.5f, outOfReach);   // 8 s after it last went back, between two attacks
+            HoldUntil(() => false, 4.5f, outOfReach);   // 8 s after it last went back, between two attacks
             Stats(Sprute).TakeDamagePercent(0.25f);   // under 70 %: the door to the portal opens behind it
-            Assert.True(RunUntil(() => Body(Sprute).GetBool("IsShield"), 5f, outOfReach));
+            Assert.True(HoldUntil(() => Body(Sprute).GetBool("IsShield"), 5f, outOfReach));
             EngineHost.Run(1f);
             Assert.Equal(9f, GameObject.Find("BottomDoor").transform.position.y, 3);
             EngineHost.Run(4f);
@@ -482,7 +474,7 @@ namespace Game.Tests
         public void TheWaterBossHoldsStillWhileTheMovingRoomCarriesThePlayerOff()
         {
             StartWaterFight();
-            RunUntil(() => false, 2.5f, new Vector2(3.5f, 1f));
+            HoldUntil(() => false, 2.5f, new Vector2(3.5f, 1f));
             var room = GameObject.Find("MovableRoom").GetComponent<WaterPlanetMoovableRoom>();
             Put(8f);   // into the room: a swipe to the right sends it
             Assert.True(GameObject.Find("SwipeHint").activeSelf);
@@ -541,7 +533,7 @@ namespace Game.Tests
             Assert.True(BossBarShown);
             Assert.Equal(50f, HalfAngle);
             Assert.Equal(1, PlayerStats.GetCurrSpawnID());   // the fight's spawn point
-            Assert.True(RunUntil(() => LaidEggs.Length > 0, 5f, new Vector2(2f, 1f)));
+            Assert.True(HoldUntil(() => LaidEggs.Length > 0, 5f, new Vector2(2f, 1f)));
             Assert.False(InAir);   // it came down to the ground
             Assert.Equal(2f, Uterus.GetComponent<Rigidbody2D>().gravityScale);
             Assert.All(LaidEggs, e => Assert.False(e.spawnOnCollision));
@@ -552,7 +544,7 @@ namespace Game.Tests
 
             var hits = Hits();
             float x = Uterus.transform.position.x;
-            Assert.True(RunUntil(() => hits.Count > 0, 8f, new Vector2(14f, 1f)));   // it walks at him and strikes
+            Assert.True(HoldUntil(() => hits.Count > 0, 8f, new Vector2(14f, 1f)));   // it walks at him and strikes
             Assert.True(Uterus.transform.position.x < x - 2f);
             Assert.Equal(15f, hits[0], 3);
             Assert.NotNull(State(Uterus, "BasicAttackTrig"));
@@ -571,7 +563,7 @@ namespace Game.Tests
         public void HeavyDamageSendsTheJungleBossUpAndLowHealthBringsItDown()
         {
             StartJungleFight();
-            Assert.True(RunUntil(() => LaidEggs.Length > 0, 5f, new Vector2(2f, 1f)));
+            Assert.True(HoldUntil(() => LaidEggs.Length > 0, 5f, new Vector2(2f, 1f)));
             EngineHost.Run(2.5f);
             Stats(Uterus).TakeDamagePercent(0.05f);
             Assert.False(InAir);
@@ -583,7 +575,7 @@ namespace Game.Tests
 
             Stats(Uterus).TakeDamagePercent(0.65f);
             Assert.True(Body(Uterus).GetBool("IsLowHealth"));
-            Assert.True(RunUntil(() => !InAir, 5f, new Vector2(2f, 1f)));   // down at once to lay eggs
+            Assert.True(HoldUntil(() => !InAir, 5f, new Vector2(2f, 1f)));   // down at once to lay eggs
         }
 
         [Fact]
@@ -593,7 +585,7 @@ namespace Game.Tests
             EngineHost.Run(1f);
             Stats(Uterus).TakeDamagePercent(1f);
             Assert.True(SaveManager.IsPlanetDone(FenveFen.Scenes.JunglePlanet_BossFight));
-            Assert.True(RunUntil(() => Body(Uterus).GetBool("IsDieBool"), 5f));
+            Assert.True(Until(() => Body(Uterus).GetBool("IsDieBool"), 5f));
             Assert.InRange(Uterus.transform.position.x, 11.9f, 12f);   // it went to its place to die
             EngineHost.Run(1f);
             Assert.True(GameObject.Find("Cocoon").transform.position.y < 8f);   // the cocoon falls
@@ -641,7 +633,7 @@ namespace Game.Tests
             EngineHost.Run(2f);
             Assert.True(Blocked("WayIn"));
             GameObject.Find("Flask2").GetComponent<StatsSystem>().TakeDamagePercent(1f);
-            Assert.True(RunUntil(() => !Blocked("WayIn"), 5f));
+            Assert.True(Until(() => !Blocked("WayIn"), 5f));
             EngineHost.Run(2f);
             Put(79f);
             EngineHost.Run(3.5f);
@@ -654,7 +646,7 @@ namespace Game.Tests
             StartScene("IcePlanet_Turret");
             var turret = UnityEngine.Object.FindObjectOfType<TurretControllIce>();
             Lift();
-            EngineHost.Touch(1610f, 240f);   // the attack joystick pushed up
+            EngineHost.Touch(AttackStick.x, AttackStick.y + Reach);   // the attack joystick pushed up
             EngineHost.Run(0.5f);
             Assert.Equal(60f, turret.transform.Find("Head").localEulerAngles.z, 1);
             Assert.True(turret.GetComponentInChildren<ParticleSystem>().isPlaying);
@@ -705,7 +697,7 @@ namespace Game.Tests
             Assert.False(crane.GetBool("IsEnabled"));
             EngineHost.Run(3.5f);
             Assert.Equal(6.25f, hold.position.y, 3);
-            Assert.True(RunUntil(() => crane.GetBool("IsEnabled"), 4f));   // the crane works once up
+            Assert.True(Until(() => crane.GetBool("IsEnabled"), 4f));   // the crane works once up
 
             Transform elevator = GameObject.Find("Elevator").transform;
             Put(88f);
@@ -760,14 +752,14 @@ namespace Game.Tests
             StartScene("LavaPlanet_Start");
             var hits = Hits();
             var valve = GameObject.Find("Valve").GetComponent<ParticleSystem>();
-            Assert.True(RunUntil(() => valve.isPlaying, 5f, new Vector2(40f, 1f)));
-            RunUntil(() => false, 1f, new Vector2(40f, 1f));
+            Assert.True(HoldUntil(() => valve.isPlaying, 5f, new Vector2(40f, 1f)));
+            HoldUntil(() => false, 1f, new Vector2(40f, 1f));
             Assert.InRange(hits.Count, 2, 4);   // a tick each 0.3 s in the smoke
-            Assert.True(RunUntil(() => !valve.isPlaying, 2f, new Vector2(40f, 1f)));
-            Assert.True(RunUntil(() => valve.isPlaying, 5f, new Vector2(40f, 1f)));   // and again
+            Assert.True(HoldUntil(() => !valve.isPlaying, 2f, new Vector2(40f, 1f)));
+            Assert.True(HoldUntil(() => valve.isPlaying, 5f, new Vector2(40f, 1f)));   // and again
 
             Put(51.2f, 6f);   // against the button on the ledge
-            Assert.True(RunUntil(() => GameObject.Find("Gate") == null, 6f));
+            Assert.True(Until(() => GameObject.Find("Gate") == null, 6f));
         }
 
         [Fact]
