@@ -71,7 +71,7 @@ namespace GamePlayer
             EngineHost.DefineLayer(EntityLayer, "Entity");
             EngineHost.DefineLayer(EnemyLayer, "EnemyEntity");
             EngineHost.DefineLayer(DestroyedLayer, "DestroedEntity");
-            if (!TableOfResults.Instance) Build.Object("TableOfResults").AddComponent<TableOfResults>().Set("tableOfResultsCanvasPrefab", SpaceMapScene.ResultsCanvas());
+            if (!TableOfResults.Instance) SpaceMapScene.ResultsTable();
 
             var level = new SharedLevel { Root = Build.Object("Level").transform, SpawnPoints = new List<Transform>() };
             level.Ground("Ground", 40f, 0f, 120f);

@@ -37,7 +37,7 @@ namespace GamePlayer
             Menus.Services();
             Build.Object("EventSystem").AddComponent<EventSystem>();
             Build.Object("WorldTime").AddComponent<WorldTime>();
-            Build.Object("TableOfResults").AddComponent<TableOfResults>().Set("tableOfResultsCanvasPrefab", ResultsCanvas());
+            ResultsTable();
             GameObject game = Build.Object("GameManager");
             var manager = game.AddComponent<GameManager>();
             manager.crystalsToNext = new[] { 50, 150, 300, 500 };
@@ -411,7 +411,11 @@ namespace GamePlayer
 
         /// <summary>The results window that TableOfResults puts up on the map after a level; its show animation ends by
         /// letting the table fill (the animation event SetReadyFillTable).</summary>
-        public static GameObject ResultsCanvas()
+        /// <summary>The table that counts a level's results and puts them up on the map.</summary>
+        public static void ResultsTable() =>
+            Build.Object("TableOfResults").AddComponent<TableOfResults>().Set("tableOfResultsCanvasPrefab", ResultsCanvas());
+
+        static GameObject ResultsCanvas()
         {
             GameObject prefab = EngineHost.Prefab("TableOfResultsCanvas");
             AnimationClip skip = Build.Clip("Skip", 0.3f), hide = Build.Clip("Hide", 1f);

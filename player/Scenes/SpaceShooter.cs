@@ -17,7 +17,7 @@ namespace GamePlayer
         public static void SpaceShooter()
         {
             Menus.Services();
-            if (!TableOfResults.Instance) Build.Object("TableOfResults").AddComponent<TableOfResults>().Set("tableOfResultsCanvasPrefab", SpaceMapScene.ResultsCanvas());
+            if (!TableOfResults.Instance) SpaceMapScene.ResultsTable();
             Build.MainCamera(5f);
             GameObject eventSystem = Build.Object("EventSystem");
             eventSystem.AddComponent<EventSystem>();

@@ -63,6 +63,26 @@ namespace Game.Tests
             return condition();
         }
 
+        /// <summary>The finger lifted (it takes the frame it went down in, and one more), then that much game time.</summary>
+        public static void Lift(float seconds = 0.05f)
+        {
+            EngineHost.Release();
+            EngineHost.Run(seconds);
+        }
+
+        /// <summary>The player fires with the attack joystick pushed by (dx, dy), letting go to reload as it runs dry, until done.</summary>
+        public static bool Shoot(float dx, float dy, Func<bool> done, float seconds)
+        {
+            for (float time = Time.time + seconds; Time.time < time && !done(); Until(done, 0.5f))
+            {
+                Lift();
+                EngineHost.Touch(AttackStick.x + dx, AttackStick.y + dy);
+                Until(done, 2.5f);
+                Lift();
+            }
+            return done();
+        }
+
         /// <summary>A value the scene holds (a private or serialised field).</summary>
         public static T Field<T>(object target, string name)
         {

@@ -34,13 +34,6 @@ namespace Game.Tests
             EngineHost.Run(0.1f);
         }
 
-        /// <summary>The finger lifted (it takes the frame it went down in, and one more).</summary>
-        static void Lift()
-        {
-            EngineHost.Release();
-            EngineHost.Run(0.05f);
-        }
-
         /// <summary>The player walks with the movement joystick pushed by dx until done, then lets go.</summary>
         static bool Walk(float dx, Func<bool> done, float seconds)
         {
@@ -48,19 +41,6 @@ namespace Game.Tests
             EngineHost.Touch(MoveStick.x + dx, MoveStick.y);
             Until(done, seconds);
             Lift();
-            return done();
-        }
-
-        /// <summary>The player fires with the attack joystick pushed by (dx, dy), letting go to reload as it runs dry, until done.</summary>
-        static bool Shoot(float dx, float dy, Func<bool> done, float seconds)
-        {
-            for (float time = Time.time + seconds; Time.time < time && !done(); Until(done, 0.5f))
-            {
-                Lift();
-                EngineHost.Touch(AttackStick.x + dx, AttackStick.y + dy);
-                Until(done, 2.5f);
-                Lift();
-            }
             return done();
         }
 

@@ -45,16 +45,6 @@ namespace Game.Tests
             EngineHost.Frame();
         }
 
-        /// <summary>Holds the attack joystick to the right until the condition holds (at most that long), then lets go; whether it held.</summary>
-        static bool Fire(Func<bool> until, float seconds)
-        {
-            EngineHost.Touch(AttackStick.x + Reach, AttackStick.y);
-            bool held = Until(until, seconds);
-            EngineHost.Release();
-            EngineHost.Frame();
-            return held;
-        }
-
         /// <summary>A bullet of the equipped weapon hits the object (the weapon's particle collision).</summary>
         static void Shoot(GameObject target) =>
             Player.attackSystem.GetComponentInChildren<BulletsParticleControll>().gameObject.SendMessage("OnParticleCollision", target);
@@ -159,13 +149,13 @@ namespace Game.Tests
             Start("StonePlanet_Underground");
             Walk(1f, () => Player.transform.position.x > 9f);
             StatsSystem first = Find("Level/Wall0").GetComponent<StatsSystem>(), second = Find("Level/Wall1").GetComponent<StatsSystem>();
-            Fire(() => false, 2f);
+            Fixture.Shoot(Reach, 0f, () => false, 2f);
             Assert.Equal(100f, first.CurrentHealth);   // the machine gun's bullets
             SaveManager.UnlockWeapon(AttackType.Howitzer);
             SaveManager.EquipWeapon(AttackType.Howitzer);
             EngineHost.Frame();
             Walk(1f, () => false, 4f);   // up against it
-            Assert.True(Fire(() => first.IsDied, 4f), $"the howitzer's shots from its face: {first.CurrentHealth}");
+            Assert.True(Fixture.Shoot(Reach, 0f, () => first.IsDied, 4f), $"the howitzer's shots from its face: {first.CurrentHealth}");
             Assert.True(second.IsDied);
             EngineHost.Run(1.2f);
             Assert.Null(GameObject.Find("BlockWay"));

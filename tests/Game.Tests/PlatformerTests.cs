@@ -28,12 +28,6 @@ namespace Game.Tests
             EngineHost.Run(seconds);
         }
 
-        static void Lift(float seconds = 0.1f)
-        {
-            EngineHost.Release();
-            EngineHost.Run(seconds);
-        }
-
         static void Click(string path) => EngineHost.Click(EngineHost.FindPath(path));
 
         static float MusicVolume()
@@ -90,7 +84,7 @@ namespace Game.Tests
             Touch(MoveStick, -Reach, 0f, 0.5f);
             Assert.False(Player.IsRightFace);
             Assert.Equal(-7f, Player.rigidbody2D.velocity.x, 3);
-            Lift();
+            Lift(0.1f);
             Assert.Equal(0f, Player.rigidbody2D.velocity.x);
         }
 
@@ -181,7 +175,7 @@ namespace Game.Tests
             package.value = (int)AttackType.Shotgun;
             package.generalObject = new GameObject("Look").transform;
             Touch(MoveStick, Reach, 0f, 0.5f);
-            Lift();
+            Lift(0.1f);
             Assert.False(pickUp.activeSelf);
             Assert.True(SaveManager.IsUnlockWeapon(AttackType.Shotgun));
             Assert.Equal(AttackType.Shotgun, SaveManager.GetCurrWeaponID());
@@ -270,7 +264,7 @@ namespace Game.Tests
         {
             EngineHost.Touch(MoveStick.x + Reach, MoveStick.y);
             for (int frame = 0; frame < 900 && Player.transform.position.x < x && !Hud.isSaveMessageOpen; frame++) EngineHost.Frame();
-            Lift();
+            Lift(0.1f);
         }
 
         static LootInPanelConsumable Crystals => Hud.lootController.GetDropByType(LootController.DropType.Crystal).lootInPanel;
@@ -348,7 +342,7 @@ namespace Game.Tests
             DropPackage drop = Object.FindObjectOfType<DropPackage>();
             Assert.Equal(new Vector3(3f, 1f, 0f), drop.transform.position);
             Touch(MoveStick, Reach, 0f, 0.5f);
-            Lift();
+            Lift(0.1f);
             Assert.False(drop.gameObject.activeSelf);
             Assert.InRange(Crystals.amount, 3 + 3, 3 + 7);
             Assert.Equal(Crystals.amount.ToString(), Crystals.GetComponentInChildren<Text>().text);
@@ -464,7 +458,7 @@ namespace Game.Tests
                 EngineHost.Touch(960f, 600f);
                 EngineHost.Frame();
                 Touch(new Vector2(960f + dx, 600f), 0f, 0f, 0.1f);
-                Lift();
+                Lift(0.1f);
             }
             Swipe(300f);
             Assert.Equal(0, done);
@@ -610,7 +604,7 @@ namespace Game.Tests
             GameObject level = GameObject.Find("Level");
             Hud.lootController.DropItem(LootController.DropType.Crystal, new Vector3(3f, 1f, 0f), 2f);
             Touch(MoveStick, Reach, 0f, 1f);   // picks it up
-            Lift();
+            Lift(0.1f);
             Click("PauseButton");
             EngineHost.Run(1.1f);
             Click("ReloadButton");
