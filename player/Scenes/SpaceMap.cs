@@ -217,7 +217,7 @@ namespace GamePlayer
         /// and a row of the planets reached so far.</summary>
         static BotMidPanel BotPanel(Transform canvas)
         {
-            RectTransform root = Build.Rect("BotMidPanel", canvas, 0f, -700f, Screen.width, 300f);
+            RectTransform root = Build.Rect("BotMidPanel", canvas, 0f, -580f, Screen.width, 300f);
             var panel = root.gameObject.AddComponent<BotMidPanel>();
             GameObject info = Build.Rect("Info", root, 0f, 0f, Screen.width, 300f).gameObject;
             panel.panelDisabler = Backdrop(info.transform, 690f);
@@ -409,8 +409,6 @@ namespace GamePlayer
 
         // ---- the results table ----
 
-        /// <summary>The results window that TableOfResults puts up on the map after a level; its show animation ends by
-        /// letting the table fill (the animation event SetReadyFillTable).</summary>
         /// <summary>The table that counts a level's results and puts them up on the map.</summary>
         public static void ResultsTable() =>
             Build.Object("TableOfResults").AddComponent<TableOfResults>().Set("tableOfResultsCanvasPrefab", ResultsCanvas());

@@ -206,7 +206,7 @@ namespace Game.Tests
             Assert.Equal(ice.PanelCameraPositionX, CameraX);
 
             Empty(Scenes.IcePlanet_Start);
-            Tap(1740f, 75f, 0.1f);   // Play, on the panel that its ShowTrigg clip has unfolded
+            Tap(1740f, 195f, 0.1f);   // Play, on the panel that its ShowTrigg clip has unfolded
             Assert.Equal(Scenes.IcePlanet_Start, ActiveScene);
             Assert.Equal("PLANET2", SaveManager.GetCurrentAttackObject());
             Assert.Equal(AttackType.LaserGun, TableOfResults.Instance.GetUnlockWeapon());
@@ -228,7 +228,7 @@ namespace Game.Tests
             Assert.True(Find<Button>("ContinueButton").interactable);
 
             Empty(Scenes.IcePlanet_Turret);
-            Click("ContinueButton", 0.1f);
+            Tap(1740f, 75f, 0.1f);   // Continue, under Play
             Assert.Equal(Scenes.IcePlanet_Turret, ActiveScene);
             Assert.Equal(AttackType.None, TableOfResults.Instance.GetUnlockWeapon());
         }
