@@ -106,19 +106,20 @@ namespace GamePlayer
         static void Walls(SharedLevel level, float x)
         {
             CrushedWall next = null;
+            var walls = new CrushedWall[2];
             for (int i = 1; i >= 0; i--)
             {
                 GameObject wall = Build.Sprite("Wall" + i, level.Root, x + i * 1.5f, 3f, 1.5f, 6f).gameObject;
                 wall.layer = EnemyLayer;
                 wall.AddComponent<StatsSystem>().destroyOnDie = false;
-                next = wall.AddComponent<CrushedWall>().Set("mainRenders", new[] { wall.GetComponent<SpriteRenderer>() })
+                next = walls[i] = wall.AddComponent<CrushedWall>().Set("mainRenders", new[] { wall.GetComponent<SpriteRenderer>() })
                     .Set("nextCrushedWall", next).Set("weaponType", AttackType.Howitzer)
                     .Set("nextOffsetBlockWay", 1.5f).Set("isLastPart", i == 1);
                 Trigger(wall, 1.5f, 6f);
             }
             var blockWay = Solid("BlockWay", level.Root, x + 1.125f, 3f, 2.25f, 6f, "Ground", GroundLayer).GetComponent<BoxCollider2D>();
             blockWay.GetComponent<SpriteRenderer>().enabled = false;
-            foreach (var wall in level.Root.GetComponentsInChildren<CrushedWall>(true)) wall.Set("blockWay", blockWay);
+            foreach (var wall in walls) wall.Set("blockWay", blockWay);
         }
 
         // ---- 4. checkpoints and exits ----
