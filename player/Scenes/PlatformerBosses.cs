@@ -390,7 +390,7 @@ namespace GamePlayer
             Trigger(look.gameObject, 1f, 2f);
             look.gameObject.AddComponent<StatsSystem>().destroyOnDie = false;
             return look.gameObject.AddComponent<ColbeActivteTurret>().Set("aimTarget", Particle("Aim", look.transform, true))
-                .Set("destroySmoke", Particle("Smoke", look.transform, false)).Set("destroySprite", Build.Sprite("Broken", null, 0f, 0f).sprite)
+                .Set("destroySmoke", Particle("Smoke", look.transform, false)).Set("destroySprite", PlatformerPieces.Art("Broken"))
                 .Set("colbeRenderer", look).Set("turretControl", entrance);
         }
 

@@ -60,7 +60,7 @@ namespace GamePlayer
         }
 
         /// <summary>A blank placeholder sprite (a second look of a sprite).</summary>
-        static Sprite Art(string name) => Sprite.Create(new Texture2D(100, 100) { name = name }, new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f));
+        internal static Sprite Art(string name) => Sprite.Create(new Texture2D(100, 100) { name = name }, new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f));
 
         static T Zone<T>(SharedLevel level, string name, float x, float width, float height) where T : Component
         {
