@@ -132,6 +132,39 @@ namespace Game.Tests
             Assert.Equal(19, SaveManager.saveData.playerWeaponsData.fileVersion);
         }
 
+        [Fact]
+        public void ASaveWithNoPlanetDataGivesFreshPlanetsAndKeepsTheCrystals()
+        {
+            StartAtMenu();
+            SaveManager.SetTotalCrystals(50);
+            SaveManager.saveData.planetData = null;
+            SaveManager.SaveData();
+
+            StartAtMenu(again: true);
+            Assert.False(SaveManager.IsAContinuation(Scenes.IcePlanet_Start));
+            SaveManager.SetSavedPointOnPlanet("IcePlanet_Turret", 2);
+            Assert.True(SaveManager.IsAContinuation(Scenes.IcePlanet_Start));
+            Assert.Equal(50, SaveManager.GetTotalCrystals());
+        }
+
+        [Fact]
+        public void ASaveThatCannotBeWrittenIsLoggedAndTheGameGoesOn()
+        {
+            StartAtMenu();
+            File.Delete(SaveFile);
+            Directory.CreateDirectory(SaveFile); // the save file's place is taken
+            SaveManager.SetTotalCrystals(50);
+            Assert.NotEmpty(Errors);
+            Assert.All(Errors, e => Assert.StartsWith("Return catch: Error Save Data", e));
+            Errors.Clear();
+            Assert.Equal(50, SaveManager.GetTotalCrystals());
+
+            Directory.Delete(SaveFile);
+            SaveManager.SetTotalCrystals(60);
+            StartAtMenu(again: true);
+            Assert.Equal(60, SaveManager.GetTotalCrystals());
+        }
+
         // ---- the cloud save ----
 
         [Theory]

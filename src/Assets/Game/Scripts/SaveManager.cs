@@ -486,7 +486,11 @@ public static class SaveManager
         }
         catch
         {
-            Init();
+            LoadLocal();
+            if (saveData.planetData == null || saveData.planetData.Length < 5)
+            {
+                CreateDefaultSaveInfo();
+            }
             return GetPlanetData(name);
         }
     }
@@ -519,7 +523,7 @@ public static class SaveManager
         }
     }
 
-    private static void SaveLocal()
+    private static void SaveLocal(bool retry = true)
     {
         try
         {
@@ -528,8 +532,11 @@ public static class SaveManager
         catch (Exception e)
         {
             Debug.LogError("Return catch: Error Save Data\n" + e);
-            CreateDefaultWeaponsStat();
-            SaveLocal();
+            if (retry)
+            {
+                CreateDefaultWeaponsStat();
+                SaveLocal(false);
+            }
         }
     }
 
@@ -596,9 +603,8 @@ public static class SaveManager
     private static void BinarySerializeToPath<T>(T objectToSerialize, string absolutePath)
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Open(absolutePath, FileMode.Create);
-        bf.Serialize(file, objectToSerialize);
-        file.Close();
+        using (FileStream file = File.Open(absolutePath, FileMode.Create))
+            bf.Serialize(file, objectToSerialize);
     }
 
     private static T BinaryDeserializeFromPath<T>(string absolutePath) where T : new()
