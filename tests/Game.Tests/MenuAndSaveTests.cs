@@ -313,5 +313,28 @@ namespace Game.Tests
                 KeyListener.OnKeyPressed -= listener;
             }
         }
+
+        // ---- the popup's blocker ----
+
+        [Fact]
+        public void ThePopupsBlockerTellsItsListenersTheCanvasIsLockedOnlyWhileItIsOn()
+        {
+            var locked = new List<bool>();
+            CanvasBlocker.Callback listener = locked.Add;
+            CanvasBlocker.OnCanvasLocked += listener;
+            try
+            {
+                StartAtMenu();
+                GameObject blocker = new GameObject("Blocker");
+                blocker.AddComponent<CanvasBlocker>();
+                blocker.SetActive(false);
+                blocker.SetActive(true);
+                Assert.Equal(new[] { true, false, true }, locked);
+            }
+            finally
+            {
+                CanvasBlocker.OnCanvasLocked -= listener;
+            }
+        }
     }
 }

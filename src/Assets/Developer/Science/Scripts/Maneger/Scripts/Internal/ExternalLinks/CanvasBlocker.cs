@@ -20,7 +20,7 @@ public class CanvasBlocker: MonoBehaviour, IEventSystemHandler, IPointerClickHan
 	{
 		if (OnCanvasLocked != null) 
 		{
-			OnCanvasLocked (true);
+			OnCanvasLocked (false);
 		}
 	}
 
