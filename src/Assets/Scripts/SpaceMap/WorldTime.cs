@@ -63,7 +63,7 @@ namespace SpaceMap
                 {                   
                     DateTime worldTime = DateTime.Parse(www.text).ToUniversalTime();
 
-                    timeOffset = worldTime.Subtract(DateTime.Now);
+                    timeOffset = DateTime.UtcNow.Subtract(worldTime);
                     timeIsUpdated = true;               
                     yield break;
                 }
