@@ -359,6 +359,18 @@ namespace Game.Tests
             Assert.Contains("HomeAds: Banner request failed (ca-app-pub-0000000000000000/HOMEADS_BANNER_ID): no network, no ad loaded", log);
         }
 
+        [Fact]
+        public void ASettingReadFromAStringGoesToItsVariable()
+        {
+            float interval = 10f;
+            bool enabled = false;
+            int count = 3;
+            interval.ReadFromString("2.5");
+            enabled.ReadFromString("True");
+            count.ReadFromString("7");
+            Assert.Equal((2.5f, true, 7), (interval, enabled, count));
+        }
+
         // ---- 4. the ad test screens ----
 
         [Fact]

@@ -111,19 +111,19 @@ namespace FenveFen {
             PlayerPrefs.Save();
         }
 
-        public static void ReadFromString(this float target, string val) {
+        public static void ReadFromString(this ref float target, string val) {
             float num;
             if(float.TryParse(val, out num)) {
                 target = num;
             }
         }
-        public static void ReadFromString(this bool target, string val) {
+        public static void ReadFromString(this ref bool target, string val) {
             bool flag;
             if(!string.IsNullOrEmpty(val) && bool.TryParse(val, out flag)) {
                 target = flag;
             }
         }
-        public static void ReadFromString(this int target, string val) {
+        public static void ReadFromString(this ref int target, string val) {
             int num;
             if(!string.IsNullOrEmpty(val) && int.TryParse(val, out num)) {
                 target = num;
