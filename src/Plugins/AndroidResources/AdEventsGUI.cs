@@ -58,6 +58,10 @@ public class AdEventsGUI : MonoBehaviour
         {
             toggles.Add(key, CreateToggle(net, GetParent(src)));
         }
+        if (toggles[key] == null)
+        {
+            return;
+        }
         toggles[key].isOn = available;
         if ((bool)toggles[key].targetGraphic)
         {

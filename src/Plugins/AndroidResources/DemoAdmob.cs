@@ -137,6 +137,11 @@ public class MediationTest : MonoBehaviour
         AdsManager.OnMessageLogged += OnMessageLogged;
     }
 
+    private void OnDestroy()
+    {
+        AdsManager.OnMessageLogged -= OnMessageLogged;
+    }
+
     void OnMessageLogged(string message)
     {
         if (logger != null)

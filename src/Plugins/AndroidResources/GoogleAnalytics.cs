@@ -119,7 +119,7 @@ public class GoogleAnalytics : MonoBehaviour
     {
         titleCat = WWW.EscapeURL(titleCat);
         titleAction = WWW.EscapeURL(titleAction);
-        titleLabel = (titleLabel == "CLIENT_ID") ? clientID : titleLabel;
+        titleLabel = (titleLabel == "CLIENT_ID") ? clientID : WWW.EscapeURL(titleLabel);
         string url = "http://www.google-analytics.com/collect?v=1&ul=" + userLanguage + "&t=event&sr=" + screenResolution + "&an=" + BundleID + "&tid=" + PropertyID + "&aid=" + BundleID + "&cid=" + clientID + "&_u=.sB&av=" + AppVersion + "&_v=ma1b3&ec=" + titleCat + "&ea=" + titleAction + "&ev=" + value + "&el=" + titleLabel + "&qt=2500&z=185";
         StartCoroutine(Process(new WWW(url)));
     }
