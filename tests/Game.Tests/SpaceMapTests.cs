@@ -156,7 +156,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FromIceTheTravelCostsHalfAndOpensTheBeltWithItsPanel()
+        public void FromIceTheTravelCostsHalfOpensTheBeltWithItsPanelAndTheLineStaysFilledToIt()
         {
             Map(() => { SaveManager.SetCurrentLevel((int)ProgresStates.IcePlanet); SaveManager.SetTotalCrystals(80); });
             Click("Map/Station");
@@ -167,6 +167,9 @@ namespace Game.Tests
             Assert.True(Active("BotMidPanel/Info"));
             Assert.Equal("Attack", Label("PlayButton/Label"));
             Assert.Equal(12, Systems.AllSystemObjects[1].progress.filledCells);
+            EngineHost.Run(5f);   // the path's moving light goes on past the filled cells
+            var line = Systems.AllSystemObjects[1].progress;
+            Assert.All(line.All.Take(12), cell => Assert.Same(line.lightlyArrow, cell.sprite));
         }
 
         [Fact]
@@ -255,6 +258,19 @@ namespace Game.Tests
             Click("PlayButton", 0.1f);
             Assert.Equal(Scenes.SpaceFly, ActiveScene);
             Assert.Equal("Asteroids1", SaveManager.GetCurrentAttackObject());
+        }
+
+        [Fact]
+        public void ABeltsTimedIndicationLastsEightSecondsLateInTheGame()
+        {
+            Map(() => SaveManager.SetCurrentLevel((int)ProgresStates.Asteroid_1_start));
+            EngineHost.Run(8f);
+            var belt = Systems.AllAsteroidsBelt[0];
+            belt.Indicate();
+            EngineHost.Run(7.5f);
+            Assert.True(belt.IsIndicate);
+            EngineHost.Run(1f);
+            Assert.False(belt.IsIndicate);
         }
 
         [Fact]
@@ -385,6 +401,20 @@ namespace Game.Tests
             Assert.All(Pips("FireGrade"), Assert.True);
             Assert.False(Find("FireButton").activeSelf);
             Assert.True(Active("RocketsButton"));
+        }
+
+        [Fact]
+        public void APanelClosedAsItFadesToAnotherStaysClosedAndOpensAgain()
+        {
+            Map(() => SaveManager.SetTotalCrystals(10));
+            Click("Map/Station");
+            Click("FlyButton", 0.1f);   // short: the station's panel fades to the crystal shop
+            Click("JunglePlanet");   // the planet's panel closes the window
+            Assert.False(Find("CrystalShop").activeSelf);
+            Click("CrystalsShopButton");
+            Assert.True(Active("CrystalShop"));
+            Assert.Equal(Vector3.one, Find("TopMidPanel").transform.localScale);
+            Assert.Equal(1f, Find<CanvasGroup>("TopMidPanel/Container").alpha);
         }
 
         // ---- 8. crystal packs ----

@@ -66,7 +66,7 @@ namespace SpaceMap
             }
 
             StopAllCoroutines();
-            StartCoroutine(IndicateAction(isInfinity ? -1 : 8));
+            StartCoroutine(IndicateAction(isInfinity ? -1 : Time.time + 8));
         }
 
         public void StopIndicate()

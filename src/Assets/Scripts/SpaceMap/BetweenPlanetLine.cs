@@ -19,9 +19,9 @@ namespace SpaceMap
         {
             if (filledCells < All.Count)
             {
-                All[iterLightly].sprite = tempSprite;
+                if (iterLightly >= filledCells) All[iterLightly].sprite = tempSprite;
                 iterLightly++;
-                if (iterLightly == All.Count)
+                if (iterLightly == All.Count || iterLightly < filledCells)
                 {
                     iterLightly = filledCells;
                 }

@@ -202,6 +202,8 @@ namespace SpaceMap
             {
                 StopAllCoroutines();
                 transform.DOKill();
+                countainerGroup.DOKill();
+                countainerGroup.alpha = 1;
                 transform.DOScale(0.01f, 1f).OnComplete(() => { GUIManager.Instance.PanelIsOpen = false; });
 
                 HideLastCountainer();
