@@ -228,6 +228,7 @@ namespace SpaceMap.Chests
 			currChestType = chestType;
 			GUIManager.Instance.PanelIsOpen = true;
 			readyLootAmount = 0;
+			rewardefAceptButton.interactable = true;
 
 			LootChestParameters param = GetChestByType(chestType);
 

@@ -46,6 +46,7 @@ namespace SpaceMap
 
 		private void StartVisualMining()
 		{
+			CancelInvoke("ActivateVisualMining");
 			InvokeRepeating("ActivateVisualMining", Random.Range(1, 5f), 10f);
 		}
 

@@ -171,6 +171,7 @@ namespace SpaceMap
                 DOTween.Kill(transform);
 
                 AudioController.StopSound(currSoundPlayed);
+                DeactivateVoice();
 
                 infoPanelAnimator.SetTrigger("HideTrigg");
 
