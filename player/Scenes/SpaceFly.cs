@@ -258,13 +258,15 @@ namespace GamePlayer
             return shark;
         }
 
-        /// <summary>A bomber boss: active at load (it switches itself off at its start); its parts fly apart when it dies.</summary>
+        /// <summary>A bomber boss with its attack sound's source: active at load (it switches itself off at its start); its parts fly
+        /// apart when it dies.</summary>
         static GameObject Bomber(string name, EffectsPoolManager explosions)
         {
             GameObject bomber = Build.Object(name, null, 11f, 0f);
             bomber.tag = "EnemyShip";
             bomber.layer = EnemiesLayer;
             bomber.AddComponent<Rigidbody2D>().isKinematic = true;
+            bomber.AddComponent<AudioSource>();
             var hull = bomber.AddComponent<PolygonCollider2D>();
             hull.points = new[] { new Vector2(-1.5f, -0.8f), new Vector2(1.5f, -0.8f), new Vector2(1.5f, 0.8f), new Vector2(-1.5f, 0.8f) };
             hull.isTrigger = true;

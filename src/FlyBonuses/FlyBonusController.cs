@@ -55,7 +55,6 @@ namespace SpaceFly.Bonuses
                     default:
                         break;
                 }
-                AudioController.PlaySound("bonusDisappear", AudioController.StreamGroup.FX);
                 Deactivate();
             }
         }

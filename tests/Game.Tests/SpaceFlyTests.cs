@@ -343,6 +343,24 @@ namespace Game.Tests
             Assert.Empty(Active("RageRockets"));
         }
 
+        [Fact]
+        public void ARageRocketThatHitsAsItSpreadsOutIsPutBackUnlit()
+        {
+            Play("SATELITE1");
+            Vector2 right = ScreenPoint(2f, 0f);   // where a turret stays in
+            EngineHost.Touch(right.x, right.y);
+            EngineHost.Run(1f);   // and the cooldown is over
+            Lift();
+            EngineHost.Click(Find<Button>("HUD/Controls/RocketsButton").gameObject);
+            EngineHost.Run(0.35f);
+            GameObject rocket = Active("RageRockets").OrderBy(r => Vector2.Distance(r.transform.position, Ship.transform.position)).Last();
+            EngineHost.FindPath("Turrets/Turret0").GetComponent<TurretAttackBehaviour>().Activate(rocket.transform.position);
+            Assert.True(Until(() => !rocket.activeSelf, 0.1f), "the rocket hits the turret");
+            EngineHost.Run(0.5f);   // its spread would be over
+            Assert.False(rocket.transform.GetChild(0).gameObject.activeSelf);
+            AssertAt(Ship.transform.position.x, Ship.transform.position.y, rocket.transform);
+        }
+
         // ---- 6-11. the enemies ----
 
         [Fact]
@@ -474,6 +492,17 @@ namespace Game.Tests
             Assert.Equal(kills + 1, TableOfResults.Instance.GetTotalKills());
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void TheBombersSoundFollowsTheSoundsSetting(bool on)
+        {
+            Load("SATELITE1");
+            GameSettings.EnableSounds(on);
+            EngineHost.Frame();
+            Assert.Equal(!on, Find<AudioSource>("Bomber1").mute);
+        }
+
         // ---- 12. enemy projectiles ----
 
         [Fact]
@@ -582,6 +611,24 @@ namespace Game.Tests
             Fly.ActivateCrystal(ahead);
             Assert.True(Until(() => TableOfResults.Instance.GetTotalCrystallPickUp() == 1, 1f), "a crystal");
             Assert.Equal((total + 1).ToString(), Find<Text>("HUD/CrystalsLabel").text);
+        }
+
+        [Fact]
+        public void ASecondDoubleFireBonusKeepsThePowerUpFiveSecondsFromItsPickup()
+        {
+            Play("SATELITE1");
+            var bonuses = Find<BonusesSpawnController>("GameController");
+            Vector2 ahead = (Vector2)Ship.transform.position + new Vector2(1.5f, 0f);
+            for (int count = 1; count <= 2; count++)
+            {
+                bonuses.SpawnBonus(ahead, Enums.FlyBonusType.DOUBLE_FIRE);
+                Assert.True(Until(() => Fly.GetDoubleFireBonusCount() == count, 1f), "double fire");
+                EngineHost.Run(3f);
+            }
+            Assert.True(Find<Transform>("SpaceShip/FireStreamPowerUp").gameObject.activeSelf);
+            EngineHost.Run(2.1f);
+            Assert.True(Find<Transform>("SpaceShip/FireStream0").gameObject.activeSelf);
+            Assert.False(Find<Transform>("SpaceShip/FireStreamPowerUp").gameObject.activeSelf);
         }
     }
 }

@@ -21,6 +21,7 @@ namespace SpaceFly
         int currentRocketsForLaunchNumber;
 
         GameObject currentFireStream;
+        Coroutine doubleFireRate;
 
         void Awake()
         {
@@ -106,7 +107,8 @@ namespace SpaceFly
 
         public void DoubleFireRate()
         {
-            StartCoroutine(DoubleFireRateCoroutine());
+            if (doubleFireRate != null) StopCoroutine(doubleFireRate);
+            doubleFireRate = StartCoroutine(DoubleFireRateCoroutine());
         }
 
         public void ActivateRageRockets()

@@ -47,6 +47,7 @@ namespace SpaceFly
         {
             if (rocketsAttackType == Enums.RocketsAttackType.WAVE)
             {
+                _rigidBody2D.DOKill();
                 transform.position = spawn.position;
                 transform.GetChild(0).gameObject.SetActive(false);
                 _isActivated = false;
@@ -73,7 +74,7 @@ namespace SpaceFly
 
                     transform.rotation = Quaternion.Euler(0, 0, AngleDeg);
                     
-                    _x += _deltaX;
+                    _x += _deltaX * Time.deltaTime;
                 }
             }
             else if (rocketsAttackType == Enums.RocketsAttackType.LINEAR)
@@ -107,7 +108,7 @@ namespace SpaceFly
                 ActivateRageRocket();
             });
 
-            _deltaX = Random.Range(0.3f, 0.4f);
+            _deltaX = Random.Range(18f, 24f);
         }
 
         public void ActivateLinear(Vector2 spawn, float angle)

@@ -55,7 +55,7 @@ namespace SpaceFly.Enemies.Bomber
                 timeShoot = 0;
             }
 
-            if ((Time.timeScale > originTimeScale - 0.1f) || (Time.timeScale < originTimeScale + 0.1f))
+            if ((Time.timeScale > originTimeScale - 0.1f) && (Time.timeScale < originTimeScale + 0.1f))
             {
                 timeShoot += Time.fixedDeltaTime;
             }

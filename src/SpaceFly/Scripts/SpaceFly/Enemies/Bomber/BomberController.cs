@@ -49,7 +49,7 @@ namespace SpaceFly.Enemies.Bomber
             if (attackSource)
             {
                 attackSource.volume = GameSettings.GetSoundsVol();
-                attackSource.mute = GameSettings.IsSoundsEnabled();
+                attackSource.mute = !GameSettings.IsSoundsEnabled();
             }
             PerformAttackAwake(2.5f, 1);
             PerformWreckAwake(GetHealthBasedUponLevel(GetCurrentStage()));
