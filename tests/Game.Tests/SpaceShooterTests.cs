@@ -250,6 +250,22 @@ namespace Game.Tests
             Assert.Equal(20f, Station.GetHealth());
         }
 
+        [Fact]
+        public void TheShieldUpAgainTakesItsThreeHitsAgain()
+        {
+            Load();
+            var shield = Path("Station/Shield").GetComponent<ShieldController>();
+            for (int round = 0; round < 2; round++)
+            {
+                shield.Activate();
+                shield.GetDamage();
+                shield.GetDamage();
+                Assert.True(shield.gameObject.activeSelf);
+                shield.GetDamage();
+                Assert.False(shield.gameObject.activeSelf, "three hits wear it out");
+            }
+        }
+
         // ---- mockingbirds ----
 
         [Fact]
@@ -352,6 +368,19 @@ namespace Game.Tests
             EngineHost.Run(0.2f);
             Assert.False(bonus.activeSelf);
             Assert.Equal(0f, Score);
+        }
+
+        [Fact]
+        public void ABonusShotAndSentAgainStaysItsFullTime()
+        {
+            Load();
+            GameObject bonus = Path("Bonuses/Bonus_LEVEL_BOOST");
+            bonus.GetComponent<BonusHandler>().Activate(new Vector2(3f, 3f));
+            Shoot(new Vector2(3f, 3f));
+            Assert.True(Until(() => !bonus.activeSelf, 1.5f));
+            bonus.GetComponent<BonusHandler>().Activate(new Vector2(-3f, 3f));
+            EngineHost.Run(4.6f);
+            Assert.True(bonus.activeSelf);
         }
 
         [Fact]

@@ -35,6 +35,12 @@ namespace SpaceShooter
             isTriggeredOnce = false;
         }
 
+        private void OnDisable() {
+            CancelInvoke("FadeDeactivateBonus");
+            CancelInvoke("DisableObject");
+            transform.DOKill();
+        }
+
         void OnTriggerEnter2D(Collider2D other) {
             if (other.CompareTag("LaserShell") & !isTriggeredOnce) {
                 isTriggeredOnce = true;

@@ -9,6 +9,7 @@ public class ShieldController : MonoBehaviour {
 	private SpriteRenderer spriteRenderer;
 
 	private float fadeValue;
+	private int health;
 	// Use this for initialization
 	void Awake () {
 		spriteRenderer = GetComponent<SpriteRenderer>();
@@ -26,6 +27,8 @@ public class ShieldController : MonoBehaviour {
 	{
 		gameObject.SetActive(true);
 		fadeValue = 0.9f;
+		health = ExtraHealth;
+		CancelInvoke("Deactivate");
 		Invoke("Deactivate", ShieldLifetime);
 		spriteRenderer.DOFade(fadeValue, 0f);
 	}
@@ -33,7 +36,7 @@ public class ShieldController : MonoBehaviour {
 	public void GetDamage()
 	{
 		PlayAnimation();
-		if (--ExtraHealth == 0) Deactivate();
+		if (--health == 0) Deactivate();
 	}
 
 	private void PlayAnimation()

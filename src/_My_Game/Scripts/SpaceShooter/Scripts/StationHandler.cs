@@ -144,8 +144,8 @@ namespace SpaceShooter
       private void OnMouseDown()
         {
             GetComponent<CircleCollider2D>().isTrigger = true;
-            StopCoroutine(wait());
-            StartCoroutine(wait());
+            StopCoroutine("wait");
+            StartCoroutine("wait");
         }
 
         private IEnumerator wait()
