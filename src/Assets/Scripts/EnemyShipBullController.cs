@@ -124,6 +124,7 @@ namespace SpaceFly
 			SpaceFlyController.instance.ActivateCrystalOrBonus50 (transform.position);
 			// Reset the tweener
 			rigidBody2D.DOKill ();
+			PurpleRay.GetComponent<SpriteRenderer> ().DOKill ();
 			// Deactivate the game object
 			gameObject.SetActive (false);
 		

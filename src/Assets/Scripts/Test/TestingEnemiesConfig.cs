@@ -28,7 +28,7 @@ namespace Platformer.Enemy
             var groundEnemy = enemiesPrefabs[selectEnemy.value].GetComponent<EnemyGroundCore>();
 
             var enemyStats = enemiesPrefabs[selectEnemy.value].GetComponent<StatsSystem>();
-            enemyStats.SetMaxHealth(float.Parse(HP.text));
+            if (float.TryParse(HP.text, out float health)) enemyStats.SetMaxHealth(health);
 
             HP.text = enemyStats.MaxHealth.ToString();
 
