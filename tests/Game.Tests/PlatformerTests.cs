@@ -523,6 +523,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGuiOrBackgroundCameraSetUnhandledKeepsItsSizeAsTheViewResizes()
+        {
+            StartLevel(Level);
+            Camera gui = new GameObject("GUICamera").AddComponent<Camera>(), back = new GameObject("BackgroundCamera").AddComponent<Camera>();
+            gui.orthographicSize = back.orthographicSize = 5f;
+            Cam.SetGUICamera(gui, false);
+            Cam.SetBackgroundCamera(back, false);
+            Assert.Equal((false, false), (Cam.IsHandleGUICamera(), Cam.IsHandleBgCamera()));
+            Cam.SetSize(9f, 0.5f);
+            EngineHost.Run(1f);
+            Assert.Equal(9f, Camera.main.orthographicSize, 3);
+            Assert.Equal((5f, 5f), (gui.orthographicSize, back.orthographicSize));
+        }
+
+        [Fact]
         public void AnExplosionShakesTheCameraAndItSettlesBack()
         {
             StartLevel(Level);

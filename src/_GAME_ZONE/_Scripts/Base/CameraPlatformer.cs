@@ -98,7 +98,7 @@ namespace Platformer
 
 		public bool IsHandleGUICamera()
 		{
-			return isHandleGUICamera = guiCamera;
+			return isHandleGUICamera = isHandleGUICamera && guiCamera;
 		}
 		public Camera GetGUICamera()
 		{
@@ -118,7 +118,7 @@ namespace Platformer
 
 		public bool IsHandleBgCamera()
 		{
-			return isHandleBacgroundCamera = backgroundCamera;
+			return isHandleBacgroundCamera = isHandleBacgroundCamera && backgroundCamera;
 		}
 
 		public Camera GetBGCamera()
