@@ -72,6 +72,38 @@ namespace Game.Tests
             Assert.Equal(-80f + 80f * 0.6f * 0.5f, MusicVolume(), 3);
         }
 
+        [Theory]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        public void AfterAPauseTheMusicOrSoundsSwitchedOffInTheSettingsStayMuted(bool music, bool sounds)
+        {
+            StartLevel(Level);
+            GameSettings.EnableMusic(music);
+            GameSettings.EnableSounds(sounds);
+            Fixture.Restart(Level);
+            EngineHost.Run(2f);
+            Click("PauseButton");
+            EngineHost.Run(1.1f);
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.Run(1.1f);
+            Assert.False(Hud.isGamePaused);
+            Assert.True(Field<AudioMixer>(AudioPlatformer.Instance, "mainMixer").GetFloat("effectsVolume", out float effects));
+            Assert.Equal(sounds ? 0f : -80f, effects);
+            if (!music) Assert.Equal(-80f, MusicVolume());
+        }
+
+        [Fact]
+        public void ARepeatedSoundPlaysAgainOnItsOwnSourceBesideTheObjectsOtherSound()
+        {
+            StartLevel(Level);
+            var nest = new GameObject("Nest");
+            AudioClip hum = AudioClip.Create("hum", 44100, 1, 44100, false), spawn = AudioClip.Create("spawn", 22050, 1, 44100, false);
+            AudioPlatformer.Instance.PlaySoundRepeatAtPoint(hum, AudioPlatformer.AudioGroups.Effect, nest, true);
+            for (int i = 0; i < 3; i++)
+                AudioPlatformer.Instance.PlaySoundRepeatAtPoint(spawn, AudioPlatformer.AudioGroups.Effect, nest);
+            Assert.Equal(new[] { "hum", "spawn" }, nest.GetComponents<AudioSource>().Select(s => s.clip.name));
+        }
+
         // ---- 2. run and jump ----
 
         [Fact]

@@ -56,7 +56,7 @@ namespace Platformer
 
         public void ToggleMute(bool isMuted)
         {
-            if (isMuted)
+            if (isMuted || !GameSettings.IsSoundsEnabled())
             {
                 mainMixer.SetFloat("effectsVolume", -80);
                 mainMixer.SetFloat("playerVolume", -80);
@@ -67,7 +67,7 @@ namespace Platformer
                 float volume = -80 + (80 * GameSettings.GetSoundsVol());
                 mainMixer.SetFloat("effectsVolume", volume);
                 mainMixer.SetFloat("playerVolume", volume);
-                mainMixer.SetFloat("musicVolume", -80 + (80 * musicVolumeOnLevel * GameSettings.GetMusicVol()));
+                UpdateEnabledMusic(GameSettings.IsMusicEnabled());
             }
         }
 
@@ -137,8 +137,8 @@ namespace Platformer
         {
             if (GameSettings.IsSoundsEnabled() && audioClip)
             {
-                var aSource = parent.GetComponent<AudioSource>();
-                if (aSource == null || aSource.clip != audioClip)
+                var aSource = Array.Find(parent.GetComponents<AudioSource>(), source => source.clip == audioClip);
+                if (aSource == null)
                 {
                     aSource = parent.AddComponent<AudioSource>();
                     aSource.clip = audioClip;
