@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GamePlayer;
 using Platformer;
 using Platformer.Attack;
 using Platformer.Background;
@@ -252,11 +253,14 @@ namespace Game.Tests
         }
         // ---- 5. player areas ----
 
-        [Fact]
-        public void ThePlatformRunsWhileThePlayerIsInItsAreaTurningAtItsLimits()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]   // mirrored as it turns
+        public void ThePlatformRunsWhileThePlayerIsInItsAreaTurningAtItsLimits(bool flip)
         {
             Start("StonePlanet_Outdoors");
             Transform platform = Find("Level/Platform");
+            if (flip) platform.GetComponent<EndlessMove>().Set("flipTransform", true);
             Assert.Equal(16f, platform.position.x);
             Walk(1f, () => Player.transform.position.x > 7f);
             float least = 99f, most = 0f;
@@ -544,6 +548,22 @@ namespace Game.Tests
                 Assert.Equal(0.2f, changes[i + 2] - changes[i + 1], 1);
                 if (i > 0) Assert.InRange(changes[i] - changes[i - 3], 1.5f - 0.1f, 4.5f + 0.4f);
             }
+        }
+
+        [Fact]
+        public void TheLampSwitchedOnOrOffShowsThatStateEvenIfAlreadyIn()
+        {
+            Fixture.Load("JunglePlanet_Forest");
+            var blinking = Piece<LightBlinking>();
+            SpriteRenderer lamp = Background("NearLayer/Lamp").GetComponent<SpriteRenderer>();
+            Color on = lamp.color;
+            blinking.ToggleLampAndLight(true);
+            Assert.Equal(on, lamp.color);
+            blinking.ToggleLampAndLight(false);
+            blinking.ToggleLampAndLight(false);
+            Assert.NotEqual(on, lamp.color);
+            blinking.ToggleLampAndLight(true);
+            Assert.Equal(on, lamp.color);
         }
 
         [Fact]

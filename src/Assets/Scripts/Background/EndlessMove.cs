@@ -13,7 +13,7 @@ namespace Platformer.Background
                 CheckForLimitPosition();
 
                 if (flipTransform)
-                    transform.Translate((speed * Time.deltaTime) * (isMoveHorizontal ? Vector3.right : Vector3.up));
+                    transform.Translate(((facingRight ? speed : -speed) * Time.deltaTime) * (isMoveHorizontal ? Vector3.right : Vector3.up));
                 else
                     transform.Translate((facingRight ? speed : -speed) * Time.deltaTime * (isMoveHorizontal ? Vector3.right : Vector3.up));
             }

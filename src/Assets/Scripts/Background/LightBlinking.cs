@@ -18,8 +18,8 @@ namespace Platformer.Background
         #region Logic
         public void ToggleLampAndLight(bool isActive)
         {
-            isTurnedOn = !isActive;
-            ToggleLampAndLight();
+            if (isTurnedOn != isActive)
+                ToggleLampAndLight();
         }
 
         public void ToggleLampAndLight()
