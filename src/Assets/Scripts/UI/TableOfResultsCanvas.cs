@@ -70,7 +70,10 @@ namespace Platformer.UI
         void OpenTable()
         {
             SpaceMap.GUIManager.Instance.PanelIsOpen = true;
-            AudioController.PlaySound(soundOnVictory, AudioController.StreamGroup.FX);
+            if (TableOfResults.Instance.IsVictoryLast())
+            {
+                AudioController.PlaySound(soundOnVictory, AudioController.StreamGroup.FX);
+            }
             
         }
 

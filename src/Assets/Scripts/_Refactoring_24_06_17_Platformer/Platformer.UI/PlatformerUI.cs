@@ -62,7 +62,7 @@ namespace Platformer
 
 			private int crystallPriceAmount;
 
-			private Coroutine loadinCoroutine;
+			public Coroutine loadinCoroutine;
 
 			private bool panelIsOpen;
 
@@ -403,6 +403,7 @@ namespace Platformer
 			if (isHide)
 			{
 				playerHasControllButtons = false;
+				CancelInvoke("SetPlayerHasControllButtons");
 				helpMessage.InstantlyHideMessage();
 				if (duration > 0)
 				{
@@ -635,7 +636,11 @@ namespace Platformer
 			}
 			if (isWarningText)
 			{
-				StartCoroutine(savePointMessage.LoadingVisualization());
+				if (savePointMessage.loadinCoroutine != null)
+				{
+					StopCoroutine(savePointMessage.loadinCoroutine);
+				}
+				savePointMessage.loadinCoroutine = StartCoroutine(savePointMessage.LoadingVisualization());
 			}
 			else
 			{

@@ -24,7 +24,7 @@ namespace Platformer.UI
 
 			void Update()
 			{
-				screanPointPosition.y -= 3f;
+				screanPointPosition.y -= 180f * Time.deltaTime;
 			}
 
 			void OnGUI()
