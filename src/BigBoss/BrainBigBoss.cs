@@ -101,6 +101,10 @@ namespace Platformer.Enemy
                 return;
             }
             GetNextComputer();
+            if(activationComputer)
+            {
+                return;
+            }
 
             if(Mathf.Abs(transform.position.x - currComputer.transform.position.x) < 3f)
             {

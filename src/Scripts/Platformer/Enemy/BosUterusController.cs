@@ -364,10 +364,13 @@ namespace Platformer.Enemy
 
         private void AfterBasicAttack()
         {
-            playerController.statsPlayer.TakeDamagePercent(0.15f);
-            playerController.PushInDirection(new Vector2(directionMovement.x * 12, 13f), 0.5f);
+            if (isPlayerInMeleeArea && !statsSystem.IsDied)
+            {
+                playerController.statsPlayer.TakeDamagePercent(0.15f);
+                playerController.PushInDirection(new Vector2(directionMovement.x * 12, 13f), 0.5f);
+                playerController.playerSounds.PlayTakeDamage();
+            }
             isAttacking = false;
-            playerController.playerSounds.PlayTakeDamage();
         }
 
         private IEnumerator SpawnEggs()

@@ -213,6 +213,8 @@ namespace Platformer.Enemy
             CancelInvoke("PlayAngrySound");
             CancelInvoke("EnableLowHealthEffect");
             CancelInvoke("ClearDamageInARow");
+            CancelInvoke("StopErthquaqeAudio");
+            fireSound.Stop();
             LoadPlatformer.SetFinalPlanet(SpaceMap.ProgresStates.LavaPlanet);
             takeDamageParticle.Stop();
             rigidbody2D.velocity = Vector2.zero;

@@ -23,10 +23,10 @@ namespace Platformer.Enemy
 
         public void RotateWeapon()
         {
-            if (this.transform.rotation.z == targetRotation)
+            if (this.transform.eulerAngles.z == targetRotation)
                 return;
 
-            transform.DORotate(new Vector3(transform.rotation.x, transform.rotation.y, targetRotation), 1f).OnComplete(() => {
+            transform.DORotate(new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, targetRotation), 1f).OnComplete(() => {
                 isReady = !isReady;
             });
 
