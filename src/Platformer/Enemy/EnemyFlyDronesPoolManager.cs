@@ -235,7 +235,10 @@ namespace Platformer.Enemy
         public void DestroyThisPool() // Invoked by methods
         {
             Destroy(transform.gameObject);
-            Destroy(deathParticles.gameObject);
+            if (deathParticles)
+            {
+                Destroy(deathParticles.gameObject);
+            }
         }
 
         private void InitElement(EnemyFlyCore newElement)

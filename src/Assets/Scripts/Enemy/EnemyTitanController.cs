@@ -240,12 +240,12 @@ namespace Platformer.Enemy
                 if (toggleWeapon)
                 {
                     spawnHand1.ActivateSingle(angle - 75f, rendererHandler.IsRotatedRight);
-                    timeNextShot += 0.6059f;
+                    timeNextShot = Time.time + 0.6059f;
                 }
                 else
                 {
                     spawnHand2.ActivateSingle(angle - 75f, rendererHandler.IsRotatedRight);
-                    timeNextShot += 0.9088f;
+                    timeNextShot = Time.time + 0.9088f;
                 }
 
                 toggleWeapon = !toggleWeapon;
@@ -307,6 +307,12 @@ namespace Platformer.Enemy
 
             yield return new WaitForSeconds(0.85f);
             playerController.CancelStunning();
+
+            if (statsSystem.IsDied)
+            {
+                yield break;
+            }
+
             stateLogic = EnemyStateLogic.MoveToTarget;
             SetMoveAnimation(true);
         }

@@ -80,6 +80,7 @@ namespace Platformer.Enemy
 			{
 				if(isWaitSpawn){
                     isWaitSpawn = false;
+					StopAllCoroutines();
 					StartCoroutine(SpawnEnemy(0, false));
 				}
 			}
