@@ -15,10 +15,10 @@ namespace Platformer.LevelLogic
 
         void Start()
         {
+            groundLayer = LayerMask.GetMask("Ground");
+
             if (transform.childCount == 0)
                 return;
-            
-            groundLayer = LayerMask.GetMask("Ground");
 
             for (i = 0; i < transform.childCount; i++)
             {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Platformer.LevelLogic
@@ -8,15 +9,17 @@ namespace Platformer.LevelLogic
         public float delayHit = 0.5f;
 
         private bool isDealDamage;
+        private Dictionary<int, Coroutine> dotTargets = new Dictionary<int, Coroutine>();
 
         protected override void TargetEnter(Collider2D collision)
         {
             isDealDamage = true;
-            StartCoroutine(DOT(collision));
+            dotTargets[collision.gameObject.GetHashCode()] = StartCoroutine(DOT(collision));
         }
         protected override void TargetExit(Collider2D collision)
         {
-            isDealDamage = false;
+            StopCoroutine(dotTargets[collision.gameObject.GetHashCode()]);
+            dotTargets.Remove(collision.gameObject.GetHashCode());
         }
 
         public override void Deactivate()

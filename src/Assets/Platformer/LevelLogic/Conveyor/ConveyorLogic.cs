@@ -30,7 +30,7 @@ namespace Platformer.LevelLogic
 
         public void SetSpeed(float speed)
         {
-            backgroundPlatformer.SetScrollmultiplier(speed / surfaceEffector2D.speed);
+            backgroundPlatformer.SetScrollmultiplier(speed / defaultSpeed);
             surfaceEffector2D.speed = speed;
         }
 

@@ -46,7 +46,7 @@ namespace Platformer.LevelLogic
                 while (currentGeyserSpeed < geyserOnSpeed)
                 {
                     geyser.startSpeed = currentGeyserSpeed;
-                    currentGeyserSpeed += interpolationSpeed * Time.fixedDeltaTime;
+                    currentGeyserSpeed += interpolationSpeed * Time.deltaTime;
                     yield return null;
                 }
             }
@@ -55,7 +55,7 @@ namespace Platformer.LevelLogic
                 while (currentGeyserSpeed > geyserOffSpeed)
                 {
                     geyser.startSpeed = currentGeyserSpeed;
-                    currentGeyserSpeed -= interpolationSpeed * Time.fixedDeltaTime;
+                    currentGeyserSpeed -= interpolationSpeed * Time.deltaTime;
                     yield return null;
                 }
             }

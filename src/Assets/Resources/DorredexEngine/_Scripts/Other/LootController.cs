@@ -62,7 +62,7 @@ namespace Platformer
 
         public void DropRandom(DropHandler handler, Vector2 dropPosition)
         {
-            DropRandom(dropPosition, handler.dropParent ?? parentForLootInWorld, handler.chanceMultiplier);
+            DropRandom(dropPosition, handler.dropParent ? handler.dropParent : parentForLootInWorld, handler.chanceMultiplier);
         }
 
         public void DropRandom(Vector3 spawnPosition, float chanceMultiplier = 1)
