@@ -81,6 +81,7 @@ namespace Game.Tests
         public void WavesWaitForTheSignalOfTheWaveBeforeAndTheBomberHoldsTheListUntilItDies()
         {
             Play("SATELITE1");
+            Fly.levelDuration = 60f;   // it does not end while the bomber falls apart
             EngineHost.Run(3f);
             GameObject[] kamikadzes = Active("Kamikadzes");
             Assert.Equal(6, kamikadzes.Length);
@@ -397,6 +398,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EverySixthKamikadzeAndEveryFourthBeeDropACrystalThoughTheirChunkIsStillComingIn()
+        {
+            Play("SATELITE1");
+            int Crystals() => Active("Bonuses").Count(b => b.name.StartsWith("Crystal"));
+            EngineHost.Run(1.2f);   // the chunk's first kamikadze is out, the others come after it
+            Hit(Active("Kamikadzes").Single(), 2f);
+            EngineHost.Run(2f);
+            foreach (GameObject kamikadze in Active("Kamikadzes")) Hit(kamikadze, 2f);
+            Assert.Equal(1, Crystals());
+            EngineHost.Run(0.1f);   // the bees' chunk, half a second apart
+            Hit(Active("Bees").Single(), 2f);
+            EngineHost.Run(1.6f);
+            int crystals = Crystals();
+            foreach (GameObject bee in Active("Bees")) Hit(bee, 2f);
+            Assert.Equal(crystals + 1, Crystals());
+        }
+
+        [Fact]
         public void SharkComesInShootsArrowsInThreesAndWhenDestroyedLetsTheListGoOn()
         {
             Play("SATELITE7");   // stage 5 begins with a shark
@@ -417,6 +436,29 @@ namespace Game.Tests
             Assert.Equal(1, TableOfResults.Instance.GetTotalKills());
             EngineHost.Run(0.1f);
             Assert.NotEmpty(Active("Kamikadzes"));
+        }
+
+        /// <summary>At stage 5 the shark, a bee, a turret and the bomber come again as strong as they came first.</summary>
+        [Theory]
+        [InlineData("Shark")]
+        [InlineData("Bees/Bee0")]
+        [InlineData("Turrets/Turret0")]
+        [InlineData("Bomber5")]
+        public void AnEnemyThatComesAgainTakesAsManyHitsAsAtItsFirstCome(string path)
+        {
+            Play("SATELITE7");
+            GameObject enemy = EngineHost.FindPath(path);
+            int HitsToKill()
+            {
+                if (path.StartsWith("Bees")) Find<BeesPoolManager>("Bees").ActivateBeesOnPath(0);   // it is the first out
+                else enemy.SetActive(true);   // as the level sends it
+                EngineHost.Run(0.1f);
+                int kills = TableOfResults.Instance.GetTotalKills(), hits = 0;
+                while (TableOfResults.Instance.GetTotalKills() == kills && hits < 300) { Hit(enemy, 1f); hits++; }
+                Assert.True(Until(() => !enemy.activeSelf, 8f), "back in its pool");
+                return hits;
+            }
+            Assert.Equal(HitsToKill(), HitsToKill());
         }
 
         [Fact]

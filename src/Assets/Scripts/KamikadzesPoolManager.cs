@@ -39,6 +39,7 @@ namespace SpaceFly
 			activeKamikadzes = new List<Transform> ();
 			inactiveKamikadzes = new List<Transform> ();
 			pathesList = new List<List<Vector3[]>> ();
+			SpaceFly.Enemies.Kamikadze.KamikadzeWreckBehaviour._counterForSpawningCrystals = 0;
         
         
 			foreach (Transform kamikadze in transform) {

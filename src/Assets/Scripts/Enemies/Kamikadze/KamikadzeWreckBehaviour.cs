@@ -11,7 +11,7 @@ namespace SpaceFly.Enemies.Kamikadze
 		private KamikadzesPoolManager _kamikadzesPoolManager;
 		private float _currentHealth;
 
-		private static int _counterForSpawningCrystals;
+		internal static int _counterForSpawningCrystals;
     
 		public void WreckAwake (float health)
 		{
@@ -43,7 +43,6 @@ namespace SpaceFly.Enemies.Kamikadze
                 shield.SetActive(false);
            
             _currentHealth = _maxHealth;
-			_counterForSpawningCrystals = 0;
 		}
 
 		public void WreckOnTriggerEnter2D (Collider2D other)

@@ -9,13 +9,15 @@ namespace SpaceFly.Enemies.Bee
         private BeesPoolManager beesPoolManager;
 
         private float maxHealth;
+        private float baseHealth;
         private float currentHealth;
 
-        private static int counterForSpawningCrystals;
+        internal static int counterForSpawningCrystals;
         
         public void WreckAwake(float health)
         {
             maxHealth = health;
+            baseHealth = health;
         }
 
         public void WreckStart()
@@ -25,6 +27,7 @@ namespace SpaceFly.Enemies.Bee
 
         public void WreckOnEnable()
         {
+            maxHealth = baseHealth;
             if (GameController.SpaceFlyController.instance)
             {
                 if (GameController.SpaceFlyController.instance.enemiesModificationController.modificationStage == GameController.EnemiesModificationController.EnemiesModification.STAGE4 || GameController.SpaceFlyController.instance.enemiesModificationController.modificationStage == GameController.EnemiesModificationController.EnemiesModification.STAGE5)
@@ -43,7 +46,6 @@ namespace SpaceFly.Enemies.Bee
             }
 
             currentHealth = maxHealth;
-            counterForSpawningCrystals = 0;
         }
 
         public void WreckOnTriggerEnter2D(Collider2D other)

@@ -37,6 +37,7 @@ namespace SpaceFly
             _inactiveBees = new List<Transform>();
 
             _pathes = new List<Vector3[]>();
+            BeeWreckBehaviour.counterForSpawningCrystals = 0;
 
             foreach (Transform bee in transform)
             {

@@ -13,6 +13,7 @@ namespace SpaceFly.Enemies.Shark
         private EffectsPoolManager explosionsBigPM;
 
         float maxHealth;
+        float baseHealth;
         float currentHealth;
 
         bool isNextAttackSignalSent;
@@ -24,10 +25,12 @@ namespace SpaceFly.Enemies.Shark
         public void WreckAwake(float health)
         {
             maxHealth = health;
+            baseHealth = health;
         }
 
         public void WreckOnEnable()
         {
+            maxHealth = baseHealth;
             if (shield)
             {
                 if (SpaceFlyController.instance && (SpaceFlyController.instance.enemiesModificationController.modificationStage == EnemiesModification.STAGE4 || SpaceFlyController.instance.enemiesModificationController.modificationStage == EnemiesModification.STAGE5))

@@ -28,7 +28,6 @@ namespace SpaceFly.Enemies.Bomber
         public void WreckAwake(float health)
         {
             maxHealth = health;
-            _shieldDamage = 7;
         }
 
         public void WreckOnEnable()
@@ -50,6 +49,7 @@ namespace SpaceFly.Enemies.Bomber
                 }
             }
             currentHealth = maxHealth;
+            _shieldDamage = 7;
             progressBarOnHit = UIController.Instance.ShowHealthProgressBar((int)maxHealth);
             isNextAttackSignalSent = false;
         }

@@ -9,6 +9,7 @@ namespace SpaceFly.Enemies.Turret
         [SerializeField]
         private EffectsPoolManager explosionsPM;
         float _maxHealth;
+        float _baseHealth;
         float _currentHealth;
 
         public GameObject shield;
@@ -17,10 +18,12 @@ namespace SpaceFly.Enemies.Turret
         public void WreckAwake(float health)
         {
             _maxHealth = health;
+            _baseHealth = health;
         }
 
         public void WreckOnEnable()
         {
+            _maxHealth = _baseHealth;
             if(shield)
             {
                 if(SpaceFlyController.instance && (SpaceFlyController.instance.enemiesModificationController.modificationStage == EnemiesModification.STAGE4 || SpaceFlyController.instance.enemiesModificationController.modificationStage == EnemiesModification.STAGE5))
