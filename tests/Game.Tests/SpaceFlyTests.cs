@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using FenveFen;
+using GamePlayer;
 using Platformer.UI;
 using SpaceFly;
 using SpaceFly.Enemies;
 using SpaceFly.Enemies.Asteroid;
+using SpaceFly.Enemies.Bee;
 using SpaceFly.Enemies.Turret;
 using SpaceFly.GameController;
 using SpaceShooter;
@@ -369,6 +371,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBeeLaunchedLastInAChunkIsTheLastOfTheChunkWhateverOrderTheyCameBackIn()
+        {
+            Play("SATELITE1");
+            var pool = Find<BeesPoolManager>("Bees");
+            pool.ActivateBeesOnPath(0);
+            EngineHost.Run(3.6f);
+            foreach (GameObject bee in Active("Bees").Reverse()) Hit(bee, 2f);   // Bee7 goes back to the pool first, Bee0 last
+            pool.ActivateBeesOnPath(1);
+            Assert.True(Find<BeeAttackBehaviour>("Bees/Bee0").isLastInChunk);
+            Assert.False(Find<BeeAttackBehaviour>("Bees/Bee7").isLastInChunk);
+        }
+
+        [Fact]
         public void KamikadzesTakeTurnsOnTheirPairOfPathsAndRamTheShip()
         {
             Play("SATELITE1");
@@ -413,6 +428,17 @@ namespace Game.Tests
             int crystals = Crystals();
             foreach (GameObject bee in Active("Bees")) Hit(bee, 2f);
             Assert.Equal(crystals + 1, Crystals());
+        }
+
+        [Fact]
+        public void AKamikadzePoolSmallerThanItsChunkGrowsAtTheFirstChunk()
+        {
+            Load("SATELITE1");
+            Find<KamikadzesPoolManager>("Kamikadzes").Set("numberOfKamikadzesInChunk", 14);   // it holds 12
+            EngineHost.Run(6.05f + 1.2f);
+            Assert.Single(Active("Kamikadzes"));
+            EngineHost.Run(4.6f);
+            Assert.Equal(14, Active("Kamikadzes").Length);
         }
 
         [Fact]
@@ -588,6 +614,17 @@ namespace Game.Tests
             Assert.True(Until(() => Health < 20f, 1f), "the stone hits the ship");
             Assert.Equal(18f, Health, 3);
             EngineHost.Run(0.1f);
+            Assert.Empty(Active("Stones"));
+        }
+
+        [Fact]
+        public void StonesPoolGrowsWhenAllItsStonesAreOutAndTakesBackTheNewOne()
+        {
+            Play("SATELITE1");
+            var stones = Find<EnemyAsteroidsPoolManager>("Stones");
+            for (int i = 0; i < 4; i++) stones.ActivateRandomAsteroid(new Vector2(8f, 4f));   // it holds three
+            Assert.Equal(4, Active("Stones").Length);
+            EngineHost.Run(7f);
             Assert.Empty(Active("Stones"));
         }
 

@@ -165,7 +165,10 @@ namespace SpaceFly
             {
                 bee.GetComponent<BeeAttackBehaviour>().isLastInChunk = false;
             }
-            transform.GetChild(transform.childCount - 1).GetComponent<BeeAttackBehaviour>().isLastInChunk = true;
+            if (_inactiveBees.Count > 0)
+            {
+                _inactiveBees[Mathf.Min(numberOfBeesInChunk, _inactiveBees.Count) - 1].GetComponent<BeeAttackBehaviour>().isLastInChunk = true;
+            }
         }
     }
 }
