@@ -92,6 +92,16 @@ namespace SpaceFly.GameController
 		
 		private void ChangeShellsColor()
 		{
+			foreach (Transform enemyShell in enemyShellsPool)
+			{
+				enemyShell.GetComponent<SpriteRenderer>().color = _currentColor;
+			}
+			
+			foreach (Transform enemyShell in enemyShellsTPool)
+			{
+				enemyShell.GetComponent<SpriteRenderer>().color = _currentColor;
+			}
+			
 			foreach (Transform enemyShell in enemyArrowsPool)
 			{
 				enemyShell.GetComponent<SpriteRenderer>().color = _currentColor;

@@ -63,10 +63,10 @@ namespace SpaceFly
 		{
 			if (GetComponent<SpriteRenderer>().isVisible)
 			{
-				AudioController.PlaySound("explosion", AudioController.StreamGroup.FX, 1f, false, 1f);
-
 				if (other.tag == "Shell" || other.tag == "EnemyShell" || other.tag == "EnemyArrow" || other.tag == "EnemyBomb")
 				{
+					AudioController.PlaySound("explosion", AudioController.StreamGroup.FX, 1f, false, 1f);
+
 					if (other.tag == "EnemyShell")
 					{
 						EnemyShellsPoolManager.Instance.DeactivateShell(other.transform);
@@ -84,10 +84,12 @@ namespace SpaceFly
 				}
 				else if (other.tag == "Saver" || other.name.StartsWith("RageRocket"))
 				{
+					AudioController.PlaySound("explosion", AudioController.StreamGroup.FX, 1f, false, 1f);
 					StartCoroutine(DeactivateStoneAfterSpaceship());
 				}
 				else if (other.tag == "Station")
 				{
+					AudioController.PlaySound("explosion", AudioController.StreamGroup.FX, 1f, false, 1f);
 					StartCoroutine(DeactivateStoneAfterSpaceship());
 					
 					SpaceShipController.Instance.MakeDamage(1);
