@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using FenveFen;
+using GamePlayer;
 using Platformer.UI;
 using SpaceFly;
 using SpaceFly.Enemies;
 using SpaceFly.Enemies.Asteroid;
+using SpaceFly.Enemies.Bee;
 using SpaceFly.Enemies.Turret;
 using SpaceFly.GameController;
 using SpaceShooter;
@@ -81,6 +83,7 @@ namespace Game.Tests
         public void WavesWaitForTheSignalOfTheWaveBeforeAndTheBomberHoldsTheListUntilItDies()
         {
             Play("SATELITE1");
+            Fly.levelDuration = 60f;   // it does not end while the bomber falls apart
             EngineHost.Run(3f);
             GameObject[] kamikadzes = Active("Kamikadzes");
             Assert.Equal(6, kamikadzes.Length);
@@ -386,6 +389,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBeeLaunchedLastInAChunkIsTheLastOfTheChunkWhateverOrderTheyCameBackIn()
+        {
+            Play("SATELITE1");
+            var pool = Find<BeesPoolManager>("Bees");
+            pool.ActivateBeesOnPath(0);
+            EngineHost.Run(3.6f);
+            foreach (GameObject bee in Active("Bees").Reverse()) Hit(bee, 2f);   // Bee7 goes back to the pool first, Bee0 last
+            pool.ActivateBeesOnPath(1);
+            Assert.True(Find<BeeAttackBehaviour>("Bees/Bee0").isLastInChunk);
+            Assert.False(Find<BeeAttackBehaviour>("Bees/Bee7").isLastInChunk);
+        }
+
+        [Fact]
         public void KamikadzesTakeTurnsOnTheirPairOfPathsAndRamTheShip()
         {
             Play("SATELITE1");
@@ -415,6 +431,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EverySixthKamikadzeAndEveryFourthBeeDropACrystalThoughTheirChunkIsStillComingIn()
+        {
+            Play("SATELITE1");
+            int Crystals() => Active("Bonuses").Count(b => b.name.StartsWith("Crystal"));
+            EngineHost.Run(1.2f);   // the chunk's first kamikadze is out, the others come after it
+            Hit(Active("Kamikadzes").Single(), 2f);
+            EngineHost.Run(2f);
+            foreach (GameObject kamikadze in Active("Kamikadzes")) Hit(kamikadze, 2f);
+            Assert.Equal(1, Crystals());
+            EngineHost.Run(0.1f);   // the bees' chunk, half a second apart
+            Hit(Active("Bees").Single(), 2f);
+            EngineHost.Run(1.6f);
+            int crystals = Crystals();
+            foreach (GameObject bee in Active("Bees")) Hit(bee, 2f);
+            Assert.Equal(crystals + 1, Crystals());
+        }
+
+        [Fact]
+        public void AKamikadzePoolSmallerThanItsChunkGrowsAtTheFirstChunk()
+        {
+            Load("SATELITE1");
+            Find<KamikadzesPoolManager>("Kamikadzes").Set("numberOfKamikadzesInChunk", 14);   // it holds 12
+            EngineHost.Run(6.05f + 1.2f);
+            Assert.Single(Active("Kamikadzes"));
+            EngineHost.Run(4.6f);
+            Assert.Equal(14, Active("Kamikadzes").Length);
+        }
+
+        [Fact]
         public void SharkComesInShootsArrowsInThreesAndWhenDestroyedLetsTheListGoOn()
         {
             Play("SATELITE7");   // stage 5 begins with a shark
@@ -435,6 +480,29 @@ namespace Game.Tests
             Assert.Equal(1, TableOfResults.Instance.GetTotalKills());
             EngineHost.Run(0.1f);
             Assert.NotEmpty(Active("Kamikadzes"));
+        }
+
+        /// <summary>At stage 5 the shark, a bee, a turret and the bomber come again as strong as they came first.</summary>
+        [Theory]
+        [InlineData("Shark")]
+        [InlineData("Bees/Bee0")]
+        [InlineData("Turrets/Turret0")]
+        [InlineData("Bomber5")]
+        public void AnEnemyThatComesAgainTakesAsManyHitsAsAtItsFirstCome(string path)
+        {
+            Play("SATELITE7");
+            GameObject enemy = EngineHost.FindPath(path);
+            int HitsToKill()
+            {
+                if (path.StartsWith("Bees")) Find<BeesPoolManager>("Bees").ActivateBeesOnPath(0);   // it is the first out
+                else enemy.SetActive(true);   // as the level sends it
+                EngineHost.Run(0.1f);
+                int kills = TableOfResults.Instance.GetTotalKills(), hits = 0;
+                while (TableOfResults.Instance.GetTotalKills() == kills && hits < 300) { Hit(enemy, 1f); hits++; }
+                Assert.True(Until(() => !enemy.activeSelf, 8f), "back in its pool");
+                return hits;
+            }
+            Assert.Equal(HitsToKill(), HitsToKill());
         }
 
         [Fact]
@@ -575,6 +643,17 @@ namespace Game.Tests
             Assert.True(Until(() => Health < 20f, 1f), "the stone hits the ship");
             Assert.Equal(18f, Health, 3);
             EngineHost.Run(0.1f);
+            Assert.Empty(Active("Stones"));
+        }
+
+        [Fact]
+        public void StonesPoolGrowsWhenAllItsStonesAreOutAndTakesBackTheNewOne()
+        {
+            Play("SATELITE1");
+            var stones = Find<EnemyAsteroidsPoolManager>("Stones");
+            for (int i = 0; i < 4; i++) stones.ActivateRandomAsteroid(new Vector2(8f, 4f));   // it holds three
+            Assert.Equal(4, Active("Stones").Length);
+            EngineHost.Run(7f);
             Assert.Empty(Active("Stones"));
         }
 

@@ -39,6 +39,7 @@ namespace SpaceFly
 			activeKamikadzes = new List<Transform> ();
 			inactiveKamikadzes = new List<Transform> ();
 			pathesList = new List<List<Vector3[]>> ();
+			SpaceFly.Enemies.Kamikadze.KamikadzeWreckBehaviour._counterForSpawningCrystals = 0;
         
         
 			foreach (Transform kamikadze in transform) {
@@ -84,7 +85,7 @@ namespace SpaceFly
 			if (inactiveKamikadzes.Count < numberOfKamikadzesInChunk) {
 				int kamikadzeCount = numberOfKamikadzesInChunk - inactiveKamikadzes.Count;
 				for (int i = 0; i < kamikadzeCount + 1; i++) {
-					GameObject kamikadze = Instantiate (activeKamikadzes [0].gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+					GameObject kamikadze = Instantiate (transform.GetChild (0).gameObject, Vector2.zero, Quaternion.identity) as GameObject;
 					kamikadze.SetActive (false);
 					kamikadze.transform.SetParent (transform);
 					inactiveKamikadzes.Add (kamikadze.transform);
