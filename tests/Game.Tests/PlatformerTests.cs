@@ -153,6 +153,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheAcceleratorHeatedOverTheTopCoolsBackAndFiresAgain()
+        {
+            StartLevel(Level);
+            SaveManager.UnlockWeapon(AttackType.Accelerator);
+            SaveManager.EquipWeapon(AttackType.Accelerator);
+            Touch(AttackStick, 0f, Reach, 1f);
+            Assert.Equal(0f, AttackSpeed);   // its shots heat it up
+            Lift(1f);
+            Assert.Equal(1f, Ammunition.fillAmount, 3);
+            Assert.Equal(1f, AttackSpeed);
+        }
+
+        [Fact]
         public void AWeaponIsEquippedFromTheListOrPickedUp()
         {
             StartLevel(Level);
@@ -256,6 +269,16 @@ namespace Game.Tests
             Assert.False(Stats.IsDied);
             Assert.InRange(Player.transform.position.x, -0.2f, 0f);   // put back on the start (moving on as it fell: no friction here)
             Assert.True(Camera.main.GetComponent<CameraPlatformer>().enabled);
+        }
+
+        [Fact]
+        public void HealthSetBelowZeroKillsTheEntity()
+        {
+            StartLevel(Level);
+            StatsSystem target = Target(5f, 50f);
+            target.SetCurrentHealth(-10f);
+            Assert.Equal(0f, target.CurrentHealth);
+            Assert.True(target.IsDied);
         }
 
         // ---- 7. checkpoints ----
@@ -406,6 +429,36 @@ namespace Game.Tests
             Assert.Equal(2, Slot(LootController.DropType.Bombshell).amount);
             Assert.DoesNotContain(Object.FindObjectsOfType<RocketMovement>(), r => r.IsNowAlive());
             Assert.False(egg.IsDied);
+        }
+
+        [Fact]
+        public void ABombBackInThePoolIsThrownAgainFromThePlayerAndSeen()
+        {
+            StartLevel(Level);
+            SaveManager.SetTotalBombshels(2);
+            SaveManager.SaveData();
+            Fixture.Restart(Level);
+            GameObject prefab = EngineHost.Prefab("Bomb");
+            prefab.AddComponent<CircleCollider2D>().radius = 0.3f;
+            var bomb = prefab.AddComponent<BombshellAttack>();
+            bomb.attackLayer = 1 << 10;
+            bomb.radiusInjury = 2f;
+            bomb.mainRenderer = prefab.AddComponent<SpriteRenderer>();
+            bomb.explosionParticle = prefab.AddComponent<ParticleSystem>();
+            Object.FindObjectOfType<LootBombshelAutoTarget>().bombPrefab = prefab;   // the slot throws this bomb, not the rocket
+            EngineHost.Run(2f);
+
+            var first = Egg(6f);
+            Click("BombSlot");
+            Assert.True(Until(() => first.IsDied, 2f));
+            EngineHost.Run(3f);
+            var second = Egg(8f);
+            EngineHost.Frame();
+            Click("BombSlot");
+            bomb = Object.FindObjectsOfType<BombshellAttack>().Single(b => b.IsNowAlive());
+            Assert.True(bomb.mainRenderer.enabled);
+            Assert.InRange(bomb.transform.position.x, -1f, 1f);
+            Assert.True(Until(() => second.IsDied, 2f));
         }
 
         // ---- 9. HUD ----

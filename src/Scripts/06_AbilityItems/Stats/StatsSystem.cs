@@ -66,7 +66,7 @@ namespace Platformer
             bool healthincreased = this.health < health ? true : false;
             this.health = Mathf.Clamp(health, 0, maxHealth);
 
-            if (health == 0)
+            if (this.health == 0)
             {
                 KillSelf();
             }

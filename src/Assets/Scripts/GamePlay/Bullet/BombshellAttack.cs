@@ -101,6 +101,9 @@ namespace Platformer.Attack
         public void Activate(Vector3 spawnPosition, bool isAgression = false)
         {
             gameObject.SetActive(true);
+            transform.position = spawnPosition;
+            rigidbody2D.freezeRotation = false;
+            mainRenderer.enabled = true;
         }
 
         public void Deactivate()

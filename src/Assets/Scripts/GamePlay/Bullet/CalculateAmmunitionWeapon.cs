@@ -66,7 +66,7 @@ namespace Platformer.Attack
             PlayReloadAmmunSound();
             while (currAmmunitionValue != startAmmunitionValue)
             {
-                currAmmunitionValue = Mathf.Clamp(currAmmunitionValue + ammunitionUsage, 0, 1);
+                currAmmunitionValue = Mathf.MoveTowards(currAmmunitionValue, startAmmunitionValue, Mathf.Abs(ammunitionUsage));
                 visualHandler.OnChangeAmmunition(currAmmunitionValue);
                 yield return null;
             }
