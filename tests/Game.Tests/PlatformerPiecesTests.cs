@@ -93,6 +93,19 @@ namespace Game.Tests
             Assert.False(Player.IsStunned);
             Assert.True(Player.transform.position.x < 18f);
         }
+
+        [Fact]
+        public void APushTakenWhileTheBrambleStillStunsThePlayerStunsItForItsWholeHalfSecond()
+        {
+            Start("JunglePlanet_Tree");
+            Walk(1f, () => Player.IsStunned);   // the bramble's half a second
+            EngineHost.Run(0.3f);
+            Player.PushInDirection(new Vector2(-5f, 5f), 0.5f);   // as the water boss's platform pushes
+            EngineHost.Run(0.4f);
+            Assert.True(Player.IsStunned);
+            Assert.True(Until(() => !Player.IsStunned, 0.15f));
+        }
+
         // ---- 2. the kill zone ----
 
         static GameObject Body(string name, string tag, float x, float y)
@@ -414,6 +427,23 @@ namespace Game.Tests
             conveyor.SetSpeedDefault();
             EngineHost.Run(1.5f);
             Assert.Equal(2f, Player.rigidbody2D.velocity.x, 1);
+        }
+
+        [Fact]
+        public void OffTheConveyorOntoALedgeAtItsEndThePlayerRunsAtItsOwnSpeed()
+        {
+            Start("StonePlanet_Boss");
+            var ledge = new GameObject("Ledge") { layer = 8, tag = "Ground" };
+            ledge.transform.position = new Vector3(28f, 0f, 0f);
+            ledge.AddComponent<BoxCollider2D>().size = new Vector2(4.2f, 1f);   // from 25.9, flush with the belt's top
+            Walk(1f, () => Player.transform.position.x > 2f);
+            EngineHost.Touch(410f, 140f);
+            EngineHost.Click(EngineHost.FindPath("JumpButton"));
+            Until(() => Player.IsGrounded && Player.transform.position.y > 1.4f, 2f);
+            Assert.True(Until(() => Player.transform.position.x > 27f, 5f));
+            EngineHost.Run(0.1f);
+            Assert.Equal(7f, Player.rigidbody2D.velocity.x, 1);
+            EngineHost.Release();
         }
 
         // ---- 9. hazards and props ----

@@ -140,6 +140,7 @@ namespace Platformer
         public void SetStunned(bool changeIsKinematic = false)
         {
             StopActive();
+            CancelInvoke("CancelStunning");
 
             IsStunned = true;
             if (changeIsKinematic)

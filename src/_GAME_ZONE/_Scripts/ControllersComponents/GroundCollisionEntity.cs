@@ -50,6 +50,11 @@ namespace Platformer
 						Invoke("EntityInAir", 0.2f);
 					}
 				}
+				else if(collision.CompareTag("Movable"))
+				{
+					groundIsMovable = false;
+					iMovablePlatform = null;
+				}
 			}
 			catch
 			{ }
