@@ -1,6 +1,7 @@
 using System.Linq;
 using Comics;
 using FenveFen;
+using GamePlayer;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -53,6 +54,19 @@ namespace Game.Tests
             Assert.True(first.activeSelf && !second.activeSelf);
             EngineHost.Run(0.2f);
             Assert.True(!first.activeSelf && second.activeSelf);
+        }
+
+        [Fact]
+        public void AFramesSoundsPlayEachAfterTheOneBeforeAndItsDelay()
+        {
+            Fixture.Load("ComicStoryPart1_8");
+            var sounds = EngineHost.FindPath("Comic/Page1/Frame1").GetComponent<SoundFX>();
+            sounds.Set("soundFXNames", new[] { "cf-1", "cf-2", "cf-3" }.Select(n => new SoundFX.Sound { name = n, delay = 0.2f }).ToArray());
+            sounds.PlayListSoundsAllDelays();   // as its animation calls it
+            EngineHost.Run(1.3f);
+            Assert.True(AudioController.IsSoundPlaying("cf-2"));
+            EngineHost.Run(1.2f);
+            Assert.True(AudioController.IsSoundPlaying("cf-3"));
         }
 
         [Fact]

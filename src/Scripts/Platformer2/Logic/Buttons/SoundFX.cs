@@ -86,7 +86,7 @@ namespace Comics
 			for (int i = 0; i < soundFXNames.Length; i++)
 			{
 				float lenght = PlayLenght(soundFXNames[i].name);
-				delay += lenght + soundFXNames[i].delay;
+				delay = lenght + soundFXNames[i].delay;
 				yield return new WaitForSeconds(delay);
 			}
 		}
