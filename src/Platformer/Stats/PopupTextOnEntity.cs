@@ -37,7 +37,7 @@ namespace Platformer.Stats
 
         protected void StatsSystem_OnTakeDamage(StatsSystem.DamageEventHandler damageEventHandler)
         {
-            ActivateOne(string.Format("- {0:0}", damageEventHandler.damageTaken), damageEventHandler.isCriticalDamage ? Color.yellow : Color.red, true);
+            ActivateOne(string.Format("- {0:0}", damageEventHandler.damageTaken), damageEventHandler.isCriticalDamage ? Color.yellow : Color.red, damageEventHandler.isCriticalDamage);
         }
 
         public void ActivateOne(string text, Color textColor, bool isCritical = false)

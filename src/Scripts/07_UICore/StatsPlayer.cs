@@ -210,12 +210,15 @@ namespace Platformer.Player
                 }
             }
 
+            CancelInvoke("HealingOverTime");
+
             var playerController = PlayerController.CurrentPlayer;
             dieCount++;
             playerController.StopActive();
             platformUI.HideControllUI(true, 1.0f);
             playerController.playerSounds.PlayOutOfGround();
             playerController.EnabledTrackOnGround(false);
+            platformUI.healthBarPlatformer.StopHOTIndicate();
 
             try
             {

@@ -83,7 +83,7 @@ namespace Platformer.UI
                 indicateAddHealth.fillAmount = healthBarImage.fillAmount;
                 isDecreaseHealth = true;
                 indicateAddHealth.color = new Color32(255, 83, 83, 255);
-                StartCoroutine(DecreaseHealthIndicate());
+                StartCoroutine("DecreaseHealthIndicate");
             }
 
             UpdateHealthAmount(healthPercent);
@@ -106,7 +106,7 @@ namespace Platformer.UI
                 indicateAddHealth.fillAmount = healthBarImage.fillAmount;
                 isDecreaseHealth = true;
                 indicateAddHealth.color = new Color32(255, 83, 83, 255);
-                StartCoroutine(DecreaseHealthIndicate());
+                StartCoroutine("DecreaseHealthIndicate");
             }
 
             UpdateHealthAmount(percent);
