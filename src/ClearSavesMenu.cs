@@ -44,7 +44,7 @@ public partial class ClearSavesMenu : MonoBehaviour
         ShowMenu();
     }
 
-    private void qw()
+    private void OnMenuMoved()
     {
         isMoving = false;
         

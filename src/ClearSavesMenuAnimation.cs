@@ -17,6 +17,6 @@ public partial class ClearSavesMenu
             .Append(QuitMenuPanel.DOLocalMoveY(menuShown ? 0f : MenuShift.y, AnimationDuration))
             .Join(BackPanel.DOFade(menuShown ? TargetAlpha : 0f, AnimationDuration))
             .SetUpdate(true)
-            .OnComplete(qw);
+            .OnComplete(OnMenuMoved);
     }
 }
