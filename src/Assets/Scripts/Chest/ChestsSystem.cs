@@ -134,7 +134,7 @@ namespace SpaceMap.Chests
 
 		//Internal system variables
 		private StateChestLife currState;
-		private Sequence openRewsrded;
+		private Sequence openRewarded;
 		private AudioSource backgroundAudioSource;
 		private ChestType currChestType;
 		private Coroutine setterState;
@@ -410,9 +410,9 @@ namespace SpaceMap.Chests
 			{
 				loot.HideRewardetBoostAmount();
 			}
-			if (openRewsrded.IsActive())
+			if (openRewarded.IsActive())
 			{
-				openRewsrded.Kill(false);
+				openRewarded.Kill(false);
 			}
 			//Прячем справа
 			if (isTween)
