@@ -14,7 +14,7 @@ namespace SpaceMap.Chests
 
         private int hourValue;
         private int minuteValue;
-        private bool isLessThanAMinute;
+        private bool isLessThanAnHour;
         private bool isReadyForOpen;
 
         private void Start()
@@ -32,7 +32,7 @@ namespace SpaceMap.Chests
                 GUIManager.Instance.chestsSystem.GetAChest(ChestType.Heroic);
                 WorldTime.Instance.GetCurrentTime(SetDailyChestOpenTime);
                 isReadyForOpen = false;
-                isLessThanAMinute = false;
+                isLessThanAnHour = false;
 
                 chestButton.interactable = false;
                 hourValue = HourCooldownChest;
@@ -53,7 +53,7 @@ namespace SpaceMap.Chests
         {
             timerField.gameObject.SetActive(true);
             CancelInvoke("UpdateTimer");
-            float time = isLessThanAMinute ? 1 : 60;
+            float time = isLessThanAnHour ? 1 : 60;
             InvokeRepeating("UpdateTimer", time, time);
         }
 
@@ -95,9 +95,9 @@ namespace SpaceMap.Chests
             else
             {
                 TimeSpan cooldownTime = dailyOpenCooldown - currTime;
-                isLessThanAMinute = cooldownTime.Hours <= 0;
+                isLessThanAnHour = cooldownTime.Hours <= 0;
 
-                if (isLessThanAMinute)
+                if (isLessThanAnHour)
                 {
                     hourValue = cooldownTime.Minutes;
                     minuteValue = cooldownTime.Seconds;
@@ -135,15 +135,15 @@ namespace SpaceMap.Chests
             hourValue--;
             if (hourValue == 0)
             {
-                if (!isLessThanAMinute)
+                if (!isLessThanAnHour)
                 {
-                    isLessThanAMinute = true;
+                    isLessThanAnHour = true;
                     if (isStartTimer)
                         StartUpdateTimer();
                     hourValue = 59;
                 }
             }
-            else if (hourValue < 0 && isLessThanAMinute)
+            else if (hourValue < 0 && isLessThanAnHour)
             {
                 ChestIsDoneCooldown();
                 return;
