@@ -46,7 +46,7 @@ namespace SpaceMap.Chests
         private void SetDailyChestOpenTime(DateTime currDateTime)
         {
             SaveManager.SetDailyChestOpenTime(currDateTime);
-            WorldTime.Instance.ChestPushOpenTime = currDateTime + new TimeSpan(2, 0, 0);
+            WorldTime.Instance.ChestPushOpenTime = currDateTime + new TimeSpan(HourCooldownChest, 0, 0);
         }
 
         private void StartUpdateTimer()
