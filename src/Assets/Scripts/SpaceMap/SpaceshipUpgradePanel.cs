@@ -35,12 +35,12 @@ namespace SpaceMap
 
         public void UpgradeWeapon()
         {
-            int price = FactoryManager.totalCrystals - priceByLevelAttack[currLevelWeapon];
-            if (price > -1)
+            int crystalsLeft = FactoryManager.totalCrystals - priceByLevelAttack[currLevelWeapon];
+            if (crystalsLeft > -1)
             {
                 currLevelWeapon++;
                 SaveManager.SetCurrShipFireGrade(currLevelWeapon);
-                factoryManager.SetCrystalAmount(price);
+                factoryManager.SetCrystalAmount(crystalsLeft);
                 UpdateWeaponValues();
             }
             else
@@ -52,12 +52,12 @@ namespace SpaceMap
 
         public void UpgradeRockets()
         {
-            int price = FactoryManager.totalCrystals - priceByLevelRockets[currLevelRockets];
-            if (price > -1)
+            int crystalsLeft = FactoryManager.totalCrystals - priceByLevelRockets[currLevelRockets];
+            if (crystalsLeft > -1)
             {
                 currLevelRockets++;
                 SaveManager.SetCurrShipRocketsGrade(currLevelRockets);
-                factoryManager.SetCrystalAmount(price);
+                factoryManager.SetCrystalAmount(crystalsLeft);
                 UpdateRocketValues();
             }
             else
