@@ -438,7 +438,7 @@ namespace SpaceMap
             }
         }
 
-        private IEnumerator OpenPanelDelay(IPanelInfoHandler panelInfo, System.Action calbeck)
+        private IEnumerator OpenPanelDelay(IPanelInfoHandler panelInfo, System.Action callback)
         {
             DOTween.Kill(transform);
 
@@ -459,9 +459,9 @@ namespace SpaceMap
             infoIcon1.sprite = panelInfo.GetInfoIcon1();
             infoIcon2.sprite = panelInfo.GetInfoIcon2();
 
-            if (calbeck != null)
+            if (callback != null)
             {
-                calbeck();
+                callback();
             }
         }
     }
