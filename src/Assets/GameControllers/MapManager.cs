@@ -42,8 +42,7 @@ namespace SpaceMap
 
         public PlanetSystem GetCurrSystem()
         {
-            int conuterSystems = GetCountOpenSystems();
-            return AllSystemObjects[conuterSystems];
+            return AllSystemObjects[GetCountOpenSystems()];
         }
 
         public void BuyTransferToNextPlanet()
@@ -107,8 +106,7 @@ namespace SpaceMap
                 default: return;
             }
 
-            BasePlanet temp = AllSystemObjects[id].GetPlanet();
-            temp.ShowPanel();
+            AllSystemObjects[id].GetPlanet().ShowPanel();
         }
 
         public void DisableLightsIndicating()
