@@ -100,7 +100,7 @@ namespace SpaceMap
             int tempState = (int)State;
 
             tempState++;
-            if (tempState > 9) tempState = 1;
+            if (tempState > (int)ProgresStates.StonePlanet) tempState = (int)ProgresStates.JunglePlanet;
 
             SaveManager.SetCurrentLevel(tempState);
 

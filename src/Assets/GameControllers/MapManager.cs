@@ -79,10 +79,10 @@ namespace SpaceMap
 
         public void SetMapObjects()
         {
-            if ((int)GameManager.Instance.State >= 3)
+            if (GameManager.Instance.State >= ProgresStates.Asteroid_1_start)
                 AllAsteroidsBelt[0].Open();
 
-            if ((int)GameManager.Instance.State >= 7)
+            if (GameManager.Instance.State >= ProgresStates.Asteroid_2_start)
                 AllAsteroidsBelt[1].Open();
 
             int count = GetCountOpenSystems();

@@ -51,7 +51,7 @@ namespace SpaceMap
 				rigidbody2D.DOMove (StopPositions [currentLevel - 1].position, DistanceMod).OnComplete (() => {
 					transform.DORotate (StopPositions [currentLevel - 1].eulerAngles, 0.5f);
 					Fire.Stop ();
-					if(currentLevel < 9)
+					if(currentLevel < (int)ProgresStates.StonePlanet)
 						touchSprite.gameObject.SetActive (true);
 				});
 			}
