@@ -109,10 +109,10 @@ namespace SpaceMap
             MoveCamera(nextPosition, TimeToRescale);
         }
 
-        private void MoveCamera(float nextPosition, float TimeToRescale)
+        private void MoveCamera(float nextPosition, float duration)
         {
             CanMove = false;
-            if (TimeToRescale == 0)
+            if (duration == 0)
             {
                 Vector3 vector3 = transform.position;
                 vector3.x = nextPosition;
@@ -121,7 +121,7 @@ namespace SpaceMap
             }
             else
             {
-                transform.DOMoveX(nextPosition, TimeToRescale).OnComplete(() => CanMove = true);
+                transform.DOMoveX(nextPosition, duration).OnComplete(() => CanMove = true);
             }
         }
     }
