@@ -20,14 +20,14 @@ public class BannerPanelController : BannerListener
         }
     }
 
-    protected override void BannerUpdated(Vector2 sz, Vector2 anchor)
+    protected override void BannerUpdated(Vector2 size, Vector2 anchor)
     {
         if (ManagerGoogle.Instance != null && panel != null)
         {
-            float delta_size = sz.y * margin;
-            sz.x += delta_size;
-            sz.y += delta_size;
-            panel.sizeDelta = sz;
+            float delta_size = size.y * margin;
+            size.x += delta_size;
+            size.y += delta_size;
+            panel.sizeDelta = size;
 
             panel.pivot = anchor;
             panel.anchorMax = anchor;
