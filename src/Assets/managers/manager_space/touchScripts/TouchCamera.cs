@@ -37,8 +37,8 @@ namespace SpaceMap
             transform.position = clampedPositions;
         }
 
-        public bool IsPointerOnPlanet(Vector2 mouseViuvPosition) {
-            Vector3 worldPoint = Camera.main.ScreenToWorldPoint (mouseViuvPosition);
+        public bool IsPointerOnPlanet(Vector2 screenPosition) {
+            Vector3 worldPoint = Camera.main.ScreenToWorldPoint (screenPosition);
             RaycastHit2D hit2d = Physics2D.Raycast (worldPoint, Vector2.zero);
 
 			if (hit2d.collider != null) {
@@ -66,7 +66,7 @@ namespace SpaceMap
             }
         }
 
-		private void OnPoinEnded()
+		private void OnPointerEnded()
 		{
 			if (touchType == TouchType.IsClick)
 			{
@@ -111,7 +111,7 @@ namespace SpaceMap
                         break;
                     case TouchPhase.Ended:
 					case TouchPhase.Canceled:
-						OnPoinEnded ();
+						OnPointerEnded ();
                         break;
                     case TouchPhase.Moved:
                         OnPointerDraw(touch.position);
