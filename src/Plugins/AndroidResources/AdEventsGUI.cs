@@ -63,7 +63,7 @@ public class AdEventsGUI : MonoBehaviour
             return;
         }
         toggles[key].isOn = available;
-        if ((bool)toggles[key].targetGraphic)
+        if (toggles[key].targetGraphic)
         {
             toggles[key].targetGraphic.color = (available ? Color.green : Color.red);
         }
@@ -100,7 +100,7 @@ public class AdEventsGUI : MonoBehaviour
         Toggle result = null;
         if (toggle_prefab != null && parent != null)
         {
-            GameObject gameObject = Instantiate(toggle_prefab, parent.position, parent.rotation) as GameObject;
+            GameObject gameObject = Instantiate(toggle_prefab, parent.position, parent.rotation);
             gameObject.SetActive(true);
             gameObject.transform.SetParent(parent);
             gameObject.transform.localScale = Vector3.one;
