@@ -100,16 +100,16 @@ public class AdEventsGUI : MonoBehaviour
         Toggle result = null;
         if (toggle_prefab != null && parent != null)
         {
-            GameObject gameObject = Instantiate(toggle_prefab, parent.position, parent.rotation);
-            gameObject.SetActive(true);
-            gameObject.transform.SetParent(parent);
-            gameObject.transform.localScale = Vector3.one;
-            Text componentInChildren = gameObject.GetComponentInChildren<Text>();
-            if (componentInChildren != null)
+            GameObject toggleObject = Instantiate(toggle_prefab, parent.position, parent.rotation);
+            toggleObject.SetActive(true);
+            toggleObject.transform.SetParent(parent);
+            toggleObject.transform.localScale = Vector3.one;
+            Text labelText = toggleObject.GetComponentInChildren<Text>();
+            if (labelText != null)
             {
-                componentInChildren.text = label;
+                labelText.text = label;
             }
-            result = gameObject.GetComponent<Toggle>();
+            result = toggleObject.GetComponent<Toggle>();
         }
         return result;
     }
