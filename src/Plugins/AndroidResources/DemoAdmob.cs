@@ -99,9 +99,9 @@ public class MediationTest : MonoBehaviour
         OnMessageLogged("*** Interstitial closed ***");
     }
 
-    private void OnInterstitialEvent(AdNetwork arg1, bool arg2)
+    private void OnInterstitialEvent(AdNetwork network, bool available)
     {
-        EnableButton(arg2);
+        EnableButton(available);
     }
 
     private void SetOptions()
@@ -207,23 +207,23 @@ public class MediationTest : MonoBehaviour
         {
             EnableButton(false);
             ProviderParams[] necessaryParams = ad_provider.GetNecessaryParams();
-            Dictionary<ProviderParams, string> dictionary = new Dictionary<ProviderParams, string>();
-            bool flag = false;
-            bool flag2 = false;
+            Dictionary<ProviderParams, string> settings = new Dictionary<ProviderParams, string>();
+            bool interstitialSet = false;
+            bool bannerSet = false;
             for (int i = 0; i < necessaryParams.Length; i++)
             {
-                if (!flag2 && necessaryParams[i].ToString().Contains("BANNER_ID"))
+                if (!bannerSet && necessaryParams[i].ToString().Contains("BANNER_ID"))
                 {
-                    dictionary.Add(necessaryParams[i], AdNetworkParams[net].banner_id);
-                    flag2 = true;
+                    settings.Add(necessaryParams[i], AdNetworkParams[net].banner_id);
+                    bannerSet = true;
                 }
-                if (!flag && necessaryParams[i].ToString().Contains("INTERSTITIAL_ID"))
+                if (!interstitialSet && necessaryParams[i].ToString().Contains("INTERSTITIAL_ID"))
                 {
-                    dictionary.Add(necessaryParams[i], AdNetworkParams[net].inter_id);
-                    flag = true;
+                    settings.Add(necessaryParams[i], AdNetworkParams[net].inter_id);
+                    interstitialSet = true;
                 }
             }
-            ad_provider.Init(true, true, false, dictionary);
+            ad_provider.Init(true, true, false, settings);
         }
     }
 
