@@ -46,7 +46,7 @@ namespace FenveFen {
             }
             Array _enumValues = Enum.GetValues(typeof(ProviderParams));
             for(int i = 0; i < _enumValues.Length; i++) {
-                ProviderParams enumType = (ProviderParams)(int)Enum.Parse(typeof(ProviderParams), _enumValues.GetValue(i).ToString());
+                ProviderParams enumType = (ProviderParams)Enum.Parse(typeof(ProviderParams), _enumValues.GetValue(i).ToString());
                 string remote = FirebaseManager.GetRemoteParam(enumType.ToString());
                 SetInitialParam(enumType, remote);
             }
@@ -68,7 +68,7 @@ namespace FenveFen {
             if(!string.IsNullOrEmpty(s)) {
                 var splitted = s.Split(',');
                 for(int i = 0; i < splitted.Length; i++) {
-                    remote.Add((AdNetwork)(int)Enum.Parse(typeof(AdNetwork), splitted[i].ToString()));
+                    remote.Add((AdNetwork)Enum.Parse(typeof(AdNetwork), splitted[i].ToString()));
                 }
             } else {
                 remote.AddRange(ProjectSettingsManager.settings.providers_order);

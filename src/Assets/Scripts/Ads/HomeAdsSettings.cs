@@ -90,8 +90,8 @@ namespace FenveFen {
             JSONNode data = JSON.Parse(json);
             string str = "GetIdsFromString:\n";
             foreach(JSONNode pair in data.Childs) {
-                string bundle = (string)pair["bundle"];
-                string id = (string)pair["value"];
+                string bundle = pair["bundle"];
+                string id = pair["value"];
                 if(!string.IsNullOrEmpty(bundle) && !string.IsNullOrEmpty(id)) {
                     str += id + " \t" + bundle + " \n";
                     ret.Add(bundle, id);
