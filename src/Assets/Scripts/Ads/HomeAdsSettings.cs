@@ -142,14 +142,14 @@ namespace FenveFen {
             bool ret = true;
             if(dic1.Count == dic2.Count) {
                 if(dic1.Count > 0) {
-                    var _A = dic1.GetEnumerator();
-                    var _B = dic2.GetEnumerator();
+                    var enumerator1 = dic1.GetEnumerator();
+                    var enumerator2 = dic2.GetEnumerator();
                     do {
-                        if(_A.Current.Key != _B.Current.Key || _A.Current.Value != _B.Current.Value) {
+                        if(enumerator1.Current.Key != enumerator2.Current.Key || enumerator1.Current.Value != enumerator2.Current.Value) {
                             ret = false;
                             break;
                         }
-                    } while(_A.MoveNext() && _B.MoveNext());
+                    } while(enumerator1.MoveNext() && enumerator2.MoveNext());
                 }
             } else {
                 ret = false;
