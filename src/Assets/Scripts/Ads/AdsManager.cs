@@ -247,9 +247,8 @@ namespace FenveFen {
 
         private bool CanUseHome(AdType ad_type) {
             var counter = ad_counters[ad_type];
-            var param = HomeAdsSettings.GetAdInterval(counter.param);
-            bool ret = (param > 1 && counter.counter % param == 0);
-            return ret;
+            var interval = HomeAdsSettings.GetAdInterval(counter.param);
+            return (interval > 1 && counter.counter % interval == 0);
         }
 
         private void IncrementCounter(AdType ad_type) {
