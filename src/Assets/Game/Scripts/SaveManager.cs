@@ -45,7 +45,7 @@ public static class SaveManager
     public static void CreateDefaultSaveInfo()
     {
         bool resetSaveInfo = saveData != null;
-        int totalCrystals = -3;
+        int totalCrystals = -ValueOffset;
         if (resetSaveInfo)
         {
             totalCrystals = saveData.totalCrystals;
@@ -54,8 +54,8 @@ public static class SaveManager
         saveData = new SaveInfo {
             planetData = new PlanetSaveData[5],
             currLevelOnMap = 1,
-            totalHeals = -3,
-            totalRockets = -3,
+            totalHeals = -ValueOffset,
+            totalRockets = -ValueOffset,
             satelateInfo = new List<SateliteMiningInfo>(),
         };
         
