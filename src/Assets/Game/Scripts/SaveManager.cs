@@ -632,8 +632,7 @@ public static class SaveManager
         BinaryFormatter bf = new BinaryFormatter();
         using (MemoryStream ms = new MemoryStream(data))
         {
-            object obj = bf.Deserialize(ms);
-            return (SaveInfo)obj;
+            return (SaveInfo)bf.Deserialize(ms);
         }
     }
 
