@@ -45,14 +45,12 @@ public class GoogleAnalytics : MonoBehaviour
     private string GetPropertyID()
     {
         ProjectSettingsContainer settings = ProjectSettingsManager.settings;
-        string result = "UA-XXXXXXXX-X";
         string android_analytics_id = settings.android_analytics_id;
         if (string.IsNullOrEmpty(android_analytics_id))
         {
             android_analytics_id = AndroidPropertyID;
         }
-        result = android_analytics_id;
-        return result;
+        return android_analytics_id;
     }
 
     private string GetPlatform()
