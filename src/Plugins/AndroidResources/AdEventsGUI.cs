@@ -27,8 +27,8 @@ public class AdEventsGUI : MonoBehaviour
         Array values = Enum.GetValues(typeof(FenveFen.AdEventsListener.EventSource));
         foreach (FenveFen.AdEventsListener.EventSource src in values)
         {
-            Dictionary<string, bool> dictionary = FenveFen.AdEventsListener.Instance.GetAdReady(src);
-            foreach (KeyValuePair<string, bool> item in dictionary)
+            Dictionary<string, bool> adReady = FenveFen.AdEventsListener.Instance.GetAdReady(src);
+            foreach (KeyValuePair<string, bool> item in adReady)
             {
                 MarkToggle(item.Key, src, item.Value);
             }
