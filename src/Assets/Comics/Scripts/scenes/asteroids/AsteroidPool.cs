@@ -45,11 +45,11 @@ public class AsteroidPool: MonoBehaviour
 	{
 		if (isMoveUp)
 		{
-			SpPoinMoveUp();
+			SpawnPointMoveUp();
 		}
 		else
 		{
-			SpPoinMoveDown();
+			SpawnPointMoveDown();
 		}
 
 		if (objAsterSpawPoint.transform.position.y >= objBorderTopPoint.transform.position.y)
@@ -62,13 +62,13 @@ public class AsteroidPool: MonoBehaviour
 		}
 	}
 
-	public void SpPoinMoveUp()
+	public void SpawnPointMoveUp()
 	{
 		tempVector.Set(objAsterSpawPoint.transform.position.x, objAsterSpawPoint.transform.position.y + speedSpawnPoint * Time.deltaTime);
 		objAsterSpawPoint.GetComponent<Rigidbody2D>().MovePosition(tempVector);
 	}
 
-	public void SpPoinMoveDown()
+	public void SpawnPointMoveDown()
 	{
 		tempVector.Set(objAsterSpawPoint.transform.position.x, objAsterSpawPoint.transform.position.y - speedSpawnPoint *  Time.deltaTime);
 		objAsterSpawPoint.GetComponent<Rigidbody2D>().MovePosition(tempVector);
