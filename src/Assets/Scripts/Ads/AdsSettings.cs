@@ -37,8 +37,7 @@ namespace FenveFen {
         }
 
         private static void LoadInitialParams() {
-            ProjectSettingsContainer.ProviderSettings[] settings = null;
-            settings = ProjectSettingsManager.settings.android_provider_settings;
+            ProjectSettingsContainer.ProviderSettings[] settings = ProjectSettingsManager.settings.android_provider_settings;
             if(settings != null) {
                 for(int i = 0; i < settings.Length; i++) {
                     SetInitialParam(settings[i].param, settings[i].value);
