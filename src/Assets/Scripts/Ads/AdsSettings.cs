@@ -43,9 +43,9 @@ namespace FenveFen {
                     SetInitialParam(settings[i].param, settings[i].value);
                 }
             }
-            Array _enumValues = Enum.GetValues(typeof(ProviderParams));
-            for(int i = 0; i < _enumValues.Length; i++) {
-                ProviderParams enumType = (ProviderParams)Enum.Parse(typeof(ProviderParams), _enumValues.GetValue(i).ToString());
+            Array enumValues = Enum.GetValues(typeof(ProviderParams));
+            for(int i = 0; i < enumValues.Length; i++) {
+                ProviderParams enumType = (ProviderParams)Enum.Parse(typeof(ProviderParams), enumValues.GetValue(i).ToString());
                 string remote = FirebaseManager.GetRemoteParam(enumType.ToString());
                 SetInitialParam(enumType, remote);
             }
