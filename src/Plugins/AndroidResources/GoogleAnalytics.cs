@@ -96,8 +96,7 @@ public class GoogleAnalytics : MonoBehaviour
         BundleID = Application.bundleIdentifier;
         AppVersion = Application.version;
         screenResolution = Screen.width + "x" + Screen.height;
-        string uID = Utils.GetUID();
-        clientID = WWW.EscapeURL(uID);
+        clientID = WWW.EscapeURL(Utils.GetUID());
         AppVersion = GetPlatform() + BundleID + "_" + AppVersion;
         PropertyID = WWW.EscapeURL(PropertyID);
         BundleID = WWW.EscapeURL(BundleID);
