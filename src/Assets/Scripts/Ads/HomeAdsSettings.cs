@@ -74,9 +74,9 @@ namespace FenveFen {
         private static string default_home_ads_db = "https://homeads.example/";
         public static string[] GetIDs(ProviderParams param) {
             string[] ret = null;
-            Dictionary<string, string> tmp = GetParamDic(param);
-            if(tmp != null) {
-                ret = FilterIds(tmp);
+            Dictionary<string, string> ids = GetParamDic(param);
+            if(ids != null) {
+                ret = FilterIds(ids);
             }
             return ret;
         }
@@ -125,11 +125,11 @@ namespace FenveFen {
 
         private static bool SetIds(ProviderParams param, string json, ref Dictionary<string, string> dic) {
             if(json.Length > 0) {
-                var tmp = GetIdsFromString(json);
-                LogMessage("Got IDs for " + param + " " + Utils.ConvertToString(tmp));
-                if(tmp.Count > 0 && !AreDictionariesEqueal(tmp, dic)) {
+                var ids = GetIdsFromString(json);
+                LogMessage("Got IDs for " + param + " " + Utils.ConvertToString(ids));
+                if(ids.Count > 0 && !AreDictionariesEqueal(ids, dic)) {
                     dic.Clear();
-                    foreach(var pair in tmp) {
+                    foreach(var pair in ids) {
                         dic.Add(pair.Key, pair.Value);
                     }
                     return true;
