@@ -284,17 +284,17 @@ namespace FenveFen {
 
         public void SetProviders(AdNetwork[] providers) {
             int _home_ads_index = -1;
-            List<IAdProvider> temp = new List<IAdProvider>();
+            List<IAdProvider> new_providers = new List<IAdProvider>();
             for(int i = 0; i < providers.Length; i++) {
                 AdNetwork net = providers[i];
-                int index = temp.FindIndex(X => X.GetNetworkType() == net);
+                int index = new_providers.FindIndex(X => X.GetNetworkType() == net);
                 if(index < 0) {
                     IAdProvider prov = GetProvider(net);
                     if(prov != null) {
-                        temp.Add(prov);
+                        new_providers.Add(prov);
                         if(net == AdNetwork.HomeAds) {
-                            int last_index = temp.Count - 1;
-                            IHomeAdsProvider hap = temp[last_index] as IHomeAdsProvider;
+                            int last_index = new_providers.Count - 1;
+                            IHomeAdsProvider hap = new_providers[last_index] as IHomeAdsProvider;
                             if(hap != null) {
                                 _home_ads_index = last_index;
                                 SetHomeAdsProvider(hap);
@@ -304,7 +304,7 @@ namespace FenveFen {
                 }
             }
             home_ads_index = _home_ads_index;
-            ad_providers = temp;
+            ad_providers = new_providers;
         }
 
         private IHomeAdsProvider GetHomeAdsProvider() {
