@@ -42,8 +42,7 @@ namespace SpaceMap
 
         public PlanetSystem GetCurrSystem()
         {
-            int conuterSystems = GetCountOpenSystems();
-            return AllSystemObjects[conuterSystems];
+            return AllSystemObjects[GetCountOpenSystems()];
         }
 
         public void BuyTransferToNextPlanet()
@@ -80,10 +79,10 @@ namespace SpaceMap
 
         public void SetMapObjects()
         {
-            if ((int)GameManager.Instance.State >= 3)
+            if (GameManager.Instance.State >= ProgresStates.Asteroid_1_start)
                 AllAsteroidsBelt[0].Open();
 
-            if ((int)GameManager.Instance.State >= 7)
+            if (GameManager.Instance.State >= ProgresStates.Asteroid_2_start)
                 AllAsteroidsBelt[1].Open();
 
             int count = GetCountOpenSystems();
@@ -107,8 +106,7 @@ namespace SpaceMap
                 default: return;
             }
 
-            BasePlanet temp = AllSystemObjects[id].GetPlanet();
-            temp.ShowPanel();
+            AllSystemObjects[id].GetPlanet().ShowPanel();
         }
 
         public void DisableLightsIndicating()

@@ -27,8 +27,8 @@ public class AdEventsGUI : MonoBehaviour
         Array values = Enum.GetValues(typeof(FenveFen.AdEventsListener.EventSource));
         foreach (FenveFen.AdEventsListener.EventSource src in values)
         {
-            Dictionary<string, bool> dictionary = FenveFen.AdEventsListener.Instance.GetAdReady(src);
-            foreach (KeyValuePair<string, bool> item in dictionary)
+            Dictionary<string, bool> adReady = FenveFen.AdEventsListener.Instance.GetAdReady(src);
+            foreach (KeyValuePair<string, bool> item in adReady)
             {
                 MarkToggle(item.Key, src, item.Value);
             }
@@ -63,7 +63,7 @@ public class AdEventsGUI : MonoBehaviour
             return;
         }
         toggles[key].isOn = available;
-        if ((bool)toggles[key].targetGraphic)
+        if (toggles[key].targetGraphic)
         {
             toggles[key].targetGraphic.color = (available ? Color.green : Color.red);
         }
@@ -100,16 +100,16 @@ public class AdEventsGUI : MonoBehaviour
         Toggle result = null;
         if (toggle_prefab != null && parent != null)
         {
-            GameObject gameObject = Instantiate(toggle_prefab, parent.position, parent.rotation) as GameObject;
-            gameObject.SetActive(true);
-            gameObject.transform.SetParent(parent);
-            gameObject.transform.localScale = Vector3.one;
-            Text componentInChildren = gameObject.GetComponentInChildren<Text>();
-            if (componentInChildren != null)
+            GameObject toggleObject = Instantiate(toggle_prefab, parent.position, parent.rotation);
+            toggleObject.SetActive(true);
+            toggleObject.transform.SetParent(parent);
+            toggleObject.transform.localScale = Vector3.one;
+            Text labelText = toggleObject.GetComponentInChildren<Text>();
+            if (labelText != null)
             {
-                componentInChildren.text = label;
+                labelText.text = label;
             }
-            result = gameObject.GetComponent<Toggle>();
+            result = toggleObject.GetComponent<Toggle>();
         }
         return result;
     }

@@ -45,14 +45,12 @@ public class GoogleAnalytics : MonoBehaviour
     private string GetPropertyID()
     {
         ProjectSettingsContainer settings = ProjectSettingsManager.settings;
-        string result = "UA-XXXXXXXX-X";
         string android_analytics_id = settings.android_analytics_id;
         if (string.IsNullOrEmpty(android_analytics_id))
         {
             android_analytics_id = AndroidPropertyID;
         }
-        result = android_analytics_id;
-        return result;
+        return android_analytics_id;
     }
 
     private string GetPlatform()
@@ -98,8 +96,7 @@ public class GoogleAnalytics : MonoBehaviour
         BundleID = Application.bundleIdentifier;
         AppVersion = Application.version;
         screenResolution = Screen.width + "x" + Screen.height;
-        string uID = Utils.GetUID();
-        clientID = WWW.EscapeURL(uID);
+        clientID = WWW.EscapeURL(Utils.GetUID());
         AppVersion = GetPlatform() + BundleID + "_" + AppVersion;
         PropertyID = WWW.EscapeURL(PropertyID);
         BundleID = WWW.EscapeURL(BundleID);

@@ -45,7 +45,7 @@ public static class SaveManager
     public static void CreateDefaultSaveInfo()
     {
         bool resetSaveInfo = saveData != null;
-        int totalCrystals = -3;
+        int totalCrystals = -ValueOffset;
         if (resetSaveInfo)
         {
             totalCrystals = saveData.totalCrystals;
@@ -54,8 +54,8 @@ public static class SaveManager
         saveData = new SaveInfo {
             planetData = new PlanetSaveData[5],
             currLevelOnMap = 1,
-            totalHeals = -3,
-            totalRockets = -3,
+            totalHeals = -ValueOffset,
+            totalRockets = -ValueOffset,
             satelateInfo = new List<SateliteMiningInfo>(),
         };
         
@@ -632,8 +632,7 @@ public static class SaveManager
         BinaryFormatter bf = new BinaryFormatter();
         using (MemoryStream ms = new MemoryStream(data))
         {
-            object obj = bf.Deserialize(ms);
-            return (SaveInfo)obj;
+            return (SaveInfo)bf.Deserialize(ms);
         }
     }
 

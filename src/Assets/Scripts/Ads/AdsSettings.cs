@@ -37,16 +37,15 @@ namespace FenveFen {
         }
 
         private static void LoadInitialParams() {
-            ProjectSettingsContainer.ProviderSettings[] settings = null;
-            settings = ProjectSettingsManager.settings.android_provider_settings;
+            ProjectSettingsContainer.ProviderSettings[] settings = ProjectSettingsManager.settings.android_provider_settings;
             if(settings != null) {
                 for(int i = 0; i < settings.Length; i++) {
                     SetInitialParam(settings[i].param, settings[i].value);
                 }
             }
-            Array _enumValues = Enum.GetValues(typeof(ProviderParams));
-            for(int i = 0; i < _enumValues.Length; i++) {
-                ProviderParams enumType = (ProviderParams)(int)Enum.Parse(typeof(ProviderParams), _enumValues.GetValue(i).ToString());
+            Array enumValues = Enum.GetValues(typeof(ProviderParams));
+            for(int i = 0; i < enumValues.Length; i++) {
+                ProviderParams enumType = (ProviderParams)Enum.Parse(typeof(ProviderParams), enumValues.GetValue(i).ToString());
                 string remote = FirebaseManager.GetRemoteParam(enumType.ToString());
                 SetInitialParam(enumType, remote);
             }
@@ -68,7 +67,7 @@ namespace FenveFen {
             if(!string.IsNullOrEmpty(s)) {
                 var splitted = s.Split(',');
                 for(int i = 0; i < splitted.Length; i++) {
-                    remote.Add((AdNetwork)(int)Enum.Parse(typeof(AdNetwork), splitted[i].ToString()));
+                    remote.Add((AdNetwork)Enum.Parse(typeof(AdNetwork), splitted[i].ToString()));
                 }
             } else {
                 remote.AddRange(ProjectSettingsManager.settings.providers_order);

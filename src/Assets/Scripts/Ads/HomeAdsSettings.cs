@@ -74,9 +74,9 @@ namespace FenveFen {
         private static string default_home_ads_db = "https://homeads.example/";
         public static string[] GetIDs(ProviderParams param) {
             string[] ret = null;
-            Dictionary<string, string> tmp = GetParamDic(param);
-            if(tmp != null) {
-                ret = FilterIds(tmp);
+            Dictionary<string, string> ids = GetParamDic(param);
+            if(ids != null) {
+                ret = FilterIds(ids);
             }
             return ret;
         }
@@ -90,8 +90,8 @@ namespace FenveFen {
             JSONNode data = JSON.Parse(json);
             string str = "GetIdsFromString:\n";
             foreach(JSONNode pair in data.Childs) {
-                string bundle = (string)pair["bundle"];
-                string id = (string)pair["value"];
+                string bundle = pair["bundle"];
+                string id = pair["value"];
                 if(!string.IsNullOrEmpty(bundle) && !string.IsNullOrEmpty(id)) {
                     str += id + " \t" + bundle + " \n";
                     ret.Add(bundle, id);
@@ -125,11 +125,11 @@ namespace FenveFen {
 
         private static bool SetIds(ProviderParams param, string json, ref Dictionary<string, string> dic) {
             if(json.Length > 0) {
-                var tmp = GetIdsFromString(json);
-                LogMessage("Got IDs for " + param + " " + Utils.ConvertToString(tmp));
-                if(tmp.Count > 0 && !AreDictionariesEqueal(tmp, dic)) {
+                var ids = GetIdsFromString(json);
+                LogMessage("Got IDs for " + param + " " + Utils.ConvertToString(ids));
+                if(ids.Count > 0 && !AreDictionariesEqueal(ids, dic)) {
                     dic.Clear();
-                    foreach(var pair in tmp) {
+                    foreach(var pair in ids) {
                         dic.Add(pair.Key, pair.Value);
                     }
                     return true;
@@ -142,14 +142,14 @@ namespace FenveFen {
             bool ret = true;
             if(dic1.Count == dic2.Count) {
                 if(dic1.Count > 0) {
-                    var _A = dic1.GetEnumerator();
-                    var _B = dic2.GetEnumerator();
+                    var enumerator1 = dic1.GetEnumerator();
+                    var enumerator2 = dic2.GetEnumerator();
                     do {
-                        if(_A.Current.Key != _B.Current.Key || _A.Current.Value != _B.Current.Value) {
+                        if(enumerator1.Current.Key != enumerator2.Current.Key || enumerator1.Current.Value != enumerator2.Current.Value) {
                             ret = false;
                             break;
                         }
-                    } while(_A.MoveNext() && _B.MoveNext());
+                    } while(enumerator1.MoveNext() && enumerator2.MoveNext());
                 }
             } else {
                 ret = false;
