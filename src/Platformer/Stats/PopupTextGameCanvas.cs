@@ -30,7 +30,7 @@ namespace Platformer.Stats
         
         StatsPopupElement InstantiateOne()
         {
-            var newGO = (GameObject)Instantiate(textPrefab, textPoolParent);
+            var newGO = Instantiate(textPrefab, textPoolParent);
             newGO.transform.localPosition = Vector2.up * spawnYPosition;
             var hit = newGO.GetComponent<StatsPopupElement>();
 

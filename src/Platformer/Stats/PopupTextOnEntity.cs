@@ -69,7 +69,7 @@ namespace Platformer.Stats
 
         protected StatsPopupElement InstantiateOne()
         {
-            var newGO = (GameObject)Instantiate(textPrefab, textPoolParent, false);
+            var newGO = Instantiate(textPrefab, textPoolParent, false);
             newGO.transform.localPosition = Vector2.up * spawnYPosition;
             var hit = newGO.GetComponent<StatsPopupElement>();
 

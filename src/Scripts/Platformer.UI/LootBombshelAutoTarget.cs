@@ -121,7 +121,7 @@ namespace Platformer.UI {
         }
 
         private IBombAttack InstantiateNewBomb() {
-            var bombGameObject = (GameObject)Instantiate(bombPrefab, parentBombs);
+            var bombGameObject = Instantiate(bombPrefab, parentBombs);
             var iBomb          = bombGameObject.GetComponent<IBombAttack>();
             bombsPool.Add(iBomb);
 

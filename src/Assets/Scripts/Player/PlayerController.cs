@@ -201,7 +201,7 @@ namespace Platformer
                     Destroy(fallParticle.gameObject);
                 }
 
-                var fallParticleGO = (GameObject)Instantiate(fallParticlePref, groundHandler.transform, false);
+                var fallParticleGO = Instantiate(fallParticlePref, groundHandler.transform, false);
                 fallParticleGO.transform.localPosition = Vector3.up * -1.6f;
                 fallParticle = fallParticleGO.GetComponent<ParticleSystem>();
             }
@@ -221,7 +221,7 @@ namespace Platformer
                     Destroy(trackOnGround.gameObject);
                 }
 
-                var trackOnGroundGO = (GameObject)Instantiate(trackOnGroundPrefab, playerRenderer.transform, false);
+                var trackOnGroundGO = Instantiate(trackOnGroundPrefab, playerRenderer.transform, false);
                 trackOnGroundGO.transform.localPosition = Vector3.zero;
                 trackOnGround = trackOnGroundGO.GetComponent<ParticleSystem>();
                 isExistTrackOnGround = !(trackOnGround is null);
