@@ -89,7 +89,7 @@ namespace Platformer
 
             if (chanceMultiplier > UnityEngine.Random.value)
             {
-                IElementInPool element = GetInactivуElementInstance(drop, parent);
+                IElementInPool element = GetInactiveElementInstance(drop, parent);
                 element.Activate(spawnPosition, false);
             }
         }
@@ -143,11 +143,11 @@ namespace Platformer
 
         #region System Methods
 
-        private IElementInPool GetInactivуElementInstance(DropInGame dropInGame, Transform parent)
+        private IElementInPool GetInactiveElementInstance(DropInGame dropInGame, Transform parent)
         {
             if (lootInWorldInstances.Count == 0)
             {
-                return InstantiateNewElemet(dropInGame, parent);
+                return InstantiateNewElement(dropInGame, parent);
             }
 
             string distinctive = dropInGame.type.ToString();
@@ -161,12 +161,12 @@ namespace Platformer
                 }
             }
 
-            return InstantiateNewElemet(dropInGame, parent);
+            return InstantiateNewElement(dropInGame, parent);
         }
 
-        private IElementInPool InstantiateNewElemet(DropInGame dropInGame, Transform paretn)
+        private IElementInPool InstantiateNewElement(DropInGame dropInGame, Transform parent)
         {
-            GameObject newLoot = Instantiate(dropInGame.prefab, paretn);
+            GameObject newLoot = Instantiate(dropInGame.prefab, parent);
             IElementInPool component = newLoot.GetComponent<IElementInPool>();
             lootInWorldInstances.Add(component);
 
