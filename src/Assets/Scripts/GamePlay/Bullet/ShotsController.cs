@@ -37,10 +37,10 @@ namespace Platformer.Attack
 
         public void InitBullets(float damage)
         {
-            var git = Instantiate(prefabBullets);
-            git.transform.SetParent(bulletsSpawn, false);
-            git.transform.localPosition = Vector3.zero;
-            bulletControll = git.GetComponent<BulletsParticleControll>();
+            var bullets = Instantiate(prefabBullets);
+            bullets.transform.SetParent(bulletsSpawn, false);
+            bullets.transform.localPosition = Vector3.zero;
+            bulletControll = bullets.GetComponent<BulletsParticleControll>();
             bulletControll.Init(damage);
         }
 
