@@ -199,17 +199,17 @@ namespace Platformer
         //To start use AudioSource, create "Output" in Inspector!
         public AudioSource InitAudioSource(AudioClip audioClip, AudioGroups group, bool loop = false, float volume = 1)
         {
-            AudioSource bip = GetAudioSrc();
-            bip.playOnAwake = false;
+            AudioSource source = GetAudioSrc();
+            source.playOnAwake = false;
             if (audioClip != null)
             {
-                bip.clip = audioClip;
+                source.clip = audioClip;
             }
-            bip.loop = loop;
-            bip.volume = volume;
-            SetMixerGroupForAudioSource(bip, group);
+            source.loop = loop;
+            source.volume = volume;
+            SetMixerGroupForAudioSource(source, group);
 
-            return bip;
+            return source;
         }
 
         /// <summary>
