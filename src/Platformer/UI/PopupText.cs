@@ -56,15 +56,15 @@ namespace Platformer.UI
 			styleOutline.font = popupFont;
 
 			styleOutline.alignment = TextAnchor.UpperLeft;
-			int fornSize = (int)(50f * Screen.width / 1920.0f);
-			styleText.fontSize = fornSize;
-			styleOutline.fontSize = fornSize;
+			int fontSize = (int)(50f * Screen.width / 1920.0f);
+			styleText.fontSize = fontSize;
+			styleOutline.fontSize = fontSize;
 
 			styleTextColor = new GUIStyle();
 			styleTextColor.font = popupFont;
 			styleTextColor.normal.textColor = new Color(0.8f, 0.8f, 0.8f);
 			styleTextColor.alignment = TextAnchor.UpperLeft;
-			styleTextColor.fontSize = fornSize;
+			styleTextColor.fontSize = fontSize;
 		}
 
 		public void ShowText(string text, GameObject parentObj, Color color)
