@@ -72,9 +72,9 @@ namespace Platformer.UI
         {
             this.amount += amount;
 
-            float diryY = lootInTopPanel ? 1 : -1;
+            float directionY = lootInTopPanel ? 1 : -1;
 
-            PlatformerUI.Instance.helpMessage.ShowMessageToPoint(lootImage.sprite, lootImage.transform.position, diryY);
+            PlatformerUI.Instance.helpMessage.ShowMessageToPoint(lootImage.sprite, lootImage.transform.position, directionY);
             AudioPlatformer.Instance.PlaySoundShort(pickUpSound, AudioPlatformer.AudioGroups.Effect);
 
             lootComponent.OnPickUp(amount);
