@@ -28,9 +28,9 @@ namespace Platformer.UI
         {
             DG.Tweening.DOTween.Kill(cooldownImage);
             cooldownImage.fillAmount = 0;
-            Color t = Color.white;
-            t.a = 0.6f;
-            cooldownImage.color = t;
+            Color color = Color.white;
+            color.a = 0.6f;
+            cooldownImage.color = color;
 
             DG.Tweening.DOTween.Kill(cooldownImage.rectTransform);
             cooldownImage.rectTransform.localScale = Vector3.one;
