@@ -304,17 +304,17 @@ public class TableOfResults : MonoBehaviour
         // FlyBattleNearTheSatellite
         try
         {
-            string rewrite_name;
+            string planetName;
             if (currentDonePlanet == SpaceMap.ProgresStates.Asteroid_1_finish)
-                rewrite_name = "FlyBattleInAMeteoricField";
+                planetName = "FlyBattleInAMeteoricField";
             else if (currentDonePlanet == SpaceMap.ProgresStates.Asteroid_2_finish)
-                rewrite_name = "FlyBattleNearTheSatellite";
+                planetName = "FlyBattleNearTheSatellite";
             else
-                rewrite_name = currentDonePlanet.ToString();
+                planetName = currentDonePlanet.ToString();
 
             AnalyticsManager.LogEvent(AnalyticsEvents.LevelComplete,
                 string.Format("PlanetName:{0};IsVictory:{1};Kils:{2};PlayTime:{3}min{4}sec;CrystalPickUp:{5}",
-                              rewrite_name, isVictory, GetTotalKills(), statsOnLevel.currMin, statsOnLevel.currSec, GetTotalCrystallPickUp()));
+                              planetName, isVictory, GetTotalKills(), statsOnLevel.currMin, statsOnLevel.currSec, GetTotalCrystallPickUp()));
         }
         catch(Exception e)
         {
