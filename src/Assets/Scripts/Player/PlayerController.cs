@@ -232,8 +232,8 @@ namespace Platformer
         {
             PlatformerUI.Instance.ShowProgressSynergy(isGrabed);
             transform.parent = grabParent;
-            var parentV3 = new Vector3(Mathf.Sign(transform.localScale.x), Mathf.Sign(transform.localScale.y), Mathf.Sign(transform.localScale.z));
-            transform.localScale = parentV3;
+            var signedScale = new Vector3(Mathf.Sign(transform.localScale.x), Mathf.Sign(transform.localScale.y), Mathf.Sign(transform.localScale.z));
+            transform.localScale = signedScale;
             LookAtTarget(lookTarget);
             playerRenderer.SetGrounded(!isGrabed);
 
@@ -277,9 +277,9 @@ namespace Platformer
 
             horizontalValue = lastHorizontalValue = horizontalValue < 0 ? -1 : 1;
 
-            float xFaceV = GetHorizontalSpeedConst(horizontalValue);
+            float horizontalSpeed = GetHorizontalSpeedConst(horizontalValue);
 
-            if (IsGrounded && Mathf.Abs(xFaceV) == maxMovementSpeed)
+            if (IsGrounded && Mathf.Abs(horizontalSpeed) == maxMovementSpeed)
             {
                 playerSounds.PlayRunning();
 
@@ -291,7 +291,7 @@ namespace Platformer
                 playerSounds.StopRunning();
             }
 
-            rigidbody2D.velocity = new Vector2(xFaceV, rigidbody2D.velocity.y);
+            rigidbody2D.velocity = new Vector2(horizontalSpeed, rigidbody2D.velocity.y);
         }
 
         public void StopMovement()
@@ -316,7 +316,7 @@ namespace Platformer
 
         private float GetHorizontalSpeedConst(float horizontalValue)
         {
-            float xFaceV = maxMovementSpeed * horizontalValue;
+            float horizontalSpeed = maxMovementSpeed * horizontalValue;
 
             if (!attackSystem.IsAttacking || !IsGrounded)
             {
@@ -330,17 +330,17 @@ namespace Platformer
                     playerRenderer.SetRunning(horizontalValue, false);
 
                     if (horizontalValue < 0)
-                        xFaceV = maxMovementSpeed / 2 * horizontalValue;
+                        horizontalSpeed = maxMovementSpeed / 2 * horizontalValue;
                 }
                 else
                 {
                     playerRenderer.SetRunning(-horizontalValue, false);
 
                     if (horizontalValue > 0)
-                        xFaceV = maxMovementSpeed / 2 * horizontalValue;
+                        horizontalSpeed = maxMovementSpeed / 2 * horizontalValue;
                 }
             }
-            return groundHandler.GetMovementSpeedOnGround(xFaceV, horizontalValue);
+            return groundHandler.GetMovementSpeedOnGround(horizontalSpeed, horizontalValue);
         }
 
         public void MoveTowardWhile(bool facingRight, float duration, TweenCallback OnDone)
