@@ -634,9 +634,9 @@ namespace Platformer
 			if(!objectInWorld)
 				return this;
 
-			var temp = Instantiate(objectInWorld, objectInWorld.transform.position, Quaternion.identity);
-			temp.SetActive(true);
-			StartCoroutine(ThrowObjectInFaceAction(temp));
+			var thrownObject = Instantiate(objectInWorld, objectInWorld.transform.position, Quaternion.identity);
+			thrownObject.SetActive(true);
+			StartCoroutine(ThrowObjectInFaceAction(thrownObject));
 			return this;
 		}
 
