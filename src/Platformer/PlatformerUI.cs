@@ -93,13 +93,13 @@ namespace Platformer
 			public void Close()
 			{
 				PlatformerUI.Instance.isSaveMessageOpen = false;
-				GameObject gb = countainer.gameObject;
+				GameObject containerObject = countainer.gameObject;
 				panelIsOpen = false;
-				if (gb.activeSelf == false)
+				if (containerObject.activeSelf == false)
 				{
 					return;
 				}
-				gb.SetActive(false);
+				containerObject.SetActive(false);
 				crystalLoot = null;
 			}
 
