@@ -261,11 +261,11 @@ namespace Platformer.Player
             this.playerSpawnsArray = playerSpawnsArray;
 
             string currSceneName = SaveManager.GetCurrSceneName();
-            string planedID = SaveManager.GetPlanetName(currSceneName);
+            string planetID = SaveManager.GetPlanetName(currSceneName);
 
             string lastSceneID;
             int lastSpawnID;
-            SaveManager.GetSavedPointOnPlanet(planedID, out lastSceneID, out lastSpawnID);
+            SaveManager.GetSavedPointOnPlanet(planetID, out lastSceneID, out lastSpawnID);
 
             if (string.IsNullOrEmpty(lastSceneID))
             { // First time on planet
@@ -440,11 +440,11 @@ namespace Platformer.Player
         public bool IsCanSaveThisCheckPoint(Transform point)
         {
             string currSceneName = SaveManager.GetCurrSceneName();
-            string planedID = SaveManager.GetPlanetName(currSceneName);
+            string planetID = SaveManager.GetPlanetName(currSceneName);
 
             string lastSceneID;
             int lastSpawnID;
-            SaveManager.GetSavedPointOnPlanet(planedID, out lastSceneID, out lastSpawnID);
+            SaveManager.GetSavedPointOnPlanet(planetID, out lastSceneID, out lastSpawnID);
 
             if (string.IsNullOrEmpty(lastSceneID) || lastSceneID != currSceneName)
             { // First tim/ or switch between scenes*
@@ -471,10 +471,10 @@ namespace Platformer.Player
             }
             tempSpawnId = id;
             string currSceneName = SaveManager.GetCurrSceneName();
-            string planedID = SaveManager.GetPlanetName(currSceneName);
-            TableOfResults.Instance.SaveCurrTime(planedID); // planedID - просто общий для уровня id
+            string planetID = SaveManager.GetPlanetName(currSceneName);
+            TableOfResults.Instance.SaveCurrTime(planetID); // planetID - просто общий для уровня id
 
-            SaveManager.SetSavedPointOnPlanet(currSceneName, planedID, tempSpawnId);
+            SaveManager.SetSavedPointOnPlanet(currSceneName, planetID, tempSpawnId);
             platformUI.lootController.SaveConsumableAmount();
 
             SaveManager.SaveData();
