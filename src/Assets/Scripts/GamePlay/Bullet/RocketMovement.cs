@@ -35,7 +35,7 @@ namespace Platformer.Attack
 
             if (collision.gameObject.CompareTag("Ground") || collision.gameObject.CompareTag("Enemy"))
             {
-                AttckArea();
+                AttackArea();
                 Deactivate();
             }
         }
@@ -58,7 +58,7 @@ namespace Platformer.Attack
             }
         }
 
-        private void AttckArea()
+        private void AttackArea()
         {
             var hit = Physics2D.OverlapCircleAll(transform.position, radiusInjury, attackLayer);
             if (hit.Length > 0)
