@@ -133,20 +133,19 @@ namespace Platformer.UI
             float roughlySpeed = Mathf.Sqrt(vectorDamage.x * vectorDamage.x + vectorDamage.y * vectorDamage.y);
             float angle = Mathf.Rad2Deg * Mathf.Atan2(vectorDamage.y, vectorDamage.x) * Mathf.Deg2Rad;
             float timer = 0;
-            var darkParent = playerController.directoryAttack.transform;
+            var trajectoryParent = playerController.directoryAttack.transform;
 
-            for (int i = 1; i < darkParent.childCount; i++)
+            for (int i = 1; i < trajectoryParent.childCount; i++)
             {
-                float time = timer;
-                float speedTime = roughlySpeed * time;
+                float speedTime = roughlySpeed * timer;
                 float xx = speedTime * Mathf.Cos(angle);
-                float yy = (speedTime * Mathf.Sin(angle)) - (gravityObject * time * time) / 2;
+                float yy = (speedTime * Mathf.Sin(angle)) - (gravityObject * timer * timer) / 2;
 
                 Vector2 position = new Vector2(spawnPosition.x + xx, spawnPosition.y + yy);
-                var darkChild = darkParent.GetChild(i);
-                darkChild.gameObject.SetActive(true);
-                darkChild.position = position;
-                darkChild.eulerAngles = Vector3.forward * (Mathf.Atan2((vectorDamage.y - (gravityObject * time)), vectorDamage.x) * Mathf.Rad2Deg);
+                var trajectoryPoint = trajectoryParent.GetChild(i);
+                trajectoryPoint.gameObject.SetActive(true);
+                trajectoryPoint.position = position;
+                trajectoryPoint.eulerAngles = Vector3.forward * (Mathf.Atan2((vectorDamage.y - (gravityObject * timer)), vectorDamage.x) * Mathf.Rad2Deg);
                 timer += 0.05f;
             }
         }
