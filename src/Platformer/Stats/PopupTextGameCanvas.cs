@@ -15,11 +15,11 @@ namespace Platformer.Stats
         {
             if(poolElements.Count > 0)
             {
-                foreach(var hit in poolElements)
+                foreach(var element in poolElements)
                 {
-                    if (!hit.IsNowAlive())
+                    if (!element.IsNowAlive())
                     {
-                        hit.Activate(text, textColor);
+                        element.Activate(text, textColor);
                         return;
                     }
                 }
@@ -32,11 +32,11 @@ namespace Platformer.Stats
         {
             var newGO = Instantiate(textPrefab, textPoolParent);
             newGO.transform.localPosition = Vector2.up * spawnYPosition;
-            var hit = newGO.GetComponent<StatsPopupElement>();
+            var element = newGO.GetComponent<StatsPopupElement>();
 
-            poolElements.Add(hit);
+            poolElements.Add(element);
 
-            return hit;
+            return element;
         }
     }
 }

@@ -46,11 +46,11 @@ namespace Platformer.Stats
             {
                 for(int i = 0; i < poolElements.Count; i++)
                 {
-                    var hit = poolElements[i];
+                    var element = poolElements[i];
 
-                    if (!hit.IsNowAlive())
+                    if (!element.IsNowAlive())
                     {
-                        hit.Activate(text, textColor, isCritical);
+                        element.Activate(text, textColor, isCritical);
                         return;
                     }
                 }
@@ -71,11 +71,11 @@ namespace Platformer.Stats
         {
             var newGO = Instantiate(textPrefab, textPoolParent, false);
             newGO.transform.localPosition = Vector2.up * spawnYPosition;
-            var hit = newGO.GetComponent<StatsPopupElement>();
+            var element = newGO.GetComponent<StatsPopupElement>();
 
-            poolElements.Add(hit);
+            poolElements.Add(element);
 
-            return hit;
+            return element;
         }
 
         [System.Obsolete("Deactivated now")]
