@@ -16,9 +16,9 @@ namespace Platformer.Stats
 
         void StatsActivatorOnDie_OnDied(StatsSystem selfStats)
         {
-            foreach(var hit in objectsActivate)
+            foreach(var objectToActivate in objectsActivate)
             {
-                hit.SetActive(setEnable);
+                objectToActivate.SetActive(setEnable);
             }
 
             if (activateOnce)
