@@ -37,7 +37,7 @@ namespace Platformer.UI
 
         protected void Start()
         {
-            InitHearthAudio();
+            InitHeartAudio();
 
             screanSmoothUI = PlatformerUI.Instance.screanSmoothUI;
 
@@ -194,7 +194,7 @@ namespace Platformer.UI
             healthBarImage.fillAmount = percent;
         }
 
-        private void InitHearthAudio()
+        private void InitHeartAudio()
         {
             lowHealthSound = AudioPlatformer.Instance.InitAudioSource(lowHealthAudio, AudioPlatformer.AudioGroups.Important, true);
             breathingSound = AudioPlatformer.Instance.InitAudioSource(breathingAudio, AudioPlatformer.AudioGroups.Important);
