@@ -13,19 +13,19 @@ public class ButtonClickSound : MonoBehaviour
         var button = GetComponent<Button>();
         if (button)
         {
-            button.onClick.AddListener(PlayOnCLick);
+            button.onClick.AddListener(PlayOnClick);
         }
         else
         {
             var toggle = GetComponent<Toggle>();
             if (toggle)
             {
-                toggle.onValueChanged.AddListener(delegate { PlayOnCLick(); });
+                toggle.onValueChanged.AddListener(delegate { PlayOnClick(); });
             }
         }
     }
 
-    private void PlayOnCLick()
+    private void PlayOnClick()
     {
         if (enabled)
         {
