@@ -5,13 +5,13 @@ namespace Platformer
     public class PositionAnchorController : MonoBehaviour
     {
         private Transform cameraTran;
-        private Vector3 orPos;
+        private Vector3 originalPosition;
         private float defaultOffsetCameraY;
 
         void Start()
         {
             cameraTran = Camera.main.transform;
-            orPos = transform.position;
+            originalPosition = transform.position;
             Invoke("SetStartCameraPosition", 0.3f);
         }
 
@@ -19,7 +19,7 @@ namespace Platformer
         {
             Vector3 pos = transform.position;
 
-            pos.y = orPos.y - (cameraTran.position.y - defaultOffsetCameraY);
+            pos.y = originalPosition.y - (cameraTran.position.y - defaultOffsetCameraY);
 
             transform.position = pos;
         }
