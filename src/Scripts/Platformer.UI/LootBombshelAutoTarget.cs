@@ -80,16 +80,16 @@ namespace Platformer.UI {
             } catch { }
 
             for (int i = 0; i < targetsForBombs.Count; i++) {
-                IBombAttack onceForActivate = GetOnceForActivate();
-                onceForActivate.Activate(playerPosition, firstBomb);
-                onceForActivate.Apply(targetsForBombs[i].target, targetsForBombs[i].hit);
+                IBombAttack bombToActivate = GetBombToActivate();
+                bombToActivate.Activate(playerPosition, firstBomb);
+                bombToActivate.Apply(targetsForBombs[i].target, targetsForBombs[i].hit);
                 firstBomb = false;
             }
 
             return true;
         }
 
-        private IBombAttack GetOnceForActivate() {
+        private IBombAttack GetBombToActivate() {
             IBombAttack result;
 
             if (bombsPool.Count == 0) {
