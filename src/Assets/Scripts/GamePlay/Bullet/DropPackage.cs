@@ -17,8 +17,8 @@ namespace Platformer
 
         void Start()
         {
-            var mr = GetComponentsInChildren<MeshRenderer>();
-            foreach (var item in mr)
+            var meshRenderers = GetComponentsInChildren<MeshRenderer>();
+            foreach (var item in meshRenderers)
             {
                 item.sortingLayerName = "Bonuses";
             }
