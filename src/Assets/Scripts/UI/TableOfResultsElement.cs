@@ -67,14 +67,14 @@ namespace Platformer.UI
         {
             float deltaSec = sec * (Time.deltaTime / 2f);
             float deltaMin = min * (Time.deltaTime / 2f);
-            float i = 0;
-            float m = 0;
-            while (i < sec)
+            float seconds = 0;
+            float minutes = 0;
+            while (seconds < sec)
             {
                 yield return null;
-                textAmount.text = string.Format("{0:00}:{1:00}", m, i);
-                i += deltaSec;
-                m += deltaMin;
+                textAmount.text = string.Format("{0:00}:{1:00}", minutes, seconds);
+                seconds += deltaSec;
+                minutes += deltaMin;
             }
 
             textAmount.text = string.Format("{0:00}:{1:00}", min, sec);
