@@ -138,10 +138,10 @@ namespace Platformer.UI
             for (int i = 1; i < trajectoryParent.childCount; i++)
             {
                 float speedTime = roughlySpeed * timer;
-                float xx = speedTime * Mathf.Cos(angle);
-                float yy = (speedTime * Mathf.Sin(angle)) - (gravityObject * timer * timer) / 2;
+                float offsetX = speedTime * Mathf.Cos(angle);
+                float offsetY = (speedTime * Mathf.Sin(angle)) - (gravityObject * timer * timer) / 2;
 
-                Vector2 position = new Vector2(spawnPosition.x + xx, spawnPosition.y + yy);
+                Vector2 position = new Vector2(spawnPosition.x + offsetX, spawnPosition.y + offsetY);
                 var trajectoryPoint = trajectoryParent.GetChild(i);
                 trajectoryPoint.gameObject.SetActive(true);
                 trajectoryPoint.position = position;
