@@ -27,7 +27,7 @@ namespace SpaceShooter
         private void OnEnable()
         {
             health = 1;
-            rigidBody2D.DOMove(Vector2.zero, 8.6f);
+            rigidBody2D.DOMove(Vector2.zero, Constants.ASTEROID_LARGE_FLYTIME);
             isBonusCatchedOnce = false;
         }
 

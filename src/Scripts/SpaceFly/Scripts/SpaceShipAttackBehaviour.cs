@@ -122,7 +122,7 @@ namespace SpaceFly
             doubleFireEffect.Play();
             currentFireStream.SetActive(false);
             fireStreamPowerUp.SetActive(true);
-            yield return new WaitForSeconds(5f);
+            yield return new WaitForSeconds(Constants.DOUBLE_FIRE_TIME);
             currentFireStream.SetActive(true);
             fireStreamPowerUp.SetActive(false);
             doubleFireEffect.Stop();

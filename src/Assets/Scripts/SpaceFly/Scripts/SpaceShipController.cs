@@ -192,7 +192,7 @@ namespace SpaceFly
         {
             shield.SetActive(true);
             collider2D.enabled = false;
-            yield return new WaitForSeconds(10f);
+            yield return new WaitForSeconds(Constants.SHIELD_TIME);
             collider2D.enabled = true;
             shield.SetActive(false);
         }

@@ -21,7 +21,7 @@ namespace SpaceShooter
 
         public void HandleAsteroidSmallSpawn()
         {
-            if (_timeForAsteroidSmall > 2f)
+            if (_timeForAsteroidSmall > Constants.ASTEROID_S_SPAWN_TIME)
             {
                 // get random screen corner
                 _screenCornerIndex = Random.Range(0, Constants.SCREEN_POINTS.Count);
@@ -40,7 +40,7 @@ namespace SpaceShooter
 
         public void HandleAsteroidMediumSpawn()
         {
-            if (_timeForAsteroidMedium > 3f)
+            if (_timeForAsteroidMedium > Constants.ASTEROID_M_SPAWN_TIME)
             {
                 // get random screen corner
                 _screenCornerIndex = Random.Range(0, Constants.SCREEN_POINTS.Count);
@@ -58,7 +58,7 @@ namespace SpaceShooter
 
         public void HandleAsteroidLargeSpawn()
         {
-            if (_timeForAsteroidLarge > 4.5f)
+            if (_timeForAsteroidLarge > Constants.ASTEROID_L_SPAWN_TIME)
             {
                 // get random screen corner
                 _screenCornerIndex = Random.Range(0, Constants.SCREEN_POINTS.Count);

@@ -36,7 +36,7 @@ namespace SpaceFly
 
 			if (rand >= 0 && rand <= 0.33f)
 			{
-				rigidBody2d.DOMove(new Vector2(-16, transform.position.y), 4).SetEase(Ease.Linear);
+				rigidBody2d.DOMove(new Vector2(-16, transform.position.y), Constants.STONE_M_FLY_TIME).SetEase(Ease.Linear);
 			}
 			else if (rand > 0.33f && rand <= 0.66f)
 			{

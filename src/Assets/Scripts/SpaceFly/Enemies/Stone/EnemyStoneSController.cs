@@ -35,7 +35,7 @@ namespace SpaceFly
 
 			if (rand >= 0 && rand <= 0.33f)
 			{
-				rigidBody2d.DOMove(new Vector2(-16, transform.position.y), 3).SetEase(Ease.Linear);
+				rigidBody2d.DOMove(new Vector2(-16, transform.position.y), Constants.STONE_S_FLY_TIME).SetEase(Ease.Linear);
 			}
 			else if (rand > 0.33f && rand <= 0.66f)
 			{

@@ -34,15 +34,15 @@ namespace SpaceShooter{
         private void SelectFlytime() {
             switch (asteroidSize) {
                 case Enums.AsteroidSize.SMALL : { 
-                    _flytime = 7f;    
+                    _flytime = Constants.ASTEROID_SMALL_FLYTIME;    
                     break; 
                 }
                 case Enums.AsteroidSize.MEDIUM : {
-                    _flytime = 7.8f;    
+                    _flytime = Constants.ASTEROID_MEDIUM_FLYTIME;    
                     break; 
                 }
                 case Enums.AsteroidSize.LARGE : {
-                    _flytime = 8.6f;    
+                    _flytime = Constants.ASTEROID_LARGE_FLYTIME;    
                     break; 
                 }
             }

@@ -10,7 +10,7 @@ namespace SpaceShooter {
         [SerializeField] private EffectsPoolManager explosionsPM;
         [SerializeField] private bool isLastInChunk;
 
-        [SerializeField] private float flyTime = 15f;
+        [SerializeField] private float flyTime = Constants.MOCKINGBIDS_FLY_TIME;
 
         private Parent3dModelRotator parent3dModelRotator;
 
