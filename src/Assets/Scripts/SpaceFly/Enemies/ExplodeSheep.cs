@@ -119,7 +119,7 @@ namespace SpaceFly
 			for (int i = 0; i < objShipParts.Count; i++)
 			{
 				Rigidbody2D partRigidBody2d = objShipParts[i].GetComponent<Rigidbody2D>();
-				if ((bool) partRigidBody2d)
+				if (partRigidBody2d)
 				{
 					partRigidBody2d.AddForce(SpawnRandomForce(), ForceMode2D.Impulse);
 				}
