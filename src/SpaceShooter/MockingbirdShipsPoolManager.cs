@@ -64,7 +64,7 @@ namespace SpaceShooter
         {
             if (_inactiveMockingbirds.Count == 0)
             {
-                var newMockingbird = Instantiate(_activeMockingbirds[0].gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+                var newMockingbird = Instantiate(_activeMockingbirds[0].gameObject, Vector2.zero, Quaternion.identity);
                 newMockingbird.SetActive(false);
                 newMockingbird.transform.SetParent(transform);
                 _inactiveMockingbirds.Add(newMockingbird.transform);

@@ -85,7 +85,7 @@ namespace SpaceFly
 			if (inactiveKamikadzes.Count < numberOfKamikadzesInChunk) {
 				int kamikadzeCount = numberOfKamikadzesInChunk - inactiveKamikadzes.Count;
 				for (int i = 0; i < kamikadzeCount + 1; i++) {
-					GameObject kamikadze = Instantiate (transform.GetChild (0).gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+					GameObject kamikadze = Instantiate (transform.GetChild (0).gameObject, Vector2.zero, Quaternion.identity);
 					kamikadze.SetActive (false);
 					kamikadze.transform.SetParent (transform);
 					inactiveKamikadzes.Add (kamikadze.transform);

@@ -31,7 +31,7 @@ namespace SpaceShooter
         {
             if (inactiveAsteroids.Count == 0)
             {
-                GameObject b = Instantiate(activeAsteroids[0].gameObject, Vector2.zero, Quaternion.identity, transform) as GameObject;
+                GameObject b = Instantiate(activeAsteroids[0].gameObject, Vector2.zero, Quaternion.identity, transform);
                 b.SetActive(false);
                 b.transform.SetParent(this.transform);
                 inactiveAsteroids.Add(b.transform);

@@ -24,7 +24,7 @@ public class EffectsPoolManager : MonoBehaviour
         GameObject g = null;
         if (_inactiveEffects.Count == 0)
         {
-            g = Instantiate(_activeEffects[0].gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+            g = Instantiate(_activeEffects[0].gameObject, Vector2.zero, Quaternion.identity);
             EffectWillActivate(g);
             g.SetActive(false);
             g.transform.SetParent(this.transform);

@@ -128,7 +128,7 @@ namespace SpaceFly
         {
             if (_inactiveBees.Count == 0)
             {
-                GameObject newBee = Instantiate(_activeBees[0].gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+                GameObject newBee = Instantiate(_activeBees[0].gameObject, Vector2.zero, Quaternion.identity);
                 newBee.SetActive(false);
                 newBee.transform.SetParent(transform);
 

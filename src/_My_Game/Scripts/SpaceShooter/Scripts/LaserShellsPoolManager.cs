@@ -31,7 +31,7 @@ namespace SpaceShooter
         {
             if (_inactiveShells.Count == 0)
             {
-                GameObject shell = Instantiate(_activeShells[0].gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+                GameObject shell = Instantiate(_activeShells[0].gameObject, Vector2.zero, Quaternion.identity);
                 shell.SetActive(false);
                 shell.transform.SetParent(transform);
                 _inactiveShells.Add(shell.transform);

@@ -32,7 +32,7 @@ namespace SpaceFly
         {
             if (inactiveBombs.Count == 0)
             {
-                GameObject bomb = Instantiate(activeBombs[0].gameObject, activeBombs[0].transform.position, activeBombs[0].transform.rotation) as GameObject;
+                GameObject bomb = Instantiate(activeBombs[0].gameObject, activeBombs[0].transform.position, activeBombs[0].transform.rotation);
                 bomb.GetComponent<EnemyShellController>().SetShellDamage(GetBombDamage());
                 bomb.SetActive(false);
                 inactiveBombs.Add(bomb.transform);

@@ -28,7 +28,7 @@ namespace SpaceFly
         {
             if (_inactiveShells.Count == 0)
             {
-                GameObject shell = Instantiate(_activeShells[0].gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+                GameObject shell = Instantiate(_activeShells[0].gameObject, Vector2.zero, Quaternion.identity);
                 shell.GetComponent<EnemyShellController>().SetShellDamage(GetShellDamage());
                 shell.SetActive(false);
                 shell.transform.SetParent(transform);

@@ -29,7 +29,7 @@ namespace SpaceFly
         {
             if (inactiveShells.Count == 0)
             {
-                GameObject shell = Instantiate(activeShells[0].gameObject, Vector2.zero, Quaternion.identity) as GameObject;
+                GameObject shell = Instantiate(activeShells[0].gameObject, Vector2.zero, Quaternion.identity);
                 shell.GetComponent<EnemyShellController>().SetShellDamage(GetShellTDamage());
                 shell.SetActive(false);
                 shell.transform.SetParent(transform);

@@ -38,7 +38,7 @@ namespace SpaceFly
 		{
 			if(inactiveExplosions.Count == 0)
 			{
-				GameObject explosionObj = Instantiate(activeExplosions[0].gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject explosionObj = Instantiate(activeExplosions[0].gameObject, Vector3.zero, Quaternion.identity);
 				explosionObj.SetActive(false);
 				explosionObj.transform.SetParent(transform);
 				inactiveExplosions.Add(explosionObj.transform);
@@ -46,7 +46,7 @@ namespace SpaceFly
 			
 			if(inactiveExplosions.Count == 0)
 			{
-				GameObject explosionObj = Instantiate(activeExplosions[0].gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject explosionObj = Instantiate(activeExplosions[0].gameObject, Vector3.zero, Quaternion.identity);
 				explosionObj.SetActive(false);
 				explosionObj.transform.SetParent(transform);
 				inactiveExplosions.Add(explosionObj.transform);

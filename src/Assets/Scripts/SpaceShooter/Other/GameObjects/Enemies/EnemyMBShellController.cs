@@ -28,7 +28,7 @@ namespace SpaceShooter{
         }
 
         private void DestroyShell() {
-            GameObject explosion = Instantiate(explosionPrefab, transform.position, Quaternion.identity) as GameObject;
+            GameObject explosion = Instantiate(explosionPrefab, transform.position, Quaternion.identity);
             Destroy(explosion, 2.0f);
             Destroy(gameObject);
         }
