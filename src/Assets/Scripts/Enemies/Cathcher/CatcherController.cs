@@ -73,8 +73,8 @@ namespace SpaceFly.Enemies.Cathcher
 
 		private void UpdateCatcherPosition ()
 		{
-			Transform shipPosition = SpaceShipController.Instance.transform;
-			transform.position = Vector2.MoveTowards (transform.position, shipPosition.transform.position, 2f * Time.deltaTime);
+			Transform shipTransform = SpaceShipController.Instance.transform;
+			transform.position = Vector2.MoveTowards (transform.position, shipTransform.transform.position, 2f * Time.deltaTime);
 		}
 
 		private void UpdateCatcherRotation ()

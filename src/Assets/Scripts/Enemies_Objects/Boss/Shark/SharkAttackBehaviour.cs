@@ -99,12 +99,12 @@ namespace SpaceFly.Enemies.Shark
         }
         void FollowSpaceShipPosition()
         {
-            Vector3 _newPos = transform.position;
-            _newPos.y = newGeneratedYPos;
-            transform.position = Vector2.MoveTowards(transform.position, _newPos, Time.fixedDeltaTime * _movementSpeed);
+            Vector3 targetPosition = transform.position;
+            targetPosition.y = newGeneratedYPos;
+            transform.position = Vector2.MoveTowards(transform.position, targetPosition, Time.fixedDeltaTime * _movementSpeed);
             transform.position = new Vector2(targetPosX, transform.position.y);
 
-            if (Vector2.Distance(transform.position, _newPos) < 0.05f)
+            if (Vector2.Distance(transform.position, targetPosition) < 0.05f)
             {
                 newGeneratedYPos = GenerateNewYPosition();
             }
