@@ -73,7 +73,7 @@ namespace SpaceShooter
         private void RandomlyActivateBonus()
         {
             float bonusChance = Random.value;
-            if (bonusChance <= 0.2f)
+            if (bonusChance <= Constants.LOW_PROBABILITY)
             {
                 float systemBonusChance = Random.value;
                 if (systemBonusChance <= 0.5f)

@@ -118,7 +118,7 @@ namespace SpaceShooter
             {
                 isBonusCatchedOnce = true;
                 float emptyBonusChance = Random.value;
-                if (emptyBonusChance <= 0.4f)
+                if (emptyBonusChance <= Constants.HIGH_PROBABILITY)
                 {
                     float systemBonusChance = Random.value;
                     if (systemBonusChance <= 0.5f)
