@@ -155,7 +155,7 @@ namespace SpaceShooter.GameController
             if (!gameEnded)
             {
                 ControlAsteroidsSpawn();
-                HandleLevelEnd(100);
+                HandleLevelEnd(Constants.LEVEL1_MAX_SCORE);
             }
         }
         public void AddGameScore(int score)
