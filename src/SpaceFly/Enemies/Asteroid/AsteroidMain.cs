@@ -56,20 +56,20 @@ namespace SpaceFly.Enemies.Asteroid
 			{
 				if (randRotation == 0)
 				{
-					Quaternion localRotation3 = Quaternion.AngleAxis(randSpeedRotation, Vector3.up);
-					transform.rotation *= localRotation3;
+					Quaternion upRotation = Quaternion.AngleAxis(randSpeedRotation, Vector3.up);
+					transform.rotation *= upRotation;
 				}
 				else if (randRotation == 1)
 				{
-					Quaternion localRotation3 = Quaternion.AngleAxis(randSpeedRotation, Vector3.left);
-					transform.rotation *= localRotation3;
+					Quaternion leftRotation = Quaternion.AngleAxis(randSpeedRotation, Vector3.left);
+					transform.rotation *= leftRotation;
 				}
 				else if (randRotation == 2)
 				{
-					Quaternion localRotation3 = Quaternion.AngleAxis(randSpeedRotation, Vector3.left);
-					transform.rotation *= localRotation3;
-					Quaternion localRotation4 = Quaternion.AngleAxis(randSpeedRotation, Vector3.up);
-					transform.rotation *= localRotation4;
+					Quaternion leftRotation = Quaternion.AngleAxis(randSpeedRotation, Vector3.left);
+					transform.rotation *= leftRotation;
+					Quaternion upRotation = Quaternion.AngleAxis(randSpeedRotation, Vector3.up);
+					transform.rotation *= upRotation;
 				}
 			}
 			
