@@ -31,18 +31,18 @@ namespace SpaceShooter
         {
             if (inactiveAsteroids.Count == 0)
             {
-                GameObject b = Instantiate(activeAsteroids[0].gameObject, Vector2.zero, Quaternion.identity, transform);
-                b.SetActive(false);
-                b.transform.SetParent(this.transform);
-                inactiveAsteroids.Add(b.transform);
+                GameObject newAsteroid = Instantiate(activeAsteroids[0].gameObject, Vector2.zero, Quaternion.identity, transform);
+                newAsteroid.SetActive(false);
+                newAsteroid.transform.SetParent(this.transform);
+                inactiveAsteroids.Add(newAsteroid.transform);
             }
             if (inactiveAsteroids.Count > 0)
             {
-                Transform bullet = inactiveAsteroids[0];
-                activeAsteroids.Add(bullet);
-                inactiveAsteroids.Remove(bullet);
-                bullet.position = position;
-                bullet.gameObject.SetActive(true);
+                Transform asteroid = inactiveAsteroids[0];
+                activeAsteroids.Add(asteroid);
+                inactiveAsteroids.Remove(asteroid);
+                asteroid.position = position;
+                asteroid.gameObject.SetActive(true);
             }
         }
 

@@ -32,27 +32,27 @@ namespace SpaceFly
         void OnEnable()
         {
             StartCoroutine(DeactivateStoneAfterLifetime());
-            float randomY = Random.value;
-            if (randomY >= 0 && randomY <= 0.33f)
+            float rand = Random.value;
+            if (rand >= 0 && rand <= 0.33f)
             {
                 rigidBody2d.DOMove(new Vector2(-16f, transform.position.y), 4).SetEase(Ease.Linear);
             }
-            else if(randomY > 0.33f && randomY <= 0.66f)
+            else if(rand > 0.33f && rand <= 0.66f)
             {
                 rigidBody2d.DOMove(new Vector2(-16f, endValueY), 4.5f).SetEase(Ease.Linear);
             }
-            else if (randomY > 0.66f && randomY <= 1)
+            else if (rand > 0.66f && rand <= 1)
             {
                 rigidBody2d.DOMove(new Vector2(-16f, -endValueY), 4.5f).SetEase(Ease.Linear);
             }
-            float randomBorder = Random.Range(30f, 35f);
+            float randVelocity = Random.Range(30f, 35f);
             if (even)
             {
-                rigidBody2d.angularVelocity = randomBorder;
+                rigidBody2d.angularVelocity = randVelocity;
             }
             else
             {
-                rigidBody2d.angularVelocity = -randomBorder;
+                rigidBody2d.angularVelocity = -randVelocity;
             }
             spriteRenderer.sprite = EnemyStoneLSprites[0];
             even = !even;
