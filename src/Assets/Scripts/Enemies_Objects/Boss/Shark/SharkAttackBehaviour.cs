@@ -22,7 +22,7 @@ namespace SpaceFly.Enemies.Shark
         float _timeForShoot;
         bool _isReadyToAttack;
 
-        float newPos = 0;
+        float newPosX = 0;
         float newGeneratedYPos;
 
         public void AttackAwake(float fireRate, float movementSpeed)
@@ -74,14 +74,14 @@ namespace SpaceFly.Enemies.Shark
 
         public void SetXPos(float x)
         {
-            newPos = x;
+            newPosX = x;
         }
         void SetIsReadyToAttackTrue()
         {
-            if (newPos != 0)
+            if (newPosX != 0)
             {
-                _rigidBody2D.DOMove(new Vector2(newPos, spaceShip.position.y), 1f).OnComplete(() => _isReadyToAttack = true);
-                targetPosX = newPos;
+                _rigidBody2D.DOMove(new Vector2(newPosX, spaceShip.position.y), 1f).OnComplete(() => _isReadyToAttack = true);
+                targetPosX = newPosX;
             }
             else
             {
