@@ -235,8 +235,7 @@ namespace SpaceFly.GameController
             for (int i = 0; i < strName.Length; i++)
             {
                 symbs[i] = strName[i];
-                string t = symbs[i].ToString();
-                txtPlanetName.text += t;
+                txtPlanetName.text += symbs[i].ToString();
 
                 AudioController.PlaySound("click", AudioController.StreamGroup.FX, 1.0f, false, 1.0f);
                 yield return new WaitForSeconds(time);

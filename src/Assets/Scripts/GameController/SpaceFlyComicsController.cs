@@ -67,8 +67,7 @@ namespace SpaceFly.GameController {
             char[] symb = new char[strName.Length];
             for (int i = 0; i < strName.Length; i++) {
                 symb[i] = strName[i];
-                string str = symb[i].ToString();
-                txtPlanetName.text += str;
+                txtPlanetName.text += symb[i].ToString();
                 AudioController.PlaySound("click");
                 yield return new WaitForSeconds(time);
             }
