@@ -27,7 +27,7 @@ namespace SpaceShooter
         private void OnEnable()
         {
             health = 1;
-            rigidBody2D.DOMove(Vector2.zero, 8.6f);
+            rigidBody2D.DOMove(Vector2.zero, Constants.ASTEROID_LARGE_FLYTIME);
             isBonusCatchedOnce = false;
         }
 
@@ -118,7 +118,7 @@ namespace SpaceShooter
             {
                 isBonusCatchedOnce = true;
                 float emptyBonusChance = Random.value;
-                if (emptyBonusChance <= 0.4f)
+                if (emptyBonusChance <= Constants.HIGH_PROBABILITY)
                 {
                     float systemBonusChance = Random.value;
                     if (systemBonusChance <= 0.5f)

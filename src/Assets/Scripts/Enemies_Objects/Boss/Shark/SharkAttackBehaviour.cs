@@ -22,7 +22,7 @@ namespace SpaceFly.Enemies.Shark
         float _timeForShoot;
         bool _isReadyToAttack;
 
-        float newPos = 0;
+        float newPosX = 0;
         float newGeneratedYPos;
 
         public void AttackAwake(float fireRate, float movementSpeed)
@@ -74,14 +74,14 @@ namespace SpaceFly.Enemies.Shark
 
         public void SetXPos(float x)
         {
-            newPos = x;
+            newPosX = x;
         }
         void SetIsReadyToAttackTrue()
         {
-            if (newPos != 0)
+            if (newPosX != 0)
             {
-                _rigidBody2D.DOMove(new Vector2(newPos, spaceShip.position.y), 1f).OnComplete(() => _isReadyToAttack = true);
-                targetPosX = newPos;
+                _rigidBody2D.DOMove(new Vector2(newPosX, spaceShip.position.y), 1f).OnComplete(() => _isReadyToAttack = true);
+                targetPosX = newPosX;
             }
             else
             {
@@ -99,12 +99,12 @@ namespace SpaceFly.Enemies.Shark
         }
         void FollowSpaceShipPosition()
         {
-            Vector3 _newPos = transform.position;
-            _newPos.y = newGeneratedYPos;
-            transform.position = Vector2.MoveTowards(transform.position, _newPos, Time.fixedDeltaTime * _movementSpeed);
+            Vector3 targetPosition = transform.position;
+            targetPosition.y = newGeneratedYPos;
+            transform.position = Vector2.MoveTowards(transform.position, targetPosition, Time.fixedDeltaTime * _movementSpeed);
             transform.position = new Vector2(targetPosX, transform.position.y);
 
-            if (Vector2.Distance(transform.position, _newPos) < 0.05f)
+            if (Vector2.Distance(transform.position, targetPosition) < 0.05f)
             {
                 newGeneratedYPos = GenerateNewYPosition();
             }
