@@ -84,10 +84,10 @@ namespace Platformer.Enemy
 
         private float timeNextMeleeAttack;
         private bool isAttacking;
-        private bool fieldInAir = true;
+        private bool inAir = true;
         private bool isSpawnEggs;
         private bool isPlayerInMeleeArea;
-        private bool fieldisLowHealth;
+        private bool isLowHealth;
 
         private void Awake()
         {
@@ -210,11 +210,11 @@ namespace Platformer.Enemy
         {
             get
             {
-                return fieldisLowHealth;
+                return isLowHealth;
             }
             set
             {
-                fieldisLowHealth = value;
+                isLowHealth = value;
                 animator.SetBool("IsLowHealth", value);
             }
         }
@@ -223,11 +223,11 @@ namespace Platformer.Enemy
         {
             get
             {
-                return fieldInAir;
+                return inAir;
             }
             set
             {
-                fieldInAir = value;
+                inAir = value;
                 animator.SetBool("InAir", value);
                 if (value)
                 {
