@@ -27,11 +27,11 @@ namespace Platformer.Enemy
             this.defaultSize = this.boxCollider2D.size;
             if (this.isRandomOffsetSize)
             {
-                float num = UnityEngine.Random.Range(-1f, 1f);
-                this.defaultSize.x += num * 2f;
+                float randomOffset = UnityEngine.Random.Range(-1f, 1f);
+                this.defaultSize.x += randomOffset * 2f;
                 this.boxCollider2D.size = this.defaultSize;
                 Vector2 offset = this.boxCollider2D.offset;
-                offset.x -= num;
+                offset.x -= randomOffset;
                 this.boxCollider2D.offset = offset;
             }
         }
