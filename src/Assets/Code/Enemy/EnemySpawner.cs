@@ -121,11 +121,11 @@ namespace Platformer.Enemy
             }
 
             GameObject enemyInstatiate = Instantiate(enemyPrefab, parentTran);
-            EnemyGroundCore ungSla = enemyInstatiate.GetComponent<EnemyGroundCore>();
-            ungSla.statsSystem.OnPostDied += OnEnemyDie;
+            EnemyGroundCore newEnemy = enemyInstatiate.GetComponent<EnemyGroundCore>();
+            newEnemy.statsSystem.OnPostDied += OnEnemyDie;
 
-            enemyElements.Add(ungSla);
-            ActivateOne(ungSla, worldPosition, isAgressive);
+            enemyElements.Add(newEnemy);
+            ActivateOne(newEnemy, worldPosition, isAgressive);
         }
 
         private void ActivateOne(EnemyGroundCore element, Vector3 worldPosition, bool isAgressive = true)
