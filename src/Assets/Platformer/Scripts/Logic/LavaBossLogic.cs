@@ -256,8 +256,7 @@ namespace Platformer.Enemy
             animator.SetTrigger("IdlePlus");
             cameraFollow.LookedRange = 8f;
             cameraFollow.LockDirection(1f);
-            float CameraPosition = 13.5f;
-            cameraFollow.SetSize(CameraPosition, 2f, true);
+            cameraFollow.SetSize(13.5f, 2f, true);
             Earthquake(5f);
             isAttackingNow = false;
             timeNextAttack = Time.time + 2f;
