@@ -1,4 +1,3 @@
-using Platformer.Attack;
 using Platformer.LevelLogic;
 using UnityEngine;
 
@@ -34,7 +33,7 @@ namespace Platformer.LevelLogic
             if (timeNextAttack < Time.time && other.CompareTag("Player"))
             {
                 timeNextAttack = Time.time + 0.3f;
-                PlayerController.CurrentPlayer.statsPlayer.TakeDamage(damagePerTick, (IUniqueAttack)null);
+                PlayerController.CurrentPlayer.statsPlayer.TakeDamage(damagePerTick, null);
             }
         }
 
