@@ -45,7 +45,7 @@ namespace Platformer.LevelLogic
             cameraPlatformer.Shake(2f);
             TweenMove();
             AudioPlatformer.Instance.PlaySoundShort(piloneSound, AudioPlatformer.AudioGroups.Effect, 1);
-            yield return new WaitForSeconds(1.5f);
+            yield return new WaitForSeconds(tweenMoveDuration);
             cameraPlatformer.SetTargetPlayer();
             PlatformerUI.Instance.HideControllUI(false, 1);
     		isCanMove = true;
