@@ -49,10 +49,10 @@ namespace Platformer.LevelLogic
                 i = 0;
                 while (i < arrayCount)
                 {
-                    var tmp = updateElement[i] as IElementInPool;
-                    if (tmp != null)
+                    var elementInPool = updateElement[i] as IElementInPool;
+                    if (elementInPool != null)
                     {
-                        tmp.Activate(Vector3.zero);
+                        elementInPool.Activate(Vector3.zero);
                     }
                     i++;
                 }
