@@ -183,13 +183,13 @@ namespace Platformer.Enemy
                         break;
                     }
 
-                    float x = this.playerController.transform.position.x - this.transform.position.x;
-                    if (x<0f)
+                    float distanceToPlayerX = this.playerController.transform.position.x - this.transform.position.x;
+                    if (distanceToPlayerX<0f)
                     {
                         this.rigidbody2D.velocity = Vector2.zero;
                         this.animator.SetBool(this.idIsRunForward, false);
                     }
-                    else if(x < 9f)
+                    else if(distanceToPlayerX < 9f)
                     {
                         StartCoroutine(AttackMelee());
                     }
@@ -583,8 +583,8 @@ namespace Platformer.Enemy
         {
             if (!this.bossUnderTurret && movableRoom.isMoovingNow)
             {
-                var res = Physics2D.Raycast(this.transform.position, Vector2.down, 20f, groundLayer);
-                if (res && res.collider.CompareTag("Movable"))
+                var groundHit = Physics2D.Raycast(this.transform.position, Vector2.down, 20f, groundLayer);
+                if (groundHit && groundHit.collider.CompareTag("Movable"))
                     return movementSpeed * 1.5f;
             }
 
