@@ -69,7 +69,7 @@ namespace GamePlayer
             return go.AddComponent<T>();
         }
 
-        // ---- 1. damage zones ----
+        // ---- damage zones ----
 
         /// <summary>Thorns on the ground: a hit as the player steps in.</summary>
         static void Thorns(SharedLevel level, float x) => Zone<DamageOnCollision>(level, "Thorns", x, 2f, 1f).damage = 20f;
@@ -85,7 +85,7 @@ namespace GamePlayer
             bramble.force = new Vector2(8f, 6f);
         }
 
-        // ---- 3. loot boxes and breakable walls ----
+        // ---- loot boxes and breakable walls ----
 
         /// <summary>A loot box against a rock, on the enemies' layer (kicked and shot), with the pieces it breaks into.</summary>
         static void LootBox(SharedLevel level, float x)
@@ -122,7 +122,7 @@ namespace GamePlayer
             foreach (var wall in walls) wall.Set("blockWay", blockWay);
         }
 
-        // ---- 4. checkpoints and exits ----
+        // ---- checkpoints and exits ----
 
         /// <summary>The checkpoint at the far end that takes the player on to the planet's next scene.</summary>
         static void Exit(SharedLevel level, Scenes next)
@@ -185,7 +185,7 @@ namespace GamePlayer
             for (int i = 1; i <= 3; i++) boss.Set("particlesOnActive" + i, point.transform.Find("Active" + i).GetComponent<ParticleSystem>());
         }
 
-        // ---- 5. player areas, 8. moving platforms and the conveyor ----
+        // ---- player areas, moving platforms and the conveyor ----
 
         /// <summary>A platform that runs while the player is in the area before it.</summary>
         static void AreaPlatform(SharedLevel level, float x)
@@ -246,7 +246,7 @@ namespace GamePlayer
                 .Set("lightningAttack", bolt.gameObject.AddComponent<LightningBoltScript>()).Set("targetLightningPosition", bolt);
         }
 
-        // ---- 6. the pylon, 7. pools and spawners ----
+        // ---- the pylon, pools and spawners ----
 
         /// <summary>The jungle boss's middle pylon: sunk in the ground, it rises by its three points.</summary>
         public static MoveToPointThis Pylon(SharedLevel level, float x)
@@ -298,7 +298,7 @@ namespace GamePlayer
             return crystal;
         }
 
-        // ---- 9. hazards and props ----
+        // ---- hazards and props ----
 
         /// <summary>A rotten log across the way that crumbles once the player bumps into it.</summary>
         static void RottenLog(SharedLevel level, float x)
@@ -321,7 +321,7 @@ namespace GamePlayer
                 .Set("spruteEyeLeft", Build.Sprite("EyeLeft", head.transform, -0.6f, -0.2f, 0.4f, 0.4f));
         }
 
-        // ---- 10. backgrounds and decoration ----
+        // ---- backgrounds and decoration ----
 
         /// <summary>The planet's background: a part of its camera.</summary>
         static Transform Background(SharedLevel level) => Build.Object("Background", level.Camera.mainCameraPrefab.transform).transform;
