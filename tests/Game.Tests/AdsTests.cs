@@ -49,7 +49,7 @@ namespace Game.Tests
 
         static Dictionary<string, bool> Ready(AdEventsListener.EventSource kind) => AdEventsListener.Instance.GetAdReady(kind);
 
-        // ---- 1. the rewarded offer (RewardetManager, as the map and the level checkpoint call it) ----
+        // ---- the rewarded offer (RewardetManager, as the map and the level checkpoint call it) ----
 
         [Fact]
         public void WithNoRewardedAdTheOfferIsNotAvailableAndGivesNoReward()
@@ -182,7 +182,7 @@ namespace Game.Tests
             Assert.Equal(1, point);
         }
 
-        // ---- 2. interstitials and banners: ManagerGoogle -> AdsInterop -> AdsManager -> the networks ----
+        // ---- interstitials and banners: ManagerGoogle -> AdsInterop -> AdsManager -> the networks ----
 
         [Fact]
         public void AnInterstitialGoesToTheFirstNetworkWithOneInTheSettingsOrder()
@@ -286,7 +286,7 @@ namespace Game.Tests
             Assert.Equal(new Vector2(0f, -8f), panel.anchoredPosition);
         }
 
-        // ---- 3. remote settings: nothing is fetched ----
+        // ---- remote settings: nothing is fetched ----
 
         [Fact]
         public void WithNothingFetchedTheNetworksRunOnTheDefaultSettings()
@@ -371,7 +371,7 @@ namespace Game.Tests
             Assert.Equal((2.5f, true, 7), (interval, enabled, count));
         }
 
-        // ---- 4. the ad test screens ----
+        // ---- the ad test screens ----
 
         [Fact]
         public void TheAdEventsScreenShowsEachNetworksState()

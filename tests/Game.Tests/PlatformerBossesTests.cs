@@ -71,7 +71,7 @@ namespace Game.Tests
         static int AliveDrones(string pool) => GameObject.Find(pool).GetComponentsInChildren<EnemyFlyCore>().Count(d => d.IsNowAlive() && !d.IsDied);
         static bool BossBarShown => GameObject.Find("BossBar") != null;
 
-        // ---- 1. the lava boss ----
+        // ---- the lava boss ----
 
         static LavaBossLogic Lava => UnityEngine.Object.FindObjectOfType<LavaBossLogic>();
         static readonly string[] LavaAttacks = { "AttackFire", "AttackLeft", "AttackRight" };
@@ -214,7 +214,7 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);   // which runs
         }
 
-        // ---- 2. the stone boss ----
+        // ---- the stone boss ----
 
         static StoneBossLogic Stone => UnityEngine.Object.FindObjectOfType<StoneBossLogic>();
         static ConveyorLogic Conveyor => UnityEngine.Object.FindObjectOfType<ConveyorLogic>();
@@ -308,7 +308,7 @@ namespace Game.Tests
             Assert.True(BossBarShown);
             Assert.True(Until(() => AliveDrones("Drones") > drones, 6f));
         }
-        // ---- 3. the ice boss ----
+        // ---- the ice boss ----
 
         static BrainBigBoss Brain => UnityEngine.Object.FindObjectOfType<BrainBigBoss>();
         static readonly Vector2 BehindTheComputers = new Vector2(-10f, 1f);
@@ -377,7 +377,7 @@ namespace Game.Tests
             Assert.Equal("IcePlanet_FinalComic", SceneName);
         }
 
-        // ---- 4. the water boss ----
+        // ---- the water boss ----
 
         static BossSpruteLogic Sprute => UnityEngine.Object.FindObjectOfType<BossSpruteLogic>();
 
@@ -491,7 +491,7 @@ namespace Game.Tests
             Assert.Equal("WaterPlanet_Final", SceneName);
         }
 
-        // ---- 5. the jungle boss ----
+        // ---- the jungle boss ----
 
         static BossUterusController Uterus;
         static bool InAir => Body(Uterus).GetBool("InAir");
@@ -574,7 +574,7 @@ namespace Game.Tests
             Assert.Equal("JunglePlanet_FinalComic", SceneName);
         }
 
-        // ---- 6. the ice planet's turret ----
+        // ---- the ice planet's turret ----
 
         /// <summary>Shoots down each of the pool's drones 0.6 s after it comes, until done; the number downed (by the
         /// test or otherwise).</summary>
@@ -649,7 +649,7 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("Drones"));
         }
 
-        // ---- 7. the water planet's set-pieces ----
+        // ---- the water planet's set-pieces ----
 
         static void Swipe(float dx, float dy)
         {
@@ -724,7 +724,7 @@ namespace Game.Tests
             Assert.False(GameObject.Find("BossTurret/Head/Bullets").GetComponent<ParticleSystem>().isPlaying);
         }
 
-        // ---- 8. the lava planet's props ----
+        // ---- the lava planet's props ----
 
         [Fact]
         public void TheLavaValvesPuffBurningSmokeAndTheButtonKnockedDownOpensTheGate()
@@ -761,7 +761,7 @@ namespace Game.Tests
             Assert.InRange(turns, 3, 6);
         }
 
-        // ---- 9. the laser gun from the robot ----
+        // ---- the laser gun from the robot ----
 
         [Fact]
         public void TheRobotGivesTheLaserGunOnce()

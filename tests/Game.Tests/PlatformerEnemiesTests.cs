@@ -45,7 +45,7 @@ namespace Game.Tests
         static Color Skin(EnemyCore enemy) => Look(enemy).GetComponent<RendererGroundHandler>().GetCurrentColor();
         static float Health => Player.statsPlayer.CurrentHealth;
 
-        // ---- 1. the ground enemies' life (a Clesh of JunglePlanet_Forest, walking within 11 and 21) ----
+        // ---- the ground enemies' life (a Clesh of JunglePlanet_Forest, walking within 11 and 21) ----
 
         [Fact]
         public void AGroundEnemyPatrolsWithinItsLimitsTurningAtThem()
@@ -144,7 +144,7 @@ namespace Game.Tests
             Assert.NotEqual(x, clesh.transform.position.x);
         }
 
-        // ---- 5. the Clesh ----
+        // ---- the Clesh ----
 
         [Fact]
         public void ACleshChasesThePlayerInItsZoneBitesInReachAndChasesAgainWhenItGetsAway()
@@ -215,7 +215,7 @@ namespace Game.Tests
             Assert.Equal(0, effects.childCount);
         }
 
-        // ---- 2. the soldier (IcePlanet_BunkerPart1, walking within 14 and 22) ----
+        // ---- the soldier (IcePlanet_BunkerPart1, walking within 14 and 22) ----
 
         static ParticleSystem Bullets(Component gun) =>
             gun.GetComponentsInChildren<ParticleSystem>().Single(p => p.GetComponent<BulletsParticleControll>());
@@ -275,7 +275,7 @@ namespace Game.Tests
             Assert.False(Bullets(soldier).loop);
         }
 
-        // ---- 3. the titan (IcePlanet_Part2, walking within 15 and 25) ----
+        // ---- the titan (IcePlanet_Part2, walking within 15 and 25) ----
 
         [Fact]
         public void ATitanAtItsLimitFiresItsTwoGunsInTurn()
@@ -332,7 +332,7 @@ namespace Game.Tests
             Assert.True(Field<AudioSource>(titan, "runningAudioSourc").isPlaying);
         }
 
-        // ---- 4. the defender (WaterPlanet_Start, walking within 13 and 23) ----
+        // ---- the defender (WaterPlanet_Start, walking within 13 and 23) ----
 
         [Fact]
         public void ADefenderZapsThePlayerGrabsItUntilThePlayerTapsFreeThenLiesStunnedAndChasesAgain()
@@ -371,7 +371,7 @@ namespace Game.Tests
             Assert.True(Field<bool>(defender, "isMove"));
         }
 
-        // ---- 6. the ram wheel (LavaPlanet_Start, patrolling within 14 and 26) ----
+        // ---- the ram wheel (LavaPlanet_Start, patrolling within 14 and 26) ----
 
         [Fact]
         public void ARamWheelChargesFasterAndFasterRamsThePlayerAwayAndBlowsUpWhenItDies()
@@ -403,7 +403,7 @@ namespace Game.Tests
             Assert.InRange(Time.time - time, 0.75f, 0.85f);
         }
 
-        // ---- 7. the drones: a gun drone of LavaPlanet_Part2 at (15, 5), the lightning drones' pool of StonePlanet_Underground ----
+        // ---- the drones: a gun drone of LavaPlanet_Part2 at (15, 5), the lightning drones' pool of StonePlanet_Underground ----
 
         [Fact]
         public void AGunDroneFollowsAndShootsThePlayerInItsZoneAndFliesBackWhenThePlayerLeaves()
@@ -491,7 +491,7 @@ namespace Game.Tests
             Assert.Equal(100f, Drones(pool).First(d => d.IsNowAlive()).statsSystem.CurrentHealth);
         }
 
-        // ---- 8. the spawner (JunglePlanet_Cave: up to 2 Clesh, one each 3 s, within 39 and 51) ----
+        // ---- the spawner (JunglePlanet_Cave: up to 2 Clesh, one each 3 s, within 39 and 51) ----
 
         [Fact]
         public void ASpawnerKeepsItsEnemiesAliveUpToItsMaximumBringingTheDeadOnesBack()
@@ -535,7 +535,7 @@ namespace Game.Tests
             Assert.False(first.IsNowAlive());
         }
 
-        // ---- 9. the portals ----
+        // ---- the portals ----
 
         [Fact]
         public void AOneTimePortalSpawnsItsEnemiesWhenThePlayerEntersAndIsGoneOnceTheyAreDead()
@@ -597,7 +597,7 @@ namespace Game.Tests
             Assert.All(inside, e => Assert.True(e.IsNowAlive() && !e.IsDied));
         }
 
-        // ---- 10. eggs and cocoons (JunglePlanet_Tree: a cocoon hanging at 14, an egg at 24 whose nest holds 2 Clesh; the
+        // ---- eggs and cocoons (JunglePlanet_Tree: a cocoon hanging at 14, an egg at 24 whose nest holds 2 Clesh; the
         // level's bramble at 20 between) ----
 
         [Fact]
@@ -674,7 +674,7 @@ namespace Game.Tests
             Assert.True(dead.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("isDead"));
         }
 
-        // ---- 11. the anger zone (the cocoon's: 8 by 4 under it) ----
+        // ---- the anger zone (the cocoon's: 8 by 4 under it) ----
 
         [Fact]
         public void AnAngerZoneTellsThePlayerComingInAndGoingOutAndIsLargerWhileThePlayerIsIn()
@@ -696,7 +696,7 @@ namespace Game.Tests
             Assert.Equal(Color.clear, label.color);
         }
 
-        // ---- 12. the developers' enemy test panel ----
+        // ---- the developers' enemy test panel ----
 
         [Fact]
         public void TheEnemyTestPanelGivesTheTypedValuesToTheEnemyItSpawns()

@@ -50,7 +50,7 @@ namespace Game.Tests
         static void Shoot(GameObject target) =>
             Player.attackSystem.GetComponentInChildren<BulletsParticleControll>().gameObject.SendMessage("OnParticleCollision", target);
 
-        // ---- 1. damage zones ----
+        // ---- damage zones ----
 
         [Fact]
         public void ThornsHurtAsThePlayerStepsInOnceAndAgainAfterSteppingOutAndBack()
@@ -107,7 +107,7 @@ namespace Game.Tests
             Assert.True(Until(() => !Player.IsStunned, 0.15f));
         }
 
-        // ---- 2. the kill zone ----
+        // ---- the kill zone ----
 
         static GameObject Body(string name, string tag, float x, float y)
         {
@@ -134,7 +134,7 @@ namespace Game.Tests
             Assert.False(Stats.IsDied);
         }
 
-        // ---- 3. loot boxes and breakable walls ----
+        // ---- loot boxes and breakable walls ----
 
         [Fact]
         public void ALootBoxKickedAgainstItsRockBreaksAtTheThirdKickIntoPiecesAndLoot()
@@ -178,7 +178,7 @@ namespace Game.Tests
             Walk(1f, () => Player.transform.position.x > 28f);
             Assert.True(Player.transform.position.x > 28f, "the way is open");
         }
-        // ---- 4. checkpoints and exits ----
+        // ---- checkpoints and exits ----
 
         /// <summary>Walks right from the second checkpoint until the way out takes over; the scenes loaded meanwhile.</summary>
         static List<string> WalkOut(string scene)
@@ -264,7 +264,7 @@ namespace Game.Tests
             Assert.Equal(Find("Level/PylonPoint2").position, Find("Level/Pylon").position);
             Assert.False(Find("Level/SavePoint1").GetComponent<BoxCollider2D>().enabled, "spent");
         }
-        // ---- 5. player areas ----
+        // ---- player areas ----
 
         [Theory]
         [InlineData(false)]
@@ -294,7 +294,7 @@ namespace Game.Tests
             Assert.NotEqual(x, platform.position.x);
         }
 
-        // ---- 6. the pylon ----
+        // ---- the pylon ----
 
         [Fact]
         public void ThePylonRisesAPointAfterTheCameraCutToItAndOnlyOnePointAtATime()
@@ -319,7 +319,7 @@ namespace Game.Tests
             Assert.Equal(points[1].position, pylon.transform.position);
         }
 
-        // ---- 7. pools and spawners ----
+        // ---- pools and spawners ----
 
         [Fact]
         public void StonesFallFromTheRoofEveryFewSecondsHurtThePlayerUnderThemAndGoBackToThePool()
@@ -381,7 +381,7 @@ namespace Game.Tests
             Assert.Empty(spawn.GetComponentsInChildren<EmergingCrystal>());
         }
 
-        // ---- 8. moving platforms and the conveyor ----
+        // ---- moving platforms and the conveyor ----
 
         [Fact]
         public void TheLiftStartsWhenSteppedOnAndCarriesThePlayerUpAndDownWithinItsLimitsItsPoleStretching()
@@ -450,7 +450,7 @@ namespace Game.Tests
             EngineHost.Release();
         }
 
-        // ---- 9. hazards and props ----
+        // ---- hazards and props ----
 
         [Fact]
         public void ThePushPlatformSweepsTheGroundAndShocksAndThrowsBackThePlayerItTouchesOncePerSecond()
@@ -498,7 +498,7 @@ namespace Game.Tests
             Walk(1f, () => Player.transform.position.x > 12f, 2f);
             Assert.True(Player.transform.position.x > 12f);
         }
-        // ---- 10. backgrounds and decoration ----
+        // ---- backgrounds and decoration ----
 
         static Transform Background(string path) => Find("CameraContainer(Clone)/Background/" + path);
 

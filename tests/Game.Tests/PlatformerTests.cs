@@ -36,7 +36,7 @@ namespace Game.Tests
             return volume;
         }
 
-        // ---- 1. level start ----
+        // ---- level start ----
 
         [Fact]
         public void TheLevelStartsWithItsCameraHudAndPlayerOnTheFirstSpawnPointAndItsMusic()
@@ -104,7 +104,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "hum", "spawn" }, nest.GetComponents<AudioSource>().Select(s => s.clip.name));
         }
 
-        // ---- 2. run and jump ----
+        // ---- run and jump ----
 
         [Fact]
         public void TheMovementJoystickRunsThePlayerBothWaysAndStopsOnRelease()
@@ -144,7 +144,7 @@ namespace Game.Tests
             Assert.True(twice > single + 1f, $"double jump {twice} over single {single}");
         }
 
-        // ---- 3. gun, 4. weapons ----
+        // ---- gun, weapons ----
 
         static Transform Mount => Player.attackSystem.GetComponentInChildren<BoneFollowerUpdatable>().transform;
         static Image Ammunition => Field<Image>(Hud.attackJoystick, "ammunitionImage");
@@ -227,7 +227,7 @@ namespace Game.Tests
             Assert.Equal("Weapon_Shotgun(Clone)", Mount.Cast<Transform>().Single().name);
         }
 
-        // ---- 6. health ----
+        // ---- health ----
 
         static StatsPlayer Stats => Player.statsPlayer;
 
@@ -313,7 +313,7 @@ namespace Game.Tests
             Assert.True(target.IsDied);
         }
 
-        // ---- 7. checkpoints ----
+        // ---- checkpoints ----
 
         static void WalkTo(float x)
         {
@@ -374,7 +374,7 @@ namespace Game.Tests
             Assert.Equal(20, Crystals.amount);
         }
 
-        // ---- 8. loot ----
+        // ---- loot ----
 
         static LootInPanelConsumable Slot(LootController.DropType type) => Hud.lootController.GetDropByType(type).lootInPanel;
 
@@ -493,7 +493,7 @@ namespace Game.Tests
             Assert.True(Until(() => second.IsDied, 2f));
         }
 
-        // ---- 9. HUD ----
+        // ---- HUD ----
 
         static float TopPanelY => GameObject.Find("TopControls").transform.localPosition.y;
 
@@ -569,7 +569,7 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("BossBar"));
         }
 
-        // ---- 10. camera ----
+        // ---- camera ----
 
         static CameraPlatformer Cam => Camera.main.GetComponent<CameraPlatformer>();
 
@@ -659,7 +659,7 @@ namespace Game.Tests
             Assert.InRange(Camera.main.transform.position.x, 5f, 8f);
         }
 
-        // ---- 11. scene flow ----
+        // ---- scene flow ----
 
         static void Register(string scene) => EngineHost.RegisterScene(scene, () => { });
 
@@ -752,7 +752,7 @@ namespace Game.Tests
             Assert.True(table != null && table.Find("Time").gameObject.activeSelf, "the results shown and filled");
         }
 
-        // ---- 12. update loops and pools ----
+        // ---- update loops and pools ----
 
         [Fact]
         public void AParticlePoolRefusesWhenFullAndReusesAFinishedParticle()

@@ -58,7 +58,7 @@ namespace Game.Tests
                 Hit(enemy, 100f);
         }
 
-        // ---- 1. the campaign level ----
+        // ---- the campaign level ----
 
         [Fact]
         public void CampaignLevelIntroTypesTheStageNameAndStartsTheAttack()
@@ -188,7 +188,7 @@ namespace Game.Tests
             Assert.Equal(level, SaveManager.GetCurrentLevel());
         }
 
-        // ---- 2. the comics level ----
+        // ---- the comics level ----
 
         [Fact]
         public void ComicsLevelFliesItsListAtGradeZeroWaveAfterWaveAndGoesOnToTheNextComicOnTheTimer()
@@ -221,7 +221,7 @@ namespace Game.Tests
             Assert.Equal(nameof(Scenes.ComicStoryPart9_15), Scene);
         }
 
-        // ---- 3. stage modification ----
+        // ---- stage modification ----
 
         [Theory]
         [InlineData("SATELITE4", 0, 230, 255, false, 2f)]
@@ -248,7 +248,7 @@ namespace Game.Tests
             Assert.False(bee.activeSelf);
         }
 
-        // ---- 4. the player's ship ----
+        // ---- the player's ship ----
 
         [Fact]
         public void ShipFollowsTheFingerWithinItsLimitsOnceTheIntroIsOver()
@@ -296,7 +296,7 @@ namespace Game.Tests
             Assert.True(Fly._isLevelEnded);
         }
 
-        // ---- 5. the ship's weapons ----
+        // ---- the ship's weapons ----
 
         [Fact]
         public void FireStreamOfTheSavedGradeShootsDownWhatFliesIntoIt()
@@ -364,7 +364,7 @@ namespace Game.Tests
             AssertAt(Ship.transform.position.x, Ship.transform.position.y, rocket.transform);
         }
 
-        // ---- 6-11. the enemies ----
+        // ---- the enemies ----
 
         [Fact]
         public void BeesFlyTheirPathShootAndHealTheShipWhenTheWholeChunkIsDestroyed()
@@ -571,7 +571,7 @@ namespace Game.Tests
             Assert.Equal(!on, Find<AudioSource>("Bomber1").mute);
         }
 
-        // ---- 12. enemy projectiles ----
+        // ---- enemy projectiles ----
 
         [Fact]
         public void EnemyProjectilesHitTheShipForTheirStageDamageAndGoBackToTheirPools()
@@ -603,7 +603,7 @@ namespace Game.Tests
             Assert.Empty(Active("EnemyShells"));
         }
 
-        // ---- 13. asteroids and stones ----
+        // ---- asteroids and stones ----
 
         [Fact]
         public void AsteroidsComeFromTheSpawnPointAndBreakInTwoHits()
@@ -657,7 +657,7 @@ namespace Game.Tests
             Assert.Empty(Active("Stones"));
         }
 
-        // ---- 14. pickups ----
+        // ---- pickups ----
 
         [Fact]
         public void PickupsHealDoubleTheFireShieldAndCountCrystals()

@@ -60,7 +60,7 @@ namespace Game.Tests
 
         static Scenes ActiveScene => (Scenes)Enum.Parse(typeof(Scenes), SceneManager.GetActiveScene().name);
 
-        // ---- 1. the map opens at the saved level ----
+        // ---- the map opens at the saved level ----
 
         [Fact]
         public void TheMapOpensAtTheSavedLevel()
@@ -105,7 +105,7 @@ namespace Game.Tests
             Assert.Equal(StopOf(6), (Vector2)Systems.Station.transform.position);
         }
 
-        // ---- 2. the crystal wallet ----
+        // ---- the crystal wallet ----
 
         [Fact]
         public void AddedCrystalsAreSavedCountedUpAndShowTheTravelArrow()
@@ -132,7 +132,7 @@ namespace Game.Tests
             Assert.Equal("40", Label("TotalCrystals"));
         }
 
-        // ---- 3. travel to the next planet ----
+        // ---- travel to the next planet ----
 
         [Fact]
         public void TravelPaysAdvancesAndMovesTheStationAndCamera()
@@ -194,7 +194,7 @@ namespace Game.Tests
             Assert.False(Find("SpaceshipLevel").activeSelf || Find("BotMidPanel/Info").activeSelf);
         }
 
-        // ---- 4. planet, satellite and belt panels ----
+        // ---- planet, satellite and belt panels ----
 
         [Fact]
         public void APlanetsPanelAttacksItsLevelWithItsWeaponAndARareChest()
@@ -282,7 +282,7 @@ namespace Game.Tests
             Assert.False(Find("BotMidPanel/Info").activeSelf);
         }
 
-        // ---- 5. satellite mining ----
+        // ---- satellite mining ----
 
         [Fact]
         public void AConqueredSatelliteMinesUpToItsCapAndCollectingAddsThem()
@@ -326,7 +326,7 @@ namespace Game.Tests
             Assert.Equal(1f / 15f, Find<Image>("SATELITE1/Indicators/CrystalsMined/Fill").fillAmount, 3);
         }
 
-        // ---- 6. the shop ----
+        // ---- the shop ----
 
         [Fact]
         public void TheShopSellsHealsAndBombsForCrystals()
@@ -363,7 +363,7 @@ namespace Game.Tests
             Assert.Equal(3, SaveManager.GetTotalHeals());
         }
 
-        // ---- 7. ship upgrades ----
+        // ---- ship upgrades ----
 
         static bool[] Pips(string grade) => Enumerable.Range(0, 5).Select(i => Find(grade).transform.GetChild(i).gameObject.activeSelf).ToArray();
 
@@ -417,7 +417,7 @@ namespace Game.Tests
             Assert.Equal(1f, Find<CanvasGroup>("TopMidPanel/Container").alpha);
         }
 
-        // ---- 8. crystal packs ----
+        // ---- crystal packs ----
 
         [Fact]
         public void ACrystalPackIsGivenOnlyByASucceededPurchaseAndOnlyOnce()
@@ -434,7 +434,7 @@ namespace Game.Tests
             Assert.Equal(510, SaveManager.GetTotalCrystals());
         }
 
-        // ---- 9. the map camera ----
+        // ---- the map camera ----
 
         static void Drag(float fromX, float toX, float y)
         {
@@ -477,7 +477,7 @@ namespace Game.Tests
             finally { Screen.width = 1920; }
         }
 
-        // ---- 10. chests ----
+        // ---- chests ----
 
         static ChestsSystem Chest => GUIManager.Instance.chestsSystem;
 
@@ -532,7 +532,7 @@ namespace Game.Tests
             Assert.True(amounts.Min() == 5 && amounts.Max() == 9, "amounts cover min..max, both included");
         }
 
-        // ---- 11. the daily chest ----
+        // ---- the daily chest ----
 
         [Fact]
         public void TheDailyChestIsReadyAfterItsCooldownOpensAndRestartsIt()
@@ -570,7 +570,7 @@ namespace Game.Tests
             Assert.InRange((DateTime.Now - SaveManager.GetDailyChestOpenTime()).TotalSeconds, -1, 60);
         }
 
-        // ---- 12. the results table ----
+        // ---- the results table ----
 
         /// <summary>Attacks the planet from the map, plays 3.5 s of its (empty) level, ends it and comes back.</summary>
         static TableOfResultsCanvas PlayIceAndReturn(bool victory)
@@ -621,7 +621,7 @@ namespace Game.Tests
             Assert.False(Chest.isChestAlready);
         }
 
-        // ---- 13. the back key ----
+        // ---- the back key ----
 
         [Fact]
         public void TheBackKeyClosesAnOpenChestElseSavesAndGoesToTheMainMenu()
