@@ -437,7 +437,7 @@ namespace Game.Tests
         public void OffTheConveyorOntoALedgeAtItsEndThePlayerRunsAtItsOwnSpeed()
         {
             Start("StonePlanet_Boss");
-            var ledge = new GameObject("Ledge") { layer = 8, tag = "Ground" };
+            var ledge = new GameObject("Ledge") { layer = PlatformerLevels.GroundLayer, tag = "Ground" };
             ledge.transform.position = new Vector3(28f, 0f, 0f);
             ledge.AddComponent<BoxCollider2D>().size = new Vector2(4.2f, 1f);   // from 25.9, flush with the belt's top
             Walk(1f, () => Player.transform.position.x > 2f);

@@ -153,7 +153,7 @@ namespace Game.Tests
         /// <summary>Something to shoot at, standing on the ground: an entity on the enemies' layer.</summary>
         static StatsSystem Target(float x, float health)
         {
-            var go = new GameObject("Target") { layer = 10, tag = "Enemy" };
+            var go = new GameObject("Target") { layer = PlatformerLevels.EnemyLayer, tag = "Enemy" };
             go.transform.position = new Vector3(x, 1f, 0f);
             go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
             go.AddComponent<Rigidbody2D>();
@@ -438,7 +438,7 @@ namespace Game.Tests
         /// <summary>A Clesh egg (an enemy that waits to hatch) on the ground: a target for the bombs.</summary>
         static Platformer.Enemy.CleshEgg Egg(float x)
         {
-            var go = new GameObject("Egg") { layer = 10, tag = "Enemy" };
+            var go = new GameObject("Egg") { layer = PlatformerLevels.EnemyLayer, tag = "Enemy" };
             go.transform.position = new Vector3(x, 1f, 0f);
             var box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(1f, 2f);
@@ -452,7 +452,7 @@ namespace Game.Tests
         public void NoBombIsSpentOnAnEnemyBehindAWall()
         {
             StartLevelWith(bombs: 2);
-            var wall = new GameObject("Wall") { layer = 8, tag = "Ground" };
+            var wall = new GameObject("Wall") { layer = PlatformerLevels.GroundLayer, tag = "Ground" };
             wall.transform.position = new Vector3(4f, 2f, 0f);
             wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 4f);
             var egg = Egg(8f);
@@ -473,7 +473,7 @@ namespace Game.Tests
             GameObject prefab = EngineHost.Prefab("Bomb");
             prefab.AddComponent<CircleCollider2D>().radius = 0.3f;
             var bomb = prefab.AddComponent<BombshellAttack>();
-            bomb.attackLayer = 1 << 10;
+            bomb.attackLayer = 1 << PlatformerLevels.EnemyLayer;
             bomb.radiusInjury = 2f;
             bomb.mainRenderer = prefab.AddComponent<SpriteRenderer>();
             bomb.explosionParticle = prefab.AddComponent<ParticleSystem>();
