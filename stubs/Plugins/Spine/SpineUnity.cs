@@ -24,7 +24,7 @@ namespace Spine.Unity
         public SkeletonDataAsset SkeletonDataAsset => skeletonDataAsset;
         public Skeleton Skeleton => skeleton;
 
-        /// <summary>Unity builds the mesh here; nothing is drawn in this port.</summary>
+        /// <summary>Unity builds the mesh here; nothing is drawn here.</summary>
         public virtual void LateUpdate() { }
     }
 
