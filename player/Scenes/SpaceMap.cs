@@ -107,9 +107,9 @@ namespace GamePlayer
             return planet;
         }
 
-        static Satelite Satellite(Transform system, string name, int k, float x, Transform wallet)
+        static Satelite Satellite(Transform system, string name, int index, float x, Transform wallet)
         {
-            GameObject go = Build.Sprite(name, system, k == 0 ? -2.5f : 2.5f, 3.2f, 0.8f, 0.8f).gameObject;
+            GameObject go = Build.Sprite(name, system, index == 0 ? -2.5f : 2.5f, 3.2f, 0.8f, 0.8f).gameObject;
             go.AddComponent<CircleCollider2D>().radius = 0.5f;
             go.AddComponent<Miner>().minutesPerCrysttal = 5;
             var satellite = go.AddComponent<Satelite>();
