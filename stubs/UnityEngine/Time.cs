@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float frameTime, scaledDelta, unscaledDeltaTime_, realtime;
+        static float frameTime, scaledDelta, unscaledDelta, realtime;
         internal static float fixedTime;
         internal static bool inFixedStep;
         static float scale = 1f;
@@ -11,7 +11,7 @@ namespace UnityEngine
         public static float time => inFixedStep ? fixedTime : frameTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : scaledDelta;
         public static float unscaledTime => realtime;
-        public static float unscaledDeltaTime => unscaledDeltaTime_;
+        public static float unscaledDeltaTime => unscaledDelta;
         public static float realtimeSinceStartup => realtime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static void BeginFrame(float dt)
         {
             frameCount++;
-            unscaledDeltaTime_ = dt;
+            unscaledDelta = dt;
             realtime += dt;
             scaledDelta = dt * scale;
             frameTime += scaledDelta;
@@ -32,7 +32,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            frameTime = scaledDelta = unscaledDeltaTime_ = realtime = fixedTime = 0f;
+            frameTime = scaledDelta = unscaledDelta = realtime = fixedTime = 0f;
             frameCount = 0;
             scale = 1f;
             fixedDeltaTime = 0.02f;
