@@ -36,7 +36,7 @@ namespace Game.Tests
             return volume;
         }
 
-        // ---- 1. level start ----
+        // ---- level start ----
 
         [Fact]
         public void TheLevelStartsWithItsCameraHudAndPlayerOnTheFirstSpawnPointAndItsMusic()
@@ -104,7 +104,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "hum", "spawn" }, nest.GetComponents<AudioSource>().Select(s => s.clip.name));
         }
 
-        // ---- 2. run and jump ----
+        // ---- run and jump ----
 
         [Fact]
         public void TheMovementJoystickRunsThePlayerBothWaysAndStopsOnRelease()
@@ -144,7 +144,7 @@ namespace Game.Tests
             Assert.True(twice > single + 1f, $"double jump {twice} over single {single}");
         }
 
-        // ---- 3. gun, 4. weapons ----
+        // ---- gun, weapons ----
 
         static Transform Mount => Player.attackSystem.GetComponentInChildren<BoneFollowerUpdatable>().transform;
         static Image Ammunition => Field<Image>(Hud.attackJoystick, "ammunitionImage");
@@ -153,7 +153,7 @@ namespace Game.Tests
         /// <summary>Something to shoot at, standing on the ground: an entity on the enemies' layer.</summary>
         static StatsSystem Target(float x, float health)
         {
-            var go = new GameObject("Target") { layer = 10, tag = "Enemy" };
+            var go = new GameObject("Target") { layer = PlatformerLevels.EnemyLayer, tag = "Enemy" };
             go.transform.position = new Vector3(x, 1f, 0f);
             go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
             go.AddComponent<Rigidbody2D>();
@@ -227,7 +227,7 @@ namespace Game.Tests
             Assert.Equal("Weapon_Shotgun(Clone)", Mount.Cast<Transform>().Single().name);
         }
 
-        // ---- 6. health ----
+        // ---- health ----
 
         static StatsPlayer Stats => Player.statsPlayer;
 
@@ -313,7 +313,7 @@ namespace Game.Tests
             Assert.True(target.IsDied);
         }
 
-        // ---- 7. checkpoints ----
+        // ---- checkpoints ----
 
         static void WalkTo(float x)
         {
@@ -374,7 +374,7 @@ namespace Game.Tests
             Assert.Equal(20, Crystals.amount);
         }
 
-        // ---- 8. loot ----
+        // ---- loot ----
 
         static LootInPanelConsumable Slot(LootController.DropType type) => Hud.lootController.GetDropByType(type).lootInPanel;
 
@@ -438,7 +438,7 @@ namespace Game.Tests
         /// <summary>A Clesh egg (an enemy that waits to hatch) on the ground: a target for the bombs.</summary>
         static Platformer.Enemy.CleshEgg Egg(float x)
         {
-            var go = new GameObject("Egg") { layer = 10, tag = "Enemy" };
+            var go = new GameObject("Egg") { layer = PlatformerLevels.EnemyLayer, tag = "Enemy" };
             go.transform.position = new Vector3(x, 1f, 0f);
             var box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(1f, 2f);
@@ -452,7 +452,7 @@ namespace Game.Tests
         public void NoBombIsSpentOnAnEnemyBehindAWall()
         {
             StartLevelWith(bombs: 2);
-            var wall = new GameObject("Wall") { layer = 8, tag = "Ground" };
+            var wall = new GameObject("Wall") { layer = PlatformerLevels.GroundLayer, tag = "Ground" };
             wall.transform.position = new Vector3(4f, 2f, 0f);
             wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 4f);
             var egg = Egg(8f);
@@ -473,7 +473,7 @@ namespace Game.Tests
             GameObject prefab = EngineHost.Prefab("Bomb");
             prefab.AddComponent<CircleCollider2D>().radius = 0.3f;
             var bomb = prefab.AddComponent<BombshellAttack>();
-            bomb.attackLayer = 1 << 10;
+            bomb.attackLayer = 1 << PlatformerLevels.EnemyLayer;
             bomb.radiusInjury = 2f;
             bomb.mainRenderer = prefab.AddComponent<SpriteRenderer>();
             bomb.explosionParticle = prefab.AddComponent<ParticleSystem>();
@@ -493,7 +493,7 @@ namespace Game.Tests
             Assert.True(Until(() => second.IsDied, 2f));
         }
 
-        // ---- 9. HUD ----
+        // ---- HUD ----
 
         static float TopPanelY => GameObject.Find("TopControls").transform.localPosition.y;
 
@@ -569,7 +569,7 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("BossBar"));
         }
 
-        // ---- 10. camera ----
+        // ---- camera ----
 
         static CameraPlatformer Cam => Camera.main.GetComponent<CameraPlatformer>();
 
@@ -659,7 +659,7 @@ namespace Game.Tests
             Assert.InRange(Camera.main.transform.position.x, 5f, 8f);
         }
 
-        // ---- 11. scene flow ----
+        // ---- scene flow ----
 
         static void Register(string scene) => EngineHost.RegisterScene(scene, () => { });
 
@@ -752,7 +752,7 @@ namespace Game.Tests
             Assert.True(table != null && table.Find("Time").gameObject.activeSelf, "the results shown and filled");
         }
 
-        // ---- 12. update loops and pools ----
+        // ---- update loops and pools ----
 
         [Fact]
         public void AParticlePoolRefusesWhenFullAndReusesAFinishedParticle()
