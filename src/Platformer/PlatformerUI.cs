@@ -2,7 +2,6 @@ namespace Platformer
 {
 	using System;
 	using System.Collections;
-	using System.Collections.Generic;
 	using FenveFen;
 	using UnityEngine;
 	using UnityEngine.EventSystems;
@@ -210,11 +209,11 @@ namespace Platformer
 		{
 			get
 			{
-				return fieldPlayerHasControllButtons;
+				return hasControllButtons;
 			}
 			private set
 			{
-				fieldPlayerHasControllButtons = value;
+				hasControllButtons = value;
 				PlayerController.CurrentPlayer.playerRenderer.SetHasControll(value);
 			}
 		}
@@ -279,9 +278,7 @@ namespace Platformer
 
 		private Tween enableControllsTween;
 
-		private bool fieldPlayerHasControllButtons;
-
-		private static Dictionary<string, int> apo;
+		private bool hasControllButtons;
 
 		void Awake()
 		{
