@@ -96,23 +96,23 @@ namespace Platformer.LevelLogic
             if (isParticleOnSpawn)
                 particleOnSpawn.Play();
 
-            List<IElementInPool> check = new List<IElementInPool>();
+            List<IElementInPool> inactiveElements = new List<IElementInPool>();
             foreach (IElementInPool elem in pullElements)
             {
                 if (!elem.IsNowAlive())
                 {
-                    check.Add(elem);
+                    inactiveElements.Add(elem);
                 }
             }
             IElementInPool result;
-            if (check.Count == 0)
+            if (inactiveElements.Count == 0)
             {
                 result = InstantiateOne();
                 result.Activate(position);
             }
             else
             {
-                result = check[UnityEngine.Random.Range(0, check.Count)];
+                result = inactiveElements[UnityEngine.Random.Range(0, inactiveElements.Count)];
                 result.Activate(position);
             }
             return result;
@@ -121,10 +121,10 @@ namespace Platformer.LevelLogic
         IElementInPool InstantiateOne()
         {
             GameObject element = pullElements[UnityEngine.Random.Range(0, pullElements.Count)].GetInstance();
-            GameObject ob = Instantiate(element, transform);
-            IElementInPool elemPull = ob.GetComponent<IElementInPool>();
+            GameObject instance = Instantiate(element, transform);
+            IElementInPool elemPull = instance.GetComponent<IElementInPool>();
 
-            IUpdateHandler elemLogic = ob.GetComponent<IUpdateHandler>();
+            IUpdateHandler elemLogic = instance.GetComponent<IUpdateHandler>();
             if (elemLogic != null)
             {
                 updateElement.Add(elemLogic);
