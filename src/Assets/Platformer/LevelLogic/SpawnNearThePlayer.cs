@@ -87,8 +87,8 @@ namespace Platformer.LevelLogic
 
         private IElemUpdLogicHandler InstantiateOne(GameObject elemetInstance)
         {
-            GameObject ob = Instantiate(emergingCrystalPrefab, transform);
-            IElemUpdLogicHandler elem = ob.GetComponent<IElemUpdLogicHandler>();
+            GameObject instance = Instantiate(emergingCrystalPrefab, transform);
+            IElemUpdLogicHandler elem = instance.GetComponent<IElemUpdLogicHandler>();
             poolElements.Add(elem);
             poolCount++;
             return elem;
