@@ -59,7 +59,7 @@ namespace Platformer.Enemy
         }
 
         #region func
-        public bool IsPossibilityDamage(Platformer.Attack.IUniqueAttack attackType)
+        public bool IsPossibilityDamage(Platformer.Attack.IUniqueAttack weaponEffect)
         {
             return meshRenderer.isVisible;
         }

@@ -184,14 +184,14 @@ namespace Platformer.Enemy
             }
         }
 
-        public override bool IsPossibilityDamage(IUniqueAttack weaponName)
+        public override bool IsPossibilityDamage(IUniqueAttack weaponEffect)
         {
             if (stateLogic == EnemyStateLogic.AttackTarget)
             {
                 return false;
             }
 
-            return base.IsPossibilityDamage(weaponName);
+            return base.IsPossibilityDamage(weaponEffect);
         }
 
         public override void SetStunned(bool changeIsKinematic = true)

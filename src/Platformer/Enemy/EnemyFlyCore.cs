@@ -141,7 +141,7 @@ namespace Platformer.Enemy
 		}
         #endregion
 
-        public bool IsPossibilityDamage(Platformer.Attack.IUniqueAttack weaponName){
+        public bool IsPossibilityDamage(Platformer.Attack.IUniqueAttack weaponEffect){
             return isActive;
         }
 		protected void OnTakeDamage (StatsSystem.DamageEventHandler damageEventHandler)

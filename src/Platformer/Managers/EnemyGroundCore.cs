@@ -209,7 +209,7 @@ namespace Platformer.Enemy
             isCanFlip = true;
         }
 
-        public virtual bool IsPossibilityDamage(Platformer.Attack.IUniqueAttack weaponName)
+        public virtual bool IsPossibilityDamage(Platformer.Attack.IUniqueAttack weaponEffect)
         {
             return enabled;
         }

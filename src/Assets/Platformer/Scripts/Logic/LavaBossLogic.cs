@@ -240,7 +240,7 @@ namespace Platformer.Enemy
             }
         }
 
-        public bool IsPossibilityDamage(Attack.IUniqueAttack weaponName)
+        public bool IsPossibilityDamage(Attack.IUniqueAttack weaponEffect)
         {
             return mainRenderer.IsVisible;
         }

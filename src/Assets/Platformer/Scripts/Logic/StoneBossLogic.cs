@@ -177,9 +177,9 @@ namespace Platformer.Enemy
             statsSystem.KillSelf();
         }
 
-        public bool IsPossibilityDamage(IUniqueAttack weaponName)
+        public bool IsPossibilityDamage(IUniqueAttack weaponEffect)
         {
-            if (weaponName == null)
+            if (weaponEffect == null)
                 return true;
 
             return rendererHandler.IsVisible;
