@@ -60,7 +60,7 @@ namespace Platformer.Enemy
 
         readonly int idMoveForward = Animator.StringToHash("MoveForward");
         readonly int idMoveBack = Animator.StringToHash("MoveBack");
-        readonly int idTakeAttack = Animator.StringToHash("TakeDamage");
+        readonly int idTakeDamage = Animator.StringToHash("TakeDamage");
 
         #region Base methods
         void Start()
@@ -192,7 +192,7 @@ namespace Platformer.Enemy
             if (!isAttackingNow)
             {
                 if(damageEventHandler.isCriticalDamage)
-                    animator.SetTrigger(idTakeAttack);
+                    animator.SetTrigger(idTakeDamage);
 
                 if (isMove)
                 {
