@@ -138,9 +138,9 @@ namespace Platformer.LevelLogic
             }
 
             rbRocket.gravityScale = 1;
-            float time = Time.time + finalRocketMovementTime;
+            float endTime = Time.time + finalRocketMovementTime;
 
-            while (Time.time < time)
+            while (Time.time < endTime)
             {
                 var currentTranPost = rocket.transform.position;
                 rocket.transform.position = Vector2.MoveTowards(rocket.transform.position, finalTargetPosition, 18 * Time.deltaTime);
