@@ -49,8 +49,7 @@ namespace Platformer.LevelLogic
             {
                 playerIsEnter = true;
                 PlatformerUI.Instance.HideUI(true);
-                PlayerController player = PlayerController.CurrentPlayer;
-                player.MoveTowardWhile(true, 2, OnPlayerSitteth);
+                PlayerController.CurrentPlayer.MoveTowardWhile(true, 2, OnPlayerSitteth);
             }
             else if (repeatHelpColor < 1)
             {
