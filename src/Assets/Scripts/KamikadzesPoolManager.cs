@@ -48,10 +48,10 @@ namespace SpaceFly
 				kamikadze.gameObject.SetActive (false);
 			}
 
-			foreach (Transform tmp in pathes.transform) {
+			foreach (Transform pathGroup in pathes.transform) {
 				List<Vector3[]> childPathes = new List<Vector3[]> ();
 
-				foreach (Transform child in tmp) {
+				foreach (Transform child in pathGroup) {
 					Vector3[] path = new Vector3[child.childCount];
 
 					for (int i = 0; i < child.childCount; i++) {
