@@ -38,15 +38,15 @@ namespace SpaceFly
 		{
 			if (inactiveExplosions.Count > 0)
 			{
-				Transform tempTransform = inactiveExplosions[0];
-				activeExplosions.Add(tempTransform);
-				inactiveExplosions.Remove(tempTransform);
-				tempTransform.transform.position = asteroidDestroyPoint;
-				tempTransform.gameObject.SetActive(true);
+				Transform explosion = inactiveExplosions[0];
+				activeExplosions.Add(explosion);
+				inactiveExplosions.Remove(explosion);
+				explosion.transform.position = asteroidDestroyPoint;
+				explosion.gameObject.SetActive(true);
 				
-				tempTransform.GetComponent<ParticleSystem>().Play();
+				explosion.GetComponent<ParticleSystem>().Play();
 				
-				StartCoroutine(WaitAndDeactivateExplosion(tempTransform));
+				StartCoroutine(WaitAndDeactivateExplosion(explosion));
 			}
 		}
 		
