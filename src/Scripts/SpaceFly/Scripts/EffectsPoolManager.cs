@@ -21,37 +21,37 @@ public class EffectsPoolManager : MonoBehaviour
 
     public void ActivateEffect(Vector2 position)
     {
-        GameObject g = null;
+        GameObject effect = null;
         if (_inactiveEffects.Count == 0)
         {
-            g = Instantiate(_activeEffects[0].gameObject, Vector2.zero, Quaternion.identity);
-            EffectWillActivate(g);
-            g.SetActive(false);
-            g.transform.SetParent(this.transform);
-            _inactiveEffects.Add(g.transform);
+            effect = Instantiate(_activeEffects[0].gameObject, Vector2.zero, Quaternion.identity);
+            EffectWillActivate(effect);
+            effect.SetActive(false);
+            effect.transform.SetParent(this.transform);
+            _inactiveEffects.Add(effect.transform);
         }
 
         if (_inactiveEffects.Count > 0)
         {
-            g = _inactiveEffects[0].gameObject;
-            _activeEffects.Add(g.transform);
-            _inactiveEffects.Remove(g.transform);
-            g.transform.position = position;
-            g.gameObject.SetActive(true);
-            EffectWillActivate(g);
+            effect = _inactiveEffects[0].gameObject;
+            _activeEffects.Add(effect.transform);
+            _inactiveEffects.Remove(effect.transform);
+            effect.transform.position = position;
+            effect.gameObject.SetActive(true);
+            EffectWillActivate(effect);
 
 
-            if (g.GetComponent<ParticleSystem>())
+            if (effect.GetComponent<ParticleSystem>())
             {
-                g.GetComponent<ParticleSystem>().Play();
+                effect.GetComponent<ParticleSystem>().Play();
             }
 
-            StartCoroutine(WaitAndDeactivateEffect(g.transform, delay));
+            StartCoroutine(WaitAndDeactivateEffect(effect.transform, delay));
         }
 
-        if (g != null)
+        if (effect != null)
         {
-            EffectDidActivate(g);
+            EffectDidActivate(effect);
         }
     }
 
