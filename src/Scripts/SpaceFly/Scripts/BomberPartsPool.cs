@@ -30,10 +30,10 @@ public class BomberPartsPool : EffectsPoolManager
     {
         for (int i = 0; i < effect.transform.childCount; i++)
         {
-            Rigidbody2D r = effect.transform.GetChild(i).GetComponent<Rigidbody2D>();
-            if (r != null)
+            Rigidbody2D rb = effect.transform.GetChild(i).GetComponent<Rigidbody2D>();
+            if (rb != null)
             {
-                r.AddForce(SpawnRandomForce(), ForceMode2D.Impulse);
+                rb.AddForce(SpawnRandomForce(), ForceMode2D.Impulse);
             }
         }
     }
