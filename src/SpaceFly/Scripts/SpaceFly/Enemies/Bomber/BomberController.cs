@@ -152,8 +152,8 @@ namespace SpaceFly.Enemies.Bomber
             PerformAttackFixedUpdate();
             if (rotate)
             {
-                var r = UnityEngine.Random.Range(rotationX / 10f, rotationX / 2f) * _multipliyerRotationX;
-                _rotX += Mathf.Abs(r);
+                var rotationStepX = UnityEngine.Random.Range(rotationX / 10f, rotationX / 2f) * _multipliyerRotationX;
+                _rotX += Mathf.Abs(rotationStepX);
                 if (_rotX >= _currentRotationX)
                 {
                     _multipliyerRotationX *= -1;
@@ -170,7 +170,7 @@ namespace SpaceFly.Enemies.Bomber
                 }
                 for (int i = 0; i < models.Length; i++)
                 {
-                    models[i].transform.Rotate(Vector3.right * r, Space.World);
+                    models[i].transform.Rotate(Vector3.right * rotationStepX, Space.World);
                 }
             }
         }
