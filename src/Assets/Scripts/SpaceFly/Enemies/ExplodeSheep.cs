@@ -74,7 +74,7 @@ namespace SpaceFly
 		}
 		
 		
-		public void Explode(GameObject gameObject)
+		public void Explode(GameObject bomber)
 		{
 			Debug.Log("Explode");
 			DestroysShip();
@@ -84,18 +84,18 @@ namespace SpaceFly
 			
 			DifferentSize();
 			
-			gameObject.GetComponent<BomberController>().enabled = false;
-			gameObject.GetComponent<PolygonCollider2D>().enabled = false;
-			StartCoroutine(_ResetBomberAfterDelay(gameObject, 7.0f));
+			bomber.GetComponent<BomberController>().enabled = false;
+			bomber.GetComponent<PolygonCollider2D>().enabled = false;
+			StartCoroutine(_ResetBomberAfterDelay(bomber, 7.0f));
 		}
 		
-		private IEnumerator _ResetBomberAfterDelay(GameObject gameObject, float delay)
+		private IEnumerator _ResetBomberAfterDelay(GameObject bomber, float delay)
 		{
 			yield return new WaitForSeconds(delay);
 
-			gameObject.SetActive(false);
-			gameObject.GetComponent<BomberController>().enabled = true;
-			gameObject.GetComponent<PolygonCollider2D>().enabled = true;
+			bomber.SetActive(false);
+			bomber.GetComponent<BomberController>().enabled = true;
+			bomber.GetComponent<PolygonCollider2D>().enabled = true;
 			for (int i = 0; i < partsStartingLocalPositions.Length; i++)
 			{
 				objShipParts[i].transform.localPosition = partsStartingLocalPositions[i];
