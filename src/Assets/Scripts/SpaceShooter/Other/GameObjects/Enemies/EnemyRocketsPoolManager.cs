@@ -24,19 +24,19 @@ namespace SpaceShooter{
             }
         }
 
-        public void DeactivateEnemyBonus(Transform eb){
-            ExplosionsPM.ActivateEffect(eb.position);
-            eb.gameObject.SetActive(false);
-            activeEnemyBonuses.Remove(eb);
-            inactiveEnemyBonuses.Add(eb);
+        public void DeactivateEnemyBonus(Transform enemyBonus){
+            ExplosionsPM.ActivateEffect(enemyBonus.position);
+            enemyBonus.gameObject.SetActive(false);
+            activeEnemyBonuses.Remove(enemyBonus);
+            inactiveEnemyBonuses.Add(enemyBonus);
         }
 
-        void LauchEB(Vector3 spawn, Vector3 target, Transform eb) {
-            eb.transform.position = spawn;
-            Vector3 vectorToTarget = target - eb.transform.position;
+        void LauchEB(Vector3 spawn, Vector3 target, Transform enemyBonus) {
+            enemyBonus.transform.position = spawn;
+            Vector3 vectorToTarget = target - enemyBonus.transform.position;
             float angle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x);
-            eb.transform.rotation = Quaternion.Euler(0, 0, angle * Mathf.Rad2Deg);
-            eb.gameObject.SetActive(true);
+            enemyBonus.transform.rotation = Quaternion.Euler(0, 0, angle * Mathf.Rad2Deg);
+            enemyBonus.gameObject.SetActive(true);
         }
     }
 }
