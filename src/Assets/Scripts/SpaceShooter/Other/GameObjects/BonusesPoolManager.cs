@@ -17,17 +17,17 @@ namespace SpaceShooter{
             }
         }
 
-        public void ActivateRandomBonus(Vector3 coinActivatePoint){
+        public void ActivateRandomBonus(Vector3 bonusActivatePoint){
             if (bonusesList.Count > 0) {
                 var idx = new List<int>();
-                coinActivatePoint.z = -2;
+                bonusActivatePoint.z = -2;
                 for (int i = 0; i < bonusesList.Count; i++) {
                     if (bonusesList[i].IsNowAlive() || bonusesList[i].GetDistinctive() == Enums.FlyBonusType.Crystals.ToString()) continue;
                     idx.Add(i);
                 }
                 if (idx.Count == 0) return;
                 var rand = idx[Random.Range(0, idx.Count)];
-                bonusesList[rand].Activate(coinActivatePoint);
+                bonusesList[rand].Activate(bonusActivatePoint);
             }
         }
         
