@@ -19,14 +19,14 @@ namespace SpaceShooter{
 
         public void ActivateRandomBonus(Vector3 bonusActivatePoint){
             if (bonusesList.Count > 0) {
-                var idx = new List<int>();
+                var freeIndices = new List<int>();
                 bonusActivatePoint.z = -2;
                 for (int i = 0; i < bonusesList.Count; i++) {
                     if (bonusesList[i].IsNowAlive() || bonusesList[i].GetDistinctive() == Enums.FlyBonusType.Crystals.ToString()) continue;
-                    idx.Add(i);
+                    freeIndices.Add(i);
                 }
-                if (idx.Count == 0) return;
-                var rand = idx[Random.Range(0, idx.Count)];
+                if (freeIndices.Count == 0) return;
+                var rand = freeIndices[Random.Range(0, freeIndices.Count)];
                 bonusesList[rand].Activate(bonusActivatePoint);
             }
         }
