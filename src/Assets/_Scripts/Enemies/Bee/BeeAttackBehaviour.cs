@@ -87,8 +87,8 @@ namespace SpaceFly.Enemies.Bee
 
             StartArcMoving();
 
-            StopCoroutine(MakeThreeShoots());
-            StartCoroutine(MakeThreeShoots());
+            StopCoroutine(MakeShots());
+            StartCoroutine(MakeShots());
         }
 
         public bool GetIsReadyToAttack()
@@ -105,7 +105,7 @@ namespace SpaceFly.Enemies.Bee
             });
         }
 
-        private IEnumerator MakeThreeShoots()
+        private IEnumerator MakeShots()
         {
             int numberOfShots = 2;
             for (int i = 0; i < numberOfShots; i++)
