@@ -18,7 +18,7 @@ namespace SpaceShooter{
         }
         
         private void OnMouseDown() {
-            GetComponent<Rigidbody2D>().DOMove((Vector2)StationHandler.instance.transform.position, 2.5f);
+            GetComponent<Rigidbody2D>().DOMove(StationHandler.instance.transform.position, 2.5f);
         }
 
         private void OnEnable() {
