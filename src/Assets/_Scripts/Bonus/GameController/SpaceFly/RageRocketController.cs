@@ -70,7 +70,7 @@ namespace SpaceFly
                     transform.position = new Vector2(_x, _y);
 
                     float AngleRad = Mathf.Atan2(transform.position.y - _previousPosition.y, transform.position.x - _previousPosition.x);
-                    float AngleDeg = (180.0f / Mathf.PI) * AngleRad;
+                    float AngleDeg = Mathf.Rad2Deg * AngleRad;
 
                     transform.rotation = Quaternion.Euler(0, 0, AngleDeg);
                     
