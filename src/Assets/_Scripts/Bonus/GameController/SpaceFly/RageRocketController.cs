@@ -111,12 +111,12 @@ namespace SpaceFly
             _deltaX = Random.Range(18f, 24f);
         }
 
-        public void ActivateLinear(Vector2 spawn, float angle)
+        public void ActivateLinear(Vector2 spawnPosition, float angle)
         {
             Invoke("DeactivateRageRocket", 4);
             
             linearDirection = Vector2.right.Rotate(angle);
-            transform.position = spawn;
+            transform.position = spawnPosition;
             transform.eulerAngles = new Vector3(0, 0, angle);
             
             gameObject.SetActive(true);
