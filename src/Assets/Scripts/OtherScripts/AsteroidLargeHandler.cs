@@ -117,8 +117,8 @@ namespace SpaceShooter
             if (!isBonusCatchedOnce)
             {
                 isBonusCatchedOnce = true;
-                float emptyBonusChance = Random.value;
-                if (emptyBonusChance <= Constants.HIGH_PROBABILITY)
+                float bonusChance = Random.value;
+                if (bonusChance <= Constants.HIGH_PROBABILITY)
                 {
                     float systemBonusChance = Random.value;
                     if (systemBonusChance <= 0.5f)
