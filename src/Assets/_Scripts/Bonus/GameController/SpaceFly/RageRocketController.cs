@@ -70,7 +70,7 @@ namespace SpaceFly
                     transform.position = new Vector2(_x, _y);
 
                     float AngleRad = Mathf.Atan2(transform.position.y - _previousPosition.y, transform.position.x - _previousPosition.x);
-                    float AngleDeg = (180.0f / Mathf.PI) * AngleRad;
+                    float AngleDeg = Mathf.Rad2Deg * AngleRad;
 
                     transform.rotation = Quaternion.Euler(0, 0, AngleDeg);
                     
@@ -111,12 +111,12 @@ namespace SpaceFly
             _deltaX = Random.Range(18f, 24f);
         }
 
-        public void ActivateLinear(Vector2 spawn, float angle)
+        public void ActivateLinear(Vector2 spawnPosition, float angle)
         {
             Invoke("DeactivateRageRocket", 4);
             
             linearDirection = Vector2.right.Rotate(angle);
-            transform.position = spawn;
+            transform.position = spawnPosition;
             transform.eulerAngles = new Vector3(0, 0, angle);
             
             gameObject.SetActive(true);
