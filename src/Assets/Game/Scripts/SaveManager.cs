@@ -23,9 +23,6 @@ public static class SaveManager
     public static SaveInfo saveData;
 
     private static TimeSpan timeInGameSaved;
-
-    private static Dictionary<string, int> staffOrdinalFromName;
-    private static Dictionary<string, int> shipsOrdinalFromName;
     
     public static void Init()
     {
