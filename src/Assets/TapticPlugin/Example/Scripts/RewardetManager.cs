@@ -10,8 +10,6 @@ public static class RewardetManager
     private static Action OnRewardedDone;
     public static Action OnRewardedClosed;
 
-    private static Action<bool> un;
-
     private static void OnRewardedCompleted()
     {
         if (OnRewardedDone != null)
