@@ -116,11 +116,11 @@ public class MediationTest : MonoBehaviour
             {
                 if (string.IsNullOrEmpty(current.Value.banner_id))
                 {
-                    current.Value.banner_id = "ca-app-pub-3940256099942544/6300978111";
+                    current.Value.banner_id = admob_test_banner;
                 }
                 if (string.IsNullOrEmpty(current.Value.inter_id))
                 {
-                    current.Value.inter_id = "ca-app-pub-3940256099942544/4411468910";
+                    current.Value.inter_id = admob_test_interstitial;
                 }
                 list.Add(new Dropdown.OptionData(current.Key));
             }
