@@ -306,7 +306,7 @@ namespace SpaceMap
                     break;
                 case ObjectType.Spaceship:
                     spaceshipLevelCountainer.SetActive(true);
-                    fillAmountShipSlider.value = Mathf.Min((float)FactoryManager.totalCrystals / (float)GameManager.Instance.CurrentCrystalsToNext(), 1);
+                    fillAmountShipSlider.value = Mathf.Min((float)FactoryManager.totalCrystals / GameManager.Instance.CurrentCrystalsToNext(), 1);
                     fillAmountSpaceship.text = FactoryManager.totalCrystals + "/" + GameManager.Instance.CurrentCrystalsToNext();
                     break;
             }
