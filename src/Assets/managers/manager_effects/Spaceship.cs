@@ -42,7 +42,7 @@ namespace SpaceMap
 				transform.DOKill (false);
 				transform.localScale = scale*Vector3.one;
 
-				float distance = Vector2.Distance ((Vector2)transform.position, (Vector2)position);
+				float distance = Vector2.Distance (transform.position, position);
 				distance /= 2;
 				SaveManager.SetSpaceshipPosition (position);
 				transform.DOMove (position, distance).OnStart (() => {
@@ -55,7 +55,7 @@ namespace SpaceMap
 				});
 			} else {
 				transform.DOKill (false);
-				float distance = Vector2.Distance ((Vector2)transform.position, (Vector2)position);
+				float distance = Vector2.Distance (transform.position, position);
 				distance /= 2;
 				SaveManager.SetSpaceshipPosition (position);
 
