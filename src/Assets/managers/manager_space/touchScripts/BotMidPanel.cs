@@ -48,24 +48,24 @@ namespace SpaceMap
 
                 isActive = donePlanet;
 
-                Sprite tmpImage = elementImage.sprite;
+                Sprite previousSprite = elementImage.sprite;
                 elementImage.sprite = toggleElementsSprite;
-                toggleElementsSprite = tmpImage;
+                toggleElementsSprite = previousSprite;
             }
 
             public void SetEnableLight(bool isEnabled)
             {
-                Color tmpColor = lightImage.color;
+                Color lightColor = lightImage.color;
 
                 if (isEnabled)
                 {
-                    tmpColor.a = 1f;
+                    lightColor.a = 1f;
                 }else
                 {
-                    tmpColor.a = 0f;
+                    lightColor.a = 0f;
                 }
 
-                lightImage.color = tmpColor;
+                lightImage.color = lightColor;
             }
         }
 
