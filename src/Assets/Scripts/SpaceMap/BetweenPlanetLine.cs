@@ -12,14 +12,14 @@ namespace SpaceMap
 
 
         private int iterLightly;
-        private Sprite tempSprite;
+        private Sprite unlitArrow;
 
 
         private void IndicatePath()
         {
             if (filledCells < All.Count)
             {
-                if (iterLightly >= filledCells) All[iterLightly].sprite = tempSprite;
+                if (iterLightly >= filledCells) All[iterLightly].sprite = unlitArrow;
                 iterLightly++;
                 if (iterLightly == All.Count || iterLightly < filledCells)
                 {
@@ -66,7 +66,7 @@ namespace SpaceMap
 
         public void FillSetup(int numOfFilled)
         {
-            tempSprite = All[0].sprite;
+            unlitArrow = All[0].sprite;
             for (int i = 0; i < numOfFilled; i++)
             {
                 SetAlphaOne(All[i]);
