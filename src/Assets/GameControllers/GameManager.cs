@@ -97,15 +97,15 @@ namespace SpaceMap
             IsOnPlanet = false;
             StopCamerasZoomAndMoving();
 
-            int tempState = (int)State;
+            int nextState = (int)State;
 
-            tempState++;
-            if (tempState > (int)ProgresStates.StonePlanet) tempState = (int)ProgresStates.JunglePlanet;
+            nextState++;
+            if (nextState > (int)ProgresStates.StonePlanet) nextState = (int)ProgresStates.JunglePlanet;
 
-            SaveManager.SetCurrentLevel(tempState);
+            SaveManager.SetCurrentLevel(nextState);
 
             FactoryManager.AddCrystalAmount(-CurrentCrystalsToNext());
-            State = (ProgresStates)tempState;
+            State = (ProgresStates)nextState;
             MapManager.SetMapObjects();
             MainCamera.SetLevelScaleAndPosition((int)State, true);
         }
