@@ -16,7 +16,7 @@ public class AsteroidPool: MonoBehaviour
 	public GameObject objBorderLeftPoint;
 	public float speedSpawnPoint;
 	public int speedGeneration;
-	private Vector2 tempVector;
+	private Vector2 spawnPointPosition;
 	public bool isMoveUp = true;
 
 	void Awake()
@@ -64,14 +64,14 @@ public class AsteroidPool: MonoBehaviour
 
 	public void SpawnPointMoveUp()
 	{
-		tempVector.Set(objAsterSpawPoint.transform.position.x, objAsterSpawPoint.transform.position.y + speedSpawnPoint * Time.deltaTime);
-		objAsterSpawPoint.GetComponent<Rigidbody2D>().MovePosition(tempVector);
+		spawnPointPosition.Set(objAsterSpawPoint.transform.position.x, objAsterSpawPoint.transform.position.y + speedSpawnPoint * Time.deltaTime);
+		objAsterSpawPoint.GetComponent<Rigidbody2D>().MovePosition(spawnPointPosition);
 	}
 
 	public void SpawnPointMoveDown()
 	{
-		tempVector.Set(objAsterSpawPoint.transform.position.x, objAsterSpawPoint.transform.position.y - speedSpawnPoint *  Time.deltaTime);
-		objAsterSpawPoint.GetComponent<Rigidbody2D>().MovePosition(tempVector);
+		spawnPointPosition.Set(objAsterSpawPoint.transform.position.x, objAsterSpawPoint.transform.position.y - speedSpawnPoint *  Time.deltaTime);
+		objAsterSpawPoint.GetComponent<Rigidbody2D>().MovePosition(spawnPointPosition);
 	}
 
 	public void  ActivateAsteroids()
