@@ -10,8 +10,8 @@ namespace SpaceMap
         {
             if (Input.GetKeyDown(KeyCode.A))
             {
-                foreach(Transform i in transform)
-                    i.gameObject.SetActive(false);
+                foreach(Transform child in transform)
+                    child.gameObject.SetActive(false);
 
                 counter++;
                 if (counter > 12)
