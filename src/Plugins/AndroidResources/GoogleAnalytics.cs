@@ -124,8 +124,8 @@ public class GoogleAnalytics : MonoBehaviour
     public void LogError(string description, bool isFatal)
     {
         description = WWW.EscapeURL(description);
-        int num = (!isFatal) ? 0 : 1;
-        string url = "http://www.google-analytics.com/collect?v=1&ul=" + userLanguage + "&t=exception&sr=" + screenResolution + "&an=" + BundleID + "&tid=" + PropertyID + "&aid=" + BundleID + "&cid=" + clientID + "&_u=.sB&av=" + AppVersion + "&_v=ma1b3&exd=" + description + "&exf=" + num + "&qt=2500&z=185";
+        int fatalFlag = (!isFatal) ? 0 : 1;
+        string url = "http://www.google-analytics.com/collect?v=1&ul=" + userLanguage + "&t=exception&sr=" + screenResolution + "&an=" + BundleID + "&tid=" + PropertyID + "&aid=" + BundleID + "&cid=" + clientID + "&_u=.sB&av=" + AppVersion + "&_v=ma1b3&exd=" + description + "&exf=" + fatalFlag + "&qt=2500&z=185";
         StartCoroutine(Process(new WWW(url)));
     }
 
