@@ -12,8 +12,8 @@ namespace FenveFen {
         public static DelayedCallHandler Instance {
             get {
                 if(instance == null) {
-                    GameObject go = new GameObject("DelayedCallHandler");
-                    SetInstance(go.AddComponent<DelayedCallHandler>());
+                    GameObject handlerObject = new GameObject("DelayedCallHandler");
+                    SetInstance(handlerObject.AddComponent<DelayedCallHandler>());
                 }
                 return instance;
             }
