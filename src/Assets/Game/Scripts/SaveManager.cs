@@ -633,9 +633,9 @@ public static class SaveManager
         }
     }
 
-    private static byte[] ToByteArray<T>(T obj)
+    private static byte[] ToByteArray<T>(T objectToSerialize)
     {
-        if (obj == null)
+        if (objectToSerialize == null)
 
         {
             return null;
@@ -644,7 +644,7 @@ public static class SaveManager
         BinaryFormatter bf = new BinaryFormatter();
         using (MemoryStream ms = new MemoryStream())
         {
-            bf.Serialize(ms, obj);
+            bf.Serialize(ms, objectToSerialize);
             return ms.ToArray();
         }
     }
