@@ -28,7 +28,7 @@ namespace SpaceMap
         }
 
         private bool isDebug = false;
-        private int amountCrystalsTemp = 0;
+        private int shownCrystalsAmount = 0;
         private float deltaToTargetAmount;
 
 
@@ -36,7 +36,7 @@ namespace SpaceMap
         {
             yield return new WaitForEndOfFrame();
             totalCrystals = SaveManager.GetTotalCrystals();
-            if (totalCrystals == amountCrystalsTemp) amountCrystalsTemp = 0;
+            if (totalCrystals == shownCrystalsAmount) shownCrystalsAmount = 0;
             UpdateTotalCrystals();
         }
 
@@ -59,9 +59,9 @@ namespace SpaceMap
 
         void UpdateTotalCrystals()
         {
-            if (totalCrystals == amountCrystalsTemp)
+            if (totalCrystals == shownCrystalsAmount)
             {
-                GUIManager.Instance.SetTotalCrystals(amountCrystalsTemp);
+                GUIManager.Instance.SetTotalCrystals(shownCrystalsAmount);
                 return;
             }
             if (Time.deltaTime == 0) StartCoroutine(SetDeltaToTarget());
@@ -78,13 +78,13 @@ namespace SpaceMap
 
         void SetDeltaToTargetAmount()
         {
-            deltaToTargetAmount = Mathf.Abs(((float)totalCrystals - (float)amountCrystalsTemp) * Time.deltaTime);
+            deltaToTargetAmount = Mathf.Abs(((float)totalCrystals - (float)shownCrystalsAmount) * Time.deltaTime);
 
             DebugLog("SetDeltaToTargetAmount() - deltaToTargetAmount = " + deltaToTargetAmount);
 
             if (!TableOfResults.Instance.IsResultWidowOpen)
             {
-                GUIManager.Instance.EnableCrystalVisual(true, totalCrystals > amountCrystalsTemp);
+                GUIManager.Instance.EnableCrystalVisual(true, totalCrystals > shownCrystalsAmount);
                 DebugLog("SetDeltaToTargetAmount() - EnableCrystalVisual = true");
             }
         }
@@ -98,29 +98,29 @@ namespace SpaceMap
 
             GUIManager guiManager = GUIManager.Instance;
 
-            float currCrystalsFloat = amountCrystalsTemp;
-            int tempAmountInt = amountCrystalsTemp;
+            float currCrystalsFloat = shownCrystalsAmount;
+            int currCrystalsInt = shownCrystalsAmount;
 
             float timeOut = Time.time + 4;
-            while (amountCrystalsTemp != totalCrystals)
+            while (shownCrystalsAmount != totalCrystals)
             {
                 yield return null;
 
                 currCrystalsFloat = Mathf.MoveTowards(currCrystalsFloat, totalCrystals, deltaToTargetAmount);
 
-                tempAmountInt = (int)currCrystalsFloat;
-                if (tempAmountInt != amountCrystalsTemp)
+                currCrystalsInt = (int)currCrystalsFloat;
+                if (currCrystalsInt != shownCrystalsAmount)
                 {
-                    amountCrystalsTemp = tempAmountInt;
-                    guiManager.SetTotalCrystals(amountCrystalsTemp);
+                    shownCrystalsAmount = currCrystalsInt;
+                    guiManager.SetTotalCrystals(shownCrystalsAmount);
                 }
 
                 if (Time.time > timeOut)
                     break;                                  // add this so that the Crystals never get stuck in the middle
             }
 
-            amountCrystalsTemp = totalCrystals;
-            guiManager.SetTotalCrystals(amountCrystalsTemp);
+            shownCrystalsAmount = totalCrystals;
+            guiManager.SetTotalCrystals(shownCrystalsAmount);
             changeAmountCoroutine = null;
 
             DebugLog("UpdateCrystalsCourotine() - EnableCrystalVisual = false");
