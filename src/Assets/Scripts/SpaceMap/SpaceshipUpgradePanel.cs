@@ -114,23 +114,23 @@ namespace SpaceMap
 
         void ShowLevelUpgrade(int level, Transform parent)
         {
-            bool[] bulletsLevelUpgrade;
+            bool[] levelMarks;
             switch (level)
             {
                 default:
-                    bulletsLevelUpgrade = new bool[] { false, false, true,false,false };
+                    levelMarks = new bool[] { false, false, true,false,false };
                     break;
                 case 1:
-                    bulletsLevelUpgrade = new bool[] { false, true, false, true, false };
+                    levelMarks = new bool[] { false, true, false, true, false };
                     break;
                 case 2:
-                    bulletsLevelUpgrade = new bool[] { false, true, true, true, false };
+                    levelMarks = new bool[] { false, true, true, true, false };
                     break;
                 case 3:
-                    bulletsLevelUpgrade = new bool[] { true, true, false, true,true };
+                    levelMarks = new bool[] { true, true, false, true,true };
                     break;
                 case 4:
-                    bulletsLevelUpgrade = new bool[] { true, true, true, true, true };
+                    levelMarks = new bool[] { true, true, true, true, true };
                     break;
 
             }
@@ -138,7 +138,7 @@ namespace SpaceMap
 
             for (int i = 0; i < 5; i++)
             {
-                parent.GetChild(i).gameObject.SetActive(bulletsLevelUpgrade[i]);
+                parent.GetChild(i).gameObject.SetActive(levelMarks[i]);
             }
         }
 
