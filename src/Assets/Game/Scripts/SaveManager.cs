@@ -23,9 +23,6 @@ public static class SaveManager
     public static SaveInfo saveData;
 
     private static TimeSpan timeInGameSaved;
-
-    private static Dictionary<string, int> staffOrdinalFromName;
-    private static Dictionary<string, int> shipsOrdinalFromName;
     
     public static void Init()
     {
@@ -636,9 +633,9 @@ public static class SaveManager
         }
     }
 
-    private static byte[] ToByteArray<T>(T obj)
+    private static byte[] ToByteArray<T>(T objectToSerialize)
     {
-        if (obj == null)
+        if (objectToSerialize == null)
 
         {
             return null;
@@ -647,7 +644,7 @@ public static class SaveManager
         BinaryFormatter bf = new BinaryFormatter();
         using (MemoryStream ms = new MemoryStream())
         {
-            bf.Serialize(ms, obj);
+            bf.Serialize(ms, objectToSerialize);
             return ms.ToArray();
         }
     }
