@@ -12,7 +12,7 @@ namespace Platformer.Stats
             GetComponent<StatsSystem>().OnDied += StatsLayerOnDie_OnDied;
         }
 
-        void StatsLayerOnDie_OnDied(StatsSystem obj)
+        void StatsLayerOnDie_OnDied(StatsSystem selfStats)
         {
             GetComponent<StatsSystem>().OnDied -= StatsLayerOnDie_OnDied;
             gameObject.layer = LayerMask.NameToLayer(targetLayer);

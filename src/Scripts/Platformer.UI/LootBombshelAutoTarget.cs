@@ -51,7 +51,7 @@ namespace Platformer.UI {
             SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
         }
 
-        private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1) {
+        private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode loadMode) {
             parentBombs = new GameObject("Bombshells pool").GetComponent<Transform>();
             bombsPool = new List<IBombAttack>();
             StartCoroutine(PreInitiateBombshells());

@@ -160,9 +160,9 @@ public class TableOfResults : MonoBehaviour
         initSaveFriendAchivmentNextScene = (savedFriendSprite != null);
     }
 
-    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode loadMode)
     {
-        if (arg0.name == Scenes.SpaceMapNew.ToString())
+        if (scene.name == Scenes.SpaceMapNew.ToString())
         { // Переключение на карту
             if (showTableOnMap)
             { // Нашли что сцена загрузилась, делаем запрос на отображения таблицу результатов
