@@ -99,13 +99,13 @@ namespace Platformer
             {
                 GameObject soundObject = new GameObject(audioClip.name);
                 soundObject.transform.position = position;
-                AudioSource audioTmp = soundObject.AddComponent<AudioSource>();
-                audioTmp.clip = audioClip;
-                audioTmp.maxDistance = 20;
-                audioTmp.volume = volume;
-                audioTmp.loop = false;
-                audioTmp.Play();
-                SetMixerGroupForAudioSource(audioTmp, group);
+                AudioSource audioSource = soundObject.AddComponent<AudioSource>();
+                audioSource.clip = audioClip;
+                audioSource.maxDistance = 20;
+                audioSource.volume = volume;
+                audioSource.loop = false;
+                audioSource.Play();
+                SetMixerGroupForAudioSource(audioSource, group);
 
                 float len = audioClip.length;
                 Destroy(soundObject, len);
@@ -118,16 +118,16 @@ namespace Platformer
         {
             if (GameSettings.IsSoundsEnabled() && audioClip)
             {
-                AudioSource audioTmp = parent.AddComponent<AudioSource>();
-                audioTmp.clip = audioClip;
-                audioTmp.maxDistance = 20;
-                audioTmp.volume = volume;
-                audioTmp.loop = false;
-                audioTmp.Play();
-                SetMixerGroupForAudioSource(audioTmp, group);
+                AudioSource audioSource = parent.AddComponent<AudioSource>();
+                audioSource.clip = audioClip;
+                audioSource.maxDistance = 20;
+                audioSource.volume = volume;
+                audioSource.loop = false;
+                audioSource.Play();
+                SetMixerGroupForAudioSource(audioSource, group);
 
                 float len = audioClip.length;
-                Destroy(audioTmp, len);
+                Destroy(audioSource, len);
                 return len;
             }
             return 0;
@@ -158,16 +158,16 @@ namespace Platformer
         {
             if (GameSettings.IsSoundsEnabled() && audioClip)
             {
-                AudioSource audioTmp = GetAudioSrc();
-                audioTmp.clip = audioClip;
-                audioTmp.volume = volume;
-                audioTmp.loop = false;
-                SetMixerGroupForAudioSource(audioTmp, group);
-                audioTmp.Play();
-                audioTmp.pitch = pitch;
+                AudioSource audioSource = GetAudioSrc();
+                audioSource.clip = audioClip;
+                audioSource.volume = volume;
+                audioSource.loop = false;
+                SetMixerGroupForAudioSource(audioSource, group);
+                audioSource.Play();
+                audioSource.pitch = pitch;
 
                 float len = audioClip.length;
-                Destroy(audioTmp, len);
+                Destroy(audioSource, len);
 
                 return len;
             }
@@ -185,12 +185,12 @@ namespace Platformer
 
         public void StopSoundShort(AudioClip audioClip)
         {
-            var tmpSources = GetComponents<AudioSource>();
-            foreach (var tmpSource in tmpSources)
+            var sources = GetComponents<AudioSource>();
+            foreach (var source in sources)
             {
-                if (tmpSource.clip == audioClip)
+                if (source.clip == audioClip)
                 {
-                    tmpSource.Stop();
+                    source.Stop();
                     break;
                 }
             }
@@ -226,14 +226,14 @@ namespace Platformer
             AudioController.ReleaseSources(AudioController.StreamGroup.MUSIC);
             for (int i = 0; i < musicList.Length; i++)
             {
-                AudioController.PlaySound(musicList[i], out AudioSource tmpSrc, AudioController.StreamGroup.MUSIC, 1f, true, 1f);
-                tmpSrc.outputAudioMixerGroup = musicGroup;
+                AudioController.PlaySound(musicList[i], out AudioSource musicSource, AudioController.StreamGroup.MUSIC, 1f, true, 1f);
+                musicSource.outputAudioMixerGroup = musicGroup;
             }
 
             for (int i = 0; i < effectList.Length; i++)
             {
-                AudioController.PlaySound(effectList[i], out AudioSource tmpSrc, AudioController.StreamGroup.FX, 1f, true, 1f);
-                tmpSrc.outputAudioMixerGroup = effectGroup;
+                AudioController.PlaySound(effectList[i], out AudioSource effectSource, AudioController.StreamGroup.FX, 1f, true, 1f);
+                effectSource.outputAudioMixerGroup = effectGroup;
             }
         }
 
