@@ -167,13 +167,13 @@ namespace Platformer.Player
 
             for (int i = 0; i < count; i++)
             {
-                ITakeDamageHandler tempStats = targetsEnemyAttack[i].GetComponent<ITakeDamageHandler>();
+                ITakeDamageHandler targetStats = targetsEnemyAttack[i].GetComponent<ITakeDamageHandler>();
 
-                if (tempStats != null)
+                if (targetStats != null)
                 {
-                    if (!tempStats.IsDied && tempStats.IsCanTakeMeleeDamage)
+                    if (!targetStats.IsDied && targetStats.IsCanTakeMeleeDamage)
                     {
-                        int instanceID = tempStats.GetUniqueID();
+                        int instanceID = targetStats.GetUniqueID();
 
                         if (!uniqueInstanceID.Contains(instanceID))
                         {
@@ -191,17 +191,17 @@ namespace Platformer.Player
                                 yield return new WaitForSeconds(0.40f);
                             }
 
-                            if (tempStats.IsDied)
+                            if (targetStats.IsDied)
                                 continue;
 
-                            IStunningHandller tempStunningH = targetsEnemyAttack[i].GetComponent<IStunningHandller>();
+                            IStunningHandller targetStunning = targetsEnemyAttack[i].GetComponent<IStunningHandller>();
                             Rigidbody2D targetRigidbody = null;
 
-                            if (tempStunningH != null)
+                            if (targetStunning != null)
                             {
-                                tempStunningH.ShowStunnedEffect();
-                                tempStunningH.SetStunned(1f);
-                                targetRigidbody = tempStunningH.rigidbody2D;
+                                targetStunning.ShowStunnedEffect();
+                                targetStunning.SetStunned(1f);
+                                targetRigidbody = targetStunning.rigidbody2D;
                             }
                             else
                             {
@@ -214,7 +214,7 @@ namespace Platformer.Player
                                 targetRigidbody.AddForce(force, ForceMode2D.Impulse);
                             }
 
-                            tempStats.TakeDamage(meleeAttackDamage, attackComponent);
+                            targetStats.TakeDamage(meleeAttackDamage, attackComponent);
                         }
                     }
 
@@ -237,11 +237,11 @@ namespace Platformer.Player
 
         public void InitBullets()
         {
-            Transform weaponGO = Instantiate(GetWeaponAcces(SaveManager.GetCurrWeaponID()).gameObject).transform;
-            weaponGO.SetParent(weaponTransform.transform, false);
-            weaponGO.localPosition = Vector3.zero;
+            Transform weaponInstance = Instantiate(GetWeaponAcces(SaveManager.GetCurrWeaponID()).gameObject).transform;
+            weaponInstance.SetParent(weaponTransform.transform, false);
+            weaponInstance.localPosition = Vector3.zero;
 
-            PlayerWeaponAccess weaponAccess = weaponGO.GetComponent<PlayerWeaponAccess>();
+            PlayerWeaponAccess weaponAccess = weaponInstance.GetComponent<PlayerWeaponAccess>();
 
             bulletControll = weaponAccess.controller;
             var weaponStats = SaveManager.GetWeaponStats(SaveManager.GetCurrWeaponID());
