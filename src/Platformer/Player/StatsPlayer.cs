@@ -293,12 +293,12 @@ namespace Platformer.Player
 
         private void FirstTimeOnPlanet()
         {
-            var spawnTransform = playerSpawnsArray[0].GetComponent<IPlayerSpawnHandler>();
+            var spawnHandler = playerSpawnsArray[0].GetComponent<IPlayerSpawnHandler>();
             tempSpawnId = 0;
-            if (spawnTransform != null)
+            if (spawnHandler != null)
             {
-                spawnTransform.ThePlayerStartedHere();
-                if (spawnTransform.IsSpawnDefault)
+                spawnHandler.ThePlayerStartedHere();
+                if (spawnHandler.IsSpawnDefault)
                 {
                     SpawnOnPoint(CurrentHealth == 0);
                 }
@@ -310,19 +310,19 @@ namespace Platformer.Player
         }
         private void SwitchBetweenPartsPlanet()
         {
-            var spawnTransform = playerSpawnsArray[0].GetComponent<IPlayerSpawnHandler>();
+            var spawnHandler = playerSpawnsArray[0].GetComponent<IPlayerSpawnHandler>();
             tempSpawnId = 0;
-            if (spawnTransform != null)
+            if (spawnHandler != null)
             {
-                if (spawnTransform.IsSaveHere)
+                if (spawnHandler.IsSaveHere)
                 {
                     StartCoroutine(ShowSavePointDialog());
                 }
                 else
                 {
-                    spawnTransform.ThePlayerStartedHere();
+                    spawnHandler.ThePlayerStartedHere();
                 }
-                if (spawnTransform.IsSpawnDefault)
+                if (spawnHandler.IsSpawnDefault)
                 {
                     SpawnOnPoint(CurrentHealth == 0);
                 }
@@ -339,26 +339,26 @@ namespace Platformer.Player
                 lastSavedPointId = playerSpawnsArray.Count - 1;
             }
 
-            IPlayerSpawnHandler spawnTransform;
+            IPlayerSpawnHandler spawnHandler;
             for (int i = 0; i < lastSavedPointId; i++)
             {
-                spawnTransform = playerSpawnsArray[i].GetComponent<IPlayerSpawnHandler>();
-                if (spawnTransform != null)
+                spawnHandler = playerSpawnsArray[i].GetComponent<IPlayerSpawnHandler>();
+                if (spawnHandler != null)
                 {
-                    spawnTransform.ThePlayerWasAlreadyHere();
+                    spawnHandler.ThePlayerWasAlreadyHere();
                 }
             }
 
             tempSpawnId = lastSavedPointId;
-            spawnTransform = playerSpawnsArray[lastSavedPointId].GetComponent<IPlayerSpawnHandler>();
-            if (spawnTransform == null)
+            spawnHandler = playerSpawnsArray[lastSavedPointId].GetComponent<IPlayerSpawnHandler>();
+            if (spawnHandler == null)
             {
                 SpawnOnPoint(CurrentHealth == 0);
             }
             else
             {
-                spawnTransform.ThePlayerStartedHere();
-                if (spawnTransform.IsSpawnDefault)
+                spawnHandler.ThePlayerStartedHere();
+                if (spawnHandler.IsSpawnDefault)
                 {
                     SpawnOnPoint(CurrentHealth == 0);
                 }
