@@ -63,8 +63,7 @@ namespace Platformer.Player
                 platformUI.healthBarPlatformer.SetHOTIndicate(healingAmount / maxHealth);
             }
 
-            float currentHealthPercent = CurrentHealthPercent();
-            platformUI.screanSmoothUI.ShowDamageFrame(currentHealthPercent);
+            platformUI.screanSmoothUI.ShowDamageFrame(CurrentHealthPercent());
 
             return damageDone;
         }
