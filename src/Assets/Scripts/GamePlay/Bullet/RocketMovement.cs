@@ -113,7 +113,7 @@ namespace Platformer.Attack
             engineParticle.Play();
 
             //Set direction ieration base on target
-            Vector2 direction = (Vector2)(target.GetPositionForAttack() - transform.position);
+            Vector2 direction = target.GetPositionForAttack() - transform.position;
             float randomOffset = Random.Range(0.5f, 5);
 
             rigidbody2D.velocity = Vector2.zero;
@@ -160,7 +160,7 @@ namespace Platformer.Attack
                 return false;
             }
 
-            direction = (Vector2)(target.GetPositionForAttack() - transform.position);
+            direction = target.GetPositionForAttack() - transform.position;
             return direction.sqrMagnitude > 23;
         }
 
