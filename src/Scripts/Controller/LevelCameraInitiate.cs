@@ -134,8 +134,8 @@ namespace Platformer.Initiate
 
             if (cameraSize > 0)
             {
-                float aspect = SpaceMap.CameraAspectResize.CurrentCameraSize(cameraSize, cameraPlatformer.GetMainCamera().aspect);
-                cameraPlatformer.SetSize(aspect);
+                float sizeByAspect = SpaceMap.CameraAspectResize.CurrentCameraSize(cameraSize, cameraPlatformer.GetMainCamera().aspect);
+                cameraPlatformer.SetSize(sizeByAspect);
                 yield return new WaitForSeconds(1);
             }
             else if (previewCameraSize > 0)
