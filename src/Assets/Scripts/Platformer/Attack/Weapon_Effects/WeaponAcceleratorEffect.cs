@@ -42,21 +42,21 @@ namespace Platformer.Attack
 
         public GameObject GetDieEffect(Transform spawnPosition)
         {
-            var prefab = Instantiate(diePrefab, spawnPosition.position, spawnPosition.rotation);
-            prefab.transform.localScale = spawnPosition.localScale;
+            var effectObject = Instantiate(diePrefab, spawnPosition.position, spawnPosition.rotation);
+            effectObject.transform.localScale = spawnPosition.localScale;
 
-            Destroy(prefab, 3f);
-            return prefab;
+            Destroy(effectObject, 3f);
+            return effectObject;
         }
 
         public GameObject GetEffectOnAttack(Transform spawnPosition)
         {
-            var prefab = Instantiate(attackPrefab, spawnPosition);
+            var effectObject = Instantiate(attackPrefab, spawnPosition);
 
-            prefab.transform.localPosition = Vector3.zero;
-            prefab.transform.localScale = spawnPosition.localScale;
+            effectObject.transform.localPosition = Vector3.zero;
+            effectObject.transform.localScale = spawnPosition.localScale;
 
-            return prefab;
+            return effectObject;
         }
 
         public bool IsEnabledPerAttack()

@@ -42,22 +42,22 @@ namespace Platformer.Attack
 
         public GameObject GetDieEffect(Transform spawnPosition)
         {
-            var prefab = Instantiate(iceDiePrefab, spawnPosition);
+            var effectObject = Instantiate(iceDiePrefab, spawnPosition);
 
-            prefab.transform.localPosition = Vector3.zero;
-            prefab.transform.localScale = spawnPosition.localScale;
+            effectObject.transform.localPosition = Vector3.zero;
+            effectObject.transform.localScale = spawnPosition.localScale;
 
-            return prefab;
+            return effectObject;
         }
 
         public GameObject GetEffectOnAttack(Transform spawnPosition)
         {
-            var prefab = Instantiate(iceAttackPrefab, spawnPosition);
+            var effectObject = Instantiate(iceAttackPrefab, spawnPosition);
 
-            prefab.transform.localPosition = Vector3.zero;
-            prefab.transform.localScale = spawnPosition.localScale;
+            effectObject.transform.localPosition = Vector3.zero;
+            effectObject.transform.localScale = spawnPosition.localScale;
 
-            return prefab;
+            return effectObject;
         }
 
         public bool IsEnabledPerAttack()
