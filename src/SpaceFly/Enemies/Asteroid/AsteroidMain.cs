@@ -12,7 +12,7 @@ namespace SpaceFly.Enemies.Asteroid
 		
 		#region Local variables and others
 		private float _maxHealth = 2f;
-		private Vector2 tempVector;
+		private Vector2 nextPosition;
 		private float randSpeedAstr;
 		private int randRotation;
 		private float randSpeedRotation;
@@ -75,8 +75,8 @@ namespace SpaceFly.Enemies.Asteroid
 			
 			if (isMove)
 			{
-				tempVector.Set(transform.position.x - randSpeedAstr * Time.deltaTime, transform.position.y);
-				gameObject.GetComponent<Rigidbody2D>().MovePosition(tempVector);
+				nextPosition.Set(transform.position.x - randSpeedAstr * Time.deltaTime, transform.position.y);
+				gameObject.GetComponent<Rigidbody2D>().MovePosition(nextPosition);
 			}
 		}
 		
